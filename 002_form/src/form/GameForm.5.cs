@@ -10,7 +10,7 @@ namespace form
 	public partial class GameForm : MyFormBase
 	{
 		// 建設可能か設定する
-		public bool BuildMode(int no, bool init, MapChip replace)
+		public bool BuildMode(int no, bool init = false, MapChip replace = null)
 		{
 			ChipModel model = apdat_.chipModels_[no];
 

@@ -3,14 +3,13 @@ using java.util;
 using game;
 using main;
 using data;
-using bririlin.m2d4.util2d;
 using bririlin.unity;
 using bririlin.unity.ui;
 using bririlin.unity.graphics;
 using bririlin.unity.m3d4.util3d;
 using bririlin.unity.util;
-using bririlin.unity.xml;
-using form.panel;
+using bririlin.unity.form;
+using dalviren.panel;
 
 namespace form
 {
@@ -419,7 +418,7 @@ namespace form
 						// The list is cleared for each map so the previous map's objects are not
 						// drawn again under this mesh manager.
 						apdat_.ClearZSortObjects();
-						MakeZObjects(cmp, null);
+						MakeZMapChips(cmp, null);
 
 						apdat_.DrawZSortObjects(g, 1, -1);
 					}

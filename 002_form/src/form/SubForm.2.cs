@@ -6,6 +6,7 @@ using bririlin.common.cfg;
 using bririlin.unity.io;
 using bririlin.unity.ui;
 using bririlin.unity.util;
+using bririlin.unity.form;
 using main;
 
 namespace form

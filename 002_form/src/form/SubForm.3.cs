@@ -1353,7 +1353,7 @@ namespace form
             }
             else
             {
-                _draw2(g);
+                _draw2_3(g);
             }
         }
     }

@@ -4,6 +4,7 @@ using bririlin;
 using bririlin.unity;
 using bririlin.unity.ui;
 using bririlin.unity.util;
+using bririlin.unity.form;
 
 using main;
 using data;

@@ -4,12 +4,8 @@ using java.util;
 using form;
 using data;
 using main;
-using map;
 using bririlin.unity.ui;
 using bririlin.unity.util;
-using common;
-using BririlinLibrary;
-using src;
 
 namespace game
 {

@@ -1,7 +1,6 @@
 using System;
 using bririlin.unity.math;
 using bririlin.unity.util;
-using bririlin.unity.lang;
 using data;
 using main;
 using java.lang;

@@ -1,11 +1,9 @@
 using System;
 
-using bririlin.unity.draw;
-using bririlin.unity.draw.spr;
 using bririlin.unity.util;
 
-using game.data;
-using game.main;
+using data;
+using main;
 
 using java.util;
 using java.io;

@@ -226,7 +226,7 @@ namespace game
             int probability = rankProbabilitys[main.AppData.ClampMax(rank, rankProbabilitys.Length - 1)];
             if (probability > 0)
             {
-                int floorCount = ((java.util.Vector<object>)apdat_.maps_[0].humans_[1]).Size();
+                int floorCount = ((java.util.Vector)apdat_.maps_[0].humans_[1]).Size();
                 // The chance drops by 10 percentage points of itself for each entry in
                 // maps_[0].humans_[1], down to a minimum of 0. For example, 20 with 3 entries
                 // gives 20 - 20*30/100 = 14, and 10 or more entries give 0.

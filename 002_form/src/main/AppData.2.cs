@@ -25,8 +25,8 @@ namespace main
                 byte[] saveData = RecordStore.ReadRecord(0, ((auto ? 3 : 1) + this.currentSaveSlot_));
                 // The property is rebuilt from the defaults first, so keys missing from an older
                 // save keep their default values instead of being undefined.
-                this.save_ = new bririlin.unity.util.Property(this.defSaveP_, this.defSaveI_, this.defSaveL_, this.defSaveS_,
-                                                           this.defSaveB_);
+                this.save_ = new bririlin.unity.util.Property(defSaveP_, defSaveI_, defSaveL_, defSaveS_,
+                                                           defSaveB_);
                 this.save_.Load(saveData);
                 // This flag is forced to 1 after loading, so whatever value the record stored is
                 // ignored.
@@ -768,8 +768,8 @@ namespace main
             int right = x;
             // Scales are in thousandths and clamped to 0..1000. For example, a 50-pixel sprite at
             // 500 draws 25 pixels wide. A zero scale draws nothing and returns x.
-            w1000 = this.Clamp(w1000, 0, 1000);
-            h1000 = this.Clamp(h1000, 0, 1000);
+            w1000 = Clamp(w1000, 0, 1000);
+            h1000 = Clamp(h1000, 0, 1000);
             if ((w1000 <= 0 || h1000 <= 0)) {
                 return right;
             }

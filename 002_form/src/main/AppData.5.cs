@@ -5,7 +5,6 @@ using bririlin.unity.ui;
 using bririlin.unity.graph;
 using bririlin.unity.graphics;
 using bririlin.unity.util;
-using bririlin.java;
 using System;
 using form;
 using data;

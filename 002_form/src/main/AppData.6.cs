@@ -6,8 +6,6 @@ using game;
 using data;
 using java.lang;
 using java.util;
-using bririlin.common.util;
-using bririlin.unity.collections;
 
 namespace main
 {
@@ -576,7 +574,7 @@ namespace main
 								if (save_.ints[58] == 0 || prevPort == id)
 								{
 									human.ChangeState(0);
-									human.SetQueue(5, gangwayTop.xi_ + 1, gangwayTop.yi_ - 1);
+									human.SetQueue(5, gangwayTop.xi_ + 1, gangwayTop.yi_ - 1, 0);
 								}
 								else
 								{

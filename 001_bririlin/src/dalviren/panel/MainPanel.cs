@@ -197,7 +197,7 @@ namespace dalviren.panel
             {
               result_ += "\u0008";
             }
-            while (!endMark_ && result_.EndsWith("\u0008"))
+            while (!endMark_ && result_.EndsWith("\u0008", System.StringComparison.Ordinal))
             {
               result_ = StringEx.SubstringJ(result_, 0, StringEx.Length(result_) - 1);
             }
