@@ -15,7 +15,19 @@ namespace form
 		public override bool Update()
 		{
 			base.Update();
+			bool ret;
+			if (UpdateStart(out ret) || UpdateMenus(out ret))
+			{
+				return ret;
+			}
 			return Update2();
+		}
+
+		// The start screens (talk 0, dialog 1, wait 10, save menu 14, ...): true when handled.
+		private bool UpdateStart(out bool ret)
+		{
+			ret = true;
+			return false;
 		}
 
 		// The draw chain: _draw_2, then _draw2_3, then _draw3.
@@ -28,6 +40,16 @@ namespace form
 		// End of the draw chain: the screens that _draw_2 and _draw2_3 do not draw.
 		private void _draw3(Graphics g)
 		{
+			if (!DrawStart(g))
+			{
+				DrawMenus(g);
+			}
+		}
+
+		// Draws the start screens; true when this form is one of them.
+		private bool DrawStart(Graphics g)
+		{
+			return false;
 		}
 
 		/// <summary>
