@@ -356,6 +356,10 @@ namespace form
 		}
 
 		public void InitOffscreen() {
+			// The game screen's first render comes before the first Update, which makes these.
+			if (apdat_.imgSeaPattern_ == null) {
+				apdat_.CreateSeaImagePattern();
+			}
 		}
 
 		public void GameScreenLayout(out int width, out int height, out Image.Format format, out Image.Filter filterMode) {

@@ -1,16 +1,20 @@
+using bririlin.unity.io;
 using bririlin.unity.ui;
+using bririlin.unity.util;
+using dalviren.panel;
 
 namespace form
 {
 	public partial class SubForm : MyFormBase
 	{
-		// DrawWindow flags: an inner box, page arrows left and right of the caption.
-		public const int
-			WNDFLAG_BOX = 1,
-			WNDFLAG_LEFT_ARW = 2,
-			WNDFLAG_RIGHT_ARW = 4;
 		// Index of the window's own bottom edge in DrawWindow's result (after the box's four).
 		public const int WNDRET_BOTTOM = 4;
+
+		// Save menu: the chosen start country and the name typed for the new game.
+		private int newCountry_;
+		private string newName_;
+		// The game form a game has already run on.
+		private static GameForm usedGame_;
 
 		public override bool Update()
 		{
@@ -23,11 +27,127 @@ namespace form
 			return Update2();
 		}
 
-		// The start screens (talk 0, dialog 1, wait 10, save menu 14, ...): true when handled.
+		// The start screens (talk 0, dialog 1, wait 10, save 8, save menu 14): true when handled.
 		private bool UpdateStart(out bool ret)
 		{
 			ret = true;
-			return false;
+			if (type_ == TYPE_TALK) {
+				textLay_.Frame();
+				if (canvas_.CheckKeyPulse(Control.KEY_SELECT)) {
+					if (!textLay_.IsEnd()) {
+						textLay_.Flush();
+					} else if (++textIdx_ < textAry_.Length) {
+						textLay_.SetText(textAry_[textIdx_]);
+					} else {
+						// A talk can name the talk that follows it.
+						if (nextIndex_ != -1) {
+							Push(MakeTalkForm(nextIndex_, talkArg_));
+						}
+						ret = Pop();
+					}
+				}
+			} else if (type_ == TYPE_DIALOG || (type_ == TYPE_SAVE && saveState_ == 2)) {
+				int n = selectButtons_.Length;
+				if (canvas_.CheckKeyRepeat(Control.KEY_LEFT | Control.KEY_UP)) {
+					select_ = (select_ + n - 1) % n;
+				}
+				if (canvas_.CheckKeyRepeat(Control.KEY_RIGHT | Control.KEY_DOWN)) {
+					select_ = (select_ + 1) % n;
+				}
+				if (canvas_.CheckKeyPulse(Control.KEY_SELECT)) {
+					result_ = select_;
+					ret = Pop();
+				} else if (apdat_.IsPushSoftLabel(3)) {
+					result_ = -1;
+					ret = Pop();
+				}
+			} else if (type_ == TYPE_WAIT) {
+				if (--wait_ <= 0) {
+					ret = Pop();
+				}
+			} else if (type_ == TYPE_SAVE) {
+				// The "saving" box is shown for a frame, then the game is saved.
+				if (saveState_++ == 1) {
+					apdat_.SaveGame();
+					text_ = "游戏保存完毕";
+				}
+			} else if (type_ == TYPE_SAVE_MENU) {
+				ret = UpdateSaveMenu();
+			} else {
+				return false;
+			}
+			return true;
+		}
+
+		// The save menu: continue, new game (country, then the name), delete the save.
+		private bool UpdateSaveMenu()
+		{
+			int slot = apdat_.sysSave_.ints[10];
+			if (newName_ != null) {
+				apdat_.NewGame(slot, newName_, newCountry_);
+				newName_ = null;
+				return StartGame();
+			}
+			if (dialog_ != null) {
+				SubForm child = dialog_;
+				dialog_ = null;
+				if (child.type_ == TYPE_START_COUNTRY_SELECT && child.result_ >= 0) {
+					newCountry_ = child.result_;
+					MainPanel panel = new MainPanel("船长的名字", "");
+					panel.SetEndMark(false);
+					panel.Show(canvas_, OnFinishName);
+				} else if (child.dialogId_ == MENU_DELETE && child.result_ == 0) {
+					RecordStore rs = RecordStore.OpenRecordStore(0);
+					rs.WriteRecord(1 + slot, new byte[0]);
+					rs.WriteRecord(3 + slot, new byte[0]);
+					rs.CloseRecordStore();
+					apdat_.sysSave_.ints[6 + slot] = apdat_.sysSave_.ints[8 + slot] = 0;
+					for (int i = 2; i <= 8; i += 2) {
+						apdat_.sysSave_.strs[i + slot] = "";
+					}
+					apdat_.SaveSystem();
+				}
+				return true;
+			}
+			int[] menu = FrameMenu();
+			if (menu == null) {
+				return true;
+			}
+			// The latest of the save and the autosave is continued.
+			bool auto = apdat_.sysSave_.ints[8 + slot] > apdat_.sysSave_.ints[6 + slot] && HasSave(3 + slot);
+			if (menu[0] != MENU_NEWGAME && !auto && !HasSave(1 + slot)) {
+				return Push("没有存档数据");
+			}
+			if (menu[0] == MENU_CONTINUE) {
+				apdat_.LoadGame(slot, auto);
+				return StartGame();
+			}
+			dialog_ = menu[0] == MENU_NEWGAME ? new SubForm(TYPE_START_COUNTRY_SELECT) : MakeDialog("消除现有的\n游戏存档", BUTTONSTR_HAI_IIE, 1);
+			dialog_.dialogId_ = menu[0];
+			return Push(dialog_);
+		}
+
+		private void OnFinishName(string name)
+		{
+			newName_ = name;
+		}
+
+		private static bool HasSave(int record)
+		{
+			byte[] data = RecordStore.ReadRecord(0, record);
+			return data != null && data.Length > 0;
+		}
+
+		// The game form takes the place of the save menu.
+		private bool StartGame()
+		{
+			// The form AppData made is fresh until a game has run on it.
+			if (apdat_.frmGame_ == usedGame_) {
+				apdat_.frmGame_ = new GameForm();
+			}
+			usedGame_ = apdat_.frmGame_;
+			Push(apdat_.frmGame_);
+			return Pop();
 		}
 
 		// The draw chain: _draw_2, then _draw2_3, then _draw3.
@@ -49,15 +169,35 @@ namespace form
 		// Draws the start screens; true when this form is one of them.
 		private bool DrawStart(Graphics g)
 		{
-			return false;
-		}
-
-		/// <summary>
-		/// A text format from a spec "font,x,y[,anchor]".
-		/// </summary>
-		public static TextFormat LF(string spec)
-		{
-			return new TextFormat(spec);
+			if (type_ == TYPE_TALK) {
+				int[] wnd = DrawWindow(g, 200, 92, apdat_.characters_[humanCharaIndex_].name_, 6, 0, 18, 280, WNDFLAG_BOX);
+				textLay_.Draw(g, wnd[WNDRET_BOX_LEFT] + 4, wnd[WNDRET_BOX_TOP] + 4);
+				surface.GameView.AddTouch(10);
+			} else if (type_ == TYPE_DIALOG || type_ == TYPE_SAVE) {
+				string[] lines = StringUtil.Split(LT(text_), "\n");
+				int[] wnd = DrawWindow(g, 200, 44 + lines.Length * 16, null, 6, 0, 6, 150, WNDFLAG_BOX);
+				g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
+				for (int i = 0; i < lines.Length; i++) {
+					g.DrawString(lines[i], 120, wnd[WNDRET_BOX_TOP] + 4 + i * 16, Graphics.CENTER);
+				}
+				if (type_ == TYPE_DIALOG || saveState_ == 2) {
+					for (int i = 0; i < selectButtons_.Length; i++) {
+						int x = 120 + (2 * i + 1 - selectButtons_.Length) * 30;
+						int[] r = DrawCommand(g, LT(selectButtons_[i]), x, wnd[WNDRET_BOX_BOTTOM] - 18, 50, Graphics.CENTER, true, i == select_);
+						surface.GameView.AddTouch(g, 11, r[0], r[1], r[2], r[3], 131072 | i);
+					}
+				}
+			} else if (type_ == TYPE_SAVE_MENU) {
+				DrawMenu(g, 1);
+			} else if (type_ == TYPE_START_COUNTRY_SELECT) {
+				int[] wnd = DrawWindow(g, 200, 80, LT("出发"), 6, 0, 18, 120, WNDFLAG_BOX | WNDFLAG_LEFT_ARW | WNDFLAG_RIGHT_ARW);
+				g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
+				g.DrawString(apdat_.countryData_[list1_[page_]].name_, 120, wnd[WNDRET_BOX_TOP] + 20, Graphics.CENTER);
+				surface.GameView.AddTouch(g, 11, wnd[WNDRET_BOX_LEFT], wnd[WNDRET_BOX_TOP], wnd[WNDRET_BOX_RIGHT] - wnd[WNDRET_BOX_LEFT], wnd[WNDRET_BOX_BOTTOM] - wnd[WNDRET_BOX_TOP]);
+			} else {
+				return type_ == TYPE_WAIT;
+			}
+			return true;
 		}
 
 		/// <summary>

@@ -325,7 +325,7 @@ namespace game
 							return true;
 						}
 						
-						data.ChipModel cm = mc2.GetModel();
+						data.ChipModel cm = apdat_.chipModels_[mc2.GetModelId()];
 						
 						if (queueIndex_ == - 1)
 						{

@@ -259,7 +259,7 @@ namespace main
 		ResourceManager LoadResource(int record)
 		{
 			ResourceManager res = new ResourceManager();
-			res.Load(RecordStore.ReadRecord(1, record), 3);
+			res.Load(RecordStore.ReadRecord(1, record), 7);
 			return res;
 		}
 
@@ -1070,8 +1070,9 @@ namespace main
 			body.DrawFrame(g, x, y, res.img, frame % body.GetMaxFrame(), -1);
 			int headY = y - bodyHeadHeight_[sebId % bodyHeadHeight_.Length];
 			if (type != 2 && chara != null) {
-				Seb head = resHead_.seb[chara.head_];
-				head.DrawFrame(g, x, headY, resHead_.img, (headDir < 0 ? 0 : headDir) % head.GetMaxFrame(), -1);
+				// resHead_ holds one image per head id (no sprite tables).
+				Image head = resHead_.img[chara.head_];
+				g.DrawImage(head, x - head.GetWidth() / 2, headY - head.GetHeight(), 0, 0, head.GetWidth(), head.GetHeight());
 			}
 			if ((flag & 4) != 0) {
 				g.SetRenderMode();

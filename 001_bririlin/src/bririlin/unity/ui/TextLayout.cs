@@ -1007,8 +1007,9 @@ namespace bririlin.unity.ui
 		{
 			pos_ = length_ * 1000;
 			// Moves the clock back so that Frame computes the end position too. For example,
-			// length 10 and speed 1000 give 10*10^6/1000/20 = 500 ms, and 500*1000/50 = 10000.
-			beginTime_ = JSystem.CurrentTimeMillis() - ((length_ * 1000 * 1000L) / speed_) / 20L;
+			// length 10 and speed 1000 give 10*10^6/1000/20 = 500 ms, and 500*1000/50 = 10000; the
+			// extra 1 ms makes up for the divisions rounding down.
+			beginTime_ = JSystem.CurrentTimeMillis() - ((length_ * 1000 * 1000L) / speed_) / 20L - 1;
 		}
 
 		public virtual bool IsEnd()
