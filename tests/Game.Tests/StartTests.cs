@@ -1,14 +1,208 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using bririlin.unity.form;
+using bririlin.unity.util;
+using java.native;
+using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
 	public class StartTests
 	{
+		// From the save menu: new game, the second start country, the guide's two talk pages and the
+		// name 小明; the game screen then opens with the opening talk.
+		private static readonly string[] NewGame = {
+			"frames 3", "key DownArrow", "key Return", "key RightArrow", "key Return",
+			"key Return", "key Return", "text 小明", "tap 200 430", "frames 3" };
+		// The talks of the start (5 pages), then 菜单, 系统 and 保存.
+		private static readonly string[] Save = {
+			"key Return", "key Return", "key Return", "key Return", "key Return", "frames 10",
+			"tap 396 768", "frames 2", "key UpArrow", "key Return", "key Return", "frames 3", "screen", "quit" };
+
+		private static string Run(string dir, string[] first, params string[] then)
+		{
+			return PlayerRun.Run(dir, first.Concat(then).ToArray());
+		}
+
+		// The text the screen shows at a position, e.g. "(8,10)" for the date.
+		private static string At(string screen, string pos)
+		{
+			return screen.Split('\n').First(l => l.StartsWith(pos + " ")).Substring(pos.Length + 1).Trim();
+		}
+
+		private static Property Record(string dir, int n)
+		{
+			Property p = new Property(null, null, null, null, null);
+			p.Load(File.ReadAllBytes(Path.Combine(dir, "rs0", n.ToString())));
+			return p;
+		}
+
 		[Fact]
 		public void TheSaveMenuOpensAtTheStart()
 		{
 			string screen = PlayerRun.Run(PlayerRun.NewSaveDir(), "frames 5", "screen", "quit");
-			Assert.Contains("返回", screen);
+			Assert.Contains("继续游戏", screen);
+			Assert.Contains("从头开始", screen);
+			Assert.Contains("删除存档", screen);
+		}
+
+		[Fact]
+		public void ANewGameOpensTheGameScreenWithTheOpeningTalk()
+		{
+			string[] screens = Run(PlayerRun.NewSaveDir(), NewGame, "screen", "key Return", "frames 1", "screen", "quit").Split("--\n");
+			// The opening event's talk names the captain; the ship's deck and the port are shown.
+			Assert.Contains("小明船长，欢迎上船！", screens[0]);
+			Assert.Contains("层 椰子国", At(screens[0], "(8,764)"));
+			Assert.Equal("1,000,000元", At(screens[0], "(340,10)"));
+			Assert.DoesNotContain("继续游戏", screens[0]);
+			// The chosen country is the first port.
+			Assert.Contains("这艘游轮从椰子国出发", screens[1]);
+		}
+
+		[Fact]
+		public void ASavedGameComesBackOnContinue()
+		{
+			string dir = PlayerRun.NewSaveDir();
+			string saved = Run(dir, NewGame, Save);
+			Assert.Contains("游戏保存完毕", saved);
+			Property before = Record(dir, 1);
+			// Start again, continue and save at once.
+			string screen = PlayerRun.Run(dir, new string[] { "frames 2", "key Return", "frames 1", "screen" }.Concat(Save.Skip(6)).ToArray());
+			Property after = Record(dir, 1);
+			Assert.Equal(At(saved, "(8,10)").Split(' ')[0], At(screen, "(8,10)").Split(' ')[0]);
+			Assert.Equal(At(saved, "(340,10)"), At(screen, "(340,10)"));
+			Assert.Equal("小明", after.strs[0]);
+			Assert.Equal(before.ints.Take(3), after.ints.Take(3));
+			Assert.Equal(before.lngs[0], after.lngs[0]);
+			// The ship's map (its size and decks come first) and the number of people aboard.
+			Assert.Equal(before.bins[2].Take(16), after.bins[2].Take(16));
+			Assert.Equal(before.bins[3].Take(4), after.bins[3].Take(4));
+		}
+
+		[Fact]
+		public void DeletingTheSaveEmptiesItsSlot()
+		{
+			string dir = PlayerRun.NewSaveDir();
+			Run(dir, NewGame, Save);
+			// 删除存档, 是; then 继续游戏 finds nothing and the menu stays.
+			string screen = PlayerRun.Run(dir, "frames 2", "key UpArrow", "key Return", "frames 1", "screen",
+				"key LeftArrow", "key Return", "key DownArrow", "key Return", "frames 1", "screen", "key Return", "frames 1", "screen", "quit");
+			string[] screens = screen.Split("--\n");
+			Assert.Contains("消除现有的", screens[0]);
+			Assert.Contains("没有存档数据", screens[1]);
+			Assert.Contains("继续游戏", screens[2]);
+			Assert.DoesNotContain("没有存档数据", screens[2]);
+			Assert.Empty(File.ReadAllBytes(Path.Combine(dir, "rs0", "1")));
+		}
+
+		[Fact]
+		public void AnEmptyNameIsRefusedAndThePanelStaysOpen()
+		{
+			string[] screens = PlayerRun.Run(PlayerRun.NewSaveDir(), NewGame.Take(7).Concat(new string[] {
+				"tap 200 430", "frames 1", "screen", "tap 8 8", "frames 1", "screen", "quit" }).ToArray()).Split("--\n");
+			Assert.Contains("请输入名称", screens[0]);
+			Assert.DoesNotContain("请输入名称", screens[1]);
+			Assert.Contains("船长的名字", screens[1]);
+			Assert.Contains("决定", screens[1]);
+		}
+	}
+
+	/// <summary>
+	/// The app as the engine drives it, in process: its frame, pause and resume, work handed to its
+	/// thread, the plugin bridge and the quit.
+	/// </summary>
+	[Collection("Framework")]
+	public class AppLifecycleTests
+	{
+		// Counts what the app asks of the forms on the stack.
+		private class ProbeForm : FormBase
+		{
+			public int suspended_, resumed_;
+
+			public ProbeForm() : base(9)
+			{
+			}
+
+			public override bool Suspend()
+			{
+				suspended_++;
+				return true;
+			}
+
+			public override bool Resume()
+			{
+				resumed_++;
+				return true;
+			}
+		}
+
+		private static void Call(object app, string name, params object[] args)
+		{
+			for (Type t = app.GetType(); t != null; t = t.BaseType)
+			{
+				System.Reflection.MethodInfo m = t.GetMethod(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly);
+				if (m != null)
+				{
+					m.Invoke(app, args);
+					return;
+				}
+			}
+		}
+
+		private static void Frame(object app, EventType input)
+		{
+			Call(app, "Update");
+			Call(app, "LateUpdate");
+			Event.current = new Event();
+			Event.current.type = input;
+			Call(app, "OnGUI");
+			Host.BeginFrame();
+			Event.current = new Event();
+			Event.current.type = EventType.Repaint;
+			Call(app, "OnGUI");
+			Host.NextFrame();
+		}
+
+		[Fact]
+		public void PauseResumeThreadWorkPluginAndQuit()
+		{
+			FrameworkCollection.Start();
+			Application.persistentDataPath = PlayerRun.NewSaveDir();
+			Host.QuitRequested = false;
+			main.Main app = (main.Main)bririlin.unity.ui.IApplication.GetCurrentApp();
+			Call(app, "Awake");
+			Call(app, "Start");
+			Frame(app, EventType.Layout);
+			ProbeForm probe = new ProbeForm();
+			FormManager.GetInstance().Push(probe);
+			Call(app, "OnApplicationPause", true);
+			Assert.Equal(1, probe.suspended_);
+			Call(app, "OnApplicationPause", false);
+			Assert.Equal(1, probe.resumed_);
+
+			int ranOn = -1;
+			Thread other = new Thread(() => app.RunOnUiThread(() => { ranOn = Thread.CurrentThread.ManagedThreadId; }));
+			other.Start();
+			other.Join();
+			Assert.Equal(-1, ranOn);
+			Frame(app, EventType.Layout);
+			Assert.Equal(Thread.CurrentThread.ManagedThreadId, ranOn);
+
+			// The engine's Java bridge gets the call (the stand-in has no Java VM and says so).
+			Exception e = Assert.Throws<InvalidOperationException>(() => PluginBase.CallStatic(new AndroidJavaClass("x"), "m"));
+			Assert.Contains("no Java VM: m", e.Message);
+
+			// Back on the save menu, its 返回 closes the last form and the app quits.
+			FormManager.GetInstance().Pop(probe);
+			Host.SetMouse(true, 396, 768);
+			Frame(app, EventType.MouseDown);
+			Host.SetMouse(false, 396, 768);
+			Frame(app, EventType.MouseUp);
+			Assert.Equal(0, FormManager.GetInstance().GetFormsNum());
+			Assert.True(Host.QuitRequested);
 		}
 	}
 }

@@ -190,9 +190,9 @@ namespace data {
 			return HasFrame(backgroundFrames_, frame);
 		}
 
-		// floor-like chips (type 1) keep a cell empty
+		// the empty lot (model 0): a cell with no floor laid
 		public bool IsEmptyChip() {
-			return type_ == 1;
+			return id_ == 0;
 		}
 
 		public int GetWidthNum() {

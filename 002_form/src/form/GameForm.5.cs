@@ -599,9 +599,9 @@ namespace form
 				case 4:
 					return "装饰品需要挂在墙上";
 				case 5:
-					return "屋顶无法进行建造";
-				case 6:
 					return "室外无法进行建造";
+				case 6:
+					return "屋顶无法进行建造";
 				case 7:
 					return "和其他设施重叠了";
 				case 8:

@@ -15,6 +15,8 @@ namespace form
 		const int TOUCH_DRAG_MIN = 4;
 
 		int touchLastX_, touchLastY_;
+		// What the bottom bar calls each state.
+		static readonly string[] MODE_NAMES = { "", "建造", "道路", "撤去", "移动", "", "楼层选择", "客舱引导", "楼梯建造", "船内地图" };
 
 		/// <summary>
 		/// Switches the mode and puts up its soft labels; the deck selector remembers the mode
@@ -25,8 +27,14 @@ namespace form
 			if (state == STATE_DECK && state_ != STATE_DECK) {
 				beforeDeckState_ = state_;
 			}
+			// The ship map opens on the deck in view.
+			if (state == STATE_MAP) {
+				mapModeDeck_ = apdat_.save_.ints[37];
+			}
 			state_ = state;
 			frame_ = 0;
+			// The key that changed the mode does not act again in the new one.
+			canvas_.DecideKeyState();
 			SetSoftLabel(AppData.softLabels_[softLabels_[state][0]], AppData.softLabels_[softLabels_[state][1]], null, null);
 		}
 
@@ -218,9 +226,10 @@ namespace form
 					}
 					for (int p = 0; p < human.paintNum_ && p < human.paintInfo_.Length; p++) {
 						int[] row = human.paintInfo_[p];
-						// Body rows name the person by index in the map's list.
-						int id = (row[Human.PI_TYPE] == 1 || row[Human.PI_TYPE] == 2) ? i : row[1];
-						apdat_.InsertGameObject(0, row[Human.PI_TYPE], id, row[Human.PI_DEPTH], row[Human.PI_SEB], row[Human.PI_FRAME], row[Human.PI_X], row[Human.PI_Y], row[7], row[Human.PI_LOOP_NUM]);
+						// Body rows name the person by index in the list of its map (type 1 the ship, 2 the port).
+						bool body = row[Human.PI_TYPE] == 1 || row[Human.PI_TYPE] == 2;
+						int id = body ? i : row[1];
+						apdat_.InsertGameObject(0, body ? map.type_ + 1 : row[Human.PI_TYPE], id, row[Human.PI_DEPTH], row[Human.PI_SEB], row[Human.PI_FRAME], row[Human.PI_X], row[Human.PI_Y], row[7], row[Human.PI_LOOP_NUM]);
 					}
 					if (human.fukidashiNo_ != -1 && human.fukidashiDelay_ <= 0 && human.paintNum_ > 0) {
 						apdat_.InsertGameObject(0, 0, i, human.paintInfo_[0][Human.PI_DEPTH] + 1, 0, human.fukidashiNo_,
@@ -241,6 +250,8 @@ namespace form
 			while (ints[3] >= 86400) {
 				ints[3] -= 86400;
 				ints[2]++;
+				// Each new day is saved to the autosave (Update).
+				autoSave_ = true;
 				if (ints[2] >= 4) {
 					ints[2] = 0;
 					ints[1]++;
@@ -301,9 +312,21 @@ namespace form
 			g.SetColor(Graphics.GetColorOfRGB(255, 255, 255));
 			int time = apdat_.GetTime();
 			string minute = (time / 60 % 60 < 10 ? "0" : "") + (time / 60 % 60);
-			g.DrawString(LT("<0>年<1>月 <2>", (ints[0] + 1) + "\t" + (ints[1] + 1) + "\t" + (time / 3600) + ":" + minute), 4, 5);
+			g.DrawString(LT("<0>年<1>月<2>周", (ints[0] + 1) + "\t" + (ints[1] + 1) + "\t" + (ints[2] + 1)) + " " + (time / 3600) + ":" + minute, 4, 5);
 			g.DrawString(YEN(apdat_.save_.lngs[0]), w - 4, 5, Graphics.RIGHT);
-			g.DrawString(LT("<0>层", ints[37] + 1), 4, h - BOTTOM_INFO_BAR + 4);
+			// The deck, where the ship is, and the mode with the model being placed.
+			string place = ints[42] == -1 ? LT("航海中") : apdat_.countryData_[ints[42]].name_;
+			string mode = MODE_NAMES[state_];
+			if ((state_ == STATE_BUILD || state_ == STATE_BUILD_ROAD || state_ == STATE_BUILD_STAIRWAY || state_ == STATE_REPLACE && buildNo_ >= 0) && apdat_.chipModels_[buildNo_] != null) {
+				mode += " " + apdat_.chipModels_[buildNo_].name_ + (state_ == STATE_REPLACE ? "" : " " + YEN(apdat_.chipModels_[buildNo_].price_));
+			}
+			g.DrawString(LT("<0>层", (state_ == STATE_MAP ? mapModeDeck_ : ints[37]) + 1) + " " + place + " " + mode, 4, h - BOTTOM_INFO_BAR + 4);
+			// The popups, newest at the bottom.
+			for (int i = 0; i < apdat_.popupMessages_.Size(); i++) {
+				TextLayout layout = (TextLayout)((object[])apdat_.popupMessages_.ElementAt(i))[0];
+				layout.Flush();
+				layout.Draw(g, 8, VIEW_Y + 6 + i * 24);
+			}
 		}
 	}
 }

@@ -321,6 +321,7 @@ namespace form
 			menu_ = new SubForm(2, 5, 25);
 
 			// メンバ
+			apdat_.maps_[0].UpdateViewMapChip();
 			SetCursor(apdat_.save_.ints[4], apdat_.save_.ints[5]);
 			ChangeState(STATE_MAIN);
 

@@ -32,11 +32,9 @@ namespace form
 		{
 			ret = true;
 			if (type_ == TYPE_TALK) {
-				textLay_.Frame();
+				// SELECT turns to the next page; each page is shown whole.
 				if (canvas_.CheckKeyPulse(Control.KEY_SELECT)) {
-					if (!textLay_.IsEnd()) {
-						textLay_.Flush();
-					} else if (++textIdx_ < textAry_.Length) {
+					if (++textIdx_ < textAry_.Length) {
 						textLay_.SetText(textAry_[textIdx_]);
 					} else {
 						// A talk can name the talk that follows it.
@@ -46,6 +44,7 @@ namespace form
 						ret = Pop();
 					}
 				}
+				textLay_.Flush();
 			} else if (type_ == TYPE_DIALOG || (type_ == TYPE_SAVE && saveState_ == 2)) {
 				int n = selectButtons_.Length;
 				if (canvas_.CheckKeyRepeat(Control.KEY_LEFT | Control.KEY_UP)) {

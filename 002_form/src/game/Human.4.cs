@@ -769,6 +769,11 @@ namespace game {
                     }
                 } else if (this.map_.type_ == 1) {
                     MapChip mc = this.map_.GetGangwayChip(137, 1);
+                    if (mc == null) {
+                        // The gangway is already taken down: the ship is leaving.
+                        this.AddCommandRemove();
+                        return true;
+                    }
                     this.AddCommandMoveRoute(Human.apdat_.GetCellCenter((int)mc.xi_ + 1, mc.yi_), 0, 0);
                     this.AddCommandRotate(0);
                     this.AddCommandState(6);

@@ -338,6 +338,7 @@ namespace main
 			ints[7] = 20;
 			ints[8] = -1;
 			ints[10] = 1;
+			ints[37] = 1;
 			ints[42] = -1;
 			ints[53] = -1;
 			ints[55] = -1;
@@ -980,7 +981,12 @@ namespace main
 		{
 			string label = softLabels_[id];
 			int pushed = canvas_.GetPushedSoftLabel();
-			return pushed != -1 && label.Length > 0 && label.Equals(canvas_.GetSoftLabel(pushed));
+			if (pushed == -1 || label.Length == 0 || !label.Equals(canvas_.GetSoftLabel(pushed))) {
+				return false;
+			}
+			// A push is taken once: the label that replaces it this frame does not see it.
+			canvas_.DecideKeyState();
+			return true;
 		}
 
 		// ---- drawing ----

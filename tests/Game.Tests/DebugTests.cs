@@ -1,0 +1,224 @@
+using System;
+using System.Reflection;
+using bririlin.common.cfg;
+using bririlin.unity.form;
+using bririlin.unity.ui;
+using data;
+using form;
+using main;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// The debug menu of a debug build, run in-process as the player runs main.Main (the test sets
+	/// Config.DEBUG after Awake; MyConfig stays a release build).
+	/// </summary>
+	[Collection("Framework")]
+	public class DebugTests : IDisposable
+	{
+		static object app_;
+
+		static void Call(string name)
+		{
+			for (Type t = app_.GetType(); t != null; t = t.BaseType)
+			{
+				MethodInfo m = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+				if (m != null)
+				{
+					m.Invoke(app_, null);
+					return;
+				}
+			}
+		}
+
+		// One engine frame: Update, LateUpdate, the input event, then the repaint.
+		static void Frame(EventType input)
+		{
+			Call("Update");
+			Call("LateUpdate");
+			foreach (EventType e in new[] { input, EventType.Repaint })
+			{
+				Event.current = new Event();
+				Event.current.type = e;
+				if (e == EventType.Repaint)
+					Host.BeginFrame();
+				Call("OnGUI");
+			}
+			Host.NextFrame();
+		}
+
+		static void Key(KeyCode k, int times = 1)
+		{
+			for (; times > 0; times--)
+			{
+				Host.SetKey(k, true);
+				Frame(EventType.KeyDown);
+				Host.SetKey(k, false);
+				Frame(EventType.KeyUp);
+			}
+		}
+
+		static void Tap(string label)
+		{
+			Host.Drawn d = Host.Frame.Find(x => x.text == label);
+			Host.SetMouse(true, d.x + 4, d.y + 4);
+			Frame(EventType.MouseDown);
+			Host.SetMouse(false, d.x + 4, d.y + 4);
+			Frame(EventType.MouseUp);
+		}
+
+		static bool Shows(string text)
+		{
+			return Host.Frame.Exists(d => d.text == text);
+		}
+
+		static string Texts(string prefix)
+		{
+			return Host.Frame.Find(d => d.text != null && d.text.StartsWith(prefix)).text;
+		}
+
+		// The value of a viewer's row, without the marks of the selected row.
+		static string Strip(string row)
+		{
+			return row.Replace("<", "").Replace(">", "").Replace(" ", "");
+		}
+
+		static FormBase Current()
+		{
+			return FormManager.GetInstance().GetCurrentForm();
+		}
+
+		// A new game from the save menu, in a debug build: F1 opens the debug menu over the game.
+		static AppData OpenDebugMenu(bool ptw)
+		{
+			FormManager.GetInstance().RemoveAllForms();
+			Application.persistentDataPath = PlayerRun.NewSaveDir();
+			app_ = new Main();
+			Call("Awake");
+			Config.PTW = ptw;
+			// The canvas reads the keys once per app frame; a new app counts its frames from 0 again.
+			typeof(Canvas).GetField("polledFrame_", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Canvas.GetInstance(), int.MinValue);
+			Call("Start");
+			Key(KeyCode.DownArrow);
+			// New game, the first country, its talks, the captain's name, then the talks up to the game.
+			for (int i = 0; i < 30 && !Host.Frame.Exists(d => d.kind == "field"); i++)
+				Key(KeyCode.Return);
+			Host.TypedText = "A";
+			Frame(EventType.Repaint);
+			Tap("决定");
+			AppData apdat = AppData.GetInstance();
+			for (int i = 0; i < 30 && Current() != apdat.frmGame_; i++)
+				Key(KeyCode.Return);
+			// A release build has no debug menu.
+			Key(KeyCode.F1);
+			Assert.Same(apdat.frmGame_, Current());
+			Config.DEBUG = true;
+			Key(KeyCode.F1);
+			Assert.IsType<DebugForm>(Current());
+			return apdat;
+		}
+
+		public void Dispose()
+		{
+			Config.DEBUG = Config.PTW = false;
+		}
+
+		[Fact]
+		public void MoneyYearAndMonthRowsStepTheSave()
+		{
+			AppData apdat = OpenDebugMenu(false);
+			Key(KeyCode.RightArrow, 2);
+			Key(KeyCode.LeftArrow);
+			Assert.True(Shows("1,100,000元"));
+			Assert.Equal(1100000, apdat.save_.lngs[0]);
+			Key(KeyCode.DownArrow);
+			Key(KeyCode.LeftArrow);
+			Assert.True(Shows("1 年"));
+			Key(KeyCode.RightArrow);
+			Assert.True(Shows("2 年"));
+			// The month stops at December.
+			Key(KeyCode.DownArrow);
+			Key(KeyCode.RightArrow, 13);
+			Assert.True(Shows("12 月"));
+			// The soft key closes the menu.
+			Tap("返回");
+			Assert.IsNotType<DebugForm>(Current());
+		}
+
+		[Fact]
+		public void UnlockRowsOpenEverything()
+		{
+			AppData apdat = OpenDebugMenu(false);
+			int stock = apdat.itemData_[0].stock_;
+			Key(KeyCode.DownArrow, 2);
+			for (int row = 3; row <= 11; row++)
+			{
+				Key(KeyCode.DownArrow);
+				Key(KeyCode.Return);
+			}
+			Assert.True(Shows("究极设施"));
+			Assert.All(apdat.chipModels_, m => Assert.True(m == null || !m.Check(ChipModel.PRESENT) || m.state_ == ChipModel.SELECT));
+			Assert.All(apdat.investData_, d => Assert.NotEqual(InvestData.STATE_HIDDEN, d.state_));
+			Assert.All(apdat.countryData_, c => Assert.Equal(CountryData.STATE_VISITABLE, c.state_));
+			Assert.All(apdat.bonusData_, b => Assert.Equal(BonusData.STATE_UNLOCKED, b.state_));
+			Assert.Equal(stock + 50, apdat.itemData_[0].stock_);
+			Assert.Equal(255, apdat.save_.ints[SaveData.STATUS_GROUP] & 255);
+			ChipModel product = Array.Find(apdat.chipModels_, m => m != null && m.Check(ChipModel.PRODUCT));
+			Assert.Equal(500, product.extraQuality_);
+			Assert.Equal(product.chargeMax_, product.GetInitialCharge() + product.extraCharge_);
+		}
+
+		[Fact]
+		public void ViewersPageThroughTheirListsAndShipIsMaximised()
+		{
+			AppData apdat = OpenDebugMenu(false);
+			string first = apdat.countryData_[apdat.save_.ints[SaveData.STATUS_COUNTRY]].name_;
+			Key(KeyCode.DownArrow, 12);
+			Key(KeyCode.Return);
+			Assert.True(Shows("国家  << " + first + " >>"));
+			Key(KeyCode.RightArrow);
+			Assert.False(Shows("国家  << " + first + " >>"));
+			Tap("返回");
+			Key(KeyCode.DownArrow);
+			Key(KeyCode.Return);
+			Key(KeyCode.RightArrow);
+			Assert.True(Shows("角色  <<  1 >>"));
+			// Back past the first: the last one, drawn with the common layout.
+			Key(KeyCode.LeftArrow, 2);
+			Assert.DoesNotContain(" 0 >>", Texts("角色"));
+			Tap("返回");
+			Key(KeyCode.DownArrow);
+			Key(KeyCode.Return);
+			string head = Texts("头"), body = Texts("身体");
+			Key(KeyCode.RightArrow);
+			Key(KeyCode.DownArrow);
+			Key(KeyCode.RightArrow);
+			Assert.NotEqual(Strip(head), Strip(Texts("头")));
+			Assert.NotEqual(Strip(body), Strip(Texts("身体")));
+			Tap("返回");
+			int decks = apdat.maps_[0].deck_.Length;
+			Key(KeyCode.DownArrow);
+			Key(KeyCode.Return);
+			Assert.True(Shows("船的规模上升了"));
+			Assert.Equal(decks + 2, apdat.maps_[0].deck_.Length);
+			Tap("返回");
+			Assert.IsNotType<DebugForm>(Current());
+		}
+
+		[Fact]
+		public void PtwRowsOpenTheTalkNewsAndEventPreviews()
+		{
+			OpenDebugMenu(true);
+			int[] types = { SubForm.TYPE_EVENT, SubForm.TYPE_NEWS, SubForm.TYPE_TALK };
+			foreach (int type in types)
+			{
+				Key(KeyCode.UpArrow);
+				Key(KeyCode.Return);
+				Assert.Equal(type, ((SubForm)Current()).type_);
+				FormManager.GetInstance().Pop();
+			}
+		}
+	}
+}

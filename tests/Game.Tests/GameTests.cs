@@ -1,0 +1,149 @@
+using System.Collections.Generic;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>The game screen's states, each run from a new game through the player.</summary>
+	public class GameTests
+	{
+		// Save menu: new game, the first country, its talks, the name, then the opening talks.
+		static readonly string[] NEW_GAME = {
+			"frames 3", "key DownArrow", "key Return", "frames 3", "key Return", "frames 3", "key Return", "frames 3",
+			"key Return", "frames 3", "text TESTER", "tap 192 432", "frames 5",
+			"key Return", "key Return", "key Return", "key Return", "key Return", "frames 3",
+		};
+
+		// Menu, build list, category steps to the right, then the entry downs.
+		static string[] Build(int category, int down)
+		{
+			List<string> c = new List<string> { "tap 400 780", "frames 2", "key Return", "frames 2" };
+			for (int i = 0; i < category; i++) c.Add("key RightArrow");
+			for (int i = 0; i < down; i++) c.Add("key DownArrow");
+			c.Add("key Return");
+			c.Add("frames 2");
+			return c.ToArray();
+		}
+
+		static string Run(params string[][] parts)
+		{
+			List<string> c = new List<string>(NEW_GAME);
+			foreach (string[] p in parts) c.AddRange(p);
+			c.Add("quit");
+			return PlayerRun.Run(PlayerRun.NewSaveDir(), c.ToArray());
+		}
+
+		static string[] S(params string[] c)
+		{
+			return c;
+		}
+
+		[Fact]
+		public void TheClockTheCalendarAndThePortsRun()
+		{
+			string[] screens = Run(S("screen", "frames 3000", "screen")).Split("--\n");
+			Assert.Contains("1年1月3周 7:3", screens[0]);
+			Assert.Contains("樱花国", screens[0]);
+			// Three days on: the ship has left the start port and reached the next one.
+			Assert.Contains("1年2月1周 12:", screens[1]);
+			Assert.Contains("椰子国", screens[1]);
+		}
+
+		[Fact]
+		public void BuildChargesEachFacilityAndRefusesAnOverlap()
+		{
+			string[] screens = Run(Build(1, 0), S("key Return", "frames 2", "screen", "key Return", "frames 2", "screen",
+				"key Return", "tap 300 400", "key Return", "frames 2", "screen")).Split("--\n");
+			Assert.Contains("建造 餐厅 6,000元", screens[0]);
+			Assert.Contains("994,000元", screens[0]);
+			Assert.Contains("和其他设施重叠了", screens[1]);
+			Assert.Contains("988,000元", screens[2]);
+		}
+			// Cursor steps of 2 game pixels; 11 to the left is the next cell.
+		static string[] Keys(string key, int n)
+		{
+			List<string> c = new List<string>();
+			for (int i = 0; i < n; i++) c.Add("key " + key);
+			return c.ToArray();
+		}
+
+		[Fact]
+		public void DestructChargesItsCostAndGivesAStockedModelBack()
+		{
+			// A restaurant, and beside it one of the two stocked carpets; both are removed again.
+			string[] screens = Run(Build(1, 0), S("key Return", "frames 2", "tap 400 780", "frames 2"),
+				Build(0, 2), Keys("LeftArrow", 11), S("key Return", "frames 2", "screen", "tap 400 780", "frames 2"),
+				Build(0, 1), S("screen", "key Return", "frames 2"), Keys("RightArrow", 11), S("key Return", "frames 2", "screen",
+				"tap 400 780", "frames 2", "tap 400 780", "frames 2", "key Return", "frames 2", "screen")).Split("--\n");
+			Assert.Contains("建造 地毯", screens[0]);
+			Assert.Contains("994,000元", screens[0]);
+			Assert.Contains("撤去", screens[1]);
+			// The carpet costs nothing to remove and goes back to the stock; the restaurant costs 1,200.
+			Assert.Contains("992,800元", screens[2]);
+			Assert.Contains("地毯", screens[3]);
+			Assert.Contains("2个", screens[3]);
+		}
+
+		[Fact]
+		public void ARoadFillsTheRectangleBetweenItsTwoCorners()
+		{
+			// Deck floor at 200 a cell; soft 18 drops the first corner.
+			string[] screens = Run(Build(0, 4), S("key Return", "frames 2", "screen", "tap 400 780", "frames 2", "screen",
+				"key Return", "frames 2", "tap 200 300", "frames 2", "key Return", "frames 2", "screen")).Split("--\n");
+			Assert.Contains("道路 甲板 200元", screens[0]);
+			Assert.Contains("初期化", screens[0]);
+			Assert.Contains("返回", screens[1]);
+			Assert.Contains("997,600元", screens[2]);
+		}
+
+		[Fact]
+		public void AFacilityMovesWithItsNameForAFlatCharge()
+		{
+			string[] screens = Run(Build(1, 0), S("key Return", "frames 2", "tap 400 780", "frames 2"),
+				Build(0, 3), S("key Return", "frames 2", "screen", "tap 300 400", "key Return", "frames 2", "screen",
+				"tap 400 780", "frames 2", "key Return", "frames 2", "screen")).Split("--\n");
+			Assert.Contains("移动 餐厅", screens[0]);
+			Assert.Contains("974,000元", screens[1]);
+			// SELECT on the moved restaurant opens its info with the name it had.
+			Assert.Contains("设施情报 1/4", screens[2]);
+			Assert.Contains("餐厅1号", screens[2]);
+		}
+			[Fact]
+		public void AStairwayIsRefusedOutdoorsAndBuiltIndoors()
+		{
+			// The first cell is on the open deck outside; the taps move the cursor into the cabin block.
+			string[] screens = Run(Build(0, 10), S("key Return", "frames 2", "key Return", "frames 2", "screen",
+				"key Return", "frames 2", "tap 400 780", "frames 2", "screen",
+				"tap 40 502", "tap 2 424", "frames 2", "key Return", "frames 2", "screen", "key Return", "frames 2", "screen")).Split("--\n");
+			Assert.Contains("3层 樱花国 楼梯建造 楼梯 3,000元", screens[0]);
+			Assert.Contains("室外无法进行建造", screens[0]);
+			Assert.Contains("2层 樱花国 建造 楼梯", screens[1]);
+			Assert.Contains("楼梯建造", screens[2]);
+			Assert.Contains("997,000元", screens[3]);
+			Assert.DoesNotContain("楼梯建造", screens[3]);
+		}
+
+		[Fact]
+		public void TheDeckSelectorStepsThroughTheDecksAndGoesBack()
+		{
+			string[] screens = Run(S("tap 40 780", "frames 2", "screen", "key UpArrow", "frames 2", "screen",
+				"key UpArrow", "frames 2", "key UpArrow", "frames 2", "key Return", "frames 2", "screen")).Split("--\n");
+			Assert.Contains("2层 樱花国 楼层选择", screens[0]);
+			Assert.Contains("3层 樱花国 楼层选择", screens[1]);
+			// Past the top deck it wraps to the first real deck; SELECT goes back without opening anything.
+			Assert.Contains("3层 樱花国 \n", screens[2]);
+			Assert.Contains("菜单", screens[2]);
+			Assert.DoesNotContain("设施情报", screens[2]);
+		}
+
+		[Fact]
+		public void TheShipMapFromTheInfoMenuStopsTheClock()
+		{
+			string[] screens = Run(S("tap 400 780", "frames 2"), Keys("DownArrow", 4), S("key Return", "frames 2"), Keys("DownArrow", 3),
+				S("key Return", "frames 2", "screen", "key UpArrow", "frames 100", "screen", "tap 400 780", "frames 2", "screen")).Split("--\n");
+			Assert.Contains("2层 樱花国 船内地图", screens[0]);
+			Assert.Contains("3层 樱花国 船内地图", screens[1]);
+			Assert.Contains("7:38", screens[1]);
+			Assert.Contains("菜单", screens[2]);
+		}
+	}
+}

@@ -1,0 +1,176 @@
+using System;
+using System.Linq;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// The menus and the screens they open (SubForm), each run from the start of a new game
+	/// through the player. The main menu is soft key 8 at the bottom right.
+	/// </summary>
+	public class MenuTests
+	{
+		// Save menu: new game, the first country, the name, then the opening talks' pages. Returns
+		// left over open the info of the floor under the cursor: soft key 3 closes it (or opens the
+		// main menu when they were not left over), and LEFT closes the main menu (or moves the cursor).
+		static readonly string[] NewGame = {
+			"frames 3", "key DownArrow", "frames 2", "key Return", "frames 3", "key Return", "frames 1",
+			"key Return", "frames 1", "key Return", "frames 1", "key Return", "frames 1", "key Return", "frames 1",
+			"frames 3", "text Tom", "frames 2", "tap 205 432", "frames 3",
+			"key Return", "frames 2", "key Return", "frames 2", "key Return", "frames 2", "key Return", "frames 2",
+			"key Return", "frames 2", "key Return", "frames 2", "key Return", "frames 2",
+			"tap 400 785", "frames 2", "key LeftArrow", "frames 2",
+		};
+
+		const string Menu = "tap 400 785";
+
+		// The screens printed by each "screen" command, in order.
+		static string[] PlayIn(string saveDir, params string[] commands)
+		{
+			string output = PlayerRun.Run(saveDir, NewGame.Concat(Keys(commands)).Concat(new[] { "quit" }).ToArray());
+			return ("\n" + output).Split("\n--\n").Where(s => s.Contains("(")).ToArray();
+		}
+
+		static string[] Play(params string[] commands)
+		{
+			return PlayIn(PlayerRun.NewSaveDir(), commands);
+		}
+
+		// "Down" is a key held for a frame, then a frame more; other commands as they are.
+		static string[] Keys(string[] commands)
+		{
+			return commands.SelectMany(c => c.Contains(' ') || c == "screen" ? new[] { c } : new[] { "key " + c, "frames 2" }).ToArray();
+		}
+
+		[Fact]
+		public void MainMenuEntriesOpenTheirScreens()
+		{
+			string[] s = Play(Menu, "frames 3", "Return", "screen", Menu, "DownArrow", "DownArrow", "Return", "screen",
+				Menu, "DownArrow", "Return", "screen", Menu, "DownArrow", "Return", "screen", "LeftArrow",
+				"DownArrow", "Return", "screen", "LeftArrow", "DownArrow", "DownArrow", "Return", "screen");
+			Assert.Contains("撤去", s[0]);
+			Assert.Contains("绘画委托", s[1]);
+			Assert.Contains("椰子国", s[2]);
+			Assert.Contains("相性辞典", s[3]);
+			Assert.Contains("游戏结束", s[4]);
+			Assert.Contains("清洁剂", s[5]);
+		}
+
+		[Fact]
+		public void InfoMenuEntriesOpenTheirScreens()
+		{
+			string[] s = Play(Menu, "frames 3", "UpArrow", "UpArrow", "Return", "Return", "screen", Menu,
+				"DownArrow", "Return", "RightArrow", "screen", Menu, "DownArrow", "Return", "screen", Menu,
+				"DownArrow", "DownArrow", "Return", "screen", "Return", "UpArrow", "Return", "screen");
+			Assert.Equal(2, s[0].Split("设施一览").Length - 1);
+			Assert.Contains("客船情报 2/2", s[1]);
+			Assert.Contains("4月和10月可以进行变更", s[2]);
+			Assert.Contains("还没有发现相性", s[3]);
+			// The ship map is the game screen's map mode: the menus are gone.
+			Assert.DoesNotContain("相性辞典", s[4]);
+		}
+
+		[Fact]
+		public void PurchaseChargesMoneyAndAddsStockOrSaysThereIsNotEnough()
+		{
+			// Opening the shop runs its first talk (one page).
+			string[] s = Play(Menu, "frames 3", "DownArrow", "Return", "Return", "screen", "Return", "screen",
+				"UpArrow", "Return", "screen");
+			Assert.Contains("清洁剂 (0)", s[0]);
+			Assert.Contains("999,500元", s[1]);
+			Assert.Contains("清洁剂 (1)", s[1]);
+			Assert.Contains("游艇", s[2]);
+			Assert.Contains("金钱不足", s[2]);
+		}
+
+		[Fact]
+		public void InvestmentsStartAndAFourthIsRefused()
+		{
+			string[] s = Play(Menu, "frames 3", "DownArrow", "DownArrow", "Return",
+				"DownArrow", "DownArrow", "Return", "Return", "Return",
+				"DownArrow", "DownArrow", "Return", "Return", "Return", "DownArrow", "Return", "Return", "Return",
+				"screen", "UpArrow", "UpArrow", "Return", "screen");
+			Assert.Contains("992,000元", s[0]);
+			Assert.Equal(3, s[0].Split("投资中").Length - 1);
+			Assert.Contains("已经同时投资了三个项目", s[1]);
+		}
+
+		[Fact]
+		public void IndustrySelectInvestsInTheChosenCountry()
+		{
+			string[] s = Play(Menu, "frames 3", "DownArrow", "DownArrow", "Return", "Return", "Return",
+				"DownArrow", "Return", "screen", "Return", "screen");
+			Assert.Contains("向椰子国的产业", s[0]);
+			Assert.Contains("940,000元", s[1]);
+			Assert.Contains("投资中", s[1]);
+		}
+
+		[Fact]
+		public void SettingsAreKeptAfterARestart()
+		{
+			string dir = PlayerRun.NewSaveDir();
+			PlayIn(dir, Menu, "frames 3", "UpArrow", "Return", "DownArrow", "Return", "UpArrow", "UpArrow",
+				"RightArrow", "Return");
+			string[] s = PlayIn(dir, "screen");
+			Assert.Contains("10,000美元", s[0]);
+		}
+
+		[Fact]
+		public void HowToPlayPagesThrough()
+		{
+			string[] s = Play(Menu, "frames 3", "UpArrow", "Return", "DownArrow", "DownArrow", "Return", "screen",
+				"Return", "screen", "Return", "Return", "Return", "Return", "screen");
+			Assert.Contains("游戏方法 1/5", s[0]);
+			Assert.Contains("游戏方法 2/5", s[1]);
+			Assert.DoesNotContain("游戏方法 5/5", s[2]);
+			Assert.Contains("高分记录", s[2]);
+		}
+
+		// Builds a single room at the cursor and a double room a cell to its right (build list,
+		// category 0, the last two entries).
+		static readonly string[] TwoRooms = {
+			Menu, "frames 3", "Return", "UpArrow", "UpArrow", "Return", "Return", Menu,
+			Menu, "frames 3", "Return", "UpArrow", "Return", "RightArrow", "RightArrow", "RightArrow", "RightArrow",
+			"RightArrow", "RightArrow", "RightArrow", "RightArrow", "RightArrow", "RightArrow", "RightArrow",
+			"RightArrow", "RightArrow", "RightArrow", "RightArrow", "Return", Menu,
+		};
+
+		// Info menu, its facility list, "all" facilities.
+		static readonly string[] AllFacilities = { Menu, "frames 3", "UpArrow", "UpArrow", "Return", "Return", "Return" };
+
+		[Fact]
+		public void FacilityListCatchesTheChosenFacility()
+		{
+			string[] s = Play(TwoRooms.Concat(AllFacilities).Concat(new[] { "screen", "DownArrow", "Return", "screen" }).ToArray());
+			Assert.Contains("双人客房", s[0]);
+			Assert.Contains("设施一览", s[0]);
+			// The menus close and the game screen glides to the facility.
+			Assert.DoesNotContain("设施一览", s[1]);
+			Assert.DoesNotContain("菜单", s[1]);
+		}
+
+		[Fact]
+		public void SortReordersTheFacilityList()
+		{
+			string[] s = Play(TwoRooms.Concat(AllFacilities).Concat(new[] { "RightArrow", "screen", "tap 40 785", "frames 2",
+				"DownArrow", "DownArrow", "Return", "screen", "Return", "screen" }).ToArray());
+			Assert.True(s[0].IndexOf("3,000元") < s[0].IndexOf("5,000元"));
+			Assert.True(s[1].IndexOf("5,000元") < s[1].IndexOf("3,000元"));
+			Assert.True(s[2].IndexOf("3,000元") < s[2].IndexOf("5,000元"));
+		}
+
+		[Fact]
+		public void UseItemRaisesTheFacility()
+		{
+			// Buy a cleaner (after the shop's first talk), build a single room, open its info.
+			string[] s = Play(Menu, "frames 3", "DownArrow", "Return", "Return", "Return", Menu, "UpArrow", "Return",
+				"UpArrow", "UpArrow", "Return", "Return", Menu, "Return", "screen", "Return", "screen", "Return",
+				"frames 120", "screen", "Return", "screen");
+			Assert.Contains("¥3,000", s[0]);
+			Assert.Contains("清洁剂", s[1]);
+			Assert.Contains("海报", s[1]);
+			Assert.Contains("品质和收费上升了！！", s[2]);
+			Assert.Contains("¥3,100", s[3]);
+		}
+	}
+}
