@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Game.Tests
@@ -144,6 +145,73 @@ namespace Game.Tests
 			Assert.Contains("3层 樱花国 船内地图", screens[1]);
 			Assert.Contains("7:38", screens[1]);
 			Assert.Contains("菜单", screens[2]);
+		}
+			// Two single cabins in the cabin block and a restaurant beside them (984,000 left).
+		static string[] CabinsAndRestaurant()
+		{
+			List<string> c = new List<string>(Build(0, 13));
+			c.AddRange(S("tap 40 502", "tap 2 424", "key Return", "frames 2", "tap 240 470", "key Return", "frames 2", "tap 400 780", "frames 2"));
+			c.AddRange(Build(1, 0));
+			c.AddRange(S("tap 290 424", "key Return", "frames 2", "tap 400 780", "frames 2"));
+			return c.ToArray();
+		}
+
+		// The money on the top bar.
+		static long Money(string screen)
+		{
+			Match m = Regex.Match(screen, @"\(\d+,10\) ([\d,]+)元");
+			return long.Parse(m.Groups[1].Value.Replace(",", ""));
+		}
+
+		[Fact]
+		public void GuestsBoardUseTheRestaurantAndUpkeepIsPaidMonthly()
+		{
+			// From 7:46 of the 3rd week the month ends 1448 frames on.
+			string[] screens = Run(CabinsAndRestaurant(), S("screen", "frames 660", "screen", "frames 780", "screen", "frames 12", "screen")).Split("--\n");
+			Assert.Equal(984000, Money(screens[0]));
+			// Leaving the start port: two guests came aboard, and the restaurant earned 800 a visit.
+			Assert.Contains("有2人", screens[1]);
+			Assert.True(Money(screens[1]) > 984000);
+			Assert.Equal(0, (Money(screens[1]) - 984000) % 800);
+			// The new month takes the upkeep: 500 a cabin, 600 the restaurant.
+			Assert.Contains("1年1月4周 23:", screens[2]);
+			Assert.Contains("1年2月1周 0:", screens[3]);
+			Assert.Equal(Money(screens[2]) - 1600, Money(screens[3]));
+		}
+
+		[Fact]
+		public void TheBoardingListCatchesAGuestAndSelectOpensTheRecord()
+		{
+			// Info menu, ship info, boarding list, the king, then the king himself: the camera glides to him.
+			string[] screens = Run(CabinsAndRestaurant(), S("frames 800", "tap 400 780", "frames 2"), Keys("DownArrow", 4),
+				S("key Return", "frames 2", "key DownArrow", "key Return", "frames 2", "key DownArrow", "key Return", "frames 2",
+				"key Return", "frames 2", "screen", "key Return", "screen", "frames 10", "screen", "key Return", "frames 2", "screen")).Split("--\n");
+			Assert.Contains("樱花国王", screens[0]);
+			Assert.Contains("樱花船夫", screens[0]);
+			Assert.Contains("追踪", screens[1]);
+			Assert.Contains("菜单", screens[2]);
+			Assert.DoesNotContain("追踪", screens[2]);
+			Assert.Contains("樱花国王 1/2", screens[3]);
+			Assert.Contains("49,200元", screens[3]);
+		}
+			[Fact]
+		public void TheMysteryGuestsInvitationBooksTheCabinChosenInTheGuideRoom()
+		{
+			// Invest list, the invitation, its confirmation: the game screen asks for a cabin.
+			string[] invite = { "tap 400 780", "frames 2", "key DownArrow", "key DownArrow", "key Return", "frames 2", "key DownArrow", "key DownArrow", "key DownArrow",
+				"key Return", "frames 2", "key Return", "frames 2", "key Return", "frames 10" };
+			string[] screens = Run(CabinsAndRestaurant(), invite, S("screen"), Keys("LeftArrow", 12), S("frames 50", "screen", "tap 400 780", "frames 2", "screen"),
+				S("key Return", "frames 2", "key Return", "frames 2", "key Return", "frames 10", "key Return", "frames 2", "screen")).Split("--\n");
+			Assert.Contains("客舱引导", screens[0]);
+			Assert.Contains("请选择房间", screens[0]);
+			// Resting on a cabin shows it and its quality; soft 3 goes back without a booking.
+			Assert.Contains("单人客房 客房1号", screens[1]);
+			Assert.Contains("品质", screens[1]);
+			Assert.DoesNotContain("客舱引导", screens[2]);
+			Assert.Contains("984,000元", screens[2]);
+			// Back again, SELECT on that cabin books it and starts the investment (5,000).
+			Assert.DoesNotContain("客舱引导", screens[3]);
+			Assert.Contains("979,000元", screens[3]);
 		}
 	}
 }

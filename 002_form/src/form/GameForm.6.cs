@@ -16,7 +16,7 @@ namespace form
 
 		int touchLastX_, touchLastY_;
 		// What the bottom bar calls each state.
-		static readonly string[] MODE_NAMES = { "", "建造", "道路", "撤去", "移动", "", "楼层选择", "客舱引导", "楼梯建造", "船内地图" };
+		static readonly string[] MODE_NAMES = { "", "建造", "道路", "撤去", "移动", "追踪", "楼层选择", "客舱引导", "楼梯建造", "船内地图" };
 
 		/// <summary>
 		/// Switches the mode and puts up its soft labels; the deck selector remembers the mode
@@ -35,7 +35,8 @@ namespace form
 			frame_ = 0;
 			// The key that changed the mode does not act again in the new one.
 			canvas_.DecideKeyState();
-			SetSoftLabel(AppData.softLabels_[softLabels_[state][0]], AppData.softLabels_[softLabels_[state][1]], null, null);
+			// A guest brought to the guide room can also be given the best cabin at once.
+			SetSoftLabel(AppData.softLabels_[softLabels_[state][0]], AppData.softLabels_[softLabels_[state][1]], state == STATE_GUIDE_ROOM && guideHuman_ != null ? AppData.softLabels_[21] : null, null);
 		}
 
 		public bool MoveCursor()
@@ -241,7 +242,8 @@ namespace form
 
 		/// <summary>
 		/// Advances the clock by delta seconds; a day past midnight moves the date on (4 days a
-		/// month, 12 months a year; ints[0] year, [1] month, [2] day, [3] seconds).
+		/// month, 12 months a year; ints[0] year, [1] month, [2] day, [3] seconds). Lodged guests
+		/// count their nights; upkeep is paid at each new month.
 		/// </summary>
 		public void ProgressTime(int delta, int frameCount)
 		{
@@ -250,11 +252,25 @@ namespace form
 			while (ints[3] >= 86400) {
 				ints[3] -= 86400;
 				ints[2]++;
+				// Guests lodged on the ship have stayed another night.
+				for (int i = 0; i < apdat_.maps_[0].humans_[1].Size(); i++) {
+					Human guest = (Human)apdat_.maps_[0].humans_[1].ElementAt(i);
+					if (guest.home_ != null) {
+						guest.lodgingDays_++;
+					}
+				}
 				// Each new day is saved to the autosave (Update).
 				autoSave_ = true;
 				if (ints[2] >= 4) {
 					ints[2] = 0;
 					ints[1]++;
+					// A new month: the ship's facilities are paid their upkeep.
+					int upkeep = 0;
+					for (int i = 0; i < apdat_.maps_[0].buildings_.Size(); i++) {
+						upkeep += ((Building)apdat_.maps_[0].buildings_.ElementAt(i)).GetUpkeep();
+					}
+					apdat_.SubMoney(upkeep);
+					apdat_.AddReport(1, 3, upkeep);
 					if (ints[1] >= 12) {
 						ints[1] = 0;
 						ints[0]++;

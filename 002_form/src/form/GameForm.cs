@@ -60,7 +60,7 @@ namespace form
 			},
 			new int[] {
 				19,
-				0
+				3
 			},
 			new int[] {
 				0,

@@ -28,7 +28,7 @@ namespace game
 			}
 			return false;
 		}
-		if (Check(FLAG_TRUNK)) {
+		if (@char.Check(FLAG_TRUNK)) {
 			return false;
 		}
 		// A pending excursion overrides normal choice and breaks up any group first; visit_ is
