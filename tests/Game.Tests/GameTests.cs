@@ -11,7 +11,7 @@ namespace Game.Tests
 		static readonly string[] NEW_GAME = {
 			"frames 3", "key DownArrow", "key Return", "frames 3", "key Return", "frames 3", "key Return", "frames 3",
 			"key Return", "frames 3", "text TESTER", "tap 192 432", "frames 5",
-			"key Return", "key Return", "key Return", "key Return", "key Return", "frames 3",
+			"key Return", "key Return", "key Return", "frames 3",
 		};
 
 		// Menu, build list, category steps to the right, then the entry downs.

@@ -17,9 +17,9 @@ namespace Game.Tests
 		private static readonly string[] NewGame = {
 			"frames 3", "key DownArrow", "key Return", "key RightArrow", "key Return",
 			"key Return", "key Return", "text 小明", "tap 200 430", "frames 3" };
-		// The talks of the start (5 pages), then 菜单, 系统 and 保存.
+		// The talks of the start (3 pages), then 菜单, 系统 and 保存.
 		private static readonly string[] Save = {
-			"key Return", "key Return", "key Return", "key Return", "key Return", "frames 10",
+			"key Return", "key Return", "key Return", "frames 10",
 			"tap 396 768", "frames 2", "key UpArrow", "key Return", "key Return", "frames 3", "screen", "quit" };
 
 		private static string Run(string dir, string[] first, params string[] then)

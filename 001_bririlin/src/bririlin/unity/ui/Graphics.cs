@@ -145,14 +145,15 @@ namespace bririlin.unity.ui
 			return font_;
 		}
 
+		// Where the point (0, 0) lands: the origin moved by the matrices' translation.
 		public int GetOriginX()
 		{
-			return (int)originX_;
+			return (int)(originX_ + matrix_.tx_);
 		}
 
 		public int GetOriginY()
 		{
-			return (int)originY_;
+			return (int)(originY_ + matrix_.ty_);
 		}
 
 		// ---- matrices
