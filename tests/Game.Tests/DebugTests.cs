@@ -34,7 +34,7 @@ namespace Game.Tests
 		}
 
 		// One engine frame: Update, LateUpdate, the input event, then the repaint.
-		static void Frame(EventType input)
+		internal static void Frame(EventType input)
 		{
 			Call("Update");
 			Call("LateUpdate");
@@ -49,7 +49,7 @@ namespace Game.Tests
 			Host.NextFrame();
 		}
 
-		static void Key(KeyCode k, int times = 1)
+		internal static void Key(KeyCode k, int times = 1)
 		{
 			for (; times > 0; times--)
 			{
@@ -60,7 +60,7 @@ namespace Game.Tests
 			}
 		}
 
-		static void Tap(string label)
+		internal static void Tap(string label)
 		{
 			Host.Drawn d = Host.Frame.Find(x => x.text == label);
 			Host.SetMouse(true, d.x + 4, d.y + 4);
@@ -69,7 +69,7 @@ namespace Game.Tests
 			Frame(EventType.MouseUp);
 		}
 
-		static bool Shows(string text)
+		internal static bool Shows(string text)
 		{
 			return Host.Frame.Exists(d => d.text == text);
 		}
@@ -91,7 +91,7 @@ namespace Game.Tests
 		}
 
 		// A new game from the save menu, in a debug build: F1 opens the debug menu over the game.
-		static AppData OpenDebugMenu(bool ptw)
+		internal static AppData OpenDebugMenu(bool ptw)
 		{
 			FormManager.GetInstance().RemoveAllForms();
 			Application.persistentDataPath = PlayerRun.NewSaveDir();
@@ -205,6 +205,34 @@ namespace Game.Tests
 			Assert.Equal(decks + 2, apdat.maps_[0].deck_.Length);
 			Tap("返回");
 			Assert.IsNotType<DebugForm>(Current());
+		}
+
+		[Fact]
+		public void TheTrialEndsWithItsFourTalksInOrderThenOpensTheShopAndQuits()
+		{
+			OpenDebugMenu(false);
+			// Year 2, month 3 on the bar: the trial's last day (year 1, month 2, day 3) ends a day and a half on.
+			Key(KeyCode.DownArrow);
+			Key(KeyCode.RightArrow);
+			Key(KeyCode.DownArrow);
+			Key(KeyCode.RightArrow, 2);
+			Tap("返回");
+			for (int i = 0; i < 3000 && !Shows("辛苦你了。"); i++)
+				Frame(EventType.Layout);
+			foreach (string talk in new[] { "此外，制品版没有年数限制，玩", "往后可以访问正式版的网站了。", "那么，让我们再会吧。" })
+			{
+				Key(KeyCode.Return);
+				Assert.True(Shows(talk));
+			}
+			System.IO.StringWriter printed = new System.IO.StringWriter();
+			Console.SetOut(printed);
+			Host.QuitRequested = false;
+			Key(KeyCode.Return);
+			Frame(EventType.Layout);
+			Console.SetOut(new System.IO.StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true });
+			Assert.Equal(0, FormManager.GetInstance().GetFormsNum());
+			Assert.Contains("[OpenURL] market://details?id=", printed.ToString());
+			Assert.True(Host.QuitRequested);
 		}
 
 		[Fact]

@@ -1,5 +1,8 @@
 using System;
 using System.Linq;
+using bririlin.common.cfg;
+using main;
+using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -171,6 +174,77 @@ namespace Game.Tests
 			Assert.Contains("海报", s[1]);
 			Assert.Contains("品质和收费上升了！！", s[2]);
 			Assert.Contains("¥3,100", s[3]);
+		}
+
+		[Fact]
+		public void TappingAMenuRowOpensItsScreen()
+		{
+			// The main menu is drawn at its place on the screen; its fourth row, 外国, takes the tap there.
+			string[] s = Play(Menu, "frames 3", "tap 100 220", "frames 3", "screen");
+			Assert.Contains("外国 1/2", s[0]);
+		}
+	}
+
+	/// <summary>
+	/// The cruise plan change of April and what its confirmation brings, run in-process with
+	/// DebugTests' driver: the debug menu's month row moves the date, as a test can't wait months.
+	/// </summary>
+	[Collection("Framework")]
+	public class CruisePlanTests : IDisposable
+	{
+		// March: the ship leaves the start port on the month's last day, and at 04:50 of April at
+		// sea the plan change opens. Its second stop becomes 沙漠国, and the plan is confirmed.
+		static void ChangeCruisePlan()
+		{
+			DebugTests.OpenDebugMenu(false);
+			DebugTests.Key(KeyCode.DownArrow, 2);
+			DebugTests.Key(KeyCode.RightArrow, 2);
+			DebugTests.Tap("返回");
+			for (int i = 0; i < 2500 && !DebugTests.Shows("游轮计划的变更（上半期）"); i++)
+				DebugTests.Frame(EventType.Layout);
+			DebugTests.Key(KeyCode.RightArrow);
+			DebugTests.Key(KeyCode.Return);
+			DebugTests.Key(KeyCode.DownArrow);
+			DebugTests.Key(KeyCode.Return);
+			DebugTests.Tap("完成");
+			DebugTests.Key(KeyCode.Return);
+		}
+
+		public void Dispose()
+		{
+			Config.DEBUG = false;
+		}
+
+		[Fact]
+		public void ACruisePlanChangeIsKept()
+		{
+			ChangeCruisePlan();
+			// The screens that the confirmation brings close on select; then the info menu's cruise plan.
+			DebugTests.Key(KeyCode.Return, 3);
+			DebugTests.Tap("菜单");
+			DebugTests.Key(KeyCode.UpArrow, 2);
+			DebugTests.Key(KeyCode.Return);
+			DebugTests.Key(KeyCode.DownArrow, 2);
+			DebugTests.Key(KeyCode.Return);
+			Assert.True(DebugTests.Shows("4月和10月可以进行变更"));
+			Assert.True(DebugTests.Shows("沙漠国"));
+			Assert.False(DebugTests.Shows("椰子国"));
+		}
+
+		[Fact]
+		public void NewCustomersAndDiplomacyFollowTheNewPlan()
+		{
+			// Event 221's script: op 38-1 opens the last country, op 12 brings two locked tourists.
+			ChangeCruisePlan();
+			Assert.True(DebugTests.Shows("和梦之国建立了外交关系"));
+			DebugTests.Key(KeyCode.Return);
+			Assert.True(DebugTests.Shows("新的顾客 1/2"));
+			Assert.True(DebugTests.Shows("冰雪游客甲成为了顾客"));
+			DebugTests.Key(KeyCode.Return);
+			Assert.True(DebugTests.Shows("冰雪游客乙成为了顾客"));
+			DebugTests.Key(KeyCode.Return);
+			Assert.True(DebugTests.Shows("菜单"));
+			Assert.Equal(2, AppData.GetInstance().countryData_[11].state_);
 		}
 	}
 }

@@ -18,9 +18,21 @@ namespace Game.Tests
 			"frames 3", "key DownArrow", "key Return", "key RightArrow", "key Return",
 			"key Return", "key Return", "text 小明", "tap 200 430", "frames 3" };
 		// The talks of the start (3 pages), then 菜单, 系统 and 保存.
-		private static readonly string[] Save = {
-			"key Return", "key Return", "key Return", "frames 10",
-			"tap 396 768", "frames 2", "key UpArrow", "key Return", "key Return", "frames 3", "screen", "quit" };
+		private static readonly string[] Talks = { "key Return", "key Return", "key Return", "frames 10" };
+		private static readonly string[] Save = Talks.Concat(new string[] {
+			"tap 396 768", "frames 2", "key UpArrow", "key Return", "key Return", "frames 3", "screen", "quit" }).ToArray();
+		// The longer run: two single cabins and a restaurant (as GameTests builds them), then hours at
+		// sea with guests aboard, into the night.
+		private static readonly string[] Voyage = Talks.Concat(new string[] {
+			"tap 400 780", "frames 2", "key Return", "frames 2" }).Concat(Enumerable.Repeat("key DownArrow", 13)).Concat(new string[] {
+			"key Return", "frames 2", "tap 40 502", "tap 2 424", "key Return", "frames 2", "tap 240 470", "key Return", "frames 2",
+			"tap 400 780", "frames 2", "tap 400 780", "frames 2", "key Return", "frames 2", "key RightArrow", "key Return", "frames 2",
+			"tap 290 424", "key Return", "frames 2", "tap 400 780", "frames 2", "frames 700" }).ToArray();
+		// Save (菜单, 系统, 保存, 了解), then 情报, 客船情报 and its 乘船一览.
+		private static readonly string[] SaveAndList = {
+			"tap 396 768", "frames 2", "key UpArrow", "key Return", "key Return", "frames 3", "screen", "key Return", "frames 2",
+			"tap 396 768", "frames 2", "key UpArrow", "key Return", "frames 2", "key DownArrow", "key Return", "frames 2",
+			"key DownArrow", "key Return", "frames 2", "screen", "quit" };
 
 		private static string Run(string dir, string[] first, params string[] then)
 		{
@@ -62,24 +74,30 @@ namespace Game.Tests
 			Assert.Contains("这艘游轮从椰子国出发", screens[1]);
 		}
 
+		// Saved at the start (docked) and after the longer run, then started again, continued and
+		// saved again: the same date, money, maps (every chip of every deck: the map records are
+		// equal byte for byte) and people (their number; the characters of the boarding list).
 		[Fact]
 		public void ASavedGameComesBackOnContinue()
 		{
-			string dir = PlayerRun.NewSaveDir();
-			string saved = Run(dir, NewGame, Save);
-			Assert.Contains("游戏保存完毕", saved);
-			Property before = Record(dir, 1);
-			// Start again, continue and save at once.
-			string screen = PlayerRun.Run(dir, new string[] { "frames 2", "key Return", "frames 1", "screen" }.Concat(Save.Skip(6)).ToArray());
-			Property after = Record(dir, 1);
-			Assert.Equal(At(saved, "(8,10)").Split(' ')[0], At(screen, "(8,10)").Split(' ')[0]);
-			Assert.Equal(At(saved, "(340,10)"), At(screen, "(340,10)"));
-			Assert.Equal("小明", after.strs[0]);
-			Assert.Equal(before.ints.Take(3), after.ints.Take(3));
-			Assert.Equal(before.lngs[0], after.lngs[0]);
-			// The ship's map (its size and decks come first) and the number of people aboard.
-			Assert.Equal(before.bins[2].Take(16), after.bins[2].Take(16));
-			Assert.Equal(before.bins[3].Take(4), after.bins[3].Take(4));
+			foreach (string[] play in new string[][] { Talks, Voyage })
+			{
+				string dir = PlayerRun.NewSaveDir();
+				string[] saved = Run(dir, NewGame, play.Concat(SaveAndList).ToArray()).Split("--\n");
+				Property before = Record(dir, 1);
+				string[] again = Run(dir, new string[] { "frames 2", "key Return", "frames 1" }, SaveAndList).Split("--\n");
+				Property after = Record(dir, 1);
+				Assert.Contains("游戏保存完毕", again[0]);
+				Assert.Equal(At(saved[0], "(8,10)").Split(' ')[0], At(again[0], "(8,10)").Split(' ')[0]);
+				Assert.Equal(before.ints.Take(3), after.ints.Take(3));
+				Assert.Matches(@"\) " + before.lngs[0].ToString("N0") + "元", again[0]);
+				Assert.Equal(before.lngs[0], after.lngs[0]);
+				Assert.Equal(before.bins[2], after.bins[2]);
+				Assert.Equal(before.bins[3].Take(4), after.bins[3].Take(4));
+				string list = saved[1].Substring(saved[1].IndexOf("乘船一览\n"));
+				Assert.Equal(list, again[1].Substring(again[1].IndexOf("乘船一览\n")));
+				Assert.Equal(play == Voyage, list.Contains("人\n"));
+			}
 		}
 
 		[Fact]

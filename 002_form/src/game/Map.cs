@@ -816,6 +816,8 @@ namespace game {
 			drawMapChips_ = list.ToArray();
 			drawMapChipCount_ = drawMapChips_.Length;
 			invalidViewInfo_ = false;
+			// the game screen's statics show these chips: drawn again (a continue has no other cause)
+			apdat.frmGame_.ResetOffscreen();
 		}
 
 		// Buckets of 44x36 pixels over the view; a chip is listed in every bucket its image may touch.

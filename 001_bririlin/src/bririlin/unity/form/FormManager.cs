@@ -28,13 +28,15 @@ namespace bririlin.unity.form
 		}
 
 		/// <summary>
-		/// Puts form just above from (on top when from is not on the stack), makes it current and
-		/// initialises it.
+		/// Puts form just above from (on top when from is not on the stack) and initialises it. Pushed
+		/// by the current form, it becomes current; more forms pushed by the same form go beneath
+		/// it and follow in the order pushed.
 		/// </summary>
 		public bool Push(FormBase from, FormBase form)
 		{
+			if (from == GetCurrentForm())
+				current_ = form;
 			forms_.Insert(forms_.IndexOf(from) < 0 ? forms_.Count : forms_.IndexOf(from) + 1, form);
-			current_ = form;
 			return form.Init();
 		}
 
