@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using bririlin.common.cfg;
 using bririlin.unity.form;
 using bririlin.unity.ui;
@@ -233,6 +235,66 @@ namespace Game.Tests
 			Assert.Equal(0, FormManager.GetInstance().GetFormsNum());
 			Assert.Contains("[OpenURL] market://details?id=", printed.ToString());
 			Assert.True(Host.QuitRequested);
+		}
+
+		[Fact]
+		public void BuildingIsRefusedWithoutMoneyAndClearsTheNewMarkOfAnObtainedModel()
+		{
+			AppData apdat = OpenDebugMenu(false);
+			// Every facility obtained (the massage room and the karaoke are new), and no money.
+			Key(KeyCode.DownArrow, 3);
+			Key(KeyCode.Return);
+			Key(KeyCode.UpArrow, 3);
+			Key(KeyCode.LeftArrow, 10);
+			Tap("返回");
+			Frame(EventType.Layout);
+			Assert.True(apdat.chipModels_[66].new_ && apdat.chipModels_[77].new_);
+			// Build menu, sightseeing, the massage room.
+			Tap("菜单");
+			Key(KeyCode.Return);
+			Key(KeyCode.RightArrow, 2);
+			Key(KeyCode.DownArrow, 4);
+			Key(KeyCode.Return);
+			Assert.Contains("建造 按摩室 10,000元", Texts("2层"));
+			Key(KeyCode.Return);
+			Assert.True(Shows("资金不足"));
+			Key(KeyCode.Return);
+			Assert.True(apdat.chipModels_[66].new_);
+			// With 100,000 it is built: its NEW mark goes, the karaoke keeps its own.
+			Key(KeyCode.F1);
+			Key(KeyCode.RightArrow);
+			Tap("返回");
+			Key(KeyCode.Return);
+			Assert.Equal(90000, apdat.save_.lngs[0]);
+			Assert.False(apdat.chipModels_[66].new_);
+			Assert.True(apdat.chipModels_[77].new_);
+		}
+
+		[Fact]
+		public void TheEndingFlagInTheSystemSaveLetsF2DoubleTheClock()
+		{
+			// The year-15 ending sets the flag, but the trial ends first: the program's own SaveSystem writes it here.
+			FormManager.GetInstance().RemoveAllForms();
+			string dir = PlayerRun.NewSaveDir();
+			Application.persistentDataPath = dir;
+			app_ = new Main();
+			Call("Awake");
+			Call("Start");
+			AppData.GetInstance().sysSave_.ints[11] = 1;
+			AppData.GetInstance().SaveSystem();
+			List<string> c = new List<string>(GameTests.NEW_GAME);
+			c.AddRange(new[] { "screen", "key F2", "frames 99", "screen", "key F2", "frames 99", "screen", "quit" });
+			string[] screens = PlayerRun.Run(dir, c.ToArray()).Split("--\n");
+			// 100 frames of 200 seconds, then of 100 again (read to the minute).
+			Assert.InRange(Clock(screens[1]) - Clock(screens[0]), 19700, 20300);
+			Assert.InRange(Clock(screens[2]) - Clock(screens[1]), 9700, 10300);
+		}
+
+		// The bar's time of day in seconds, to the minute.
+		static int Clock(string screen)
+		{
+			Match m = Regex.Match(screen, @"周 (\d+):(\d+)");
+			return int.Parse(m.Groups[1].Value) * 3600 + int.Parse(m.Groups[2].Value) * 60;
 		}
 
 		[Fact]

@@ -8,7 +8,7 @@ namespace Game.Tests
 	public class GameTests
 	{
 		// Save menu: new game, the first country, its talks, the name, then the opening talks.
-		static readonly string[] NEW_GAME = {
+		internal static readonly string[] NEW_GAME = {
 			"frames 3", "key DownArrow", "key Return", "frames 3", "key Return", "frames 3", "key Return", "frames 3",
 			"key Return", "frames 3", "text TESTER", "tap 192 432", "frames 5",
 			"key Return", "key Return", "key Return", "frames 3",
