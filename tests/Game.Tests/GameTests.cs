@@ -156,6 +156,22 @@ namespace Game.Tests
 			return c.ToArray();
 		}
 
+		[Fact]
+		public void GuestsBoardAtTheNextPortToo()
+		{
+			// Four single cabins: the start port's guests take two. Taps close the port's talks.
+			List<string> c = new List<string>(Build(0, 13));
+			c.AddRange(S("tap 40 502", "tap 2 424", "key Return", "frames 2", "tap 240 470", "key Return", "frames 2",
+				"tap 200 440", "key Return", "frames 2", "tap 160 410", "key Return", "frames 2", "tap 400 780", "frames 2"));
+			for (int i = 0; i < 45; i++)
+				c.AddRange(S("frames 100", "tap 240 300", "screen"));
+			string output = Run(c.ToArray());
+			Assert.Contains("980,000元", output);
+			// Leaving the start port, then the next one: the message names the guests by where they boarded.
+			Assert.Contains("旅行客", output);
+			Assert.Contains("移動客", output);
+		}
+
 		// The money on the top bar.
 		static long Money(string screen)
 		{

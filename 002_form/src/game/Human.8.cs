@@ -1033,6 +1033,11 @@ namespace game
                 }
                 AddCommandMove(apdat_.GetCellCenter(dx, dy - 2), 0);
                 AddCommandMove(apdat_.GetCellCenter(dx + 1, dy - 2), 0);
+                // The gangway itself was the target (staff going ashore): it is reached on the port.
+                if (tgtChip.GetBuilding() == mapChipNode.mapchip_.GetBuilding())
+                {
+                    ClearTarget();
+                }
                 return true;
             }
             // Gangway 137 back to map 0 mirrors 123. It walks to the building origin first if
