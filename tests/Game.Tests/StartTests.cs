@@ -92,6 +92,7 @@ namespace Game.Tests
 				Assert.Equal(before.ints.Take(3), after.ints.Take(3));
 				Assert.Matches(@"\) " + before.lngs[0].ToString("N0") + "元", again[0]);
 				Assert.Equal(before.lngs[0], after.lngs[0]);
+				Assert.Equal(before.bins[1], after.bins[1]);
 				Assert.Equal(before.bins[2], after.bins[2]);
 				Assert.Equal(before.bins[3].Take(4), after.bins[3].Take(4));
 				string list = saved[1].Substring(saved[1].IndexOf("乘船一览\n"));

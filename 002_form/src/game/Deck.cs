@@ -8,7 +8,7 @@ namespace game {
 		public MapChip[][] mapchips_;
 		// Buildable area; right and bottom are exclusive.
 		public int lotLeft_, lotTop_, lotRight_, lotBottom_;
-		// Area under the ship's roof; right and bottom are exclusive.
+		// Area under the ship's roof; all four edges are inside it (the side walls stand at left - 1 and right + 1).
 		public int indoorLeft_, indoorTop_, indoorRight_, indoorBottom_;
 		// Last row that is built on this deck.
 		public int expandPoint_;
@@ -21,15 +21,16 @@ namespace game {
 				mapchips_[i] = new MapChip[width];
 			}
 			expandPoint_ = height - 1;
+			indoorRight_ = indoorBottom_ = -1;
 		}
 
 		public bool CheckShipIndoor(int xi, int yi) {
-			return indoorLeft_ <= xi && xi < indoorRight_ && indoorTop_ <= yi && yi < indoorBottom_;
+			return indoorLeft_ <= xi && xi <= indoorRight_ && indoorTop_ <= yi && yi <= indoorBottom_;
 		}
 
 		// Same as CheckShipIndoor, with the walls around the indoor area counted in.
 		public bool CheckShipIndoor2(int xi, int yi) {
-			return indoorRight_ > indoorLeft_ && indoorLeft_ - 1 <= xi && xi <= indoorRight_ && indoorTop_ - 1 <= yi && yi <= indoorBottom_;
+			return indoorRight_ >= indoorLeft_ && indoorLeft_ - 1 <= xi && xi <= indoorRight_ + 1 && indoorTop_ - 1 <= yi && yi <= indoorBottom_ + 1;
 		}
 
 		// Grows the deck by num rows at the bottom of its lot; fill creates the empty chips of the new rows.
@@ -44,8 +45,8 @@ namespace game {
 					}
 				}
 			}
-			if (indoorBottom_ == lotBottom_ && indoorRight_ > indoorLeft_) {
-				indoorBottom_ = bottom;
+			if (indoorBottom_ == lotBottom_ - 1 && indoorRight_ >= indoorLeft_) {
+				indoorBottom_ = bottom - 1;
 			}
 			expandPoint_ += bottom - lotBottom_;
 			lotBottom_ = bottom;

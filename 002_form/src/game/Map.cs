@@ -79,7 +79,8 @@ namespace game {
 		//   chip C MODEL FRAME  grid character C builds MODEL (1x1) with FRAME
 		//   ground C MODEL FRAME  grid character C is an empty chip with ground MODEL under it
 		//   deck D HEIGHT       followed by H grid lines of W characters ('.' no chip, '_' empty chip)
-		//   lot D L T R B, indoor D L T R B   rectangles (R, B exclusive); lot defaults to the chips' box
+		//   lot D L T R B       buildable rectangle (R, B exclusive); defaults to the chips' box
+		//   indoor D L T R B    area under the roof (R, B inclusive; LoadGame walls it at L-1 and R+1, rows T..B)
 		//   expand D ROW        last built row of the deck (default: lot bottom - 1)
 		//   build MODEL D XI YI [FRAME]  a building whose bottom-right chip is XI YI
 		//   link D XI YI        a gangway opening;  port L T R B   the pier area (inclusive)
@@ -172,7 +173,7 @@ namespace game {
 				}
 				SetRect(deck, 0, new int[] { left, top, right, bottom });
 				if (d < openDeck_) {
-					SetRect(deck, 1, new int[] { left, top, right, bottom });
+					SetRect(deck, 1, new int[] { left, top, right - 1, bottom - 1 });
 				}
 				deck.expandPoint_ = bottom - 1;
 			}
