@@ -342,7 +342,7 @@ namespace main
 			ints[42] = -1;
 			ints[53] = -1;
 			ints[55] = -1;
-			ints[67] = 3;
+			ints[67] = 2;
 			ints[68] = 1;
 			ints[72] = -1;
 			return ints;
