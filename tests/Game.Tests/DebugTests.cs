@@ -20,55 +20,22 @@ namespace Game.Tests
 	[Collection("Framework")]
 	public class DebugTests : IDisposable
 	{
-		static object app_;
-
-		static void Call(string name)
-		{
-			for (Type t = app_.GetType(); t != null; t = t.BaseType)
-			{
-				MethodInfo m = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (m != null)
-				{
-					m.Invoke(app_, null);
-					return;
-				}
-			}
-		}
-
-		// One engine frame: Update, LateUpdate, the input event, then the repaint.
+		// One engine frame through the player's loop: the input event, then the repaint.
 		internal static void Frame(EventType input)
 		{
-			Call("Update");
-			Call("LateUpdate");
-			foreach (EventType e in new[] { input, EventType.Repaint })
-			{
-				Event.current = new Event();
-				Event.current.type = e;
-				if (e == EventType.Repaint)
-					Host.BeginFrame();
-				Call("OnGUI");
-			}
-			Host.NextFrame();
+			Player.Frame(input);
 		}
 
 		internal static void Key(KeyCode k, int times = 1)
 		{
 			for (; times > 0; times--)
-			{
-				Host.SetKey(k, true);
-				Frame(EventType.KeyDown);
-				Host.SetKey(k, false);
-				Frame(EventType.KeyUp);
-			}
+				Player.Run("key " + k);
 		}
 
 		internal static void Tap(string label)
 		{
 			Host.Drawn d = Host.Frame.Find(x => x.text == label);
-			Host.SetMouse(true, d.x + 4, d.y + 4);
-			Frame(EventType.MouseDown);
-			Host.SetMouse(false, d.x + 4, d.y + 4);
-			Frame(EventType.MouseUp);
+			Player.Run("tap " + (d.x + 4) + " " + (d.y + 4));
 		}
 
 		internal static bool Shows(string text)
@@ -97,12 +64,12 @@ namespace Game.Tests
 		{
 			FormManager.GetInstance().RemoveAllForms();
 			Application.persistentDataPath = PlayerRun.NewSaveDir();
-			app_ = new Main();
-			Call("Awake");
+			Player.Open(new Main());
+			Player.Call("Awake");
 			Config.PTW = ptw;
 			// The canvas reads the keys once per app frame; a new app counts its frames from 0 again.
 			typeof(Canvas).GetField("polledFrame_", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Canvas.GetInstance(), int.MinValue);
-			Call("Start");
+			Player.Call("Start");
 			Key(KeyCode.DownArrow);
 			// New game, the first country, its talks, the captain's name, then the talks up to the game.
 			for (int i = 0; i < 30 && !Host.Frame.Exists(d => d.kind == "field"); i++)
@@ -277,9 +244,9 @@ namespace Game.Tests
 			FormManager.GetInstance().RemoveAllForms();
 			string dir = PlayerRun.NewSaveDir();
 			Application.persistentDataPath = dir;
-			app_ = new Main();
-			Call("Awake");
-			Call("Start");
+			Player.Open(new Main());
+			Player.Call("Awake");
+			Player.Call("Start");
 			AppData.GetInstance().sysSave_.ints[11] = 1;
 			AppData.GetInstance().SaveSystem();
 			List<string> c = new List<string>(GameTests.NEW_GAME);

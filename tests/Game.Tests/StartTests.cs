@@ -158,33 +158,6 @@ namespace Game.Tests
 			}
 		}
 
-		private static void Call(object app, string name, params object[] args)
-		{
-			for (Type t = app.GetType(); t != null; t = t.BaseType)
-			{
-				System.Reflection.MethodInfo m = t.GetMethod(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly);
-				if (m != null)
-				{
-					m.Invoke(app, args);
-					return;
-				}
-			}
-		}
-
-		private static void Frame(object app, EventType input)
-		{
-			Call(app, "Update");
-			Call(app, "LateUpdate");
-			Event.current = new Event();
-			Event.current.type = input;
-			Call(app, "OnGUI");
-			Host.BeginFrame();
-			Event.current = new Event();
-			Event.current.type = EventType.Repaint;
-			Call(app, "OnGUI");
-			Host.NextFrame();
-		}
-
 		[Fact]
 		public void PauseResumeThreadWorkPluginAndQuit()
 		{
@@ -192,14 +165,15 @@ namespace Game.Tests
 			Application.persistentDataPath = PlayerRun.NewSaveDir();
 			Host.QuitRequested = false;
 			main.Main app = (main.Main)bririlin.unity.ui.IApplication.GetCurrentApp();
-			Call(app, "Awake");
-			Call(app, "Start");
-			Frame(app, EventType.Layout);
+			Player.Open(app);
+			Player.Call("Awake");
+			Player.Call("Start");
+			Player.Frame(EventType.Layout);
 			ProbeForm probe = new ProbeForm();
 			FormManager.GetInstance().Push(probe);
-			Call(app, "OnApplicationPause", true);
+			Player.Run("pause");
 			Assert.Equal(1, probe.suspended_);
-			Call(app, "OnApplicationPause", false);
+			Player.Run("resume");
 			Assert.Equal(1, probe.resumed_);
 
 			int ranOn = -1;
@@ -207,7 +181,7 @@ namespace Game.Tests
 			other.Start();
 			other.Join();
 			Assert.Equal(-1, ranOn);
-			Frame(app, EventType.Layout);
+			Player.Frame(EventType.Layout);
 			Assert.Equal(Thread.CurrentThread.ManagedThreadId, ranOn);
 
 			// The engine's Java bridge gets the call (the stand-in has no Java VM and says so).
@@ -216,10 +190,7 @@ namespace Game.Tests
 
 			// Back on the save menu, its 返回 closes the last form and the app quits.
 			FormManager.GetInstance().Pop(probe);
-			Host.SetMouse(true, 396, 768);
-			Frame(app, EventType.MouseDown);
-			Host.SetMouse(false, 396, 768);
-			Frame(app, EventType.MouseUp);
+			Player.Run("tap 396 768");
 			Assert.Equal(0, FormManager.GetInstance().GetFormsNum());
 			Assert.True(Host.QuitRequested);
 		}
