@@ -229,5 +229,28 @@ namespace Game.Tests
 			Assert.DoesNotContain("客舱引导", screens[3]);
 			Assert.Contains("979,000元", screens[3]);
 		}
+
+		[Fact]
+		public void InvestmentsFinishAfterTheirTimeWithTheirResult()
+		{
+			// At 7:38 the industry (2 hours) and the painting commission (1 hour) start.
+			string[] screens = Run(S("tap 400 780", "frames 2", "key DownArrow", "key DownArrow", "key Return", "frames 2",
+				"key Return", "frames 2", "key Return", "frames 2", "key DownArrow", "key Return", "frames 2", "key Return", "frames 2",
+				"key DownArrow", "key DownArrow", "key Return", "frames 2", "key Return", "frames 2", "key Return", "frames 2",
+				"tap 396 768", "frames 2", "tap 396 768", "frames 35", "screen", "frames 3", "screen", "key Return", "key Return",
+				"frames 36", "screen", "frames 140", "key Return", "frames 2", "tap 400 780", "frames 2", "key Return", "frames 2", "screen")).Split("--\n");
+			Assert.Contains("8:36", screens[0]);
+			Assert.Contains("940,000元", screens[0]);
+			// The commission's client talks and pays; the industry's result follows an hour later.
+			Assert.Contains("8:38", screens[1]);
+			Assert.Contains("委托的作品完成了", screens[1]);
+			Assert.Contains("960,000元", screens[1]);
+			Assert.Contains("9:38", screens[2]);
+			Assert.Contains("产业 +", screens[2]);
+			// The commission is completed, the industry can be invested in again.
+			Assert.DoesNotContain("绘画委托", screens[3]);
+			Assert.DoesNotContain("投资中", screens[3]);
+			Assert.Contains("产业投资", screens[3]);
+		}
 	}
 }

@@ -11,7 +11,7 @@ namespace data {
 
 		public int id_;
 		public string name_;
-		// 1 art commission, 2 invitation, 3 industry
+		// 1 invitation, 2 commission, 3 industry
 		public int type_;
 		public int firstDevelopTimeMax_;
 		public int finishTime_;

@@ -249,6 +249,7 @@ namespace form
 		{
 			int[] ints = apdat_.save_.ints;
 			ints[3] += delta;
+			ProgressInvest(delta);
 			while (ints[3] >= 86400) {
 				ints[3] -= 86400;
 				ints[2]++;
@@ -276,6 +277,31 @@ namespace form
 						ints[0]++;
 					}
 				}
+			}
+		}
+
+		/// <summary>
+		/// Running investments (state 2) develop by delta seconds (quarter-second units). When one
+		/// reaches its time its finish script runs (talk, money, the industry's result); an
+		/// invitation (type 1) stays running until its guest is fetched at 10:00 (Update), an
+		/// industry investment (type 3) can be made again (state 1), any other is completed (3).
+		/// </summary>
+		void ProgressInvest(int delta)
+		{
+			for (int i = 0; i < apdat_.investData_.Length; i++) {
+				InvestData invest = apdat_.investData_[i];
+				if (invest.state_ != 2 || invest.developTime_ >= invest.developTimeMax_) {
+					continue;
+				}
+				invest.developTime_ = AppData.ClampMax(invest.developTime_ + delta * 4, invest.developTimeMax_);
+				if (invest.developTime_ < invest.developTimeMax_) {
+					continue;
+				}
+				if (invest.type_ != 1) {
+					invest.ChangeState(invest.type_ == 3 ? 1 : 3);
+				}
+				apdat_.save_.ints[8] = invest.inviteChara_ != -1 ? invest.inviteChara_ : invest.client_;
+				apdat_.ExecuteScript(invest.finishScript_, true, invest.type_ == 3 ? apdat_.GetIndustryCountry(invest).name_ : null, null, 0);
 			}
 		}
 
