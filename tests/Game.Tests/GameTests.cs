@@ -231,6 +231,24 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheInvitedGuestIsFlownToTheNextPort()
+		{
+			// Booked at sea (1月4周 14:21); at 10:00 of 2月1周 the officer flies in at 椰子国 and drops the guest.
+			List<string> c = new List<string>(CabinsAndRestaurant());
+			c.AddRange(S("frames 1100", "tap 400 780", "frames 2", "key DownArrow", "key DownArrow", "key Return", "frames 2", "key DownArrow", "key DownArrow",
+				"key DownArrow", "key Return", "frames 2", "key Return", "frames 2", "key Return", "frames 10"));
+			c.AddRange(Keys("LeftArrow", 12));
+			c.AddRange(S("key Return", "frames 2", "tap 396 768", "frames 2", "tap 396 768", "frames 720", "screen"));
+			for (int i = 0; i < 4; i++) c.AddRange(S("frames 100", "tap 240 300"));
+			string[] screens = Run(c.ToArray(), S("screen")).Split("--\n");
+			Assert.Contains("1年2月1周 10:", screens[0]);
+			Assert.Contains("正在过来的路上", screens[0]);
+			// Down the rope and onto the pier, the guest is announced before walking to the gangway.
+			Assert.Contains("招待神秘旅客", screens[1]);
+			Assert.Contains("神秘旅客来了", screens[1]);
+		}
+
+		[Fact]
 		public void InvestmentsFinishAfterTheirTimeWithTheirResult()
 		{
 			// At 7:38 the industry (2 hours) and the painting commission (1 hour) start.

@@ -355,7 +355,8 @@ namespace form
 				DrawFooter(g, wnd, YEN(apdat_.save_.lngs[0]));
 			} else if (type_ == TYPE_COME_INVITE_CUSTOMER) {
 				wnd = DrawBox(g, invest_ != null ? invest_.name_ : null, 80, false);
-				DrawText(g, wnd, LT("<0>来了", chara_.name_));
+				// chara_ is who brought the guest; the guest is the investment's invited character.
+				DrawText(g, wnd, LT("<0>来了", (invest_ != null && invest_.inviteChara_ != -1 ? apdat_.characters_[invest_.inviteChara_] : chara_).name_));
 			} else if (type_ == TYPE_USE_ITEM) {
 				rows = new string[list1_.Length];
 				values = new string[rows.Length];
