@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using bririlin.common.cfg;
 using bririlin.unity.form;
@@ -67,8 +66,6 @@ namespace Game.Tests
 			Player.Open(new Main());
 			Player.Call("Awake");
 			Config.PTW = ptw;
-			// The canvas reads the keys once per app frame; a new app counts its frames from 0 again.
-			typeof(Canvas).GetField("polledFrame_", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Canvas.GetInstance(), int.MinValue);
 			Player.Call("Start");
 			Key(KeyCode.DownArrow);
 			// New game, the first country, its talks, the captain's name, then the talks up to the game.

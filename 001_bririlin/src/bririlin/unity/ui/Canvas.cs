@@ -72,6 +72,8 @@ namespace bririlin.unity.ui
 		public void SetDisplayCurrent(IApplication app)
 		{
 			app_ = app;
+			// A new app counts its frames from 0 again.
+			polledFrame_ = int.MinValue;
 		}
 
 		public SurfaceManagerBase GetSurfaceManager()
