@@ -21,7 +21,6 @@ namespace UnityEngine
 		public static bool QuitRequested;
 
 		internal static HashSet<KeyCode> keys_ = new HashSet<KeyCode>();
-		internal static HashSet<KeyCode> prevKeys_ = new HashSet<KeyCode>();
 		internal static bool mouse_, prevMouse_;
 		internal static float mouseX_, mouseY_;
 
@@ -49,7 +48,6 @@ namespace UnityEngine
 		// Ends a frame: what is held now is what was held before the next one.
 		public static void NextFrame()
 		{
-			prevKeys_ = new HashSet<KeyCode>(keys_);
 			prevMouse_ = mouse_;
 		}
 

@@ -12,31 +12,9 @@ namespace UnityEngine
 
 	public static class Input
 	{
-		public static string inputString = "";
-
 		public static bool GetKey(KeyCode k)
 		{
 			return Host.keys_.Contains(k);
-		}
-
-		public static bool GetKeyDown(KeyCode k)
-		{
-			return Host.keys_.Contains(k) && !Host.prevKeys_.Contains(k);
-		}
-
-		public static bool GetKeyUp(KeyCode k)
-		{
-			return !Host.keys_.Contains(k) && Host.prevKeys_.Contains(k);
-		}
-
-		public static bool GetMouseButton(int b)
-		{
-			return b == 0 && Host.mouse_;
-		}
-
-		public static bool GetMouseButtonDown(int b)
-		{
-			return b == 0 && Host.mouse_ && !Host.prevMouse_;
 		}
 
 		public static bool GetMouseButtonUp(int b)

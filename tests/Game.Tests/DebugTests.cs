@@ -58,6 +58,18 @@ namespace Game.Tests
 			return FormManager.GetInstance().GetCurrentForm();
 		}
 
+		// The app started in process as the player starts it, on a new save folder (returned).
+		internal static string StartApp()
+		{
+			FormManager.GetInstance().RemoveAllForms();
+			string dir = PlayerRun.NewSaveDir();
+			Application.persistentDataPath = dir;
+			Player.Open(new Main());
+			Player.Call("Awake");
+			Player.Call("Start");
+			return dir;
+		}
+
 		// A new game from the save menu, in a debug build: F1 opens the debug menu over the game.
 		internal static AppData OpenDebugMenu(bool ptw)
 		{
@@ -238,17 +250,12 @@ namespace Game.Tests
 		public void TheEndingFlagInTheSystemSaveLetsF2DoubleTheClock()
 		{
 			// The year-15 ending sets the flag, but the trial ends first: the program's own SaveSystem writes it here.
-			FormManager.GetInstance().RemoveAllForms();
-			string dir = PlayerRun.NewSaveDir();
-			Application.persistentDataPath = dir;
-			Player.Open(new Main());
-			Player.Call("Awake");
-			Player.Call("Start");
+			string dir = StartApp();
 			AppData.GetInstance().sysSave_.ints[11] = 1;
 			AppData.GetInstance().SaveSystem();
-			List<string> c = new List<string>(GameTests.NEW_GAME);
+			List<string> c = new List<string>(PlayerRun.NewGame);
 			c.AddRange(new[] { "screen", "key F2", "frames 99", "screen", "key F2", "frames 99", "screen", "quit" });
-			string[] screens = PlayerRun.Run(dir, c.ToArray()).Split("--\n");
+			string[] screens = PlayerRun.Screens(PlayerRun.Run(dir, c.ToArray()));
 			// 100 frames of 200 seconds, then of 100 again (read to the minute).
 			Assert.InRange(Clock(screens[1]) - Clock(screens[0]), 19700, 20300);
 			Assert.InRange(Clock(screens[2]) - Clock(screens[1]), 9700, 10300);

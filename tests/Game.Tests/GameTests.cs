@@ -7,13 +7,6 @@ namespace Game.Tests
 	/// <summary>The game screen's states, each run from a new game through the player.</summary>
 	public class GameTests
 	{
-		// Save menu: new game, the first country, its talks, the name, then the opening talks.
-		internal static readonly string[] NEW_GAME = {
-			"frames 3", "key DownArrow", "key Return", "frames 3", "key Return", "frames 3", "key Return", "frames 3",
-			"key Return", "frames 3", "text TESTER", "tap 192 432", "frames 5",
-			"key Return", "key Return", "key Return", "frames 3",
-		};
-
 		// Menu, build list, category steps to the right, then the entry downs.
 		static string[] Build(int category, int down)
 		{
@@ -27,10 +20,15 @@ namespace Game.Tests
 
 		static string Run(params string[][] parts)
 		{
-			List<string> c = new List<string>(NEW_GAME);
+			List<string> c = new List<string>(PlayerRun.NewGame);
 			foreach (string[] p in parts) c.AddRange(p);
 			c.Add("quit");
 			return PlayerRun.Run(PlayerRun.NewSaveDir(), c.ToArray());
+		}
+
+		static string[] Screens(params string[][] parts)
+		{
+			return PlayerRun.Screens(Run(parts));
 		}
 
 		static string[] S(params string[] c)
@@ -41,7 +39,7 @@ namespace Game.Tests
 		[Fact]
 		public void TheClockTheCalendarAndThePortsRun()
 		{
-			string[] screens = Run(S("screen", "frames 3000", "screen")).Split("--\n");
+			string[] screens = Screens(S("screen", "frames 3000", "screen"));
 			Assert.Contains("1年1月3周 7:3", screens[0]);
 			Assert.Contains("樱花国", screens[0]);
 			// Three days on: the ship has left the start port and reached the next one.
@@ -52,8 +50,8 @@ namespace Game.Tests
 		[Fact]
 		public void BuildChargesEachFacilityAndRefusesAnOverlap()
 		{
-			string[] screens = Run(Build(1, 0), S("key Return", "frames 2", "screen", "key Return", "frames 2", "screen",
-				"key Return", "tap 300 400", "key Return", "frames 2", "screen")).Split("--\n");
+			string[] screens = Screens(Build(1, 0), S("key Return", "frames 2", "screen", "key Return", "frames 2", "screen",
+				"key Return", "tap 300 400", "key Return", "frames 2", "screen"));
 			Assert.Contains("建造 餐厅 6,000元", screens[0]);
 			Assert.Contains("994,000元", screens[0]);
 			Assert.Contains("和其他设施重叠了", screens[1]);
@@ -71,10 +69,10 @@ namespace Game.Tests
 		public void DestructChargesItsCostAndGivesAStockedModelBack()
 		{
 			// A restaurant, and beside it one of the two stocked carpets; both are removed again.
-			string[] screens = Run(Build(1, 0), S("key Return", "frames 2", "tap 400 780", "frames 2"),
+			string[] screens = Screens(Build(1, 0), S("key Return", "frames 2", "tap 400 780", "frames 2"),
 				Build(0, 2), Keys("LeftArrow", 11), S("key Return", "frames 2", "screen", "tap 400 780", "frames 2"),
 				Build(0, 1), S("screen", "key Return", "frames 2"), Keys("RightArrow", 11), S("key Return", "frames 2", "screen",
-				"tap 400 780", "frames 2", "tap 400 780", "frames 2", "key Return", "frames 2", "screen")).Split("--\n");
+				"tap 400 780", "frames 2", "tap 400 780", "frames 2", "key Return", "frames 2", "screen"));
 			Assert.Contains("建造 地毯", screens[0]);
 			Assert.Contains("994,000元", screens[0]);
 			Assert.Contains("撤去", screens[1]);
@@ -88,8 +86,8 @@ namespace Game.Tests
 		public void ARoadFillsTheRectangleBetweenItsTwoCorners()
 		{
 			// Deck floor at 200 a cell; soft 18 drops the first corner.
-			string[] screens = Run(Build(0, 4), S("key Return", "frames 2", "screen", "tap 400 780", "frames 2", "screen",
-				"key Return", "frames 2", "tap 200 300", "frames 2", "key Return", "frames 2", "screen")).Split("--\n");
+			string[] screens = Screens(Build(0, 4), S("key Return", "frames 2", "screen", "tap 400 780", "frames 2", "screen",
+				"key Return", "frames 2", "tap 200 300", "frames 2", "key Return", "frames 2", "screen"));
 			Assert.Contains("道路 甲板 200元", screens[0]);
 			Assert.Contains("初期化", screens[0]);
 			Assert.Contains("返回", screens[1]);
@@ -99,9 +97,9 @@ namespace Game.Tests
 		[Fact]
 		public void AFacilityMovesWithItsNameForAFlatCharge()
 		{
-			string[] screens = Run(Build(1, 0), S("key Return", "frames 2", "tap 400 780", "frames 2"),
+			string[] screens = Screens(Build(1, 0), S("key Return", "frames 2", "tap 400 780", "frames 2"),
 				Build(0, 3), S("key Return", "frames 2", "screen", "tap 300 400", "key Return", "frames 2", "screen",
-				"tap 400 780", "frames 2", "key Return", "frames 2", "screen")).Split("--\n");
+				"tap 400 780", "frames 2", "key Return", "frames 2", "screen"));
 			Assert.Contains("移动 餐厅", screens[0]);
 			Assert.Contains("974,000元", screens[1]);
 			// SELECT on the moved restaurant opens its info with the name it had.
@@ -112,9 +110,9 @@ namespace Game.Tests
 		public void AStairwayIsRefusedOutdoorsAndBuiltIndoors()
 		{
 			// The first cell is on the open deck outside; the taps move the cursor into the cabin block.
-			string[] screens = Run(Build(0, 10), S("key Return", "frames 2", "key Return", "frames 2", "screen",
+			string[] screens = Screens(Build(0, 10), S("key Return", "frames 2", "key Return", "frames 2", "screen",
 				"key Return", "frames 2", "tap 400 780", "frames 2", "screen",
-				"tap 40 502", "tap 2 424", "frames 2", "key Return", "frames 2", "screen", "key Return", "frames 2", "screen")).Split("--\n");
+				"tap 40 502", "tap 2 424", "frames 2", "key Return", "frames 2", "screen", "key Return", "frames 2", "screen"));
 			Assert.Contains("3层 樱花国 楼梯建造 楼梯 3,000元", screens[0]);
 			Assert.Contains("室外无法进行建造", screens[0]);
 			Assert.Contains("2层 樱花国 建造 楼梯", screens[1]);
@@ -126,8 +124,8 @@ namespace Game.Tests
 		[Fact]
 		public void TheDeckSelectorStepsThroughTheDecksAndGoesBack()
 		{
-			string[] screens = Run(S("tap 40 780", "frames 2", "screen", "key UpArrow", "frames 2", "screen",
-				"key UpArrow", "frames 2", "key UpArrow", "frames 2", "key Return", "frames 2", "screen")).Split("--\n");
+			string[] screens = Screens(S("tap 40 780", "frames 2", "screen", "key UpArrow", "frames 2", "screen",
+				"key UpArrow", "frames 2", "key UpArrow", "frames 2", "key Return", "frames 2", "screen"));
 			Assert.Contains("2层 樱花国 楼层选择", screens[0]);
 			Assert.Contains("3层 樱花国 楼层选择", screens[1]);
 			// Past the top deck it wraps to the first real deck; SELECT goes back without opening anything.
@@ -139,18 +137,29 @@ namespace Game.Tests
 		[Fact]
 		public void TheShipMapFromTheInfoMenuStopsTheClock()
 		{
-			string[] screens = Run(S("tap 400 780", "frames 2"), Keys("DownArrow", 4), S("key Return", "frames 2"), Keys("DownArrow", 3),
-				S("key Return", "frames 2", "screen", "key UpArrow", "frames 100", "screen", "tap 400 780", "frames 2", "screen")).Split("--\n");
+			string[] screens = Screens(S("tap 400 780", "frames 2"), Keys("DownArrow", 4), S("key Return", "frames 2"), Keys("DownArrow", 3),
+				S("key Return", "frames 2", "screen", "key UpArrow", "frames 100", "screen", "tap 400 780", "frames 2", "screen"));
 			Assert.Contains("2层 樱花国 船内地图", screens[0]);
 			Assert.Contains("3层 樱花国 船内地图", screens[1]);
 			Assert.Contains("7:38", screens[1]);
 			Assert.Contains("菜单", screens[2]);
 		}
-			// Two single cabins in the cabin block and a restaurant beside them (984,000 left).
-		static string[] CabinsAndRestaurant()
+			// Single cabins side by side in the cabin block (3,000 each), the menu closed again.
+		internal static string[] SingleCabins(int n)
 		{
+			string[] at = { "tap 2 424", "tap 240 470", "tap 200 440", "tap 160 410" };
 			List<string> c = new List<string>(Build(0, 13));
-			c.AddRange(S("tap 40 502", "tap 2 424", "key Return", "frames 2", "tap 240 470", "key Return", "frames 2", "tap 400 780", "frames 2"));
+			c.Add("tap 40 502");
+			for (int i = 0; i < n; i++)
+				c.AddRange(S(at[i], "key Return", "frames 2"));
+			c.AddRange(S("tap 400 780", "frames 2"));
+			return c.ToArray();
+		}
+
+		// Two single cabins and a restaurant beside them (984,000 left).
+		internal static string[] CabinsAndRestaurant()
+		{
+			List<string> c = new List<string>(SingleCabins(2));
 			c.AddRange(Build(1, 0));
 			c.AddRange(S("tap 290 424", "key Return", "frames 2", "tap 400 780", "frames 2"));
 			return c.ToArray();
@@ -160,9 +169,7 @@ namespace Game.Tests
 		public void GuestsBoardAtTheNextPortToo()
 		{
 			// Four single cabins: the start port's guests take two. Taps close the port's talks.
-			List<string> c = new List<string>(Build(0, 13));
-			c.AddRange(S("tap 40 502", "tap 2 424", "key Return", "frames 2", "tap 240 470", "key Return", "frames 2",
-				"tap 200 440", "key Return", "frames 2", "tap 160 410", "key Return", "frames 2", "tap 400 780", "frames 2"));
+			List<string> c = new List<string>(SingleCabins(4));
 			for (int i = 0; i < 45; i++)
 				c.AddRange(S("frames 100", "tap 240 300", "screen"));
 			string output = Run(c.ToArray());
@@ -183,7 +190,7 @@ namespace Game.Tests
 		public void GuestsBoardUseTheRestaurantAndUpkeepIsPaidMonthly()
 		{
 			// From 7:46 of the 3rd week the month ends 1448 frames on.
-			string[] screens = Run(CabinsAndRestaurant(), S("screen", "frames 660", "screen", "frames 780", "screen", "frames 12", "screen")).Split("--\n");
+			string[] screens = Screens(CabinsAndRestaurant(), S("screen", "frames 660", "screen", "frames 780", "screen", "frames 12", "screen"));
 			Assert.Equal(984000, Money(screens[0]));
 			// Leaving the start port: two guests came aboard, and the restaurant earned 800 a visit.
 			Assert.Contains("有2人", screens[1]);
@@ -199,9 +206,9 @@ namespace Game.Tests
 		public void TheBoardingListCatchesAGuestAndSelectOpensTheRecord()
 		{
 			// Info menu, ship info, boarding list, the king, then the king himself: the camera glides to him.
-			string[] screens = Run(CabinsAndRestaurant(), S("frames 800", "tap 400 780", "frames 2"), Keys("DownArrow", 4),
+			string[] screens = Screens(CabinsAndRestaurant(), S("frames 800", "tap 400 780", "frames 2"), Keys("DownArrow", 4),
 				S("key Return", "frames 2", "key DownArrow", "key Return", "frames 2", "key DownArrow", "key Return", "frames 2",
-				"key Return", "frames 2", "screen", "key Return", "screen", "frames 10", "screen", "key Return", "frames 2", "screen")).Split("--\n");
+				"key Return", "frames 2", "screen", "key Return", "screen", "frames 10", "screen", "key Return", "frames 2", "screen"));
 			Assert.Contains("樱花国王", screens[0]);
 			Assert.Contains("樱花船夫", screens[0]);
 			Assert.Contains("追踪", screens[1]);
@@ -210,14 +217,15 @@ namespace Game.Tests
 			Assert.Contains("樱花国王 1/2", screens[3]);
 			Assert.Contains("49,200元", screens[3]);
 		}
-			[Fact]
+			// Invest list, the invitation, its confirmation: the game screen asks for a cabin.
+		static readonly string[] Invite = { "tap 400 780", "frames 2", "key DownArrow", "key DownArrow", "key Return", "frames 2", "key DownArrow", "key DownArrow", "key DownArrow",
+			"key Return", "frames 2", "key Return", "frames 2", "key Return", "frames 10" };
+
+		[Fact]
 		public void TheMysteryGuestsInvitationBooksTheCabinChosenInTheGuideRoom()
 		{
-			// Invest list, the invitation, its confirmation: the game screen asks for a cabin.
-			string[] invite = { "tap 400 780", "frames 2", "key DownArrow", "key DownArrow", "key Return", "frames 2", "key DownArrow", "key DownArrow", "key DownArrow",
-				"key Return", "frames 2", "key Return", "frames 2", "key Return", "frames 10" };
-			string[] screens = Run(CabinsAndRestaurant(), invite, S("screen"), Keys("LeftArrow", 12), S("frames 50", "screen", "tap 400 780", "frames 2", "screen"),
-				S("key Return", "frames 2", "key Return", "frames 2", "key Return", "frames 10", "key Return", "frames 2", "screen")).Split("--\n");
+			string[] screens = Screens(CabinsAndRestaurant(), Invite, S("screen"), Keys("LeftArrow", 12), S("frames 50", "screen", "tap 400 780", "frames 2", "screen"),
+				S("key Return", "frames 2", "key Return", "frames 2", "key Return", "frames 10", "key Return", "frames 2", "screen"));
 			Assert.Contains("客舱引导", screens[0]);
 			Assert.Contains("请选择房间", screens[0]);
 			// Resting on a cabin shows it and its quality; soft 3 goes back without a booking.
@@ -235,12 +243,12 @@ namespace Game.Tests
 		{
 			// Booked at sea (1月4周 14:21); at 10:00 of 2月1周 the officer flies in at 椰子国 and drops the guest.
 			List<string> c = new List<string>(CabinsAndRestaurant());
-			c.AddRange(S("frames 1100", "tap 400 780", "frames 2", "key DownArrow", "key DownArrow", "key Return", "frames 2", "key DownArrow", "key DownArrow",
-				"key DownArrow", "key Return", "frames 2", "key Return", "frames 2", "key Return", "frames 10"));
+			c.Add("frames 1100");
+			c.AddRange(Invite);
 			c.AddRange(Keys("LeftArrow", 12));
 			c.AddRange(S("key Return", "frames 2", "tap 396 768", "frames 2", "tap 396 768", "frames 720", "screen"));
 			for (int i = 0; i < 4; i++) c.AddRange(S("frames 100", "tap 240 300"));
-			string[] screens = Run(c.ToArray(), S("screen")).Split("--\n");
+			string[] screens = Screens(c.ToArray(), S("screen"));
 			Assert.Contains("1年2月1周 10:", screens[0]);
 			Assert.Contains("正在过来的路上", screens[0]);
 			// Down the rope and onto the pier, the guest is announced before walking to the gangway.
@@ -252,11 +260,11 @@ namespace Game.Tests
 		public void InvestmentsFinishAfterTheirTimeWithTheirResult()
 		{
 			// At 7:38 the industry (2 hours) and the painting commission (1 hour) start.
-			string[] screens = Run(S("tap 400 780", "frames 2", "key DownArrow", "key DownArrow", "key Return", "frames 2",
+			string[] screens = Screens(S("tap 400 780", "frames 2", "key DownArrow", "key DownArrow", "key Return", "frames 2",
 				"key Return", "frames 2", "key Return", "frames 2", "key DownArrow", "key Return", "frames 2", "key Return", "frames 2",
 				"key DownArrow", "key DownArrow", "key Return", "frames 2", "key Return", "frames 2", "key Return", "frames 2",
 				"tap 396 768", "frames 2", "tap 396 768", "frames 35", "screen", "frames 3", "screen", "key Return", "key Return",
-				"frames 36", "screen", "frames 140", "key Return", "frames 2", "tap 400 780", "frames 2", "key Return", "frames 2", "screen")).Split("--\n");
+				"frames 36", "screen", "frames 140", "key Return", "frames 2", "tap 400 780", "frames 2", "key Return", "frames 2", "screen"));
 			Assert.Contains("8:36", screens[0]);
 			Assert.Contains("940,000元", screens[0]);
 			// The commission's client talks and pays; the industry's result follows an hour later.

@@ -1,9 +1,5 @@
 using System.Collections.Generic;
-using System.Reflection;
-using bririlin.unity.form;
-using bririlin.unity.ui;
 using main;
-using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -19,24 +15,15 @@ namespace Game.Tests
 			// gives two 沙漠国 tourists a fifth of their stored 255 fans, 3 popularity tiers each. At 樱花国's next
 			// visit ReserveEmbarkCustomer then takes at least 4 passengers, one each for all four candidates
 			// (king, two tourists, the examiner) before any gets a second.
-			FormManager.GetInstance().RemoveAllForms();
-			string dir = PlayerRun.NewSaveDir();
-			Application.persistentDataPath = dir;
-			Main app = new Main();
-			foreach (string name in new[] { "Awake", "Start" })
-				typeof(IApplication).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(app, null);
+			string dir = DebugTests.StartApp();
 			AppData apdat = AppData.GetInstance();
 			apdat.sysSave_.bins[2] = new byte[apdat.characters_.Length];
 			apdat.sysSave_.bins[2][28] = apdat.sysSave_.bins[2][29] = 255;
 			apdat.SaveSystem();
 			// Four single cabins, the cursor 12 steps above the fourth; taps at the view's centre close the talks
 			// and leave the cursor where it is.
-			List<string> c = new List<string>(GameTests.NEW_GAME);
-			c.AddRange(new[] { "tap 400 780", "frames 2", "key Return", "frames 2" });
-			for (int i = 0; i < 13; i++)
-				c.Add("key DownArrow");
-			c.AddRange(new[] { "key Return", "frames 2", "tap 40 502", "tap 2 424", "key Return", "frames 2", "tap 240 470", "key Return", "frames 2",
-				"tap 200 440", "key Return", "frames 2", "tap 160 410", "key Return", "frames 2", "tap 400 780", "frames 2" });
+			List<string> c = new List<string>(PlayerRun.NewGame);
+			c.AddRange(GameTests.SingleCabins(4));
 			string[] down = new string[12];
 			for (int i = 0; i < 12; i++)
 			{
@@ -49,7 +36,7 @@ namespace Game.Tests
 			c.Add("screen");
 			c.AddRange(down);
 			c.AddRange(new[] { "frames 50", "screen", "key Return", "frames 2", "screen", "quit" });
-			string[] screens = PlayerRun.Run(dir, c.ToArray()).Split("--\n");
+			string[] screens = PlayerRun.Screens(PlayerRun.Run(dir, c.ToArray()));
 			Assert.Contains("2月4周", screens[0]);
 			Assert.Contains("樱花国 客舱引导", screens[0]);
 			Assert.Contains("请选择审查员住宿的房间", screens[0]);

@@ -13,25 +13,12 @@ namespace Game.Tests
 	/// </summary>
 	public class MenuTests
 	{
-		// Save menu: new game, the first country, the name, then the opening talks' pages. Returns
-		// left over open the info of the floor under the cursor: soft key 3 closes it (or opens the
-		// main menu when they were not left over), and LEFT closes the main menu (or moves the cursor).
-		static readonly string[] NewGame = {
-			"frames 3", "key DownArrow", "frames 2", "key Return", "frames 3", "key Return", "frames 1",
-			"key Return", "frames 1", "key Return", "frames 1", "key Return", "frames 1", "key Return", "frames 1",
-			"frames 3", "text Tom", "frames 2", "tap 205 432", "frames 3",
-			"key Return", "frames 2", "key Return", "frames 2", "key Return", "frames 2", "key Return", "frames 2",
-			"key Return", "frames 2", "key Return", "frames 2", "key Return", "frames 2",
-			"tap 400 785", "frames 2", "key LeftArrow", "frames 2",
-		};
-
 		const string Menu = "tap 400 785";
 
 		// The screens printed by each "screen" command, in order.
 		static string[] PlayIn(string saveDir, params string[] commands)
 		{
-			string output = PlayerRun.Run(saveDir, NewGame.Concat(Keys(commands)).Concat(new[] { "quit" }).ToArray());
-			return ("\n" + output).Split("\n--\n").Where(s => s.Contains("(")).ToArray();
+			return PlayerRun.Screens(PlayerRun.Run(saveDir, PlayerRun.NewGame.Concat(Keys(commands)).Concat(new[] { "quit" }).ToArray()));
 		}
 
 		static string[] Play(params string[] commands)

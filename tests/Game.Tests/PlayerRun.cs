@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Text.RegularExpressions;
 
 namespace Game.Tests
 {
@@ -10,6 +11,19 @@ namespace Game.Tests
 	/// </summary>
 	public static class PlayerRun
 	{
+		// Save menu: new game, the first country, its talks, the name, then the opening talks.
+		public static readonly string[] NewGame = {
+			"frames 3", "key DownArrow", "key Return", "frames 3", "key Return", "frames 3", "key Return", "frames 3",
+			"key Return", "frames 3", "text TESTER", "tap 192 432", "frames 5",
+			"key Return", "key Return", "key Return", "frames 3",
+		};
+
+		// The screens printed by each "screen" command, in order: each ends at its "--" line.
+		public static string[] Screens(string output)
+		{
+			return Regex.Split(output, "(?m)^--\n");
+		}
+
 		public static string NewSaveDir()
 		{
 			string dir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));

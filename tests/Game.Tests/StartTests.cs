@@ -19,20 +19,16 @@ namespace Game.Tests
 			"key Return", "key Return", "text 小明", "tap 200 430", "frames 3" };
 		// The talks of the start (3 pages), then 菜单, 系统 and 保存.
 		private static readonly string[] Talks = { "key Return", "key Return", "key Return", "frames 10" };
-		private static readonly string[] Save = Talks.Concat(new string[] {
-			"tap 396 768", "frames 2", "key UpArrow", "key Return", "key Return", "frames 3", "screen", "quit" }).ToArray();
-		// The longer run: two single cabins and a restaurant (as GameTests builds them), then hours at
+		private static readonly string[] SaveGame = {
+			"tap 396 768", "frames 2", "key UpArrow", "key Return", "key Return", "frames 3", "screen" };
+		private static readonly string[] Save = Talks.Concat(SaveGame).Concat(new string[] { "quit" }).ToArray();
+		// The longer run: GameTests' two single cabins and a restaurant, then hours at
 		// sea with guests aboard, into the night.
-		private static readonly string[] Voyage = Talks.Concat(new string[] {
-			"tap 400 780", "frames 2", "key Return", "frames 2" }).Concat(Enumerable.Repeat("key DownArrow", 13)).Concat(new string[] {
-			"key Return", "frames 2", "tap 40 502", "tap 2 424", "key Return", "frames 2", "tap 240 470", "key Return", "frames 2",
-			"tap 400 780", "frames 2", "tap 400 780", "frames 2", "key Return", "frames 2", "key RightArrow", "key Return", "frames 2",
-			"tap 290 424", "key Return", "frames 2", "tap 400 780", "frames 2", "frames 700" }).ToArray();
+		private static readonly string[] Voyage = Talks.Concat(GameTests.CabinsAndRestaurant()).Concat(new string[] { "frames 700" }).ToArray();
 		// Save (菜单, 系统, 保存, 了解), then 情报, 客船情报 and its 乘船一览.
-		private static readonly string[] SaveAndList = {
-			"tap 396 768", "frames 2", "key UpArrow", "key Return", "key Return", "frames 3", "screen", "key Return", "frames 2",
+		private static readonly string[] SaveAndList = SaveGame.Concat(new string[] { "key Return", "frames 2",
 			"tap 396 768", "frames 2", "key UpArrow", "key Return", "frames 2", "key DownArrow", "key Return", "frames 2",
-			"key DownArrow", "key Return", "frames 2", "screen", "quit" };
+			"key DownArrow", "key Return", "frames 2", "screen", "quit" }).ToArray();
 
 		private static string Run(string dir, string[] first, params string[] then)
 		{
@@ -64,7 +60,7 @@ namespace Game.Tests
 		[Fact]
 		public void ANewGameOpensTheGameScreenWithTheOpeningTalk()
 		{
-			string[] screens = Run(PlayerRun.NewSaveDir(), NewGame, "screen", "key Return", "frames 1", "screen", "quit").Split("--\n");
+			string[] screens = PlayerRun.Screens(Run(PlayerRun.NewSaveDir(), NewGame, "screen", "key Return", "frames 1", "screen", "quit"));
 			// The opening event's talk names the captain; the ship's deck and the port are shown.
 			Assert.Contains("小明船长，欢迎上船！", screens[0]);
 			Assert.Contains("层 椰子国", At(screens[0], "(8,764)"));
@@ -83,9 +79,9 @@ namespace Game.Tests
 			foreach (string[] play in new string[][] { Talks, Voyage })
 			{
 				string dir = PlayerRun.NewSaveDir();
-				string[] saved = Run(dir, NewGame, play.Concat(SaveAndList).ToArray()).Split("--\n");
+				string[] saved = PlayerRun.Screens(Run(dir, NewGame, play.Concat(SaveAndList).ToArray()));
 				Property before = Record(dir, 1);
-				string[] again = Run(dir, new string[] { "frames 2", "key Return", "frames 1" }, SaveAndList).Split("--\n");
+				string[] again = PlayerRun.Screens(Run(dir, new string[] { "frames 2", "key Return", "frames 1" }, SaveAndList));
 				Property after = Record(dir, 1);
 				Assert.Contains("游戏保存完毕", again[0]);
 				Assert.Equal(At(saved[0], "(8,10)").Split(' ')[0], At(again[0], "(8,10)").Split(' ')[0]);
@@ -109,7 +105,7 @@ namespace Game.Tests
 			// 删除存档, 是; then 继续游戏 finds nothing and the menu stays.
 			string screen = PlayerRun.Run(dir, "frames 2", "key UpArrow", "key Return", "frames 1", "screen",
 				"key LeftArrow", "key Return", "key DownArrow", "key Return", "frames 1", "screen", "key Return", "frames 1", "screen", "quit");
-			string[] screens = screen.Split("--\n");
+			string[] screens = PlayerRun.Screens(screen);
 			Assert.Contains("消除现有的", screens[0]);
 			Assert.Contains("没有存档数据", screens[1]);
 			Assert.Contains("继续游戏", screens[2]);
@@ -120,8 +116,8 @@ namespace Game.Tests
 		[Fact]
 		public void AnEmptyNameIsRefusedAndThePanelStaysOpen()
 		{
-			string[] screens = PlayerRun.Run(PlayerRun.NewSaveDir(), NewGame.Take(7).Concat(new string[] {
-				"tap 200 430", "frames 1", "screen", "tap 8 8", "frames 1", "screen", "quit" }).ToArray()).Split("--\n");
+			string[] screens = PlayerRun.Screens(Run(PlayerRun.NewSaveDir(), NewGame.Take(7).ToArray(),
+				"tap 200 430", "frames 1", "screen", "tap 8 8", "frames 1", "screen", "quit"));
 			Assert.Contains("请输入名称", screens[0]);
 			Assert.DoesNotContain("请输入名称", screens[1]);
 			Assert.Contains("船长的名字", screens[1]);

@@ -1618,7 +1618,7 @@ namespace form
                             texture = (Texture2D)shot.GetImage();
                             shot.Dispose();
                             shot = null;
-                            Push(MakeDialog("画面已经被保存下来了。"));
+                            Push("画面已经被保存下来了。");
                         }
                         catch (Exception ex)
                         {

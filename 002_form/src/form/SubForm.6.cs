@@ -230,12 +230,7 @@ namespace form
 				g.DrawString(">", x + w - 6, y + 4, Graphics.RIGHT);
 			}
 			if ((flags & WNDFLAG_BOX) != 0) {
-				int bw = ret[WNDRET_BOX_RIGHT] - ret[WNDRET_BOX_LEFT];
-				int bh = ret[WNDRET_BOX_BOTTOM] - ret[WNDRET_BOX_TOP];
-				g.SetColor(Graphics.GetColorOfRGB(255, 255, 255));
-				g.FillRect(ret[WNDRET_BOX_LEFT], ret[WNDRET_BOX_TOP], bw, bh);
-				g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-				g.DrawRect(ret[WNDRET_BOX_LEFT], ret[WNDRET_BOX_TOP], bw, bh);
+				apdat_.DrawBox(g, ret[WNDRET_BOX_LEFT], ret[WNDRET_BOX_TOP], ret[WNDRET_BOX_RIGHT], ret[WNDRET_BOX_BOTTOM]);
 			}
 			return ret;
 		}

@@ -269,9 +269,8 @@ namespace form
 			int[] wnd;
 			string[] rows, values;
 			if (IsMenu()) {
-				// Kept inside the screen, above the soft keys.
-				int width = type_ == TYPE_MAIN_MENU ? 82 : type_ == TYPE_SORT_MENU ? 42 : 75;
-				g.PushMatrix(bririlin.unity.graphics.Matrix.TranslateTemporary(AppData.ClampMax(x_, view_.GetGameWidth() - width), AppData.ClampMax(y_, view_.GetGameHeight() - 20 - 25 * menus_.Length - 3)));
+				// Kept above the soft keys (DrawMenu keeps it inside the screen).
+				g.PushMatrix(bririlin.unity.graphics.Matrix.TranslateTemporary(x_, AppData.ClampMax(y_, view_.GetGameHeight() - 20 - 25 * menus_.Length - 3)));
 				DrawMenu(g, type_ == TYPE_MAIN_MENU ? 0 : type_ == TYPE_SORT_MENU ? 2 : 1);
 				g.PopMatrix();
 			} else if (type_ == TYPE_EVENT) {

@@ -345,11 +345,7 @@ namespace game {
 				}
 			}
 			building.mapchip_ = anchor;
-			buildings_.AddElement(building);
-			modelTable_[model.id_].AddElement(building);
-			if (0 <= model.type_ && model.type_ < MODEL_TYPES) {
-				modelTypeTable_[model.type_].AddElement(building);
-			}
+			AddBuilding(building, model);
 			building.SetModelId(model.id_, frame < 0 ? AppData.ClampMin(model.frame_, 0) : frame);
 			if (canMove) {
 				building.BuildEnd(true, ignoreStairway);
@@ -361,6 +357,15 @@ namespace game {
 			ClearCache();
 			invalidViewInfo_ = true;
 			return anchor;
+		}
+
+		// Lists the building in buildings_ and the tables of its model and model type.
+		void AddBuilding(Building building, ChipModel model) {
+			buildings_.AddElement(building);
+			modelTable_[model.id_].AddElement(building);
+			if (0 <= model.type_ && model.type_ < MODEL_TYPES) {
+				modelTypeTable_[model.type_].AddElement(building);
+			}
 		}
 
 		public void Destruct(MapChip chip) {
@@ -398,7 +403,6 @@ namespace game {
 		// After a change of chips: routes and the view are refreshed.
 		public void ChangeMapChip() {
 			UpdateNeighborChips();
-			ClearCache();
 			invalidViewInfo_ = true;
 		}
 
@@ -755,7 +759,6 @@ namespace game {
 			UpdateNeighborChips();
 			UpdateLinkBuildings();
 			UpdateOffset();
-			ClearCache();
 			invalidViewInfo_ = true;
 		}
 
@@ -962,11 +965,7 @@ namespace game {
 			for (int i = 0; i < num; i++) {
 				Building building = new Building(this);
 				building.Deserialize(stream, finalBuf_);
-				buildings_.AddElement(building);
-				modelTable_[building.model_.id_].AddElement(building);
-				if (0 <= building.model_.type_ && building.model_.type_ < MODEL_TYPES) {
-					modelTypeTable_[building.model_.type_].AddElement(building);
-				}
+				AddBuilding(building, building.model_);
 				if (!building.IsConstructing()) {
 					building.nodeArgs_ = building.nodeArgs_.Length > 0 ? building.nodeArgs_ : JTool.MakeArray<int[][]>(new int[] { building.model_.nodes_.Length, 0 });
 				}

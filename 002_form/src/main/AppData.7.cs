@@ -31,7 +31,6 @@ namespace main
 		public const int EVENT_EXPL_LEVELUP = 105;
 		public const int EVENT_COUNTRY_INTRO = 106;
 		public const int EVENT_PRESENT_BRIRILIN2 = 219;
-		// Screen side and colour components used by DrawWindow and DrawBox.
 		public const int EVENT_CRUISE_BONUS = 240;
 		public const int RESGAME_SEB_TENNIS_BALL = 64;
 		public const int EVENT_FIRST_GOLF = 222;
@@ -211,7 +210,6 @@ namespace main
 			for (int i = 0; i < characters_.Length; i++) {
 				characters_[i] = new Character(i, characterSource_[i]);
 			}
-			characters_ = AdjustDataList(characters_, 1);
 
 			// Events with a term script are checked every frame by the game form.
 			Vector update = new Vector();

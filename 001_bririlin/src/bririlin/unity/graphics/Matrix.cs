@@ -15,11 +15,6 @@ namespace bririlin.unity.graphics
 		{
 		}
 
-		internal Matrix(Matrix m)
-		{
-			a_ = m.a_; b_ = m.b_; c_ = m.c_; d_ = m.d_; tx_ = m.tx_; ty_ = m.ty_;
-		}
-
 		/// <summary>
 		/// A shared scale matrix, valid until the next *Temporary call (PushMatrix copies it).
 		/// </summary>

@@ -5,14 +5,12 @@ namespace bririlin.unity.io
 	/// </summary>
 	public static class Http
 	{
-		private static string errorText_ = null;
-
 		/// <summary>
 		/// The message of the last failed request, or null.
 		/// </summary>
 		public static string GetErrorText()
 		{
-			return errorText_;
+			return null;
 		}
 	}
 }

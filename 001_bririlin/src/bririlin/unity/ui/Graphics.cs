@@ -12,7 +12,7 @@ namespace bririlin.unity.ui
 	/// GUI.color (the engine stand-in rasterises nothing, so an arc or a triangle is its bounding
 	/// box). The Graphics of an Image records the same into the image, one pixel per unit; drawing
 	/// that image draws its content again.
-	/// Point mapping: screen = (origin + matrix * point) * scale, then clipped.
+	/// Point mapping: screen = (matrix * point) * scale, then clipped.
 	/// </summary>
 	public class Graphics
 	{
@@ -45,9 +45,6 @@ namespace bririlin.unity.ui
 		private bool disposed_ = false;
 		private float scale_;
 		private int color_ = GetColorOfRGB(0, 0, 0);
-		// The origin: no caller moves it, so it stays at the target's corner.
-		private float originX_ = 0;
-		private float originY_ = 0;
 		private Matrix matrix_ = new Matrix();
 		private Stack<Matrix> matrices_ = new Stack<Matrix>();
 		private Stack<bool> locals_ = new Stack<bool>();
@@ -145,15 +142,15 @@ namespace bririlin.unity.ui
 			return font_;
 		}
 
-		// Where the point (0, 0) lands: the origin moved by the matrices' translation.
+		// Where the point (0, 0) lands: the target's corner moved by the matrices' translation.
 		public int GetOriginX()
 		{
-			return (int)(originX_ + matrix_.tx_);
+			return (int)matrix_.tx_;
 		}
 
 		public int GetOriginY()
 		{
-			return (int)(originY_ + matrix_.ty_);
+			return (int)matrix_.ty_;
 		}
 
 		// ---- matrices
@@ -490,8 +487,8 @@ namespace bririlin.unity.ui
 		private void MapPoint(ref float x, ref float y)
 		{
 			matrix_.MapPoints(ref x, ref y);
-			x = (x + originX_) * scale_;
-			y = (y + originY_) * scale_;
+			x *= scale_;
+			y *= scale_;
 		}
 
 		private float[] MapRect(float x, float y, float w, float h)
