@@ -72,7 +72,7 @@ namespace Game.Tests
 			string[] screens = Screens(Build(1, 0), S("key Return", "frames 2", "tap 400 780", "frames 2"),
 				Build(0, 2), Keys("LeftArrow", 11), S("key Return", "frames 2", "screen", "tap 400 780", "frames 2"),
 				Build(0, 1), S("screen", "key Return", "frames 2"), Keys("RightArrow", 11), S("key Return", "frames 2", "screen",
-				"tap 400 780", "frames 2", "tap 400 780", "frames 2", "key Return", "frames 2", "screen"));
+				"tap 400 780", "frames 2", "tap 400 780", "frames 2", "key Return", "frames 2", "screen", "key Return", "frames 2", "screen"));
 			Assert.Contains("建造 地毯", screens[0]);
 			Assert.Contains("994,000元", screens[0]);
 			Assert.Contains("撤去", screens[1]);
@@ -80,18 +80,28 @@ namespace Game.Tests
 			Assert.Contains("992,800元", screens[2]);
 			Assert.Contains("地毯", screens[3]);
 			Assert.Contains("2个", screens[3]);
+			// The emptied cells show their floor again: build mode opens over them.
+			Assert.Contains("建造 喷泉 3,000元", screens[4]);
 		}
 
 		[Fact]
-		public void ARoadFillsTheRectangleBetweenItsTwoCorners()
+		public void ARoadFillsTheRectangleBetweenItsTwoCornersAndBecomesTheCellsGround()
 		{
-			// Deck floor at 200 a cell; soft 18 drops the first corner.
-			string[] screens = Screens(Build(0, 4), S("key Return", "frames 2", "screen", "tap 400 780", "frames 2", "screen",
-				"key Return", "frames 2", "tap 200 300", "frames 2", "key Return", "frames 2", "screen"));
+			// Deck floor at 200 a cell; soft 18 drops the first corner. Corners (9,2) and (11,4), then (10,3) and (12,5).
+			string[] screens = Screens(Build(0, 4), S("tap 462 260", "key Return", "frames 2", "screen", "tap 396 768", "frames 2", "screen",
+				"key Return", "frames 2", "tap 240 512", "key Return", "frames 2", "screen",
+				"tap 240 380", "key Return", "frames 2", "tap 240 512", "key Return", "frames 2", "screen",
+				"tap 396 768", "frames 2", "tap 284 314", "key Return", "frames 2", "screen"));
 			Assert.Contains("道路 甲板 200元", screens[0]);
 			Assert.Contains("初期化", screens[0]);
 			Assert.Contains("返回", screens[1]);
-			Assert.Contains("997,600元", screens[2]);
+			Assert.Contains("998,200元", screens[2]);
+			// Over the new road only the four cells still bare are charged.
+			Assert.Contains("997,400元", screens[3]);
+			// A paved cell's info names the road.
+			Assert.Contains("设施情报", screens[4]);
+			Assert.Contains("甲板", screens[4]);
+			Assert.DoesNotContain("地板", screens[4]);
 		}
 
 		[Fact]

@@ -24,6 +24,8 @@ namespace game {
 		// construction ticks per footprint cell
 		public const int BUILD_WAIT = 30;
 		public const int STEP_COST = 10;
+		// the floor model, laid as ground
+		public const int FLOOR = 26;
 
 		public int type_;
 		public Deck[] deck_ = new Deck[0];
@@ -322,6 +324,16 @@ namespace game {
 			if (model == null) {
 				return anchor;
 			}
+			// The floor is the chip's ground, as the first commit lays it under chips (AddUnderStack(26, 0)).
+			if (modelId == FLOOR) {
+				if (!anchor.CheckEqualUnderStack(modelId)) {
+					anchor.InsertUnderStack(modelId, AppData.ClampMin(frame, 0), 0);
+				}
+				UpdateNeighborArea(deck, xi - 1, yi - 1, xi + 1, yi + 1);
+				ClearCache();
+				invalidViewInfo_ = true;
+				return anchor;
+			}
 			int w = model.sizeWidth_, h = model.sizeHeight_;
 			MapChip[][] cells = new MapChip[h][];
 			for (int i = 0; i < h; i++) {
@@ -376,6 +388,13 @@ namespace game {
 		public void Destruct(MapChip chip, bool effect) {
 			Building building = chip.GetBuilding();
 			if (building == null) {
+				// the ground shown is removed; the one beneath shows
+				if (chip.GetUnderStackSize() > 0) {
+					chip.RemoveUnderStack(0);
+					UpdateNeighborArea(chip.deck_, chip.xi_ - 1, chip.yi_ - 1, chip.xi_ + 1, chip.yi_ + 1);
+					ClearCache();
+					invalidViewInfo_ = true;
+				}
 				return;
 			}
 			MapChip parent = chip.GetParent();

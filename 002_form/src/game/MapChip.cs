@@ -34,27 +34,23 @@ namespace game {
 			return building_;
 		}
 
+		// The building's model; where none stands, the ground's, else model 0 (the empty chip).
 		public ChipModel GetModel() {
-			return building_ == null ? null : building_.model_;
+			return building_ != null ? building_.model_ : AppData.GetInstance().chipModels_[AppData.ClampMin(groundModel_, 0)];
 		}
 
 		// 0 is the empty chip.
 		public int GetModelId() {
-			ChipModel model = GetModel();
-			return model == null ? 0 : model.id_;
+			return GetModel().id_;
 		}
 
 		public int GetModelType() {
-			ChipModel model = GetModel();
-			return model == null ? -1 : model.type_;
+			return GetModel().type_;
 		}
 
 		public string GetModelAndBuildingName() {
 			ChipModel model = GetModel();
-			if (model == null) {
-				return "";
-			}
-			if (building_.name_ == null || building_.name_.Length == 0) {
+			if (building_ == null || building_.name_ == null || building_.name_.Length == 0) {
 				return model.name_;
 			}
 			return model.name_ + " " + building_.name_;
@@ -73,8 +69,7 @@ namespace game {
 		}
 
 		public bool Check(int flag) {
-			ChipModel model = GetModel();
-			return model != null && model.Check(flag);
+			return GetModel().Check(flag);
 		}
 
 		// The anchor (bottom-right) chip of the building here, or this chip.
@@ -95,17 +90,15 @@ namespace game {
 		}
 
 		public bool IsEmptyChip() {
-			ChipModel model = GetModel();
-			return model == null || model.IsEmptyChip();
+			return GetModel().IsEmptyChip();
 		}
 
 		// Free ground that can be walked on and built over.
 		public bool CheckSpace() {
-			ChipModel model = GetModel();
-			if (model == null) {
+			if (building_ == null) {
 				return groundModel_ > 0;
 			}
-			return !IsConstructing() && model.CheckSpace(GetFrame());
+			return !IsConstructing() && building_.model_.CheckSpace(GetFrame());
 		}
 
 		public bool CheckIndoor() {
@@ -161,6 +154,11 @@ namespace game {
 				return;
 			}
 			underStack_.InsertElementAt(new short[] { (short) model, (short) frame }, AppData.Clamp(index, 0, underStack_.Size()));
+			UpdateGround();
+		}
+
+		public void RemoveUnderStack(int index) {
+			underStack_.RemoveElementAt(index);
 			UpdateGround();
 		}
 
