@@ -140,6 +140,39 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheTop10ListCatchesAFacilityAndTheGameRunsOn()
+		{
+			// 情报, 客船情报, 魅力TOP10 over the two rooms; SELECT catches the first one.
+			string[] s = Play(TwoRooms.Concat(new[] { Menu, "frames 3", "tap 100 270", "frames 3", "tap 160 320", "frames 3", "Return",
+				"Return", "screen", "frames 300", "screen" }).ToArray());
+			Assert.Contains("追踪", s[0]);
+			Assert.DoesNotContain("魅力TOP10", s[0]);
+			// The menus are closed, the clock runs and the soft keys are back.
+			Assert.Contains("菜单", s[1]);
+			Assert.NotEqual(s[0].Split('\n')[0], s[1].Split('\n')[0]);
+		}
+
+		// The cursor a number of steps one way, then another, then SELECT (a key moves it 2 px).
+		static string[] Steps(string first, int n, string then, int m)
+		{
+			return Enumerable.Repeat("key " + first, n).Concat(Enumerable.Repeat("key " + then, m)).Concat(new[] { "key Return", "frames 2" }).ToArray();
+		}
+
+		[Fact]
+		public void ACombinationIsFoundWhenTheMainFacilityIsBuiltFirst()
+		{
+			// A restaurant at the cursor, then five cafés around it (工房, its first two rows); the dictionary once all are finished.
+			string[] s = Play(new[] { Menu, "frames 3", "key Return", "key RightArrow", "key Return", "frames 2", "key Return", "frames 2", Menu, "frames 2",
+				Menu, "frames 3", "key Return", "key RightArrow", "key DownArrow", "key Return", "frames 2" }
+				.Concat(Steps("RightArrow", 11, "DownArrow", 5)).Concat(Steps("RightArrow", 11, "UpArrow", 5)).Concat(Steps("RightArrow", 11, "UpArrow", 5))
+				.Concat(Steps("LeftArrow", 11, "UpArrow", 6)).Concat(Steps("LeftArrow", 11, "DownArrow", 5))
+				.Concat(new[] { Menu, "frames 600", Menu, "frames 3", "tap 100 270", "frames 3", "tap 160 470", "frames 3", "screen" }).ToArray());
+			Assert.Contains("相性辞典 1/3", s[0]);
+			Assert.Contains("组合1", s[0]);
+			Assert.DoesNotContain("还没有发现相性", s[0]);
+		}
+
+		[Fact]
 		public void SortReordersTheFacilityList()
 		{
 			string[] s = Play(TwoRooms.Concat(AllFacilities).Concat(new[] { "RightArrow", "screen", "tap 40 785", "frames 2",

@@ -98,6 +98,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AttractionIsWorkedOutAgainOnContinue()
+		{
+			// A café (建筑, 工房 two pages left, its second row), then 情报, 设施一览, 全部; saved (菜单, 系统, 保存), then continued.
+			string[] list = { "tap 396 768", "frames 2", "tap 100 270", "frames 2", "tap 170 270", "frames 2", "key Return", "frames 2", "screen",
+				"tap 396 768", "frames 2", "tap 396 768", "frames 2", "tap 396 768", "frames 2", "tap 396 768", "frames 2" };
+			string dir = PlayerRun.NewSaveDir();
+			string[] saved = PlayerRun.Screens(Run(dir, PlayerRun.NewGame, new[] { "tap 396 768", "frames 2", "tap 100 70", "frames 2", "key LeftArrow",
+				"key LeftArrow", "key DownArrow", "key Return", "frames 2", "key Return", "frames 2", "tap 396 768", "frames 200" }.Concat(list).Concat(new[] { "tap 396 768", "frames 2", "tap 100 320", "frames 2", "tap 170 320", "frames 3", "quit" }).ToArray()));
+			string[] again = PlayerRun.Screens(Run(dir, new[] { "frames 2", "key Return", "frames 1" }, list.Concat(new[] { "quit" }).ToArray()));
+			Assert.Contains("咖啡厅", saved[0]);
+			Assert.Contains("魅力 6", saved[0]);
+			Assert.Contains("咖啡厅", again[0]);
+			Assert.Contains("魅力 6", again[0]);
+		}
+
+		[Fact]
 		public void DeletingTheSaveEmptiesItsSlot()
 		{
 			string dir = PlayerRun.NewSaveDir();

@@ -985,6 +985,9 @@ namespace game {
 				Building building = new Building(this);
 				building.Deserialize(stream, finalBuf_);
 				AddBuilding(building, building.model_);
+				// influence (attraction, bonus, affinity) isn't saved: it is worked out again
+				building.invalidAroundInfluence_ = true;
+				invalidBuildings_.AddElement(building);
 				if (!building.IsConstructing()) {
 					building.nodeArgs_ = building.nodeArgs_.Length > 0 ? building.nodeArgs_ : JTool.MakeArray<int[][]>(new int[] { building.model_.nodes_.Length, 0 });
 				}

@@ -187,19 +187,27 @@ namespace game {
 			groundFrame_ = top[1];
 		}
 
-		// Called for each footprint cell when its building is finished.
+		// Called for each footprint cell when its building is finished; the buildings around it
+		// work out their influence again.
 		public void BuildEnd(bool skip) {
 			UpdateGround();
-			if (!skip && !map_.loading_) {
-				map_.invalidViewInfo_ = true;
+			if (!map_.loading_) {
+				UpdateAroundInfluence();
+				if (!skip) {
+					map_.invalidViewInfo_ = true;
+				}
 			}
 		}
 
-		// Called for each footprint cell when its building is removed; the ground stays.
+		// Called for each footprint cell when its building is removed; the ground stays, and the
+		// buildings around it work out their influence again.
 		public void DestructEnd() {
 			building_ = null;
 			UpdateGround();
 			map_.invalidViewInfo_ = true;
+			if (!map_.loading_) {
+				UpdateAroundInfluence();
+			}
 		}
 
 		// Joins the ground of the four neighbours to this one (roads and the like).

@@ -71,8 +71,13 @@ namespace bririlin.unity.form
 			return current_ != null && forms_.Contains(current_) ? current_ : GetTopForm();
 		}
 
+		/// <summary>
+		/// Makes form the current one: the forms above it are closed, top first.
+		/// </summary>
 		public void ChangeCurrentForm(FormBase form)
 		{
+			while (forms_.Contains(form) && GetTopForm() != form)
+				Pop(GetTopForm());
 			current_ = form;
 		}
 
