@@ -388,9 +388,12 @@ namespace game {
 		public void Destruct(MapChip chip, bool effect) {
 			Building building = chip.GetBuilding();
 			if (building == null) {
-				// the ground shown is removed; the one beneath shows
+				// the ground shown is removed; the one beneath shows, on the ship at least its floor
 				if (chip.GetUnderStackSize() > 0) {
 					chip.RemoveUnderStack(0);
+					if (type_ == 0 && chip.GetUnderStackSize() == 0) {
+						chip.AddUnderStack(FLOOR, 0);
+					}
 					UpdateNeighborArea(chip.deck_, chip.xi_ - 1, chip.yi_ - 1, chip.xi_ + 1, chip.yi_ + 1);
 					ClearCache();
 					invalidViewInfo_ = true;
