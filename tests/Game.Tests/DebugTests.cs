@@ -64,6 +64,8 @@ namespace Game.Tests
 			FormManager.GetInstance().RemoveAllForms();
 			string dir = PlayerRun.NewSaveDir();
 			Application.persistentDataPath = dir;
+			// A new player has no quit pending (the trial's end test leaves one).
+			Host.QuitRequested = false;
 			Player.Open(new Main());
 			Player.Call("Awake");
 			Player.Call("Start");
@@ -279,6 +281,31 @@ namespace Game.Tests
 				Key(KeyCode.Return);
 				Assert.Equal(type, ((SubForm)Current()).type_);
 				FormManager.GetInstance().Pop();
+			}
+		}
+
+		[Fact]
+		public void TheShipMapDrawsABoxPerCellOfTheChosenDeck()
+		{
+			// 菜单 > 情报 > 船内地图 from a new game (release build), then UP to the next deck. A cell is
+			// MINI_SIZE_W × MINI_SIZE_H (11 × 6) on the game screen, drawn twice as large.
+			StartApp();
+			foreach (string c in PlayerRun.NewGame)
+				Player.Run(c);
+			Player.Run("tap 400 780");
+			Key(KeyCode.DownArrow, 4);
+			Key(KeyCode.Return);
+			Key(KeyCode.DownArrow, 3);
+			Key(KeyCode.Return);
+			game.Deck[] decks = AppData.GetInstance().maps_[0].deck_;
+			for (int d = 1; d <= 2; d++)
+			{
+				int cells = 0;
+				foreach (game.MapChip[] row in decks[d].mapchips_)
+					cells += Array.FindAll(row, c => c != null).Length;
+				Assert.True(Shows((d + 1) + "层 樱花国 船内地图"));
+				Assert.Equal(cells, Host.Frame.FindAll(b => b.kind == "box" && b.w == 22 && b.h == 12).Count);
+				Key(KeyCode.UpArrow);
 			}
 		}
 	}

@@ -348,6 +348,28 @@ namespace form
 			int w = view_.GetGameWidth();
 			int h = view_.GetGameHeight();
 			int[] ints = apdat_.save_.ints;
+			// Map mode: the chosen deck as a small map, a box per cell coloured by what stands there.
+			if (state_ == STATE_MAP) {
+				MapChip[][] chips = apdat_.maps_[0].deck_[mapModeDeck_].mapchips_;
+				for (int y = 0; y < chips.Length; y++) {
+					for (int x = 0; x < chips[y].Length; x++) {
+						MapChip chip = chips[y][x];
+						if (chip == null) {
+							continue;
+						}
+						if (chip.IsConstructing()) {
+							g.SetColor(Graphics.GetColorOfRGB(240, 200, 40));
+						} else if (chip.GetBuilding() != null) {
+							g.SetColor(Graphics.GetColorOfRGB(220, 90, 60));
+						} else if (chip.IsEmptyChip()) {
+							g.SetColor(Graphics.GetColorOfRGB(80, 80, 80));
+						} else {
+							g.SetColor(Graphics.GetColorOfRGB(200, 190, 160));
+						}
+						g.FillRect(w / 2 + apdat_.GetIsometricX(x, y, MINI_STEP_X), VIEW_Y + MINI_MAP_Y + apdat_.GetIsometricY(x, y, MINI_STEP_Y), MINI_SIZE_W, MINI_SIZE_H);
+					}
+				}
+			}
 			g.SetColor(Graphics.GetColorOfRGB(30, 50, 110));
 			g.FillRect(0, 0, w, VIEW_Y);
 			g.FillRect(0, h - BOTTOM_INFO_BAR, w, BOTTOM_INFO_BAR);
