@@ -249,21 +249,36 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheInvitedGuestIsFlownToTheNextPort()
+		public void TheInvitedGuestIsFlownToTheNextPortAndLeavesFromTheHeliport()
 		{
-			// Booked at sea (1月4周 14:21); at 10:00 of 2月1周 the officer flies in at 椰子国 and drops the guest.
-			List<string> c = new List<string>(CabinsAndRestaurant());
+			// A heliport (观光, the last entry) first. Booked at sea (1月4周 14:2x); at 10:00 of 2月1周 the
+			// officer flies in at 椰子国 and drops the guest.
+			List<string> c = new List<string>(Build(2, 5));
+			c.AddRange(S("tap 330 424", "key Return", "frames 2", "tap 400 780", "frames 2"));
+			c.AddRange(CabinsAndRestaurant());
 			c.Add("frames 1100");
 			c.AddRange(Invite);
 			c.AddRange(Keys("LeftArrow", 12));
 			c.AddRange(S("key Return", "frames 2", "tap 396 768", "frames 2", "tap 396 768", "frames 720", "screen"));
 			for (int i = 0; i < 4; i++) c.AddRange(S("frames 100", "tap 240 300"));
+			// At noon of 2月2周 the guest leaves for the heliport, where the helicopter takes it (about 20:00).
+			c.AddRange(S("screen", "key Return", "frames 1300", "tap 400 780", "frames 2", "key Return", "frames 2", "screen"));
+			// Three more investments start at once: the invitation no longer holds a slot.
+			c.AddRange(S("key UpArrow", "key Return", "frames 2", "key Return", "frames 2", "key Return", "frames 2"));
+			c.AddRange(S("key UpArrow", "key Return", "frames 2", "key Return", "frames 2", "key Return", "frames 2"));
+			c.AddRange(S("key UpArrow", "key UpArrow", "key Return", "frames 2", "key Return", "frames 2", "key Return", "frames 2"));
 			string[] screens = Screens(c.ToArray(), S("screen"));
 			Assert.Contains("1年2月1周 10:", screens[0]);
 			Assert.Contains("正在过来的路上", screens[0]);
 			// Down the rope and onto the pier, the guest is announced before walking to the gangway.
 			Assert.Contains("招待神秘旅客", screens[1]);
 			Assert.Contains("神秘旅客来了", screens[1]);
+			// The invitation has its result: no longer running.
+			Assert.Contains("1年2月3周 4:", screens[2]);
+			Assert.Contains("招待神秘旅客", screens[2]);
+			Assert.DoesNotContain("投资中", screens[2]);
+			Assert.DoesNotContain("已经同时投资了三个项目", screens[3]);
+			Assert.Equal(3, Regex.Matches(screens[3], "投资中").Count);
 		}
 
 		[Fact]

@@ -227,7 +227,8 @@ namespace game
 
 		/// <summary>
 		/// Leaves for good: from the ship over the passenger gangway to the port, then to the
-		/// port's exit (model 145), where the human is removed.
+		/// port's exit (model 145), where the human is removed. An invited guest on the ship
+		/// queues at a heliport (model 57) instead, where the helicopter fetches it (ArriveQueue).
 		/// </summary>
 		public void ReturnExit()
 		{
@@ -236,6 +237,14 @@ namespace game
 			ClearTarget();
 			ChangeState(STATE_NORMAL);
 			visit_ = null;
+			if (inviteInvest_ != -1 && map_.type_ == 0 && map_.modelTable_[57].Size() > 0) {
+				visit_ = (Building)map_.modelTable_[57].FirstElement();
+				SetTarget(map_, visit_.mapchip_.deck_, visit_.mapchip_.xi_, visit_.mapchip_.yi_, TARGETTYPE_MODEL);
+				if (MoveTarget())
+					return;
+				ClearTarget();
+				visit_ = null;
+			}
 			flag_ |= FLAG_EXIT;
 			if (map_.type_ == 0) {
 				Building gangway = map_.GetGangway(123, 1);

@@ -280,8 +280,9 @@ namespace game {
 			return d.lotLeft_ <= xi && xi < d.lotRight_ && d.lotTop_ <= yi && yi < d.lotBottom_ && yi <= d.expandPoint_;
 		}
 
+		// null above the top deck, where the helicopter flies (ArriveQueue starts it on deck 14).
 		public MapChip[][] GetDeckMapChips(int deck) {
-			return deck_[deck].mapchips_;
+			return deck < deck_.Length ? deck_[deck].mapchips_ : null;
 		}
 
 		// {xi, yi} of the cell holding the map-local ground point (x, y).
