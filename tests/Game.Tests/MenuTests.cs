@@ -254,14 +254,14 @@ namespace Game.Tests
 		[Fact]
 		public void NewCustomersAndDiplomacyFollowTheNewPlan()
 		{
-			// Event 221's script: op 38-1 opens the last country, op 12 brings two locked tourists.
+			// Event 221's script: op 12 brings two locked tourists; then row 256 opens the last country (op 38-1).
 			ChangeCruisePlan();
-			Assert.True(DebugTests.Shows("和梦之国建立了外交关系"));
-			DebugTests.Key(KeyCode.Return);
 			Assert.True(DebugTests.Shows("新的顾客 1/2"));
 			Assert.True(DebugTests.Shows("冰雪游客甲成为了顾客"));
 			DebugTests.Key(KeyCode.Return);
 			Assert.True(DebugTests.Shows("冰雪游客乙成为了顾客"));
+			DebugTests.Key(KeyCode.Return);
+			Assert.True(DebugTests.Shows("和梦之国建立了外交关系"));
 			DebugTests.Key(KeyCode.Return);
 			Assert.True(DebugTests.Shows("菜单"));
 			Assert.Equal(2, AppData.GetInstance().countryData_[11].state_);

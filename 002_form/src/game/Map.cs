@@ -760,7 +760,9 @@ namespace game {
 
 		// ---- deck growth ----
 
-		// Adds a deck on top, the size of the top one, with nothing built yet.
+		// Adds a deck on top over the chips of the top one, floored up to its expandPoint_ as
+		// AppData.LoadGame floors a last deck: the first commit's code expects a deck's chips to be
+		// there (a stairway lays its stairwell on the deck above).
 		public void ExtendDeck() {
 			int n = deck_.Length;
 			Deck[] decks = new Deck[n + 1];
@@ -769,12 +771,19 @@ namespace game {
 			Deck deck = decks[n] = new Deck(this, n, width_, height_);
 			SetRect(deck, 0, new int[] { top.lotLeft_, top.lotTop_, top.lotRight_, top.lotBottom_ });
 			SetRect(deck, 1, new int[] { top.indoorLeft_, top.indoorTop_, top.indoorRight_, top.indoorBottom_ });
-			deck.expandPoint_ = top.lotTop_ - 1;
+			deck.expandPoint_ = top.expandPoint_;
 			deck_ = decks;
 			int[] heights = new int[n + 1];
 			Array.Copy(deckHeight_, heights, n);
 			heights[n] = deckHeight_[n - 1] + (n > 1 ? deckHeight_[n - 1] - deckHeight_[n - 2] : 44);
 			deckHeight_ = heights;
+			for (int y = 0; y < height_; y++) {
+				for (int x = 0; x < width_; x++) {
+					if (top.mapchips_[y][x] != null) {
+						Build(y <= deck.expandPoint_ ? FLOOR : 0, n, x, y, true);
+					}
+				}
+			}
 		}
 
 		// Rebuilds what depends on the deck shapes after ExtendDeck/Expand.
