@@ -78,7 +78,7 @@ namespace game {
 		// The map file: UTF-8 text, one statement a line, '#' starts a comment, words split by blanks.
 		//   size W H            cells of every deck
 		//   open D              the open deck;  dummy N: decks below N are not shown in the deck list
-		//   chip C MODEL FRAME  grid character C builds MODEL (1x1) with FRAME
+		//   chip C MODEL FRAME  grid character C builds MODEL (1x1) with FRAME (the floor, 26, as ground)
 		//   ground C MODEL FRAME  grid character C is an empty chip with ground MODEL under it
 		//   deck D HEIGHT       followed by H grid lines of W characters ('.' no chip, '_' empty chip)
 		//   lot D L T R B       buildable rectangle (R, B exclusive); defaults to the chips' box
