@@ -58,11 +58,11 @@ namespace Game.Tests
 			return FormManager.GetInstance().GetCurrentForm();
 		}
 
-		// The app started in process as the player starts it, on a new save folder (returned).
-		internal static string StartApp()
+		// The app started in process as the player starts it, on the save folder given or a new one (returned).
+		internal static string StartApp(string dir = null)
 		{
 			FormManager.GetInstance().RemoveAllForms();
-			string dir = PlayerRun.NewSaveDir();
+			dir = dir ?? PlayerRun.NewSaveDir();
 			Application.persistentDataPath = dir;
 			// A new player has no quit pending (the trial's end test leaves one).
 			Host.QuitRequested = false;

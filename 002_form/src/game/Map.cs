@@ -325,8 +325,11 @@ namespace game {
 			if (model == null) {
 				return anchor;
 			}
-			// The floor is the chip's ground, as the first commit lays it under chips (AddUnderStack(26, 0)).
+			// The floor is the chip's ground; laid over a stairwell's open cell, it takes the empty chip's place.
 			if (modelId == FLOOR) {
+				if (anchor.groundModel_ == 0) {
+					anchor.RemoveUnderStack(0);
+				}
 				if (!anchor.CheckEqualUnderStack(modelId)) {
 					anchor.InsertUnderStack(modelId, AppData.ClampMin(frame, 0), 0);
 				}
@@ -393,7 +396,7 @@ namespace game {
 				if (chip.GetUnderStackSize() > 0) {
 					chip.RemoveUnderStack(0);
 					if (type_ == 0 && chip.GetUnderStackSize() == 0) {
-						chip.AddUnderStack(FLOOR, 0);
+						chip.InsertUnderStack(FLOOR, 0, 0);
 					}
 					UpdateNeighborArea(chip.deck_, chip.xi_ - 1, chip.yi_ - 1, chip.xi_ + 1, chip.yi_ + 1);
 					ClearCache();

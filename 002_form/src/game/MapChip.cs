@@ -141,9 +141,14 @@ namespace game {
 			return (short[]) underStack_.ElementAt(index);
 		}
 
+		// On a chip with nothing built or laid (a stairwell's open cell) the empty chip stays on
+		// top of the layer; a load adds the saved layers as they were, the empty chip's among them.
 		public void AddUnderStack(int model, int frame) {
-			if (model <= 0) {
+			if (model < 0) {
 				return;
+			}
+			if (building_ == null && underStack_.Size() == 0 && !map_.loading_) {
+				underStack_.AddElement(new short[] { 0, 0 });
 			}
 			underStack_.AddElement(new short[] { (short) model, (short) frame });
 			UpdateGround();
