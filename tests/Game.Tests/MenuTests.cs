@@ -203,6 +203,19 @@ namespace Game.Tests
 			string[] s = Play(Menu, "frames 3", "tap 100 220", "frames 3", "screen");
 			Assert.Contains("外国 1/2", s[0]);
 		}
+
+		[Fact]
+		public void TappingTheBuildListsTabArrowsAndRowsChoosesThem()
+		{
+			// 建筑: > beside the title, then < twice (环境, then around to 观光); then its third row, 泳池.
+			string[] s = Play(Menu, "frames 3", "Return", "tap 440 134", "frames 2", "screen", "tap 36 134", "frames 2",
+				"tap 36 134", "frames 2", "screen", "tap 120 256", "frames 2", "screen");
+			Assert.Contains("工房", s[0]);
+			Assert.Contains("餐厅", s[0]);
+			Assert.Contains("观光", s[1]);
+			Assert.Contains("游戏厅", s[1]);
+			Assert.Contains("建造 泳池", s[2]);
+		}
 	}
 
 	/// <summary>

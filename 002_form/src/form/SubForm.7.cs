@@ -315,6 +315,9 @@ namespace form
 					}
 				}
 				wnd = DrawBox(g, new string[] { "环境", "工房", "观光" }[buildCategory_], 130, true);
+				// The tab arrows beside the title lead to the categories on either side.
+				surface.GameView.AddTouch(g, 3, 11, 60, 30, 21, 327680 | (buildCategory_ + 2) % 3);
+				surface.GameView.AddTouch(g, 3, 199, 60, 30, 21, 327680 | (buildCategory_ + 1) % 3);
 				DrawRows(g, wnd, rows, values, 6, true);
 				DrawFooter(g, wnd, YEN(apdat_.save_.lngs[0]));
 			} else if (type_ == TYPE_NEW_BUILD) {
@@ -542,6 +545,9 @@ namespace form
 			int right = wnd[WNDRET_BOX_RIGHT] - 6;
 			int y = wnd[WNDRET_BOX_TOP] + 4;
 			for (int i = scrollValue_; i < labels.Length && i < scrollValue_ + showMax; i++) {
+				if (cursor) {
+					surface.GameView.AddTouch(g, 9, x - 10, y - 1, right - x + 12, 16, 131072 | i);
+				}
 				if (cursor && i == select_) {
 					g.SetColor(AppData.COLOR_SELECT_BG);
 					g.FillRect(x - 10, y - 1, right - x + 12, 15);
