@@ -552,7 +552,9 @@ namespace form {
 						}
 
 						// At 10:00, each investment of type 1 that is in state 2 and one step
-						// short of done spawns an officer on deck 7. The officer runs a scripted
+						// short of done spawns an officer on deck 7, on the morning of a port's first
+						// day, as the ship comes in (sections 1 and 2): the guest lands while the
+						// pier is manned. Until then the investment waits. The officer runs a scripted
 						// route: move, wait, ascend, rope, drop the passenger, rope back, then
 						// leave. The invited guest rides along as the officer's follower, and the
 						// investment then goes to state 4.
@@ -560,7 +562,7 @@ namespace form {
 								for(int i=0;i<apdat_.investData_.Length;i++) {
 
 										InvestData investData = apdat_.investData_[i];
-										if (investData.state_ == 2 && investData.developTimeMax_ - 1 <= investData.developTime_ && investData.type_ == 1) {
+										if (investData.state_ == 2 && investData.developTimeMax_ - 1 <= investData.developTime_ && investData.type_ == 1 && (apdat_.save_.ints[45] == 1 || apdat_.save_.ints[45] == 2)) {
 												
 												Map map2 = apdat_.maps_ [1];
 												
@@ -1191,7 +1193,8 @@ namespace form {
 								if (!goGround) {
 										for (int i = 0; i < apdat_.maps_[1].humans_[1].Size(); i++) {
 												Human human = (Human)apdat_.maps_[1].humans_[1].ElementAt(i);
-												if (human.home_ != null) {
+												// An invited guest flown in waits on the pier like a guest with a home.
+												if (human.home_ != null || human.inviteInvest_ != -1) {
 														goGround = true;
 														break;
 												}
