@@ -8,7 +8,7 @@ namespace Game.Tests
 	public class GameTests
 	{
 		// Menu, build list, category steps to the right, then the entry downs.
-		static string[] Build(int category, int down)
+		internal static string[] Build(int category, int down)
 		{
 			List<string> c = new List<string> { "tap 400 780", "frames 2", "key Return", "frames 2" };
 			for (int i = 0; i < category; i++) c.Add("key RightArrow");

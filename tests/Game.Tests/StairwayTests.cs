@@ -30,10 +30,7 @@ namespace Game.Tests
 		// The build list's entry (category steps right, rows down), placed on the cells given.
 		static void Build(int right, int down, params int[] cells)
 		{
-			Run("tap 400 780", "frames 2", "key Return", "frames 2");
-			DebugTests.Key(KeyCode.RightArrow, right);
-			DebugTests.Key(KeyCode.DownArrow, down);
-			Run("key Return", "frames 2");
+			Run(GameTests.Build(right, down));
 			for (int i = 0; i < cells.Length; i += 2)
 			{
 				Cursor(cells[i], cells[i + 1]);
