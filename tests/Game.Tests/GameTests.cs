@@ -228,7 +228,7 @@ namespace Game.Tests
 			Assert.Contains("49,200元", screens[3]);
 		}
 			// Invest list, the invitation, its confirmation: the game screen asks for a cabin.
-		static readonly string[] Invite = { "tap 400 780", "frames 2", "key DownArrow", "key DownArrow", "key Return", "frames 2", "key DownArrow", "key DownArrow", "key DownArrow",
+		internal static readonly string[] Invite = { "tap 400 780", "frames 2", "key DownArrow", "key DownArrow", "key Return", "frames 2", "key DownArrow", "key DownArrow", "key DownArrow",
 			"key Return", "frames 2", "key Return", "frames 2", "key Return", "frames 10" };
 
 		[Fact]

@@ -1,5 +1,8 @@
+using System;
 using System.Collections.Generic;
+using data;
 using main;
+using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -8,6 +11,15 @@ namespace Game.Tests
 	[Collection("Framework")]
 	public class GuideRoomTests
 	{
+		static AppData ExaminerComesAboard()
+		{
+			AppData apdat = AppData.GetInstance();
+			apdat.sysSave_.bins[2] = new byte[apdat.characters_.Length];
+			apdat.sysSave_.bins[2][28] = apdat.sysSave_.bins[2][29] = 255;
+			apdat.SaveSystem();
+			return apdat;
+		}
+
 		[Fact]
 		public void TheExaminerIsLodgedInTheCabinChosenInTheGuideRoom()
 		{
@@ -16,10 +28,7 @@ namespace Game.Tests
 			// visit ReserveEmbarkCustomer then takes at least 4 passengers, one each for all four candidates
 			// (king, two tourists, the examiner) before any gets a second.
 			string dir = DebugTests.StartApp();
-			AppData apdat = AppData.GetInstance();
-			apdat.sysSave_.bins[2] = new byte[apdat.characters_.Length];
-			apdat.sysSave_.bins[2][28] = apdat.sysSave_.bins[2][29] = 255;
-			apdat.SaveSystem();
+			ExaminerComesAboard();
 			// Four single cabins, the cursor 12 steps above the fourth; taps at the view's centre close the talks
 			// and leave the cursor where it is.
 			List<string> c = new List<string>(PlayerRun.NewGame);
@@ -46,6 +55,50 @@ namespace Game.Tests
 			Assert.DoesNotContain("客舱引导", screens[2]);
 			Assert.Contains("菜单", screens[2]);
 			Assert.NotEqual(screens[1].Split('\n')[0], screens[2].Split('\n')[0]);
+		}
+
+		[Fact]
+		public void AnInvitedGuestStillOnThePierAtMidnightIsFlownInAgainAtTheNextPort()
+		{
+			// A heliport, two single cabins and a restaurant; the invitation booked at sea on 2月1周. Its guest lands
+			// at 樱花国 on 2月3周 while the examiner, his room prompt cancelled with 返回, holds the front desk.
+			DebugTests.StartApp();
+			AppData apdat = ExaminerComesAboard();
+			List<string> c = new List<string>(PlayerRun.NewGame);
+			c.AddRange(GameTests.Build(2, 5));
+			c.AddRange(new[] { "tap 330 424", "key Return", "frames 2", "tap 400 780", "frames 2" });
+			c.AddRange(GameTests.CabinsAndRestaurant());
+			c.Add("frames 1500");
+			c.AddRange(GameTests.Invite);
+			for (int i = 0; i < 12; i++)
+				c.Add("key LeftArrow");
+			c.AddRange(new[] { "key Return", "frames 2", "tap 396 768", "frames 2", "tap 396 768", "frames 2" });
+			foreach (string line in c)
+				Player.Run(line);
+			InvestData invite = Array.Find(apdat.investData_, d => d.state_ == 2);
+			List<string> came = new List<string>();
+			bool cancelled = false;
+			for (int f = 0; f < 8000 && invite.state_ != 1; f++)
+			{
+				if (DebugTests.Shows("请选择审查员住宿的房间"))
+				{
+					// 返回 the first time, 自动 after.
+					Player.Run(cancelled ? "tap 156 768" : "tap 396 768");
+					cancelled = true;
+				}
+				else if (DebugTests.Shows("神秘旅客来了"))
+				{
+					came.Add(Host.Frame.Find(d => d.y == 764 && d.text != null).text.Trim());
+					Player.Run("key Return");
+				}
+				else
+					Player.Run(f % 20 == 0 ? "tap 240 300" : "frames 1");
+			}
+			Assert.True(cancelled);
+			// At midnight the guest leaves the pier and the invitation waits again: the next port's flight brings
+			// the guest, who boards and leaves from the heliport.
+			Assert.Equal(new[] { "2层 樱花国", "2层 椰子国" }, came);
+			Assert.Equal(1, invite.state_);
 		}
 	}
 }

@@ -415,7 +415,11 @@ namespace form {
 
 								for (int i = 0; i < map2.humans_[1].Size (); i++) {
 										Human human = (Human)map2.humans_[1].ElementAt (i);
-										if (human.home_ != null || human.CheckOnGangway ()) {
+										if (human.home_ != null || human.CheckOnGangway () || human.inviteInvest_ != -1) {
+												// An invited guest still on the pier is flown in again at the next port.
+												if (human.inviteInvest_ != -1) {
+														apdat_.investData_[human.inviteInvest_].ChangeState(2);
+												}
 												shoudWakeup.AddElement (human);
 										}
 								}
