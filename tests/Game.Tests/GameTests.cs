@@ -228,7 +228,7 @@ namespace Game.Tests
 			Assert.Contains("49,200元", screens[3]);
 		}
 			// Invest list, the invitation, its confirmation: the game screen asks for a cabin.
-		internal static readonly string[] Invite = { "tap 400 780", "frames 2", "key DownArrow", "key DownArrow", "key Return", "frames 2", "key DownArrow", "key DownArrow", "key DownArrow",
+		static readonly string[] Invite = { "tap 400 780", "frames 2", "key DownArrow", "key DownArrow", "key Return", "frames 2", "key DownArrow", "key DownArrow", "key DownArrow",
 			"key Return", "frames 2", "key Return", "frames 2", "key Return", "frames 10" };
 
 		[Fact]
@@ -248,18 +248,33 @@ namespace Game.Tests
 			Assert.Contains("979,000元", screens[3]);
 		}
 
+		// A heliport (观光, the last entry), then two single cabins and a restaurant.
+		internal static string[] HeliportCabinsAndRestaurant()
+		{
+			List<string> c = new List<string>(Build(2, 5));
+			c.AddRange(S("tap 330 424", "key Return", "frames 2", "tap 400 780", "frames 2"));
+			c.AddRange(CabinsAndRestaurant());
+			return c.ToArray();
+		}
+
+		// The invitation, booked in the cabin 12 cursor steps to the left; 返回 twice leads back to the game.
+		internal static string[] BookInvite()
+		{
+			List<string> c = new List<string>(Invite);
+			c.AddRange(Keys("LeftArrow", 12));
+			c.AddRange(S("key Return", "frames 2", "tap 396 768", "frames 2", "tap 396 768"));
+			return c.ToArray();
+		}
+
 		[Fact]
 		public void TheInvitedGuestIsFlownToTheNextPortAndLeavesFromTheHeliport()
 		{
 			// A heliport (观光, the last entry) first. Booked at once at the start port (1月3周 7:5x): its time
 			// is up at 4:50 of 1月4周, the day the ship leaves, so the flight waits for the morning of the next
 			// port's first day: at 10:00 of 2月1周 the officer flies in at 椰子国 and drops the guest.
-			List<string> c = new List<string>(Build(2, 5));
-			c.AddRange(S("tap 330 424", "key Return", "frames 2", "tap 400 780", "frames 2"));
-			c.AddRange(CabinsAndRestaurant());
-			c.AddRange(Invite);
-			c.AddRange(Keys("LeftArrow", 12));
-			c.AddRange(S("key Return", "frames 2", "tap 396 768", "frames 2", "tap 396 768", "frames 1820", "screen"));
+			List<string> c = new List<string>(HeliportCabinsAndRestaurant());
+			c.AddRange(BookInvite());
+			c.AddRange(S("frames 1820", "screen"));
 			for (int i = 0; i < 4; i++) c.AddRange(S("frames 100", "tap 240 300"));
 			// At noon of 2月2周 the guest leaves for the heliport, where the helicopter takes it (about 20:00).
 			c.AddRange(S("screen", "key Return", "frames 1300", "tap 400 780", "frames 2", "key Return", "frames 2", "screen"));

@@ -65,14 +65,9 @@ namespace Game.Tests
 			DebugTests.StartApp();
 			AppData apdat = ExaminerComesAboard();
 			List<string> c = new List<string>(PlayerRun.NewGame);
-			c.AddRange(GameTests.Build(2, 5));
-			c.AddRange(new[] { "tap 330 424", "key Return", "frames 2", "tap 400 780", "frames 2" });
-			c.AddRange(GameTests.CabinsAndRestaurant());
+			c.AddRange(GameTests.HeliportCabinsAndRestaurant());
 			c.Add("frames 1500");
-			c.AddRange(GameTests.Invite);
-			for (int i = 0; i < 12; i++)
-				c.Add("key LeftArrow");
-			c.AddRange(new[] { "key Return", "frames 2", "tap 396 768", "frames 2", "tap 396 768", "frames 2" });
+			c.AddRange(GameTests.BookInvite());
 			foreach (string line in c)
 				Player.Run(line);
 			InvestData invite = Array.Find(apdat.investData_, d => d.state_ == 2);
