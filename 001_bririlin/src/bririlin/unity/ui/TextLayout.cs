@@ -1463,6 +1463,10 @@ namespace bririlin.unity.ui
 							// For example, draw_ 7, wait 2 and 3 frames give frame 0.
 							frame = (parent_.draw_ / wait) % pictogram.Seb.GetMaxFrame();
 						}
+						else if (frame >= pictogram.Seb.GetMaxFrame())
+						{
+							frame = pictogram.Seb.GetMaxFrame() - 1;
+						}
 						float ratio = font_.GetHeight() / 12f;
 						short[] rect = pictogram.Seb.GetBoundingRect(frame);
 						if (boxH != -1)
