@@ -113,6 +113,10 @@ namespace dalviren.panel
     public virtual string Show(Canvas canvas)
     {
       bkCanvas_ = canvas;
+      bkSoftLabels_[0] = canvas.GetSoftLabel(0);
+      bkSoftLabels_[1] = canvas.GetSoftLabel(1);
+      bkSoftLabels_[2] = canvas.GetSoftLabel(2);
+      bkSoftLabels_[3] = canvas.GetSoftLabel(3);
       FepPanel.Display.SetCurrent(this);
       SetSoftLabel(0, "");
       SetSoftLabel(1, "");
