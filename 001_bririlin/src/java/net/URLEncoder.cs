@@ -38,8 +38,10 @@ namespace java.net
 			Encoding encoding = Encoding.GetEncoding(enc);
 			
 			StringBuilder sb = new StringBuilder();
-			foreach (char ch in s.ToCharArray())
+			char[] chars = s.ToCharArray();
+			for (int j = 0; j < chars.Length; j++)
 			{
+				char ch = chars[j];
 				string ret = null;
 				bool b = convertTable_.TryGetValue(ch, out ret);
 				if (b)
@@ -48,9 +50,15 @@ namespace java.net
 					continue;
 				}
 				
-				// A lone surrogate char does not encode as its own pair, so characters outside the
-				// basic plane may encode incorrectly.
-				byte[] chBs = encoding.GetBytes(ch.ToString());
+				// A surrogate pair is encoded together so characters outside the basic plane
+				// encode correctly.
+				string unit = ch.ToString();
+				if (char.IsHighSurrogate(ch) && j + 1 < chars.Length && char.IsLowSurrogate(chars[j + 1]))
+				{
+					unit = new string(chars, j, 2);
+					j++;
+				}
+				byte[] chBs = encoding.GetBytes(unit);
 				for (int i = 0; i < chBs.Length; i++)
 				{
 					// Each byte becomes %XX in uppercase hex. For example, "é" in UTF-8 gives
