@@ -761,7 +761,7 @@ namespace form
 				}
 				else if (com == 3)
 				{
-					if (curr[1] == 0)
+					if (curr.Length > 1 && curr[1] == 0)
 					{
 						GuideRoomMode(apdat_.investData_[curr[2]]);
 					}
