@@ -1803,6 +1803,8 @@ namespace form {
 								{
 										apdat_.PlaySe(9);
 										BuildBefore();
+										apdat_.SubMoney(price);
+										apdat_.AddReport(1, 2, price);
 										apdat_.maps_[0].update_ = false;
 										int[] rect = GetBuildRoadRect();
 										if (rect != null)
