@@ -974,7 +974,7 @@ namespace form
 					{
 						for (int num64 = 0; num64 < this.apdat_.itemData_.Length; num64++)
 						{
-							if (this.apdat_.itemData_[num64].category_ == 8)
+							if (this.apdat_.itemData_[num64] != null && this.apdat_.itemData_[num64].category_ == 8)
 							{
 								data.ItemData itemData2 = this.apdat_.itemData_[num64];
 								if (itemData2.data_[0][0] != 6 || itemData2.state_ == 1)
