@@ -1133,7 +1133,7 @@ namespace form
                             }
                         }
                         apdat_.save_.ints[8] = guideChara;
-                        apdat_.ExecEvent(197, apdat_.countryData_[result_].name_ + "\t" + apdat_.characters_[guideChara].name_, null);
+                        apdat_.ExecEvent(197, apdat_.countryData_[result_].name_ + "\t" + (guideChara != -1 ? apdat_.characters_[guideChara].name_ : string.Empty), null);
                         return Pop();
                     }
                     peopleList = new java.util.Vector();
