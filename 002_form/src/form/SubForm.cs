@@ -782,7 +782,7 @@ namespace form
 			talk.textLay_.SetSpeed(3000);
 			talk.textLay_.SetColor(Graphics.GetColorOfRGB(7, 7, 7));
 			talk.textLay_.SetLineSpace(4);
-			talk.textLay_.SetText(text);
+			talk.textLay_.SetText(talk.textAry_[talk.textIdx_]);
 			return talk;
 		}
 		
