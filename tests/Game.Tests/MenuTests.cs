@@ -225,16 +225,22 @@ namespace Game.Tests
 	[Collection("Framework")]
 	public class CruisePlanTests : IDisposable
 	{
-		// March: the ship leaves the start port on the month's last day, and at 04:50 of April at
-		// sea the plan change opens. Its second stop becomes 沙漠国, and the plan is confirmed.
-		static void ChangeCruisePlan()
+		// March, after the script given: the ship leaves the start port on the month's last day, and
+		// at 04:50 of April at sea the plan change opens.
+		static void OpenCruisePlanChange(int[] script)
 		{
-			DebugTests.OpenDebugMenu(false);
+			DebugTests.OpenDebugMenu(false).ExecuteScript(script, false, null, null, null);
 			DebugTests.Key(KeyCode.DownArrow, 2);
 			DebugTests.Key(KeyCode.RightArrow, 2);
 			DebugTests.Tap("返回");
 			for (int i = 0; i < 2500 && !DebugTests.Shows("游轮计划的变更（上半期）"); i++)
 				DebugTests.Frame(EventType.Layout);
+		}
+
+		// The plan change's second stop becomes 沙漠国, and the plan is confirmed.
+		static void ChangeCruisePlan()
+		{
+			OpenCruisePlanChange(null);
 			DebugTests.Key(KeyCode.RightArrow);
 			DebugTests.Key(KeyCode.Return);
 			DebugTests.Key(KeyCode.DownArrow);
@@ -262,6 +268,15 @@ namespace Game.Tests
 			Assert.True(DebugTests.Shows("4月和10月可以进行变更"));
 			Assert.True(DebugTests.Shows("沙漠国"));
 			Assert.False(DebugTests.Shows("椰子国"));
+		}
+
+		[Fact]
+		public void AStopAddedByTheScriptsShowsUnsetInThePlanChange()
+		{
+			// Script op 33 gives the plan a third stop, unset until one is picked.
+			OpenCruisePlanChange(new[] { 33 });
+			Assert.True(DebugTests.Shows("游轮计划的变更（上半期）"));
+			Assert.True(DebugTests.Shows("观光地未设定"));
 		}
 
 		[Fact]

@@ -176,13 +176,13 @@ namespace form {
                 y = retarr[WNDRET_BOX_BOTTOM] - 5 - 16 - 16;
                 g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(60, 100, 200));
                 string str2 = string.Empty;
-                // The checks run in order: an unset start comes first, then a plan with neither a
-                // second nor a last stop set. Only after those do the text branches look up
+                // The checks run in order: an unset start comes first, then a plan with the second
+                // or third stop unset. Only after those do the text branches look up
                 // country names, which needs the indexes they read to be set.
                 if(apdat_.cruisePlan_[0] == -1) {
                     str2 = "<po=cm>开始地点未设定</co>";
                 }
-                else if(apdat_.cruisePlan_[1] == -1 && apdat_.cruisePlan_[apdat_.cruisePlan_.Length - 1] == -1) {
+                else if(apdat_.cruisePlan_[1] == -1 || (apdat_.cruisePlan_.Length > 2 && apdat_.cruisePlan_[2] == -1)) {
                     str2 = "<po=cm>观光地未设定</co>";
                 }
                 else if(apdat_.cruisePlan_.Length == 2) {
