@@ -1031,6 +1031,7 @@ namespace game
                             ClearScript();
                             SetFukidashi(20, 20);
                             ChangeState(2);
+                            return true;
                         }
                         else
                         {
@@ -2097,7 +2098,7 @@ namespace game
                                 {
                                     exchange_ = AppData.ClampMin(exchange_ - 1, 0);
                                 }
-                                if (target.exchangeDeciaml_ == 0)
+                                if (target.exchange_ == 0)
                                 {
                                     target.exchangeDeciaml_ = 0;
                                 }
