@@ -115,7 +115,7 @@ namespace game
 			{
 				// Once the remaining use time falls below the threshold, the first pending task is
 				// cleared by zeroing its second value.
-				if(visitTime_ < model.useTime_ - SCR_VENDOR && visit_.GetTaskSize() > 0)
+				if(visitTime_ > model.useTime_ - SCR_VENDOR && visit_.GetTaskSize() > 0)
 				{
 					int[] args = (int[])visit_.task_.FirstElement();
 					args[1] = 0;
