@@ -364,10 +364,13 @@ namespace game {
                         if (this.home_ == null && 200 <= this.visitTime_ && this.visitTime_ % 200 == 0 && this.script_.Size() == 0) {
                             Vector neighbors = new Vector();
                             MapChip current = this.map_.GetMapChip(this.deck_, (int)this.x_, (int)this.y_);
+                            if (current == null) {
+                                return;
+                            }
                             int rank = 0;
                             // This uses the same ranking as the fallback order above, with lower
                             // numbers preferred. Neighbours of equal or better rank are the only
-                            // ones picked. current is used without a null check.
+                            // ones picked. current is known to be non-null here.
                             if (current.GetModelId() == Human.SCR_SCRIPT_BIND) {
                                 rank = 1;
                             } else if (current.GetModelType() == 1) {
