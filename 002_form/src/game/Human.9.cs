@@ -427,7 +427,7 @@ namespace game
 								continue;
 							}
 							MapChip check = chip.map_.deck_[chip.deck_].mapchips_[yi][xi];
-							if (!check.Check(262144)) {
+							if (check == null || !check.Check(262144)) {
 								continue;
 							}
 							if (chip_from == null || chip_from.exchange_ < check.exchange_) {
@@ -467,7 +467,8 @@ namespace game
 					Human human2 = (Human)human.followers_.ElementAt(i);
 					JoinGroupMember(human2);
 				}
-				this.DissolveGroup();
+				human.followers_.RemoveAllElements();
+				human.traceRecords_ = null;
 			}
 			if (this.traceRecords_ == null) {
 				// The trace buffer is sized once, from the follower count at the first join: 6
@@ -530,7 +531,7 @@ namespace game
 			follow_ = null;
 			vehicle_ = null;
 			if (followers_ != null) {
-				followers_.RemoveAllElements();
+				DissolveGroup();
 			}
 			followers_ = null;
 			if (actionRecord_ != null) {
