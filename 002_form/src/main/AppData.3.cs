@@ -773,8 +773,8 @@ namespace main
 					}
 				case 35:
 					{
-						// var_ is still 0 at this point, so Random(100) < 0 decides the result.
-						result = Random(100) < var_;
+						// The operand is the percentage chance that the condition holds.
+						result = Random(100) < terms[index++];
 						break;
 					}
 				case 36:
