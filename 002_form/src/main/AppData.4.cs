@@ -851,14 +851,14 @@ namespace main
                     num2 += human.followers_.Size();
                 }
 
-                if (human.targetType_ == -1)
+                if (human.targetType_ != -1)
                 {
                     if (human.deck_ != deck)
                     {
                         continue;
                     }
 
-                    Building building2 = deckMapChips[human.targetX_][human.targetY_].GetBuilding();
+                    Building building2 = deckMapChips[human.targetY_][human.targetX_].GetBuilding();
                     if (human.targetType_ == 0)
                     {
                         if (building != null && building == building2 || (xi == human.targetX_ && yi == human.targetY_))
