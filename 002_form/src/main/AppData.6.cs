@@ -473,6 +473,8 @@ namespace main
 							}
 							portBottom--;
 							bool[][] occupied = null;
+							int originX = map.portRect_[0];
+							int originY = map.portRect_[1];
 							if (prevPort == id || save_.ints[58] == 0)
 							{
 								int areaLeft = map.portRect_[0] + 2;
@@ -480,6 +482,8 @@ namespace main
 								int areaWidth = map.portRect_[2] - areaLeft + 1;
 								int areaHeight = map.portRect_[3] - areaTop + 1;
 								occupied = JTool.MakeArray<bool[][]>(areaHeight, areaWidth);
+								originX = areaLeft;
+								originY = areaTop;
 							}
 							else
 							{
@@ -492,8 +496,8 @@ namespace main
 							{
 								for (int col = 0; col < occupied[row].Length; col++)
 								{
-									int cx = map.portRect_[0] + col;
-									int cy = map.portRect_[1] + row;
+									int cx = originX + col;
+									int cy = originY + row;
 									MapChip cell = deck.mapchips_[cy][cx];
 									// Cells holding these models are marked taken before
 									// placement. Only the remaining cells can be used, which caps
