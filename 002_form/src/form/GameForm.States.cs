@@ -23,7 +23,7 @@ namespace form {
 		/// fixed order: the clock, port sections and humans advance first, then the per-state input
 		/// handling, then the popups and building influence.
 		/// </summary>
-		private bool _update(int frameCount)
+		private bool UpdateState(int frameCount)
 		{
 			
 

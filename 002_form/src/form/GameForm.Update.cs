@@ -898,7 +898,7 @@ namespace form
 				{
 					break;
 				}
-				_update(i);
+				UpdateState(i);
 			}
 			if (apdat_.imgSeaPattern_ == null)
 			{

@@ -77,7 +77,7 @@ namespace form
         {
             // The track spans the box width minus 3 pixels on each side, and the maximum position
             // passed is num - 1.
-            apdat_.DrawHorizontallScroll(g, wnd[MyFormBase.WNDRET_BOX_LEFT] + 3, y, wnd[MyFormBase.WNDRET_BOX_RIGHT] - 3 - (wnd[MyFormBase.WNDRET_BOX_LEFT] + 3), 3, scrollValue_, num - 1, showMax);
+            apdat_.DrawHorizontalScroll(g, wnd[MyFormBase.WNDRET_BOX_LEFT] + 3, y, wnd[MyFormBase.WNDRET_BOX_RIGHT] - 3 - (wnd[MyFormBase.WNDRET_BOX_LEFT] + 3), 3, scrollValue_, num - 1, showMax);
         }
 
         private void AddMenu(int menuId, int state)

@@ -1,6 +1,6 @@
 namespace form {
     public partial class SubForm : MyFormBase {
-        private void _draw2_3(bririlin.unity.ui.Graphics g) {
+        private void DrawCruisePlan(bririlin.unity.ui.Graphics g) {
             if(type_ == TYPE_CRUISE_PLAN || type_ == TYPE_CRUISE_PLAN_CHANGE) {
                 // 背景
                 int wdFlag = WNDFLAG_BOX;
@@ -208,7 +208,7 @@ namespace form {
 
             }
         else {
-                _draw3(g);
+                DrawStartAndMenus(g);
             }
         }
     }

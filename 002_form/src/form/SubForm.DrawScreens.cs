@@ -2,7 +2,7 @@ namespace form
 {
     public partial class SubForm : MyFormBase
     {
-        private void _draw_2(bririlin.unity.ui.Graphics g)
+        private void DrawScreens(bririlin.unity.ui.Graphics g)
         {
             int price;
             bool justlook;
@@ -1353,7 +1353,7 @@ namespace form
             }
             else
             {
-                _draw2_3(g);
+                DrawCruisePlan(g);
             }
         }
     }

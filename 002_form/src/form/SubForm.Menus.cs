@@ -262,7 +262,7 @@ namespace form
 			(index <= CONFIG_SPEED ? apdat_.save_ : apdat_.sysSave_).ints[CONFIG_SLOTS[index]] = value;
 		}
 
-		// Draws the menus and screens that _draw_2 and _draw2_3 leave, in their plainest form: a
+		// Draws the menus and screens that DrawScreens and DrawCruisePlan leave, in their plainest form: a
 		// window, its caption, the rows or the page that the update walks, and the cursor.
 		private void DrawMenus(Graphics g)
 		{

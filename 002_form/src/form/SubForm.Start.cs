@@ -24,7 +24,7 @@ namespace form
 			{
 				return ret;
 			}
-			return Update2();
+			return UpdateScreens();
 		}
 
 		// The start screens (talk 0, dialog 1, wait 10, save 8, save menu 14): true when handled.
@@ -149,15 +149,15 @@ namespace form
 			return Pop();
 		}
 
-		// The draw chain: _draw_2, then _draw2_3, then _draw3.
+		// The draw chain: DrawScreens, then DrawCruisePlan, then DrawStartAndMenus.
 		public override void Draw(Graphics g)
 		{
 			base.Draw(g);
-			_draw_2(g);
+			DrawScreens(g);
 		}
 
-		// End of the draw chain: the screens that _draw_2 and _draw2_3 do not draw.
-		private void _draw3(Graphics g)
+		// End of the draw chain: the screens that DrawScreens and DrawCruisePlan do not draw.
+		private void DrawStartAndMenus(Graphics g)
 		{
 			if (!DrawStart(g))
 			{

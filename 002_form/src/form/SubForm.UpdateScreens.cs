@@ -12,7 +12,7 @@ namespace form
 {
     public partial class SubForm : MyFormBase
     {
-        private bool Update2()
+        private bool UpdateScreens()
         {
             int prevPage;
             int prevHumanPage, recordCount;

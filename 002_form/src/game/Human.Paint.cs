@@ -1245,11 +1245,11 @@ namespace game {
 										// The person and the chip corner are both converted to top
 										// view, and the pose changes only inside a rectangle
 										// scaled by the model's width and height.
-										int[] iso = apdat_.TransormTopView((int)(x_), (int)(y_));
+										int[] iso = apdat_.TransformTopView((int)(x_), (int)(y_));
 										int cx1 = iso[0];
 										int cy1 = iso[1];
 										int[] iso2 = apdat_.GetIsometric(mc.xi_, mc.yi_);
-										iso = apdat_.TransormTopView(iso2[0] + SCR_CHECK_IN, iso2[1] + SCR_IDLE);
+										iso = apdat_.TransformTopView(iso2[0] + SCR_CHECK_IN, iso2[1] + SCR_IDLE);
 										int w = SCR_SMOKE * mcm.sizeWidth_;
 										int h = SCR_IDLE * mcm.sizeHeight_;
 										if (BririlinMath.CheckHitPointRect(cx1, cy1, iso[0] - w + 15, iso[1] - h + 4, w - SCR_DECK_CHANGE, h - 12))

@@ -383,31 +383,31 @@ namespace game
 			}
 		}
 
-		public int GetExchangeDeciamlMax() {
+		public int GetExchangeDecimalMax() {
 			return 350;
 		}
 
 		public void AddExchangePoint(int point) {
 			int exchange_old = exchange_;
-			int exchangeDec_old = exchangeDeciaml_;
-			exchangeDeciaml_ += point;
-			int max = GetExchangeDeciamlMax();
+			int exchangeDec_old = exchangeDecimal_;
+			exchangeDecimal_ += point;
+			int max = GetExchangeDecimalMax();
 			// Whole multiples of 350 become exchange levels, and the remainder carries over.
-			int rate = exchangeDeciaml_ / max;
+			int rate = exchangeDecimal_ / max;
 			if (rate > 0) {
 				exchange_ += rate;
-				exchangeDeciaml_ %= max;
+				exchangeDecimal_ %= max;
 				// Reaching level 2 turns into 5 aura levels and resets the exchange to zero, so
 				// exchange_ stays below 2 after this call.
 				if (exchange_ > 2) {
 					exchange_ = 2;
-					exchangeDeciaml_ = max - 1;
+					exchangeDecimal_ = max - 1;
 				}
 				if (exchange_ == 2) {      // 超满了2回了
 					auraLevel_ += 5;   // 光环技能等级
 					auraTime_ = -1;    // 光环技能持续时间
 					exchange_ = 0;
-					exchangeDeciaml_ = 0;
+					exchangeDecimal_ = 0;
 				}
 			}
 			if (exchange_old < exchange_) {
@@ -442,7 +442,7 @@ namespace game
 				}
 			} else if (exchange_old == exchange_) {
 				int oldExchange = exchangeDec_old * 100 / max;
-				int newExchange = exchangeDeciaml_ * 100 / max;
+				int newExchange = exchangeDecimal_ * 100 / max;
 				// Without a level-up, sparkle when the fill percentage crosses a multiple of
 				// SCR_ESTIMATION.
 				if (oldExchange / SCR_ESTIMATION < newExchange / SCR_ESTIMATION) {
@@ -548,7 +548,7 @@ namespace game
 			excursion_ = null;
 		}
 
-		public void ReelaseShipStart() {
+		public void ReleaseShipStart() {
 
 		}
 

@@ -2092,7 +2092,7 @@ namespace game
                                 {
                                     // When exchange_ is already 0 the decimal part is zeroed
                                     // instead. Otherwise exchange_ drops by 1 but never below 0.
-                                    exchangeDeciaml_ = 0;
+                                    exchangeDecimal_ = 0;
                                 }
                                 else
                                 {
@@ -2100,7 +2100,7 @@ namespace game
                                 }
                                 if (target.exchange_ == 0)
                                 {
-                                    target.exchangeDeciaml_ = 0;
+                                    target.exchangeDecimal_ = 0;
                                 }
                                 else
                                 {

@@ -39,7 +39,7 @@ namespace game {
 			StreamUtil.WriteInt(os, auraLevel_);
 			StreamUtil.WriteInt(os, auraTime_);
 			StreamUtil.WriteInt(os, exchange_);
-			StreamUtil.WriteInt(os, exchangeDeciaml_);
+			StreamUtil.WriteInt(os, exchangeDecimal_);
 			StreamUtil.WriteInt(os, satisfaction_);
 			StreamUtil.WriteShort(os, (short)rope_);
 			StreamUtil.WriteByte(os, (sbyte)atriumFromDeck_);
@@ -196,7 +196,7 @@ namespace game {
 			auraLevel_ = StreamUtil.ReadInt(stream);
 			auraTime_ = StreamUtil.ReadInt(stream);
 			exchange_ = StreamUtil.ReadInt(stream);
-			exchangeDeciaml_ = StreamUtil.ReadInt(stream);
+			exchangeDecimal_ = StreamUtil.ReadInt(stream);
 			satisfaction_ = StreamUtil.ReadInt(stream);
 			rope_ = StreamUtil.ReadShort(stream);
 			atriumFromDeck_ = StreamUtil.ReadByte(stream);

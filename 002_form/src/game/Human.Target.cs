@@ -440,10 +440,10 @@ namespace game
                     int bx = mapChip.xi_ - building.mapchips_[0][0].xi_;
                     int by = mapChip.yi_ - building.mapchips_[0][0].yi_;
                     cell = apdat_.GetIsometric(mapChip.xi_, mapChip.yi_);
-                    cell = apdat_.TransormTopView(cell[0], cell[1]);
+                    cell = apdat_.TransformTopView(cell[0], cell[1]);
                     int bhx = cell[0];
                     int bhy = cell[1];
-                    cell = apdat_.TransormTopView((int)x_, (int)y_);
+                    cell = apdat_.TransformTopView((int)x_, (int)y_);
                     int hcx = cell[0];
                     int hcy = cell[1];
                     if (bx == 1 && by == 0)
@@ -477,9 +477,9 @@ namespace game
                         int bx = mapChip.xi_ - building.mapchips_[0][0].xi_;
                         int by = mapChip.yi_ - building.mapchips_[0][0].yi_;
                         cell = apdat_.GetIsometric(mapChip.xi_, mapChip.yi_);
-                        cell = apdat_.TransormTopView(cell[0], cell[1]);
+                        cell = apdat_.TransformTopView(cell[0], cell[1]);
                         int bhx = cell[0];
-                        cell = apdat_.TransormTopView((int)x_, (int)y_);
+                        cell = apdat_.TransformTopView((int)x_, (int)y_);
                         int hcx = cell[0];
                         if (bx == 0 && by == 0)
                         {
@@ -498,10 +498,10 @@ namespace game
                         int bx = mapChip.xi_ - building.mapchips_[0][0].xi_;
                         int by = mapChip.yi_ - building.mapchips_[0][0].yi_;
                         cell = apdat_.GetIsometric(mapChip.xi_, mapChip.yi_);
-                        cell = apdat_.TransormTopView(cell[0], cell[1]);
+                        cell = apdat_.TransformTopView(cell[0], cell[1]);
                         int bhx = cell[0];
                         int bhy = cell[1];
-                        cell = apdat_.TransormTopView((int)x_, (int)y_);
+                        cell = apdat_.TransformTopView((int)x_, (int)y_);
                         int hcx = cell[0];
                         int hcy = cell[1];
                         if (bx == 1 && (by == 0 || by == 1))
@@ -536,8 +536,8 @@ namespace game
                     if (building != null)
                     {
                         cell = apdat_.GetIsometric(building.mapchip_.xi_, building.mapchip_.yi_);
-                        int bhy = apdat_.TransormTopViewY(cell[0], cell[1]);
-                        int hcy = apdat_.TransormTopViewY((int)x_, (int)y_);
+                        int bhy = apdat_.TransformTopViewY(cell[0], cell[1]);
+                        int hcy = apdat_.TransformTopViewY((int)x_, (int)y_);
                         int diffy1 = bhy - hcy + 9;
                         // Ramp: the height falls linearly with the visitor's top-view Y distance
                         // from the building origin, scaled by SCR_DECK_CHANGE / SCR_TENNIS_SINGLE,

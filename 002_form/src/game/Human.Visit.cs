@@ -186,7 +186,7 @@ namespace game
 					if(exchange_ >= 1)
 						exchange_--;
 					else
-						exchangeDeciaml_ = 0;
+						exchangeDecimal_ = 0;
 				}
 			}
 
@@ -593,10 +593,10 @@ namespace game
 			{
 				if(vx_ != 0 || vy_ != 0)
 				{
-					int[] pos = apdat_.TransormTopView((int)x_, (int)y_);
+					int[] pos = apdat_.TransformTopView((int)x_, (int)y_);
 					int x0 = pos[0];
 					int y0 = pos[1];
-					pos = apdat_.TransormTopView((int)vx_, (int)vy_);
+					pos = apdat_.TransformTopView((int)vx_, (int)vy_);
 					int vx0 = pos[0];
 					int vy0 = pos[1];
 
@@ -613,7 +613,7 @@ namespace game
 						if((deck_ == openDeck || human.deck_ == openDeck) && (deck_ != human.deck_))
 							continue;
 
-						pos = apdat_.TransormTopView((int)human.x_, (int)human.y_);
+						pos = apdat_.TransformTopView((int)human.x_, (int)human.y_);
 						int x1 = pos[0];
 						int y1 = pos[1];
 

@@ -75,7 +75,7 @@ public partial class Human {
 		auraLevel_,
 		auraTime_,
 		exchange_,
-		exchangeDeciaml_,
+		exchangeDecimal_,
 		satisfaction_,
 		continuousVisit_,
 		rope_,
@@ -506,7 +506,7 @@ public partial class Human {
 		auraLevel_ = 0;
 		auraTime_ = -1;
 		exchange_ = 0;
-		exchangeDeciaml_ = 0;
+		exchangeDecimal_ = 0;
 		satisfaction_ = 0;
 		money_ = chara.GetMoney();
 		rope_ = 0;

@@ -1020,7 +1020,7 @@ namespace main
 		}
 
 		/// <summary>A horizontal scroll bar: the track, and a thumb for the showMax entries from value.</summary>
-		public void DrawHorizontallScroll(Graphics g, int x, int y, int w, int h, int value, int max, int showMax)
+		public void DrawHorizontalScroll(Graphics g, int x, int y, int w, int h, int value, int max, int showMax)
 		{
 			g.SetColor(Graphics.GetColorOfRGB(200, 200, 200));
 			g.FillRect(x, y, w, h);

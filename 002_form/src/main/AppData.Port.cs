@@ -1143,7 +1143,7 @@ namespace main
 		/// <summary>
 		/// 船に乗っている人達＆座礁後港へいる人達の人気合計を返す
 		/// </summary>
-		public int GetTotalPopurality()
+		public int GetTotalPopularity()
 		{
 			int total = 0;
 			for (int i = 0; i < characters_.Length; i++)

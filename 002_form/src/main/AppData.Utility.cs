@@ -363,39 +363,39 @@ namespace main
         /// Tile (1, 0) sits at iso (22, 11) and maps to top view (44, 0). Tile (0, 1) sits at iso
         /// (-22, 11) and maps to (0, 22).
         /// </summary>
-        public int TransormTopViewX(int isoX, int isoY)
+        public int TransformTopViewX(int isoX, int isoY)
         {
             return isoX + isoY * 2;
         }
 
-        public int TransormTopViewY(int isoX, int isoY)
+        public int TransformTopViewY(int isoX, int isoY)
         {
             return isoY - isoX / 2;
         }
 
-        public int[] TransormTopView(int isoX, int isoY)
+        public int[] TransformTopView(int isoX, int isoY)
         {
-            transormTopView_tmp[0] = TransormTopViewX(isoX, isoY);
-            transormTopView_tmp[1] = TransormTopViewY(isoX, isoY);
+            transormTopView_tmp[0] = TransformTopViewX(isoX, isoY);
+            transormTopView_tmp[1] = TransformTopViewY(isoX, isoY);
             return transormTopView_tmp;
         }
 
-        public int TransormIsometricViewX(int topX, int topY)
+        public int TransformIsometricViewX(int topX, int topY)
         {
-            // This is the inverse of TransormTopView*. (44, 0) maps back to (22, 11). Integer
+            // This is the inverse of TransformTopView*. (44, 0) maps back to (22, 11). Integer
             // division truncates, so odd values lose a unit.
             return topX / 2 - topY;
         }
 
-        public int TransormIsometricViewY(int topX, int topY)
+        public int TransformIsometricViewY(int topX, int topY)
         {
             return (topY + topX / 2) / 2;
         }
 
-        public int[] TransormIsometricView(int topX, int topY)
+        public int[] TransformIsometricView(int topX, int topY)
         {
-            transormIsometricView_tmp[0] = TransormIsometricViewX(topX, topY);
-            transormIsometricView_tmp[1] = TransormIsometricViewY(topX, topY);
+            transormIsometricView_tmp[0] = TransformIsometricViewX(topX, topY);
+            transormIsometricView_tmp[1] = TransformIsometricViewY(topX, topY);
             return transormIsometricView_tmp;
         }
 
@@ -438,12 +438,12 @@ namespace main
             sysSave_.lngs[2] = score;
         }
 
-        public long GettMoneyNetHighScore()
+        public long GetMoneyNetHighScore()
         {
             return sysSave_.lngs[3];
         }
 
-        public void SettMoneyNetHighScore(long score)
+        public void SetMoneyNetHighScore(long score)
         {
             sysSave_.lngs[3] = score;
         }
@@ -455,19 +455,19 @@ namespace main
         /// </summary>
         public int[] GetCrossPoint(int x1, int y1, int x2, int y2, bool side)
         {
-            int num = TransormTopViewX(x1, y1);
-            int num2 = TransormTopViewY(x1, y1);
-            int num3 = TransormTopViewX(x2, y2);
-            int num4 = TransormTopViewY(x2, y2);
+            int num = TransformTopViewX(x1, y1);
+            int num2 = TransformTopViewY(x1, y1);
+            int num3 = TransformTopViewX(x2, y2);
+            int num4 = TransformTopViewY(x2, y2);
             if (side)
             {
-                crossPointTmp_[0] = TransormIsometricViewX(num3, num2);
-                crossPointTmp_[1] = TransormIsometricViewY(num3, num2);
+                crossPointTmp_[0] = TransformIsometricViewX(num3, num2);
+                crossPointTmp_[1] = TransformIsometricViewY(num3, num2);
             }
             else
             {
-                crossPointTmp_[0] = TransormIsometricViewX(num, num4);
-                crossPointTmp_[1] = TransormIsometricViewY(num, num4);
+                crossPointTmp_[0] = TransformIsometricViewX(num, num4);
+                crossPointTmp_[1] = TransformIsometricViewY(num, num4);
             }
 
             return crossPointTmp_;
@@ -475,14 +475,14 @@ namespace main
 
         public int[][] GetCrossPoint(int x1, int y1, int x2, int y2)
         {
-            int num = TransormTopViewX(x1, y1);
-            int num2 = TransormTopViewY(x1, y1);
-            int num3 = TransormTopViewX(x2, y2);
-            int num4 = TransormTopViewY(x2, y2);
-            crossPoint2Tmp_[0][0] = TransormIsometricViewX(num3, num2);
-            crossPoint2Tmp_[0][1] = TransormIsometricViewY(num3, num2);
-            crossPoint2Tmp_[1][0] = TransormIsometricViewX(num, num4);
-            crossPoint2Tmp_[1][1] = TransormIsometricViewY(num, num4);
+            int num = TransformTopViewX(x1, y1);
+            int num2 = TransformTopViewY(x1, y1);
+            int num3 = TransformTopViewX(x2, y2);
+            int num4 = TransformTopViewY(x2, y2);
+            crossPoint2Tmp_[0][0] = TransformIsometricViewX(num3, num2);
+            crossPoint2Tmp_[0][1] = TransformIsometricViewY(num3, num2);
+            crossPoint2Tmp_[1][0] = TransformIsometricViewX(num, num4);
+            crossPoint2Tmp_[1][1] = TransformIsometricViewY(num, num4);
             return crossPoint2Tmp_;
         }
 
