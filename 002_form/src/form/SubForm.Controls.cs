@@ -231,55 +231,55 @@ namespace form
                     g.DrawString(LF("11,,+0.5"), MENU_STR[menu[0]], (float)textX, (float)textY);
                 }
                 int menuId = menu[0];
-                bool flag = false;
+                bool showNewMark = false;
                 if (menuId == 9)
                 {
-                    // Each marker search stops at the first entry whose flag comes out true.
-                    for (int j = 0; j < apdat_.chipModels_.Length && !flag; j++)
+                    // Each marker search stops at the first entry for which showNewMark comes out true.
+                    for (int j = 0; j < apdat_.chipModels_.Length && !showNewMark; j++)
                     {
                         if (apdat_.chipModels_[j] != null)
                         {
-                            flag = apdat_.chipModels_[j].new_;
+                            showNewMark = apdat_.chipModels_[j].new_;
                         }
                     }
                 }
                 if (menuId == 13)
                 {
-                    for (int k = 0; k < apdat_.characters_.Length && !flag; k++)
+                    for (int k = 0; k < apdat_.characters_.Length && !showNewMark; k++)
                     {
                         if (apdat_.characters_[k] != null && apdat_.characters_[k].CheckNormalCustomer())
                         {
-                            flag = apdat_.characters_[k].new_;
+                            showNewMark = apdat_.characters_[k].new_;
                         }
                     }
                 }
                 if (menuId == 14)
                 {
-                    for (int l = 0; l < apdat_.itemData_.Length && !flag; l++)
+                    for (int l = 0; l < apdat_.itemData_.Length && !showNewMark; l++)
                     {
                         if (apdat_.itemData_[l] != null)
                         {
-                            flag = apdat_.itemData_[l].new_ && apdat_.itemData_[l].saleNum_ > 0;
+                            showNewMark = apdat_.itemData_[l].new_ && apdat_.itemData_[l].saleNum_ > 0;
                         }
                     }
                 }
                 if (menuId == 15)
                 {
-                    for (int m = 0; m < apdat_.investData_.Length && !flag; m++)
+                    for (int m = 0; m < apdat_.investData_.Length && !showNewMark; m++)
                     {
                         if (apdat_.investData_[m] != null)
                         {
-                            flag = apdat_.investData_[m].new_;
+                            showNewMark = apdat_.investData_[m].new_;
                         }
                     }
                 }
                 if (menuId == 10 || menuId == 21)
                 {
-                    for (int n = 0; n < apdat_.bonusData_.Length && !flag; n++)
+                    for (int n = 0; n < apdat_.bonusData_.Length && !showNewMark; n++)
                     {
                         if (apdat_.bonusData_[n] != null && apdat_.bonusData_[n].type_ == 1)
                         {
-                            flag = apdat_.bonusData_[n].new_;
+                            showNewMark = apdat_.bonusData_[n].new_;
                         }
                     }
                 }
@@ -287,15 +287,15 @@ namespace form
                 // non-null entry there. bins[7] is indexed in parallel with itemData_.
                 if (apdat_.chipModels_[138].state_ == 1 && (menuId == 10 || menuId == 31))
                 {
-                    for (int itemIndex = 0; itemIndex < apdat_.itemData_.Length && !flag; itemIndex++)
+                    for (int itemIndex = 0; itemIndex < apdat_.itemData_.Length && !showNewMark; itemIndex++)
                     {
                         if (apdat_.itemData_[itemIndex] != null && apdat_.itemData_[itemIndex].category_ == 8)
                         {
-                            flag = (apdat_.sysSave_.bins[7][itemIndex] == 1);
+                            showNewMark = (apdat_.sysSave_.bins[7][itemIndex] == 1);
                         }
                     }
                 }
-                if (flag)
+                if (showNewMark)
                 {
                     apdat_.resCom_.DrawSeb(g, (float)(itemX - 18), (float)(itemY - 1), 45);
                 }
