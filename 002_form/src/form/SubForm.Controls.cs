@@ -154,7 +154,7 @@ namespace form
                 int itemY = offsetY + 5 + rowHeight * i;
                 int textX = 0;
                 int textY = itemY + 3;
-                if (type_ == 2)
+                if (type_ == TYPE_MAIN_MENU)
                 {
                     int iconIndex = 0;
                     int iconMenuId = menu[0];
@@ -195,11 +195,11 @@ namespace form
                 }
                 else
                 {
-                    if (type_ == 14)
+                    if (type_ == TYPE_SAVE_MENU)
                     {
                         textX = itemX - 4;
                     }
-                    else if (type_ == 36)
+                    else if (type_ == TYPE_SORT_MENU)
                     {
                         textX = itemX - 6;
                     }
@@ -222,7 +222,7 @@ namespace form
                 {
                     g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
                 }
-                if (type_ == 2)
+                if (type_ == TYPE_MAIN_MENU)
                 {
                     g.DrawString(LF("11,,+0.5"), MENU_STR[menu[0]], (float)textX, (float)textY, 2);
                 }
@@ -342,7 +342,7 @@ namespace form
             {
                 select_ = (select_ + 1) % menus_.Length;
             }
-            if (canvas_.CheckKeyPulse(1048576) || ((type_ == 2 || type_ == 4 || type_ == 3) && canvas_.CheckKeyPulse(262144)))
+            if (canvas_.CheckKeyPulse(1048576) || ((type_ == TYPE_MAIN_MENU || type_ == TYPE_SYSTEM_MENU || type_ == TYPE_INFO_MENU) && canvas_.CheckKeyPulse(262144)))
             {
                 // Forces the fully opened frame and redraws it before the chosen entry is
                 // returned. The returned array is the stored {menuId, state} pair itself.
@@ -350,7 +350,7 @@ namespace form
                 formMan_.DrawAllForms();
                 return menus_[select_];
             }
-            if (apdat_.IsPushSoftLabel(3) || ((type_ == 2 || type_ == 4 || type_ == 3) && canvas_.CheckKeyPulse(65536)))
+            if (apdat_.IsPushSoftLabel(3) || ((type_ == TYPE_MAIN_MENU || type_ == TYPE_SYSTEM_MENU || type_ == TYPE_INFO_MENU) && canvas_.CheckKeyPulse(65536)))
             {
                 // result_ is set before Pop so that the popped form reports backResult. The call
                 // returns null both on cancel and when nothing was pressed.
@@ -395,7 +395,7 @@ namespace form
                 }
                 // The jingle is set only for these form types and event ids 0 to 3. Any other id
                 // leaves jingle_ unchanged.
-                if (type_ == 17 || type_ == 29 || type_ == 41 || type_ == 52 || type_ == 5)
+                if (type_ == TYPE_NEW_BUILD || type_ == TYPE_NEW_CUSTOMER || type_ == TYPE_DIPLOMATIC_RELATIONS || type_ == TYPE_NEW_DANCE || type_ == TYPE_EVENT)
                 {
                     if (eventId == 0)
                     {
@@ -450,7 +450,7 @@ namespace form
 
         public bool IsMenu()
         {
-            return type_ == 2 || type_ == 4 || type_ == 14 || type_ == 3 || type_ == 36;
+            return type_ == TYPE_MAIN_MENU || type_ == TYPE_SYSTEM_MENU || type_ == TYPE_SAVE_MENU || type_ == TYPE_INFO_MENU || type_ == TYPE_SORT_MENU;
         }
 
         public static int GetBoxHeaderY(int boxTop)
@@ -586,7 +586,7 @@ namespace form
         {
             TouchComponent component = e.component;
             // Only form type 15 handles touches here. All other types return true.
-            if (type_ == 15)
+            if (type_ == TYPE_BUILD)
             {
                 bool result = true;
                 int delta = 0;

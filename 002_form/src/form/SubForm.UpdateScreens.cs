@@ -103,7 +103,7 @@ namespace form
             int bonusRank, bonusItemIndex;
             int[] bonus;
             int examIndex, judgementIndex, theaterIndex;
-            if (type_ == 18)
+            if (type_ == TYPE_HOTEL_INFO)
             {
                 // A dialog result of 1 from the lodging list means a guest was picked, so this
                 // menu closes too. Any other result just drops the dialog.
@@ -158,7 +158,7 @@ namespace form
                         }
                         else if (select_ == 2)
                         {
-                            return Push(new SubForm(28));
+                            return Push(new SubForm(TYPE_UPKEEP));
                         }
                     }
                 }
@@ -171,7 +171,7 @@ namespace form
                     return Pop();
                 }
             }
-            else if (type_ == 20)
+            else if (type_ == TYPE_CUSTOMER)
             {
                 prevHumanPage = page_;
                 if (human_ != null)
@@ -215,7 +215,7 @@ namespace form
                     return Pop();
                 }
             }
-            else if (type_ == 21)
+            else if (type_ == TYPE_PURCHASE)
             {
                 if (dialog_ != null)
                 {
@@ -341,7 +341,7 @@ namespace form
                     return Pop();
                 }
             }
-            else if (type_ == 26)
+            else if (type_ == TYPE_INVEST_LIST)
             {
                 frame_ = (frame_ + 1) % 20;
                 ScrollControl(list1_.Length, 6);
@@ -369,7 +369,7 @@ namespace form
                             }
                             else
                             {
-                                dialog_ = new SubForm(27);
+                                dialog_ = new SubForm(TYPE_INVEST_INFO);
                                 dialog_.invest_ = apdat_.investData_[list1_[select_]];
                                 dialog_.list2_ = list2_;
                                 return Push(dialog_);
@@ -394,7 +394,7 @@ namespace form
                     return Pop();
                 }
             }
-            else if (type_ == 22)
+            else if (type_ == TYPE_USE_ITEM_EFFECT)
             {
                 frame_++;
                 finished = false;
@@ -411,7 +411,7 @@ namespace form
                     // The result sound is chosen once, on the single frame that equals this
                     // constant. A non-zero result plays sound 10, an all-zero result plays sound
                     // 11.
-                    if (frame_ == TYPE_SPSET_LIST)
+                    if (frame_ == 40)
                     {
                         if (!allZero)
                         {
@@ -502,7 +502,7 @@ namespace form
                     return Pop();
                 }
             }
-            else if (type_ == 23)
+            else if (type_ == TYPE_COME_INVITE_CUSTOMER)
             {
                 apdat_.resCom_.seb[8].Frame();
                 if (canvas_.CheckKeyPulse(Control.KEY_SELECT))
@@ -510,7 +510,7 @@ namespace form
                     return Pop();
                 }
             }
-            else if (type_ == 25)
+            else if (type_ == TYPE_USE_ITEM)
             {
                 frame_ = (frame_ + 1) % 20;
                 ScrollControl(list1_.Length, 5);
@@ -523,7 +523,7 @@ namespace form
                     }
                     else
                     {
-                        dialog_ = new SubForm(22);
+                        dialog_ = new SubForm(TYPE_USE_ITEM_EFFECT);
                         dialog_.item_ = selectedItem;
                         dialog_.mapchip_ = mapchip_;
                         dialog_.chipModel_ = chipModel_;
@@ -538,7 +538,7 @@ namespace form
                     return Pop();
                 }
             }
-            else if (type_ == 27)
+            else if (type_ == TYPE_INVEST_INFO)
             {
                 if (dialog_ != null)
                 {
@@ -623,7 +623,7 @@ namespace form
                     return Pop();
                 }
             }
-            else if (type_ == 28)
+            else if (type_ == TYPE_UPKEEP)
             {
                 frame_ = (frame_ + 1) % 20;
                 if (canvas_.CheckKeyRepeat(Control.KEY_UP))
@@ -639,7 +639,7 @@ namespace form
                     return Pop();
                 }
             }
-            else if (type_ == 30)
+            else if (type_ == TYPE_FACILITY_GROUP_LIST)
             {
                 if (dialog_ != null)
                 {
@@ -658,7 +658,7 @@ namespace form
                 {
                     if (list1_.Length > 0)
                     {
-                        dialog_ = new SubForm(31);
+                        dialog_ = new SubForm(TYPE_FACILITY_LIST);
                         dialog_.chipModel_ = null;
                         // A list1_ entry of -1 means no chip model, and the building list is
                         // opened with a null model.
@@ -674,7 +674,7 @@ namespace form
                     return Pop();
                 }
             }
-            else if (type_ == 31)
+            else if (type_ == TYPE_FACILITY_LIST)
             {
                 frame_ = (frame_ + 1) % 20;
                 ScrollControl(ary1_.Size(), 7);
@@ -955,13 +955,13 @@ namespace form
                 {
                     // A dialog of type 1 is the yes/no confirmation. Every other dialog here is
                     // the country selector.
-                    if (dialog_.type_ == 1)
+                    if (dialog_.type_ == TYPE_DIALOG)
                     {
                         if (dialog_.result_ == 0)
                         {
                             // Confirming the plan stores twice the slot count minus one under this
                             // save index; four slots would give 7. Event 221 then runs.
-                            apdat_.save_.ints[TYPE_OPEN_COUNTRY_SELECT] = apdat_.cruisePlan_.Length * 2 - 1;
+                            apdat_.save_.ints[48] = apdat_.cruisePlan_.Length * 2 - 1;
                             apdat_.ExecEvent(221, null, null);
                             return Pop();
                         }
@@ -1334,7 +1334,7 @@ namespace form
                 // Phase 0 waits out a fixed count. Phase 1 plays the result sound at frame 23 and
                 // advances at 25. Phase 2 accepts select after 13 frames for a zero result or
                 // after 61 frames otherwise.
-                if (value2_ == 0 && frame_ > TYPE_INDUSTRY_SELECT)
+                if (value2_ == 0 && frame_ > 42)
                 {
                     value2_ = 1;
                     frame_ = 0;
@@ -1470,14 +1470,14 @@ namespace form
                         // save_.ints[8] is set to the guest's character before the script runs, so
                         // the script sees that character.
                         apdat_.save_.ints[8] = guestChara.id_;
-                        apdat_.ExecuteScript(eventData.execsScript_, false, apdat_.save_.strs[0] + "\t" + apdat_.countryData_[apdat_.save_.ints[TYPE_INDUSTRY_SELECT]].name_ + "\t" + guestChara.name_);
+                        apdat_.ExecuteScript(eventData.execsScript_, false, apdat_.save_.strs[0] + "\t" + apdat_.countryData_[apdat_.save_.ints[42]].name_ + "\t" + guestChara.name_);
                         // Clearing the result and list2_ resumes the walk on the next frame. The
                         // same guest cannot trigger again because their result is now null.
                         resultGuest.excursionResult_ = null;
                         list2_ = null;
                     }
                 }
-                endLine = basePos / 2 - TYPE_SPSET_LIST;
+                endLine = basePos / 2 - 40;
                 // Only the last guest is tested. Once it reaches endLine the walk is over, so
                 // value2_ becomes 1 and all popups are dropped.
                 if (list1_[list1_.Length - 1] <= endLine)
@@ -1538,7 +1538,7 @@ namespace form
                             }
                         }
                     }
-                    tourCountry = apdat_.countryData_[apdat_.save_.ints[TYPE_INDUSTRY_SELECT]];
+                    tourCountry = apdat_.countryData_[apdat_.save_.ints[42]];
                     // The tour completion event runs once, when the excursion gauge has reached
                     // its maximum.
                     if (!apdat_.CheckAlreadyEvent(EVENT_COMPLETE_TOUR) && tourCountry.excursionGauge_ >= tourCountry.excursionGaugeMax_)
@@ -1591,7 +1591,7 @@ namespace form
                 {
                     if (select_ == 0)
                     {
-                        Push(new SubForm(8));
+                        Push(new SubForm(TYPE_SAVE));
                         return Pop();
                     }
                     else
@@ -1649,7 +1649,7 @@ namespace form
                     }
                     else if (apdat_.IsPushSoftLabel(7))
                     {
-                        Push(new SubForm(8));
+                        Push(new SubForm(TYPE_SAVE));
                         return Pop();
                     }
                 }
@@ -1675,7 +1675,7 @@ namespace form
                     }
                     else if (list2_[select_] == 0)
                     {
-                        step = TYPE_CRUISE_PLAN_CHANGE;
+                        step = 38;
                         // The displayed score climbs by a fixed step and never passes the real
                         // score. Reaching it starts the hold.
                         list1_[select_] = AppData.ClampMax(list1_[select_] + step, apdat_.examScore_[select_]);
@@ -1740,7 +1740,7 @@ namespace form
                         }
                         else if (value1_ < 1000)
                         {
-                            easeFrames = TYPE_SPSET_LIST;
+                            easeFrames = 40;
                         }
                         list1_[totalIndex] = Graph.Easing(0, value1_, easeFrames, frame_, 60);
                         if (frame_ >= easeFrames || list1_[totalIndex] == value1_)
