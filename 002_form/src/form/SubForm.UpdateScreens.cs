@@ -1615,7 +1615,7 @@ namespace form
                             // not dispose them a second time. On an exception, finally releases
                             // whatever was still held.
                             graphics = null;
-                            texture = (Texture2D)shot.GetImage();
+                            texture = shot.GetImage();
                             shot.Dispose();
                             shot = null;
                             Push("画面已经被保存下来了。");
