@@ -408,9 +408,8 @@ namespace form
                             allZero = false;
                         }
                     }
-                    // The result sound is chosen once, on the single frame that equals this
-                    // constant. A non-zero result plays sound 10, an all-zero result plays sound
-                    // 11.
+                    // The result sound is chosen once, on frame 40 alone. A non-zero result plays sound 10,
+                    // an all-zero result plays sound 11.
                     if (frame_ == 40)
                     {
                         if (!allZero)
