@@ -22,48 +22,48 @@ namespace form {
                 int right = retarr[WNDRET_BOX_RIGHT] - 3;
                 int tagSel = apdat_.save_.ints[TYPE_OPEN_COUNTRY_SELECT];
 
-                int left3 = retarr[WNDRET_BOX_LEFT] + 2;
-                int top3 = retarr[WNDRET_BOX_TOP];
-                int width3 = retarr[WNDRET_BOX_RIGHT] - retarr[WNDRET_BOX_LEFT];
-                int height3 = 67;
+                int panelLeft = retarr[WNDRET_BOX_LEFT] + 2;
+                int panelTop = retarr[WNDRET_BOX_TOP];
+                int panelWidth = retarr[WNDRET_BOX_RIGHT] - retarr[WNDRET_BOX_LEFT];
+                int panelHeight = 67;
 
                 // Clipping keeps the scrolling wave strips and the wrapping ship inside the sea
                 // area; ClearClip must follow before the frame and labels are drawn.
-                g.SetClip(retarr[WNDRET_BOX_LEFT], retarr[WNDRET_BOX_TOP], width3, height3);
+                g.SetClip(retarr[WNDRET_BOX_LEFT], retarr[WNDRET_BOX_TOP], panelWidth, panelHeight);
 
                 int dx = 0;
                 int dy = 0;
                 // This scroll offset is overwritten before use, so the background strips drawn
                 // next do not scroll.
                 dx = -((loopCounter_ / 2) % 120);
-                apdat_.resChart_.DrawSeb(g, left3, top3, 1, 0);
-                apdat_.resChart_.DrawSeb(g, left3 + TYPE_CRUISE_PLAN_CHANGE, top3 + 8, 6, 0);
-                apdat_.resChart_.DrawSeb(g, left3 + 120, top3 + 4, 6, 1);
-                apdat_.resChart_.DrawSeb(g, left3 + 170, top3 + 10, 6, 2);
+                apdat_.resChart_.DrawSeb(g, panelLeft, panelTop, 1, 0);
+                apdat_.resChart_.DrawSeb(g, panelLeft + TYPE_CRUISE_PLAN_CHANGE, panelTop + 8, 6, 0);
+                apdat_.resChart_.DrawSeb(g, panelLeft + 120, panelTop + 4, 6, 1);
+                apdat_.resChart_.DrawSeb(g, panelLeft + 170, panelTop + 10, 6, 2);
                 dy = apdat_.RotaryMotion((loopCounter_ * 12) % 360, 2);
 
                 // Each stop gets an equal share of the panel width; integer division means any
                 // remainder is left unused at the right edge.
-                int width4 = width3 / apdat_.cruisePlan_.Length;
+                int slotWidth = panelWidth / apdat_.cruisePlan_.Length;
                 for(int dispIndex = 0; dispIndex < apdat_.cruisePlan_.Length; dispIndex++) {
                     var sel = apdat_.cruisePlan_[dispIndex];
-                    int x4 = left3 + width4 / 2 + width4 * dispIndex;
-                    int y4 = top3 + height3 - 6;
+                    int stopX = panelLeft + slotWidth / 2 + slotWidth * dispIndex;
+                    int stopY = panelTop + panelHeight - 6;
                     if(sel != -1) {
-                        apdat_.resChart_.DrawSeb(g, x4, y4 + dy - 3, 4, apdat_.countryData_[sel].island_);
+                        apdat_.resChart_.DrawSeb(g, stopX, stopY + dy - 3, 4, apdat_.countryData_[sel].island_);
                     }
                     // Route markers sit between stops, so the first stop has none to its left.
                     if(dispIndex == 0) {
                         continue;
                     }
-                    x4 = x4 - width4 / 2;
-                    y4 = y4 - 18;
-                    apdat_.resCom_.DrawSeb(g, x4, y4, 107);
+                    stopX = stopX - slotWidth / 2;
+                    stopY = stopY - 18;
+                    apdat_.resCom_.DrawSeb(g, stopX, stopY, 107);
                 }
 
                 dx = loopCounter_ % 11;
                 dy = -1;
-                apdat_.resChart_.DrawSeb(g, left3 - 11 + dx, top3 + dy + height3, 2, 0);
+                apdat_.resChart_.DrawSeb(g, panelLeft - 11 + dx, panelTop + dy + panelHeight, 2, 0);
 
                 // tagSel packs two values: tagSel / 2 is the stop index and an odd value means the
                 // ship is between stops rather than docked.
@@ -97,62 +97,62 @@ namespace form {
                 int position = tagSel / 2;
                 if(isSailing) {
                     // While sailing, the ship starts at the current stop's slot centre and moves
-                    // toward the next one by elapsedTime/voyageTime of a slot width; e.g. width4 =
+                    // toward the next one by elapsedTime/voyageTime of a slot width; e.g. slotWidth =
                     // 70, halfway through the voyage puts it 35 pixels past the stop.
-                    apdat_.resChart_.DrawSeb(g, left3 + width4 / 2 + position * width4 + elapsedTime * width4 / voyageTime, top3 + height3 + dy, 3, 0);
+                    apdat_.resChart_.DrawSeb(g, panelLeft + slotWidth / 2 + position * slotWidth + elapsedTime * slotWidth / voyageTime, panelTop + panelHeight + dy, 3, 0);
                     if(position == apdat_.cruisePlan_.Length - 1) {
                         // Leaving the last stop, a second ship is drawn entering from half a slot
                         // left of the panel, so the wrap back to stop 0 shows on both edges while
                         // the clip cuts off whatever overflows.
-                        apdat_.resChart_.DrawSeb(g, left3 - width4 / 2 + elapsedTime * width4 / voyageTime, top3 + height3 + dy, 3, 0);
+                        apdat_.resChart_.DrawSeb(g, panelLeft - slotWidth / 2 + elapsedTime * slotWidth / voyageTime, panelTop + panelHeight + dy, 3, 0);
                     }
                 }
                 else {
-                    apdat_.resChart_.DrawSeb(g, left3 + width4 / 2 + position * width4, top3 + height3 + dy, 3, 0);
+                    apdat_.resChart_.DrawSeb(g, panelLeft + slotWidth / 2 + position * slotWidth, panelTop + panelHeight + dy, 3, 0);
                 }
 
                 dx = -(loopCounter_ % 11);
                 dy = -1;
-                apdat_.resChart_.DrawSeb(g, left3 + dx, top3 + dy + height3 + 7, 2, 1);
+                apdat_.resChart_.DrawSeb(g, panelLeft + dx, panelTop + dy + panelHeight + 7, 2, 1);
                 g.ClearClip();
 
                 // 選択所
-                int top4 = retarr[WNDRET_BOX_TOP];
-                int height4 = height3;
+                int frameTop = retarr[WNDRET_BOX_TOP];
+                int frameHeight = panelHeight;
 
                 g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(153, 217, 249));
                 g.DrawRect(
-                    retarr[WNDRET_BOX_LEFT], top4 - 2,
-                    width3 - 1, height4 + 4 - 1);
+                    retarr[WNDRET_BOX_LEFT], frameTop - 2,
+                    panelWidth - 1, frameHeight + 4 - 1);
                 g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(133, 207, 242));
                 g.DrawRect(
-                    retarr[WNDRET_BOX_LEFT] + 1, top4 - 2 + 1,
-                    width3 - 3, height4 + 4 - 3);
-                apdat_.resCom_.DrawSeb(g, retarr[WNDRET_BOX_LEFT], top4 - 2, 3, 4);
-                apdat_.resCom_.DrawSeb(g, retarr[WNDRET_BOX_RIGHT], top4 - 2, 3, 5);
-                apdat_.resCom_.DrawSeb(g, retarr[WNDRET_BOX_RIGHT], top4 - 2 + height4 + 4, 3, 6);
-                apdat_.resCom_.DrawSeb(g, retarr[WNDRET_BOX_LEFT], top4 - 2 + height4 + 4, 3, 7);
+                    retarr[WNDRET_BOX_LEFT] + 1, frameTop - 2 + 1,
+                    panelWidth - 3, frameHeight + 4 - 3);
+                apdat_.resCom_.DrawSeb(g, retarr[WNDRET_BOX_LEFT], frameTop - 2, 3, 4);
+                apdat_.resCom_.DrawSeb(g, retarr[WNDRET_BOX_RIGHT], frameTop - 2, 3, 5);
+                apdat_.resCom_.DrawSeb(g, retarr[WNDRET_BOX_RIGHT], frameTop - 2 + frameHeight + 4, 3, 6);
+                apdat_.resCom_.DrawSeb(g, retarr[WNDRET_BOX_LEFT], frameTop - 2 + frameHeight + 4, 3, 7);
 
-                y = retarr[WNDRET_BOX_TOP] + height4 + 8;
+                y = retarr[WNDRET_BOX_TOP] + frameHeight + 8;
                 for(int dispIndex = 0; dispIndex < apdat_.cruisePlan_.Length; dispIndex++) {
                     var plans = apdat_.GetEvenlyDivisionArea(retarr[WNDRET_BOX_LEFT] + 2, retarr[WNDRET_BOX_RIGHT] - 2, 0, dispIndex, apdat_.cruisePlan_.Length);
                     var sel = apdat_.cruisePlan_[dispIndex];
-                    var x5 = plans[0] + (plans[1] - plans[0]) / 2;
-                    var y5 = y;
+                    var flagX = plans[0] + (plans[1] - plans[0]) / 2;
+                    var flagY = y;
 
                     // 国旗背景
-                    apdat_.resCom_.DrawSeb(g, x5, y5, 105, (dispIndex == 0) ? 0 : 1);
+                    apdat_.resCom_.DrawSeb(g, flagX, flagY, 105, (dispIndex == 0) ? 0 : 1);
 
                     g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(30, 30, 30));
                     // 国名
                     if(sel != -1) {
-                        g.DrawString(apdat_.countryData_[sel].name_, x5, y5 + 19, 2);
+                        g.DrawString(apdat_.countryData_[sel].name_, flagX, flagY + 19, 2);
                     }
 
                     // 変更の選択
                     if(type_ == TYPE_CRUISE_PLAN_CHANGE && dispIndex == select_) {
                         // 選択表示
-                        apdat_.resCom_.DrawSeb(g, x5, y5, 106);
+                        apdat_.resCom_.DrawSeb(g, flagX, flagY, 106);
                     }
 
                     // 入力領域登録
@@ -162,7 +162,7 @@ namespace form {
                         var boi = apdat_.resCom_.seb[105].GetSprite((dispIndex == 0) ? 0 : 1, 0);
                         // The tapped stop index is carried in the low bits of the touch id,
                         // flagged with 0x20000.
-                        surface.GameView.AddTouch(g, 3, x5 + boi[6] - 15, y5 + boi[7] - 15, boi[4] + 30, boi[5] + 30, 0x20000 | dispIndex);
+                        surface.GameView.AddTouch(g, 3, flagX + boi[6] - 15, flagY + boi[7] - 15, boi[4] + 30, boi[5] + 30, 0x20000 | dispIndex);
                     }
                 }
 
@@ -175,25 +175,25 @@ namespace form {
                 // 説明文章の表記
                 y = retarr[WNDRET_BOX_BOTTOM] - 5 - 16 - 16;
                 g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(60, 100, 200));
-                string str2 = string.Empty;
+                string description = string.Empty;
                 // The checks run in order: an unset start comes first, then a plan with the second
                 // or third stop unset. Only after those do the text branches look up
                 // country names, which needs the indexes they read to be set.
                 if(apdat_.cruisePlan_[0] == -1) {
-                    str2 = "<po=cm>开始地点未设定</co>";
+                    description = "<po=cm>开始地点未设定</co>";
                 }
                 else if(apdat_.cruisePlan_[1] == -1 || (apdat_.cruisePlan_.Length > 2 && apdat_.cruisePlan_[2] == -1)) {
-                    str2 = "<po=cm>观光地未设定</co>";
+                    description = "<po=cm>观光地未设定</co>";
                 }
                 else if(apdat_.cruisePlan_.Length == 2) {
                     // In the text passed to LT, tabs separate the values placed into the <0>, <1>
                     // and <2> slots.
-                    str2 = LT("搭载<co=3c64c8><0></co>的居民开往<co=3c64c8><1></co>的计划", apdat_.countryData_[apdat_.cruisePlan_[0]].name_ + "\t<co=3c64c8>" + apdat_.countryData_[apdat_.cruisePlan_[1]].name_);
+                    description = LT("搭载<co=3c64c8><0></co>的居民开往<co=3c64c8><1></co>的计划", apdat_.countryData_[apdat_.cruisePlan_[0]].name_ + "\t<co=3c64c8>" + apdat_.countryData_[apdat_.cruisePlan_[1]].name_);
                 }
                 else if(apdat_.cruisePlan_.Length > 2) {
-                    str2 = LT("搭载<co=3c64c8><0></co>的居民开往<co=3c64c8><1></co>和<co=3c64c8><2></co>的计划", apdat_.countryData_[apdat_.cruisePlan_[0]].name_ + "\t" + apdat_.countryData_[apdat_.cruisePlan_[1]].name_ + "\t" + apdat_.countryData_[apdat_.cruisePlan_[2]].name_);
+                    description = LT("搭载<co=3c64c8><0></co>的居民开往<co=3c64c8><1></co>和<co=3c64c8><2></co>的计划", apdat_.countryData_[apdat_.cruisePlan_[0]].name_ + "\t" + apdat_.countryData_[apdat_.cruisePlan_[1]].name_ + "\t" + apdat_.countryData_[apdat_.cruisePlan_[2]].name_);
                 }
-                bririlin.unity.ui.TextLayout.Draw(g, str2, x, y, width3 - 20, 32, bririlin.unity.ui.Graphics.GetColorOfRGB(30, 30, 30), 6, 0);
+                bririlin.unity.ui.TextLayout.Draw(g, description, x, y, panelWidth - 20, 32, bririlin.unity.ui.Graphics.GetColorOfRGB(30, 30, 30), 6, 0);
 
                 // 下部説明
                 y = GetBoxFooterY(retarr[WNDRET_BOX_BOTTOM]);

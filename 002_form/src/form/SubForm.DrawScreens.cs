@@ -43,7 +43,7 @@ namespace form
             int[] ary;
             int rankX;
             int bx;
-            data.BonusData bd1;
+            data.BonusData bonusData;
             int by;
             data.ItemData setting;
             string str;
@@ -82,7 +82,7 @@ namespace form
             int fi;
             int facilityId;
             int textY;
-            int[] d1;
+            int[] entry;
             int totalCharge;
             int totalSatisfaction;
             int totalCount;
@@ -465,21 +465,21 @@ namespace form
 
                         for (bx = 0; bx < ary.Length; bx++)
                         {
-                            bd1 = apdat_.bonusData_[ary[bx]];
+                            bonusData = apdat_.bonusData_[ary[bx]];
                             by = y;
 
                             g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(60, 100, 200));
-                            g.DrawString2(LF("10,,+1"), bd1.name_, marginX, y);
+                            g.DrawString2(LF("10,,+1"), bonusData.name_, marginX, y);
 
                             g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(30, 30, 30));
 
-                            if (java.lang.StringEx.Length(bd1.explain_) == 0)
+                            if (java.lang.StringEx.Length(bonusData.explain_) == 0)
                             {
-                                g.DrawString2(LF("10,,+1"), "+" + bd1.speck_[2], boxPos[WNDRET_BOX_RIGHT] - 10, by, 4);
+                                g.DrawString2(LF("10,,+1"), "+" + bonusData.speck_[2], boxPos[WNDRET_BOX_RIGHT] - 10, by, 4);
                             }
                             else
                             {
-                                g.DrawString2(LF("10,,+1"), bd1.explain_, boxPos[WNDRET_BOX_RIGHT] - 10, by, 4);
+                                g.DrawString2(LF("10,,+1"), bonusData.explain_, boxPos[WNDRET_BOX_RIGHT] - 10, by, 4);
                             }
 
                             y += 16;
@@ -744,31 +744,31 @@ namespace form
 
                         for (bx = 0; bx < ary.Length; bx++)
                         {
-                            bd1 = apdat_.bonusData_[ary[bx]];
+                            bonusData = apdat_.bonusData_[ary[bx]];
                             textY = y;
 
-                            if (bd1.aroundFacility_.Length > 1)
+                            if (bonusData.aroundFacility_.Length > 1)
                             {
-                                textY += (main.AppData.ClampMin(bd1.aroundFacility_.Length - 2, 0) * 16 + 12) / 2;
+                                textY += (main.AppData.ClampMin(bonusData.aroundFacility_.Length - 2, 0) * 16 + 12) / 2;
                             }
 
                             g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(30, 30, 30));
-                            g.DrawString2(LF("10,,+1"), bd1.explain_, boxPos[WNDRET_BOX_RIGHT] - 10, textY, 4);
+                            g.DrawString2(LF("10,,+1"), bonusData.explain_, boxPos[WNDRET_BOX_RIGHT] - 10, textY, 4);
 
                             g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(60, 100, 200));
-                            for (fi = 0; fi < bd1.aroundFacility_.Length; fi++)
+                            for (fi = 0; fi < bonusData.aroundFacility_.Length; fi++)
                             {
-                                facilityId = bd1.aroundFacility_[fi][0];
+                                facilityId = bonusData.aroundFacility_[fi][0];
 
                                 // 本設施が指定設施に含まれていなく、id相性
-                                if (main.AppData.SearchInteger(bd1.facilities_, chipModel_.id_) == -1 && facilityId == chipModel_.id_)
+                                if (main.AppData.SearchInteger(bonusData.facilities_, chipModel_.id_) == -1 && facilityId == chipModel_.id_)
                                 {
-                                    facilityId = bd1.facilities_[0];
+                                    facilityId = bonusData.facilities_[0];
                                 }
 
                                 g.DrawString(LF("10,,+1"), apdat_.chipModels_[facilityId].name_
-                                    + (bd1.aroundFacility_[fi][1] > 1 ? "x" + bd1.aroundFacility_[fi][1] : "")
-                                    + (fi < bd1.aroundFacility_.Length - 1 ? LT(" 和") : ""), marginX, y);
+                                    + (bonusData.aroundFacility_[fi][1] > 1 ? "x" + bonusData.aroundFacility_[fi][1] : "")
+                                    + (fi < bonusData.aroundFacility_.Length - 1 ? LT(" 和") : ""), marginX, y);
                                 
                                 y += 16;
                             }
@@ -800,36 +800,36 @@ namespace form
                     {
                         if (k >= ary1_.Size()) break;
 
-                        d1 = (int[])ary1_.ElementAt(k);
+                        entry = (int[])ary1_.ElementAt(k);
 
-                        if (d1.Length == 1)
+                        if (entry.Length == 1)
                         {
                             // 「月」表示
                             g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(60, 100, 200));
                             g.FillRect(marginX - 1, y - 1, boxPos[WNDRET_BOX_RIGHT] - 10 - marginX + 2, 14);
 
                             g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(255, 255, 255));
-                            g.DrawString(LF("10,,+1"), LT("<0>月", d1[0] + 1), marginX + 6, y);
+                            g.DrawString(LF("10,,+1"), LT("<0>月", entry[0] + 1), marginX + 6, y);
                         }
                         else
                         {
                             flag = 0;
 
                             // 客の顔画像
-                            apdat_.DrawHuman(g, marginX + 6, y + 12, 0, 0, 1, apdat_.characters_[d1[0]], flag);
+                            apdat_.DrawHuman(g, marginX + 6, y + 12, 0, 0, 1, apdat_.characters_[entry[0]], flag);
 
                             g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(30, 30, 30));
-                            g.DrawString(LF("10,,+1"), apdat_.characters_[d1[0]].name_, marginX + 15, y);
+                            g.DrawString(LF("10,,+1"), apdat_.characters_[entry[0]].name_, marginX + 15, y);
 
                             // 満足度
-                            if (d1[2] != -1)
+                            if (entry[2] != -1)
                             {
-                                g.DrawString(LF("10,,+1"), LT("<0>P", d1[2]), boxPos[WNDRET_BOX_RIGHT] - 80, y, 4);
+                                g.DrawString(LF("10,,+1"), LT("<0>P", entry[2]), boxPos[WNDRET_BOX_RIGHT] - 80, y, 4);
                             }
 
-                            if (d1[1] != -1)
+                            if (entry[1] != -1)
                             {
-                                g.DrawString(LF("10,,+1"), YEN(d1[1]), boxPos[WNDRET_BOX_RIGHT] - 10, y, 4);
+                                g.DrawString(LF("10,,+1"), YEN(entry[1]), boxPos[WNDRET_BOX_RIGHT] - 10, y, 4);
                             }
                         }
                         
@@ -849,20 +849,20 @@ namespace form
 
                     for (k = 0; k < ary1_.Size(); k++)
                     {
-                        d1 = (int[])ary1_.ElementAt(k);
+                        entry = (int[])ary1_.ElementAt(k);
 
-                        if (d1.Length <= 1) continue;
+                        if (entry.Length <= 1) continue;
 
                         // 料金
-                        if (d1[1] != -1)
+                        if (entry[1] != -1)
                         {
-                            totalCharge += d1[1];
+                            totalCharge += entry[1];
                         }
 
                         // 満足度
-                        if (d1[2] != -1)
+                        if (entry[2] != -1)
                         {
-                            totalSatisfaction += d1[2];
+                            totalSatisfaction += entry[2];
                         }
 
                         totalCount++;
