@@ -20,7 +20,7 @@ namespace form {
                 int y = GetBoxHeaderY(retarr[WNDRET_BOX_TOP]);
                 int left = retarr[WNDRET_BOX_LEFT] + 2;
                 int right = retarr[WNDRET_BOX_RIGHT] - 3;
-                int tagSel = apdat_.save_.ints[TYPE_OPEN_COUNTRY_SELECT];
+                int tagSel = apdat_.save_.ints[48];
 
                 int panelLeft = retarr[WNDRET_BOX_LEFT] + 2;
                 int panelTop = retarr[WNDRET_BOX_TOP];
@@ -37,7 +37,7 @@ namespace form {
                 // next do not scroll.
                 dx = -((loopCounter_ / 2) % 120);
                 apdat_.resChart_.DrawSeb(g, panelLeft, panelTop, 1, 0);
-                apdat_.resChart_.DrawSeb(g, panelLeft + TYPE_CRUISE_PLAN_CHANGE, panelTop + 8, 6, 0);
+                apdat_.resChart_.DrawSeb(g, panelLeft + 38, panelTop + 8, 6, 0);
                 apdat_.resChart_.DrawSeb(g, panelLeft + 120, panelTop + 4, 6, 1);
                 apdat_.resChart_.DrawSeb(g, panelLeft + 170, panelTop + 10, 6, 2);
                 dy = apdat_.RotaryMotion((loopCounter_ * 12) % 360, 2);
@@ -71,7 +71,7 @@ namespace form {
                 int voyageTime = 0;
                 int elapsedTime = 0;
                 if(isSailing) {
-                    int time = apdat_.save_.ints[TYPE_NEW_DANCE];
+                    int time = apdat_.save_.ints[52];
                     // Departure times before 57600 seconds are read as next-day times by adding a
                     // day, so the subtraction from 86400 below cannot overshoot a day.
                     if(time < 57600) {
@@ -83,10 +83,10 @@ namespace form {
                     time = apdat_.GetTime();
                     // A clock reading below the departure time means midnight has passed, so a day
                     // is added to keep elapsedTime non-negative.
-                    if(time < apdat_.save_.ints[TYPE_NEW_DANCE]) {
+                    if(time < apdat_.save_.ints[52]) {
                         time += 86400;
                     }
-                    elapsedTime = time - apdat_.save_.ints[TYPE_NEW_DANCE];
+                    elapsedTime = time - apdat_.save_.ints[52];
                 }
                 dy = apdat_.RotaryMotion((loopCounter_ * 8) % 360, 2);
                 if(dy > 0) {
@@ -169,7 +169,7 @@ namespace form {
                 if(type_ == TYPE_CRUISE_PLAN_CHANGE) {
                     var plans = apdat_.GetEvenlyDivisionArea(retarr[WNDRET_BOX_LEFT] + 2, retarr[WNDRET_BOX_RIGHT] - 2, 0, select_, apdat_.cruisePlan_.Length);
 
-                    apdat_.resCom_.DrawSeb(g, plans[0] + (plans[1] - plans[0]) / 2 + TYPE_LODGING_GROUP_LIST, y + 22, 0);
+                    apdat_.resCom_.DrawSeb(g, plans[0] + (plans[1] - plans[0]) / 2 + 32, y + 22, 0);
                 }
 
                 // 説明文章の表記

@@ -109,7 +109,7 @@ namespace form
             string deltaStr;
             int scroll;
 
-            if (type_ == 16)
+            if (type_ == TYPE_BUILD_INFO)
             {
                 // 设施
                 price = chipModel_.upkeep_;// 维持费
@@ -193,15 +193,15 @@ namespace form
                         {
                             y += 8;
 
-                            viewW = x + TYPE_MOOD_TOP10;
+                            viewW = x + 34;
                             viewX = boxPos[WNDRET_BOX_RIGHT] - 10 - (x - 2) + 5;
-                            viewY = TYPE_SAVE_OR_PHOTO;
+                            viewY = 49;
 
                             g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(206, 187, 153));
                             g.DrawRect(x - 5, y + 12 + 1, viewX - 1 + 2, 16);
                             g.DrawRect(x - 5, y + 12 + 1 + 16, viewX - 1 + 2, 16);
-                            g.DrawRect(x + TYPE_LODGING_GROUP_LIST, y - 3, 31, viewY - 1);
-                            g.DrawRect(x + TYPE_LODGING_GROUP_LIST + 31, y - 3, viewX - 67, viewY - 1);
+                            g.DrawRect(x + 32, y - 3, 31, viewY - 1);
+                            g.DrawRect(x + 32 + 31, y - 3, viewX - 67, viewY - 1);
 
                             g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(60, 100, 200));
                             g.DrawString(LF("10,,+1"), "品质", viewW + 14, y, 2);
@@ -295,7 +295,7 @@ namespace form
                         }
 
                         drawX = centerX - (-widthNum + heightNum) * 22 / 2;
-                        drawY = y + TYPE_DICTIONARY;
+                        drawY = y + 35;
 
                         sp = null;
 
@@ -338,7 +338,7 @@ namespace form
                                 cX = boxPos[WNDRET_BOX_LEFT] + 10;
                                 cY = boxPos[WNDRET_BOX_RIGHT] - 10;
 
-                                sum = boxPos[WNDRET_BOX_BOTTOM] - TYPE_THEATER_DICTIONARY;
+                                sum = boxPos[WNDRET_BOX_BOTTOM] - 54;
 
                                 g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(206, 187, 153));
 
@@ -439,7 +439,7 @@ namespace form
                         g.DrawString(LF(",-5"), "布局", marginX, y);
 
                         // 布局随着等级变化
-                        g.DrawString(LF(",+20"), "级", marginX + TYPE_INDUSTRY_SELECT, y);
+                        g.DrawString(LF(",+20"), "级", marginX + 42, y);
 
                         rankX = marginX + 24 + 6;
                         if (Jp())
@@ -547,7 +547,7 @@ namespace form
                         gradH = bgBottom - bgTop;
                         gradPos = lineY - bgTop;
 
-                        red = bririlin.unity.graph.Graph.Easing(76, TYPE_SAVE_OR_PHOTO, gradH, gradPos, 0);
+                        red = bririlin.unity.graph.Graph.Easing(76, 49, gradH, gradPos, 0);
                         green = bririlin.unity.graph.Graph.Easing(57, 172, gradH, gradPos, 0);
                         blue = bririlin.unity.graph.Graph.Easing(237, 237, gradH, gradPos, 0);
 
@@ -664,7 +664,7 @@ namespace form
 
                                 if (row == 0)
                                 {
-                                    g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(EVENT_EXPL_CRUISEPLAN_TO, 255, 240));
+                                    g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(230, 255, 240));
                                     g.FillRect(gauge[0], rowY - 2, gaugeW, (data.AffinityData.GENDER_SEPARATE_LIST.Length - 1) * 20 + 15);
 
                                     if (col == 0)
@@ -921,7 +921,7 @@ namespace form
                     g.DrawString("本设施使用过的道具履历", 120, y, 2);
                 }
             }
-            else if (type_ == 22)
+            else if (type_ == TYPE_USE_ITEM_EFFECT)
             {
                 // 「設備の強化」ページ
                 boxPos = DrawWindow(g, 218, 186, "设施的强化", 8, 24, 21, 80, WNDFLAG_BOX);
@@ -969,7 +969,7 @@ namespace form
 
                     // 設施画像
                     drawX = centerX - (-widthNum + heightNum) * 22 / 2;
-                    drawY = y + TYPE_COUNTRY_LIST;
+                    drawY = y + 45;
 
                     if (chipModel_.GetWidthNum() * chipModel_.GetHeightNum() == 1)
                     {
@@ -990,30 +990,30 @@ namespace form
                         apdat_.DrawChipModel(g, chipModel_, drawX, drawY, true, chipFrame, true);
                     }
 
-                    if (0 <= frame_ && frame_ <= TYPE_PEOPLE)
+                    if (0 <= frame_ && frame_ <= 39)
                     {
-                        if (frame_ < 29 || (frame_ - 29 + 2) % 4 != 0 || frame_ >= TYPE_CRUISE_PLAN_CHANGE)
+                        if (frame_ < 29 || (frame_ - 29 + 2) % 4 != 0 || frame_ >= 38)
                         {
-                            apdat_.DrawIcon(g, 112, y + bririlin.unity.graph.Graph.Easing(-10, TYPE_SPSET_LIST, 30, frame_, TYPE_GUIDEBOOK) - 8, item_.icon_);
+                            apdat_.DrawIcon(g, 112, y + bririlin.unity.graph.Graph.Easing(-10, 40, 30, frame_, 50) - 8, item_.icon_);
                         }
                     }
 
-                    if (TYPE_INDUSTRY_SELECT <= frame_)
+                    if (42 <= frame_)
                     {
                         if (noEffect == true)
                         {
-                            apdat_.resCom_.DrawSeb(g, 120, y + TYPE_SPSET_LIST - 4 + 12, 63, main.AppData.ClampMax(frame_ - TYPE_INDUSTRY_SELECT, apdat_.resCom_.seb[63].GetMaxFrame() - 1));
+                            apdat_.resCom_.DrawSeb(g, 120, y + 40 - 4 + 12, 63, main.AppData.ClampMax(frame_ - 42, apdat_.resCom_.seb[63].GetMaxFrame() - 1));
                         }
                         else
                         {
-                            apdat_.resCom_.DrawSeb(g, 120, y + TYPE_SPSET_LIST, 62, main.AppData.ClampMax(frame_ - TYPE_INDUSTRY_SELECT, apdat_.resCom_.seb[62].GetMaxFrame() - 1));
+                            apdat_.resCom_.DrawSeb(g, 120, y + 40, 62, main.AppData.ClampMax(frame_ - 42, apdat_.resCom_.seb[62].GetMaxFrame() - 1));
                         }
                     }
 
                     g.ClearClip();
 
-                    y = boxPos[WNDRET_BOX_BOTTOM] - 5 - TYPE_LODGING_GROUP_LIST;
-                    labelX = marginX + TYPE_SORT_MENU;
+                    y = boxPos[WNDRET_BOX_BOTTOM] - 5 - 32;
+                    labelX = marginX + 36;
 
                     labels = new string[] { "收费", "品质" };
                     before = new int[]{ list3_[0], list3_[1] };
@@ -1025,9 +1025,9 @@ namespace form
                         g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(60, 100, 200));
                         g.DrawString(labels[k], labelX, y);
 
-                        if (TYPE_INDUSTRY_RESULT <= frame_ && list1_[k] != 0)
+                        if (43 <= frame_ && list1_[k] != 0)
                         {
-                            elapsed = frame_ - TYPE_INDUSTRY_RESULT;
+                            elapsed = frame_ - 43;
 
                             delta = k == 0 ? YEN(list1_[k], "", false) : "" + list1_[k];
 
@@ -1036,7 +1036,7 @@ namespace form
                                 delta = "+" + delta;
                             }
 
-                            if (elapsed < TYPE_SPSET_LIST && elapsed % 14 >= 6)
+                            if (elapsed < 40 && elapsed % 14 >= 6)
                             {
                                 g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(0, 0, 255));
 
@@ -1045,22 +1045,22 @@ namespace form
                                     g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(255, 0, 0));
                                 }
 
-                                g.DrawString(delta, boxPos[WNDRET_BOX_RIGHT] - 10 - TYPE_SORT_MENU + 10, y);
+                                g.DrawString(delta, boxPos[WNDRET_BOX_RIGHT] - 10 - 36 + 10, y);
                             }
 
-                            if (elapsed < TYPE_SPSET_LIST)
+                            if (elapsed < 40)
                             {
                                 g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(30, 30, 30));
-                                g.DrawString(k == 0 ? YEN(before[k]) : "" + before[k] + "  ", boxPos[WNDRET_BOX_RIGHT] - 10 - TYPE_SORT_MENU, y, 4);
+                                g.DrawString(k == 0 ? YEN(before[k]) : "" + before[k] + "  ", boxPos[WNDRET_BOX_RIGHT] - 10 - 36, y, 4);
                             }
                             else
                             {
-                                elapsed -= TYPE_SPSET_LIST;
+                                elapsed -= 40;
 
                                 g.SetClip(0, y, 240, 12);
 
                                 g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(30, 30, 30));
-                                g.DrawString(k == 0 ? YEN(before[k]) : "" + before[k] + "  ", boxPos[WNDRET_BOX_RIGHT] - 10 - TYPE_SORT_MENU, y - elapsed, 4);
+                                g.DrawString(k == 0 ? YEN(before[k]) : "" + before[k] + "  ", boxPos[WNDRET_BOX_RIGHT] - 10 - 36, y - elapsed, 4);
 
                                 g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(0, 0, 255));
 
@@ -1069,10 +1069,10 @@ namespace form
                                     g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(255, 0, 0));
                                 }
 
-                                g.DrawString(delta, boxPos[WNDRET_BOX_RIGHT] - 10 - TYPE_SORT_MENU + 10, y - elapsed);
+                                g.DrawString(delta, boxPos[WNDRET_BOX_RIGHT] - 10 - 36 + 10, y - elapsed);
 
                                 g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(30, 30, 30));
-                                g.DrawString(k == 0 ? YEN(after[k]) : "" + after[k] + "  ", boxPos[WNDRET_BOX_RIGHT] - 10 - TYPE_SORT_MENU, y + main.AppData.ClampMin(14 - elapsed, 0), 4);
+                                g.DrawString(k == 0 ? YEN(after[k]) : "" + after[k] + "  ", boxPos[WNDRET_BOX_RIGHT] - 10 - 36, y + main.AppData.ClampMin(14 - elapsed, 0), 4);
 
                                 g.ClearClip();
                             }
@@ -1081,7 +1081,7 @@ namespace form
                         {
                             g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(30, 30, 30));
 
-                            g.DrawString(k == 0 ? YEN(before[k]) : "" + before[k] + "  ", boxPos[WNDRET_BOX_RIGHT] - 10 - TYPE_SORT_MENU, y, 4);
+                            g.DrawString(k == 0 ? YEN(before[k]) : "" + before[k] + "  ", boxPos[WNDRET_BOX_RIGHT] - 10 - 36, y, 4);
                         }
 
                         y += 16;
@@ -1091,7 +1091,7 @@ namespace form
 
                     if (noEffect == true)
                     {
-                        if (frame_ >= TYPE_GUIDEBOOK)
+                        if (frame_ >= 50)
                         {
                             g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(30, 30, 30));
 
@@ -1181,7 +1181,7 @@ namespace form
 
                                 if (row == 0)
                                 {
-                                    g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(EVENT_EXPL_CRUISEPLAN_TO, 255, 240));
+                                    g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(230, 255, 240));
                                     g.FillRect(gauge[0], rowY - 2, gaugeW, (data.AffinityData.GENDER_SEPARATE_LIST.Length - 1) * 20 + 15);
 
                                     if (col == 0)
@@ -1221,7 +1221,7 @@ namespace form
                                     anim = frame_;
 
                                     // スクロールが始まるまで増加
-                                    if (anim < TYPE_SPSET_LIST && anim % 14 >= 6)
+                                    if (anim < 40 && anim % 14 >= 6)
                                     {
                                         diff = (chipModel_.affinities_[affinity.id_] + added) / 5 - baseVal;
 
@@ -1230,9 +1230,9 @@ namespace form
                                     }
 
                                     // 増加分をスクロール
-                                    if (anim >= TYPE_SPSET_LIST)
+                                    if (anim >= 40)
                                     {
-                                        anim -= TYPE_SPSET_LIST;
+                                        anim -= 40;
 
                                         // 他の項目をクリッピング
                                         g.SetClip(0, gaugeY, 240, 13);
@@ -1299,7 +1299,7 @@ namespace form
                             chipFrame = mapchip_.GetFrame();
                         }
 
-                        apdat_.DrawChipModel(g, chipModel_, centerX - (-widthNum + heightNum) * 22 / 2, y + TYPE_DICTIONARY, true, chipFrame, true);
+                        apdat_.DrawChipModel(g, chipModel_, centerX - (-widthNum + heightNum) * 22 / 2, y + 35, true, chipFrame, true);
 
                         g.ClearClip();
 
@@ -1313,12 +1313,12 @@ namespace form
 
                         deltaStr = ":" + attrDelta;
 
-                        if (frame_ < TYPE_SPSET_LIST && frame_ % 14 >= 6)
+                        if (frame_ < 40 && frame_ % 14 >= 6)
                         {
-                            apdat_.DrawNumImage(g, 74, deltaStr, numX + TYPE_SORT_MENU, y + 1, 0);
+                            apdat_.DrawNumImage(g, 74, deltaStr, numX + 36, y + 1, 0);
                         }
 
-                        scroll = main.AppData.ClampMin(frame_ - TYPE_SPSET_LIST, 0);
+                        scroll = main.AppData.ClampMin(frame_ - 40, 0);
                         g.SetClip(0, y, 240, 12);
 
                         apdat_.DrawNumImage(g, 74, "" + chipModel_.GetAttraction(mapchip_ == null ? true : mapchip_.CheckIndoor()), 

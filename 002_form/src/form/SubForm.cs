@@ -628,7 +628,7 @@ namespace form
 		{
 			SubForm dialog = new SubForm();
 			// 1 is TYPE_DIALOG.
-			dialog.type_ = 1;
+			dialog.type_ = TYPE_DIALOG;
 			dialog.InitDialog(text, buttons);
 			return dialog;
 		}
