@@ -42,7 +42,7 @@ namespace form
 			}
 			if (this.type_ == 2)
 			{
-				int num = this.apdat_.save_.ints[6];
+				int unlockFlags = this.apdat_.save_.ints[6];
 				this.menus_ = null;
 				this.AddMenu(9, 1);
 				// Bits 2 and 4 of save word 6 unlock extra menu entries.
@@ -163,9 +163,9 @@ namespace form
 					}
 				}
 				values[9] = this.apdat_.save_.ints[SubForm.TYPE_LODGING_LIST];
-				for (int num2 = 0; num2 < values.Length; num2++)
+				for (int itemIndex = 0; itemIndex < values.Length; itemIndex++)
 				{
-					this.edPoints_[num2] = values[num2] * SubForm.POINT_MUL[num2];
+					this.edPoints_[itemIndex] = values[itemIndex] * SubForm.POINT_MUL[itemIndex];
 				}
 				// Item 0's raw value is divided by 500 after multiplying, so its point is value *
 				// POINT_MUL[0] / 500, truncated; e.g. a value of 1,250,000 with a multiplier of 1
@@ -173,31 +173,31 @@ namespace form
 				this.edPoints_[0] /= 500L;
 				// Subtotal 5 sums the points of the items before it up to POINT_PAGE[0] - 2, so it
 				// must run after every item's points are set and after the item 0 division.
-				for (int num3 = 0; num3 < SubForm.POINT_PAGE[0] - 2; num3++)
+				for (int itemIndex = 0; itemIndex < SubForm.POINT_PAGE[0] - 2; itemIndex++)
 				{
-					values[5] += this.edPoints_[num3];
+					values[5] += this.edPoints_[itemIndex];
 				}
 				// The subtotal replaces the points of item 5, which were computed above from a
 				// zero value.
 				this.edPoints_[5] = values[5];
 				// Total 10 sums items from index 0 up to POINT_PAGE[1] - 2; if that range reaches
 				// index 5, the subtotal set just above is counted in the total.
-				for (int num4 = 0; num4 < SubForm.POINT_PAGE[1] - 2; num4++)
+				for (int itemIndex = 0; itemIndex < SubForm.POINT_PAGE[1] - 2; itemIndex++)
 				{
-					values[10] += this.edPoints_[num4];
+					values[10] += this.edPoints_[itemIndex];
 				}
 				this.edPoints_[10] = values[10];
 				// The labels use the raw values, not the points; only item 0 is formatted as
 				// money, and every other item gets comma grouping.
-				for (int num5 = 0; num5 < this.edPoints_.Length; num5++)
+				for (int itemIndex = 0; itemIndex < this.edPoints_.Length; itemIndex++)
 				{
-					if (num5 == 0)
+					if (itemIndex == 0)
 					{
-						this.edItems_[num5] = StringUtil.Replace(SubForm.LT(SubForm.POINT_STR[num5]), "<0>", SubForm.YEN(values[num5]));
+						this.edItems_[itemIndex] = StringUtil.Replace(SubForm.LT(SubForm.POINT_STR[itemIndex]), "<0>", SubForm.YEN(values[itemIndex]));
 					}
 					else
 					{
-						this.edItems_[num5] = StringUtil.Replace(SubForm.LT(SubForm.POINT_STR[num5]), "<0>", AppData.CommaSeparate(values[num5]));
+						this.edItems_[itemIndex] = StringUtil.Replace(SubForm.LT(SubForm.POINT_STR[itemIndex]), "<0>", AppData.CommaSeparate(values[itemIndex]));
 					}
 				}
 			}
@@ -223,70 +223,70 @@ namespace form
 			}
 			if (this.type_ == 15)
 			{
-				Vector[] array = new Vector[3];
-				for (int num6 = 0; num6 < array.Length; num6++)
+				Vector[] categoryModels = new Vector[3];
+				for (int category = 0; category < categoryModels.Length; category++)
 				{
-					array[num6] = new Vector();
+					categoryModels[category] = new Vector();
 				}
-				for (int num7 = 0; num7 < this.apdat_.chipModels_.Length; num7++)
+				for (int modelIndex = 0; modelIndex < this.apdat_.chipModels_.Length; modelIndex++)
 				{
-					if (this.apdat_.chipModels_[num7] != null)
+					if (this.apdat_.chipModels_[modelIndex] != null)
 					{
-						if (this.apdat_.chipModels_[num7].state_ == 1)
+						if (this.apdat_.chipModels_[modelIndex].state_ == 1)
 						{
-							data.ChipModel chipModel = this.apdat_.chipModels_[num7];
+							data.ChipModel chipModel = this.apdat_.chipModels_[modelIndex];
 							if (chipModel.Check(65536))
 							{
 								int index = AppData.ClampMin((int)chipModel.category_, 0);
-								array[index].AddElement(new JInteger(num7));
+								categoryModels[index].AddElement(new JInteger(modelIndex));
 							}
 						}
 					}
 				}
-				for (int num8 = 0; num8 < array.Length; num8++)
+				for (int category = 0; category < categoryModels.Length; category++)
 				{
-					vector = array[num8];
+					vector = categoryModels[category];
 					// This is a bubble sort by the model's sort_ key. It is stable, so models with
 					// equal keys keep their table order.
-					for (int num9 = 0; num9 < vector.Size() - 1; num9++)
+					for (int pass = 0; pass < vector.Size() - 1; pass++)
 					{
-						for (int num10 = vector.Size() - 1; num10 > num9; num10--)
+						for (int pos = vector.Size() - 1; pos > pass; pos--)
 						{
-							if (this.apdat_.chipModels_[((JInteger)vector.ElementAt(num10 - 1)).IntValue()].sort_ > this.apdat_.chipModels_[((JInteger)vector.ElementAt(num10)).IntValue()].sort_)
+							if (this.apdat_.chipModels_[((JInteger)vector.ElementAt(pos - 1)).IntValue()].sort_ > this.apdat_.chipModels_[((JInteger)vector.ElementAt(pos)).IntValue()].sort_)
 							{
-								object obj = vector.ElementAt(num10);
-								vector.SetElementAt(vector.ElementAt(num10 - 1), num10);
-								vector.SetElementAt(obj, num10 - 1);
+								object obj = vector.ElementAt(pos);
+								vector.SetElementAt(vector.ElementAt(pos - 1), pos);
+								vector.SetElementAt(obj, pos - 1);
 							}
 						}
 					}
 				}
-				bool flag = BitUtil.Check(this.apdat_.save_.ints[6], 16);
+				bool twoMarkers = BitUtil.Check(this.apdat_.save_.ints[6], 16);
 				this.buildList_ = new int[3][][];
 				// Category 0 reserves leading slots: one slot, or two when save flag 16 is set.
 				// Those slots are overwritten below with the marker entries -1 and -2.
-				for (int num11 = 0; num11 < array.Length; num11++)
+				for (int category = 0; category < categoryModels.Length; category++)
 				{
-					int num12 = 0;
-					if (num11 == 0)
+					int reservedSlots = 0;
+					if (category == 0)
 					{
-						if (flag)
+						if (twoMarkers)
 						{
-							num12 = 2;
+							reservedSlots = 2;
 						}
 						else
 						{
-							num12 = 1;
+							reservedSlots = 1;
 						}
 					}
-					this.buildList_[num11] = new int[array[num11].Size() + num12][];
-					for (int num13 = 0; num13 < array[num11].Size(); num13++)
+					this.buildList_[category] = new int[categoryModels[category].Size() + reservedSlots][];
+					for (int pos = 0; pos < categoryModels[category].Size(); pos++)
 					{
-						int num14 = ((JInteger)array[num11].ElementAt(num13)).IntValue();
-						this.buildList_[num11][num13 + num12] = new int[]
+						int modelIndex = ((JInteger)categoryModels[category].ElementAt(pos)).IntValue();
+						this.buildList_[category][pos + reservedSlots] = new int[]
 						{
-							this.apdat_.haveChipModels_[num14],
-							num14
+							this.apdat_.haveChipModels_[modelIndex],
+							modelIndex
 						};
 					}
 				}
@@ -294,7 +294,7 @@ namespace form
 				// markers. With the flag set, slots 2 and 3 move to 0 and 2, and -1 and -2 go to 1
 				// and 3. This needs at least two category 0 models; with fewer, the copies pick up
 				// null slots or run past the end.
-				if (flag)
+				if (twoMarkers)
 				{
 					this.buildList_[0][0] = this.buildList_[0][2];
 					this.buildList_[0][1] = new int[]
@@ -340,22 +340,22 @@ namespace form
 				{
 					base.SetSoftLabel(AppData.softLabels_[14], AppData.softLabels_[SubForm.configData_[this.type_][1]], null, null);
 					this.ary1_ = new Vector();
-					int num15 = this.apdat_.save_.ints[1];
+					int currentMonth = this.apdat_.save_.ints[1];
 					// This walks the 12 monthly visitor records backwards from the current month.
 					// For example, with month 2, the order is 2, 1, 0, 11, 10 and so on. Before
 					// each non-empty month it adds a one-element header array holding the month.
-					for (int num16 = 0; num16 < 12; num16++)
+					for (int monthsBack = 0; monthsBack < 12; monthsBack++)
 					{
-						int num17 = (num15 - num16 + 12) % 12;
-						if (building.visitorRecord_[num17].Size() != 0)
+						int month = (currentMonth - monthsBack + 12) % 12;
+						if (building.visitorRecord_[month].Size() != 0)
 						{
 							this.ary1_.AddElement(new int[]
 							{
-								num17
+								month
 							});
-							for (int num18 = 0; num18 < building.visitorRecord_[num17].Size(); num18++)
+							for (int recordIndex = 0; recordIndex < building.visitorRecord_[month].Size(); recordIndex++)
 							{
-								this.ary1_.AddElement(building.visitorRecord_[num17].ElementAt(num18));
+								this.ary1_.AddElement(building.visitorRecord_[month].ElementAt(recordIndex));
 							}
 						}
 					}
@@ -367,61 +367,61 @@ namespace form
 				// Slot 0 is an empty page kept in front.
 				if (building != null && building.Check(16384) && building.Check(65536))
 				{
-					Vector vector2 = new Vector();
-					int num19 = 0;
-					for (int num20 = 0; num20 < building.bonusList_.Length; num20++)
+					Vector pageBonuses = new Vector();
+					int pageLength = 0;
+					for (int bonusId = 0; bonusId < building.bonusList_.Length; bonusId++)
 					{
-						if (building.bonusList_[num20] > 0)
+						if (building.bonusList_[bonusId] > 0)
 						{
-							data.BonusData bonusData = this.apdat_.bonusData_[num20];
+							data.BonusData bonusData = this.apdat_.bonusData_[bonusId];
 							if (bonusData.type_ != 0)
 							{
-								if (num19 + bonusData.aroundFacility_.Length > 7)
+								if (pageLength + bonusData.aroundFacility_.Length > 7)
 								{
-									this.ary2_.AddElement(this.apdat_.IntegerVectorToIntAry(vector2));
-									vector2.RemoveAllElements();
-									num19 = 0;
+									this.ary2_.AddElement(this.apdat_.IntegerVectorToIntAry(pageBonuses));
+									pageBonuses.RemoveAllElements();
+									pageLength = 0;
 								}
-								vector2.AddElement(new JInteger(num20));
-								num19 += bonusData.aroundFacility_.Length;
+								pageBonuses.AddElement(new JInteger(bonusId));
+								pageLength += bonusData.aroundFacility_.Length;
 							}
 						}
 					}
 					// An empty page is still added when nothing else was, so at least one content
 					// page follows the leading empty entry.
-					if (vector2.Size() > 0 || this.ary2_.Size() == 1)
+					if (pageBonuses.Size() > 0 || this.ary2_.Size() == 1)
 					{
-						this.ary2_.AddElement(this.apdat_.IntegerVectorToIntAry(vector2));
+						this.ary2_.AddElement(this.apdat_.IntegerVectorToIntAry(pageBonuses));
 					}
 				}
 				this.ary3_ = new Vector();
 				this.ary3_.AddElement(new int[0]);
 				if (building != null && building.Check(16384) && building.Check(65536))
 				{
-					Vector vector3 = new Vector();
-					int num21 = 0;
-					for (int num22 = 0; num22 < building.bonusList_.Length; num22++)
+					Vector pageBonuses = new Vector();
+					int pageCount = 0;
+					for (int bonusId = 0; bonusId < building.bonusList_.Length; bonusId++)
 					{
-						if (building.bonusList_[num22] > 0)
+						if (building.bonusList_[bonusId] > 0)
 						{
-							data.BonusData bonusData2 = this.apdat_.bonusData_[num22];
-							if (bonusData2.type_ == 0)
+							data.BonusData bonusData = this.apdat_.bonusData_[bonusId];
+							if (bonusData.type_ == 0)
 							{
 								// Type 0 bonuses are paged at most 7 per page.
-								if (num21 + 1 > 7)
+								if (pageCount + 1 > 7)
 								{
-									this.ary3_.AddElement(this.apdat_.IntegerVectorToIntAry(vector3));
-									vector3.RemoveAllElements();
-									num21 = 0;
+									this.ary3_.AddElement(this.apdat_.IntegerVectorToIntAry(pageBonuses));
+									pageBonuses.RemoveAllElements();
+									pageCount = 0;
 								}
-								vector3.AddElement(new JInteger(num22));
-								num21++;
+								pageBonuses.AddElement(new JInteger(bonusId));
+								pageCount++;
 							}
 						}
 					}
-					if (vector3.Size() > 0 || this.ary3_.Size() == 1)
+					if (pageBonuses.Size() > 0 || this.ary3_.Size() == 1)
 					{
-						this.ary3_.AddElement(this.apdat_.IntegerVectorToIntAry(vector3));
+						this.ary3_.AddElement(this.apdat_.IntegerVectorToIntAry(pageBonuses));
 					}
 				}
 				// ary3_ grows beyond its leading empty entry only if type 0 bonuses exist.
@@ -429,22 +429,22 @@ namespace form
 				{
 					this.apdat_.ExecEvent(244, null, null);
 				}
-				Vector vector4 = new Vector();
-				vector4.AddElement(new JInteger(0));
+				Vector infoPages = new Vector();
+				infoPages.AddElement(new JInteger(0));
 				if (this.chipModel_.Check(16384))
 				{
 					if (this.chipModel_.id_ == 138 && this.mapchip_ != null && !this.mapchip_.IsConstructing())
 					{
-						vector4.AddElement(new JInteger(2));
+						infoPages.AddElement(new JInteger(2));
 					}
-					vector4.AddElement(new JInteger(3));
-					vector4.AddElement(new JInteger(5));
+					infoPages.AddElement(new JInteger(3));
+					infoPages.AddElement(new JInteger(5));
 				}
 				if (this.mapchip_ != null)
 				{
-					vector4.AddElement(new JInteger(4));
+					infoPages.AddElement(new JInteger(4));
 				}
-				this.buildInfoPages_ = this.apdat_.IntegerVectorToIntAry(vector4);
+				this.buildInfoPages_ = this.apdat_.IntegerVectorToIntAry(infoPages);
 				this.link_ = true;
 				// The link check looks for a route or a stairway from the open deck's first model
 				// 110 building to this chip. This assumes such a building exists on the open deck;
@@ -453,14 +453,14 @@ namespace form
 				{
 					this.link_ = false;
 					MapChip mapChip = null;
-					MapChip mapChip2 = this.mapchip_;
+					MapChip targetChip = this.mapchip_;
 					Map map = this.apdat_.maps_[0];
-					for (int num23 = 0; num23 < map.modelTable_[110].Size(); num23++)
+					for (int buildingIndex = 0; buildingIndex < map.modelTable_[110].Size(); buildingIndex++)
 					{
-						Building building2 = (Building)map.modelTable_[110].ElementAt(num23);
-						if (building2.mapchip_.deck_ == map.GetOpenDeck())
+						Building originBuilding = (Building)map.modelTable_[110].ElementAt(buildingIndex);
+						if (originBuilding.mapchip_.deck_ == map.GetOpenDeck())
 						{
-							mapChip = building2.mapchip_;
+							mapChip = originBuilding.mapchip_;
 							break;
 						}
 					}
@@ -469,12 +469,12 @@ namespace form
 						Map.RouteNode[][] routeMapDFS = map.GetRouteMapDFS((int)mapChip.deck_, (int)mapChip.xi_, (int)mapChip.yi_);
 						// The route target is moved to the lowest map chip when one exists, before
 						// the neighbour search.
-						MapChip lowestMapChip = this.apdat_.GetLowestMapChip(map, routeMapDFS, mapChip2.deck_, mapChip2.xi_, mapChip2.yi_);
+						MapChip lowestMapChip = this.apdat_.GetLowestMapChip(map, routeMapDFS, targetChip.deck_, targetChip.xi_, targetChip.yi_);
 						if (lowestMapChip != null)
 						{
-							mapChip2 = lowestMapChip;
+							targetChip = lowestMapChip;
 						}
-						Map.RouteNode nearNeighborNode = this.apdat_.GetNearNeighborNode(map, routeMapDFS, mapChip2.deck_, mapChip2.xi_, mapChip2.yi_, 0);
+						Map.RouteNode nearNeighborNode = this.apdat_.GetNearNeighborNode(map, routeMapDFS, targetChip.deck_, targetChip.xi_, targetChip.yi_, 0);
 						if (nearNeighborNode != null)
 						{
 							this.link_ = true;
@@ -482,7 +482,7 @@ namespace form
 					}
 					if (!this.link_)
 					{
-						Vector linkStairways = map.GetLinkStairways(mapChip, mapChip2);
+						Vector linkStairways = map.GetLinkStairways(mapChip, targetChip);
 						if (linkStairways.Size() > 0)
 						{
 							this.link_ = true;
@@ -514,14 +514,14 @@ namespace form
 			else if (this.type_ == 21)
 			{
 				this.ary1_ = new Vector();
-				for (int num24 = 0; num24 < this.apdat_.itemData_.Length; num24++)
+				for (int itemIndex = 0; itemIndex < this.apdat_.itemData_.Length; itemIndex++)
 				{
-					data.ItemData itemData = this.apdat_.itemData_[num24];
+					data.ItemData itemData = this.apdat_.itemData_[itemIndex];
 					if (itemData != null && itemData.CheckCategory(1) && itemData.state_ == 1)
 					{
 						if (itemData.saleNum_ != 0)
 						{
-							this.ary1_.AddElement(new JInteger(num24));
+							this.ary1_.AddElement(new JInteger(itemIndex));
 						}
 					}
 				}
@@ -533,28 +533,28 @@ namespace form
 			}
 			else if (this.type_ == 26)
 			{
-				for (int num25 = 0; num25 < this.apdat_.investData_.Length; num25++)
+				for (int investIndex = 0; investIndex < this.apdat_.investData_.Length; investIndex++)
 				{
-					data.InvestData investData = this.apdat_.investData_[num25];
+					data.InvestData investData = this.apdat_.investData_[investIndex];
 					if (investData.state_ == 4)
 					{
-						vector.AddElement(new JInteger(num25));
+						vector.AddElement(new JInteger(investIndex));
 					}
 				}
-				for (int num26 = 0; num26 < this.apdat_.investData_.Length; num26++)
+				for (int investIndex = 0; investIndex < this.apdat_.investData_.Length; investIndex++)
 				{
-					data.InvestData investData2 = this.apdat_.investData_[num26];
-					if (investData2.state_ == 2)
+					data.InvestData investData = this.apdat_.investData_[investIndex];
+					if (investData.state_ == 2)
 					{
-						vector.AddElement(new JInteger(num26));
+						vector.AddElement(new JInteger(investIndex));
 					}
 				}
-				for (int num27 = 0; num27 < this.apdat_.investData_.Length; num27++)
+				for (int investIndex = 0; investIndex < this.apdat_.investData_.Length; investIndex++)
 				{
-					data.InvestData investData3 = this.apdat_.investData_[num27];
-					if (investData3.state_ == 1)
+					data.InvestData investData = this.apdat_.investData_[investIndex];
+					if (investData.state_ == 1)
 					{
-						vector.AddElement(new JInteger(num27));
+						vector.AddElement(new JInteger(investIndex));
 					}
 				}
 				this.list1_ = this.apdat_.IntegerVectorToIntAry(vector);
@@ -562,82 +562,82 @@ namespace form
 			}
 			else if (this.type_ == 22)
 			{
-				Building building3 = this.mapchip_.GetBuilding();
-				int[][] array2 = null;
-				int num28 = this.item_.SearchFacility(this.chipModel_.id_);
-				if (num28 != -1)
+				Building building = this.mapchip_.GetBuilding();
+				int[][] effects = null;
+				int facilityIndex = this.item_.SearchFacility(this.chipModel_.id_);
+				if (facilityIndex != -1)
 				{
-					array2 = this.item_.relationUseEffect_[num28];
+					effects = this.item_.relationUseEffect_[facilityIndex];
 				}
-				Vector vector5 = new Vector();
-				int num29 = 0;
+				Vector affinityChanges = new Vector();
+				int attractionGain = 0;
 				this.list1_ = new int[2];
-				if (array2 != null)
+				if (effects != null)
 				{
-					for (int num30 = 0; num30 < array2.Length; num30++)
+					for (int effectIndex = 0; effectIndex < effects.Length; effectIndex++)
 					{
-						int[] array3 = array2[num30];
-						int num31 = array3[1];
+						int[] effect = effects[effectIndex];
+						int amount = effect[1];
 						// Entries with a non-negative target are skipped once the item has already
 						// been used on this model. The -1 charge and -2 quality entries always
 						// apply.
-						bool flag2 = array3[0] >= 0 && (int)this.chipModel_.itemUseNum_[this.item_.id_] > 0;
-						if (!flag2)
+						bool skipped = effect[0] >= 0 && (int)this.chipModel_.itemUseNum_[this.item_.id_] > 0;
+						if (!skipped)
 						{
 							if (!this.item_.Check(4))
 							{
 								// Unless item flag 4 is set, each earlier use cuts the effect to
 								// 75%, truncated. For example, 100 after two uses becomes 75, then
 								// 56.
-								for (int num32 = 0; num32 < (int)this.chipModel_.itemUseNum_[this.item_.id_]; num32++)
+								for (int useIndex = 0; useIndex < (int)this.chipModel_.itemUseNum_[this.item_.id_]; useIndex++)
 								{
-									num31 = num31 * 75 / 100;
+									amount = amount * 75 / 100;
 								}
 							}
-							if (array3[0] == -1)
+							if (effect[0] == -1)
 							{
 								// Charge gains are rounded down to a multiple of 10.
-								num31 = num31 / 10 * 10;
+								amount = amount / 10 * 10;
 							}
-							if (array3[0] == -1)
+							if (effect[0] == -1)
 							{
-								this.list1_[0] = num31;
+								this.list1_[0] = amount;
 							}
-							else if (array3[0] == -2)
+							else if (effect[0] == -2)
 							{
-								this.list1_[1] = num31;
+								this.list1_[1] = amount;
 							}
 							else
 							{
-								int num33 = array3[0];
-								if (num33 < 1000)
+								int target = effect[0];
+								if (target < 1000)
 								{
 									// An affinity gain is capped so that the affinity does not
 									// pass TYPE_GUIDEBOOK. A gain that keeps the affinity within
 									// the same step of 5 is applied at once. One that crosses a
 									// step boundary is instead listed for display; for example, 12
 									// + 2 is applied, but 13 + 3 is listed.
-									num31 = AppData.ClampMax(num31, SubForm.TYPE_GUIDEBOOK - (int)this.chipModel_.affinities_[num33]);
-									if (num31 != 0)
+									amount = AppData.ClampMax(amount, SubForm.TYPE_GUIDEBOOK - (int)this.chipModel_.affinities_[target]);
+									if (amount != 0)
 									{
-										int num34 = (int)this.chipModel_.affinities_[num33] + num31;
-										if ((int)this.chipModel_.affinities_[num33] / 5 == num34 / 5)
+										int newAffinity = (int)this.chipModel_.affinities_[target] + amount;
+										if ((int)this.chipModel_.affinities_[target] / 5 == newAffinity / 5)
 										{
-											this.chipModel_.affinities_[num33] = (sbyte)num34;
+											this.chipModel_.affinities_[target] = (sbyte)newAffinity;
 										}
 										else
 										{
-											vector5.AddElement(new int[]
+											affinityChanges.AddElement(new int[]
 											{
-												num33 % 1000,
-												num31
+												target % 1000,
+												amount
 											});
 										}
 									}
 								}
-								else if (num33 < 2000)
+								else if (target < 2000)
 								{
-									num29 = num31;
+									attractionGain = amount;
 								}
 							}
 						}
@@ -647,15 +647,15 @@ namespace form
 				{
 					int charge = (int)this.chipModel_.GetCharge();
 					int chargeMax_ = (int)this.chipModel_.chargeMax_;
-					int num35 = this.list1_[0];
+					int chargeGain = this.list1_[0];
 					// Charge past the maximum counts at one fifth. For example, with charge 80,
 					// maximum 100 and a gain of 40, the result is 20 + 20 / 5 = 24.
-					if (charge + num35 > chargeMax_)
+					if (charge + chargeGain > chargeMax_)
 					{
-						int num36 = AppData.ClampMin(chargeMax_ - charge, 0);
-						num36 += (num35 - num36) / 5;
-						this.list1_[0] = num36;
-						num35 -= num36;
+						int countedGain = AppData.ClampMin(chargeMax_ - charge, 0);
+						countedGain += (chargeGain - countedGain) / 5;
+						this.list1_[0] = countedGain;
+						chargeGain -= countedGain;
 					}
 				}
 				this.list1_[0] = AppData.ClampMax(this.list1_[0], (int)this.chipModel_.GetCharge());
@@ -664,26 +664,26 @@ namespace form
 				// The bonus totals are sampled before and after the extra charge and quality are
 				// applied. The shown gains become the real differences, including any limits
 				// applied inside the getters.
-				this.list3_[0] = (int)this.chipModel_.GetInitialCharge() + building3.GetChargeBonus();
-				this.list3_[1] = (int)this.chipModel_.GetInitialQuality() + building3.GetQualityBonus();
+				this.list3_[0] = (int)this.chipModel_.GetInitialCharge() + building.GetChargeBonus();
+				this.list3_[1] = (int)this.chipModel_.GetInitialQuality() + building.GetQualityBonus();
 				this.chipModel_.extraCharge_ += (sbyte)this.list1_[0];
 				this.chipModel_.extraQuality_ += (sbyte)this.list1_[1];
-				this.list3_[2] = (int)this.chipModel_.GetInitialCharge() + building3.GetChargeBonus();
-				this.list3_[3] = (int)this.chipModel_.GetInitialQuality() + building3.GetQualityBonus();
+				this.list3_[2] = (int)this.chipModel_.GetInitialCharge() + building.GetChargeBonus();
+				this.list3_[3] = (int)this.chipModel_.GetInitialQuality() + building.GetQualityBonus();
 				this.list1_[0] = this.list3_[2] - this.list3_[0];
 				this.list1_[1] = this.list3_[3] - this.list3_[1];
 				this.ary1_ = new Vector();
-				if (vector5.Size() > 0)
+				if (affinityChanges.Size() > 0)
 				{
-					int[][] array4 = new int[vector5.Size()][];
-					for (int num37 = 0; num37 < array4.Length; num37++)
+					int[][] affinityRows = new int[affinityChanges.Size()][];
+					for (int row = 0; row < affinityRows.Length; row++)
 					{
-						array4[num37] = (int[])vector5.ElementAt(num37);
+						affinityRows[row] = (int[])affinityChanges.ElementAt(row);
 					}
 					this.ary1_.AddElement(new JInteger(3));
-					this.ary1_.AddElement(array4);
+					this.ary1_.AddElement(affinityRows);
 				}
-				if (num29 > 0)
+				if (attractionGain > 0)
 				{
 					this.ary1_.AddElement(new JInteger(6));
 					this.ary1_.AddElement(new int[][]
@@ -691,7 +691,7 @@ namespace form
 						new int[]
 						{
 							0,
-							num29
+							attractionGain
 						}
 					});
 				}
@@ -706,61 +706,61 @@ namespace form
 			else if (this.type_ == 27)
 			{
 				vector = new Vector();
-				for (int num38 = 0; num38 < this.apdat_.investData_.Length; num38++)
+				for (int investIndex = 0; investIndex < this.apdat_.investData_.Length; investIndex++)
 				{
-					if (this.apdat_.investData_[num38].state_ == 1)
+					if (this.apdat_.investData_[investIndex].state_ == 1)
 					{
 						// page_ is set to the position of the current investment within the
 						// filtered list, so the view opens on it.
-						if (this.invest_ == this.apdat_.investData_[num38])
+						if (this.invest_ == this.apdat_.investData_[investIndex])
 						{
 							this.page_ = vector.Size();
 						}
-						vector.AddElement(new JInteger(num38));
+						vector.AddElement(new JInteger(investIndex));
 					}
 				}
 				this.list1_ = this.apdat_.IntegerVectorToIntAry(vector);
 			}
 			else if (this.type_ == 28)
 			{
-				int[] array5 = new int[this.apdat_.chipModels_.Length];
-				for (int num39 = 0; num39 < this.apdat_.chipModels_.Length; num39++)
+				int[] modelCounts = new int[this.apdat_.chipModels_.Length];
+				for (int modelIndex = 0; modelIndex < this.apdat_.chipModels_.Length; modelIndex++)
 				{
-					if (this.apdat_.chipModels_[num39] != null && this.apdat_.maps_[0].modelTable_[num39].Size() != 0)
+					if (this.apdat_.chipModels_[modelIndex] != null && this.apdat_.maps_[0].modelTable_[modelIndex].Size() != 0)
 					{
-						if (this.apdat_.chipModels_[num39].upkeep_ != 0)
+						if (this.apdat_.chipModels_[modelIndex].upkeep_ != 0)
 						{
-							array5[num39] += this.apdat_.maps_[0].modelTable_[num39].Size();
+							modelCounts[modelIndex] += this.apdat_.maps_[0].modelTable_[modelIndex].Size();
 						}
 					}
 				}
 				this.ary1_ = new Vector();
-				for (int num40 = 0; num40 < array5.Length; num40++)
+				for (int modelIndex = 0; modelIndex < modelCounts.Length; modelIndex++)
 				{
-					if (array5[num40] != 0)
+					if (modelCounts[modelIndex] != 0)
 					{
-						this.value1_ += array5[num40];
-						this.value2_ += (int)this.apdat_.chipModels_[num40].upkeep_ * array5[num40];
+						this.value1_ += modelCounts[modelIndex];
+						this.value2_ += (int)this.apdat_.chipModels_[modelIndex].upkeep_ * modelCounts[modelIndex];
 						this.ary1_.AddElement(new int[]
 						{
-							num40,
-							array5[num40],
-							(int)this.apdat_.chipModels_[num40].upkeep_ * array5[num40]
+							modelIndex,
+							modelCounts[modelIndex],
+							(int)this.apdat_.chipModels_[modelIndex].upkeep_ * modelCounts[modelIndex]
 						});
 					}
 				}
 				// Rows are bubble sorted by the model's sort_ key; the totals are already summed
 				// above.
-				for (int num41 = 0; num41 < this.ary1_.Size() - 1; num41++)
+				for (int pass = 0; pass < this.ary1_.Size() - 1; pass++)
 				{
-					for (int num42 = this.ary1_.Size() - 1; num42 > num41; num42--)
+					for (int pos = this.ary1_.Size() - 1; pos > pass; pos--)
 					{
-						int[] array6 = (int[])this.ary1_.ElementAt(num42 - 1);
-						int[] array7 = (int[])this.ary1_.ElementAt(num42);
-						if (this.apdat_.chipModels_[array6[0]].sort_ > this.apdat_.chipModels_[array7[0]].sort_)
+						int[] earlierRow = (int[])this.ary1_.ElementAt(pos - 1);
+						int[] laterRow = (int[])this.ary1_.ElementAt(pos);
+						if (this.apdat_.chipModels_[earlierRow[0]].sort_ > this.apdat_.chipModels_[laterRow[0]].sort_)
 						{
-							this.ary1_.SetElementAt(array7, num42 - 1);
-							this.ary1_.SetElementAt(array6, num42);
+							this.ary1_.SetElementAt(laterRow, pos - 1);
+							this.ary1_.SetElementAt(earlierRow, pos);
 						}
 					}
 				}
@@ -770,14 +770,14 @@ namespace form
 				if (this.type_ == 30)
 				{
 					vector = new Vector();
-					for (int num43 = 0; num43 < this.apdat_.chipModels_.Length; num43++)
+					for (int modelIndex = 0; modelIndex < this.apdat_.chipModels_.Length; modelIndex++)
 					{
-						data.ChipModel chipModel4 = this.apdat_.chipModels_[num43];
-						if (chipModel4 != null && chipModel4.Check(16384) && chipModel4.Check(65536))
+						data.ChipModel chipModel = this.apdat_.chipModels_[modelIndex];
+						if (chipModel != null && chipModel.Check(16384) && chipModel.Check(65536))
 						{
-							if (this.apdat_.maps_[0].modelTable_[num43].Size() > 0)
+							if (this.apdat_.maps_[0].modelTable_[modelIndex].Size() > 0)
 							{
-								vector.AddElement(new JInteger(num43));
+								vector.AddElement(new JInteger(modelIndex));
 							}
 						}
 					}
@@ -788,17 +788,17 @@ namespace form
 						vector.InsertElementAt(new JInteger(-1), 0);
 					}
 					this.list1_ = this.apdat_.IntegerVectorToIntAry(vector);
-					for (int num44 = 1; num44 < this.list1_.Length - 1; num44++)
+					for (int pass = 1; pass < this.list1_.Length - 1; pass++)
 					{
-						for (int num45 = this.list1_.Length - 1; num45 > num44; num45--)
+						for (int pos = this.list1_.Length - 1; pos > pass; pos--)
 						{
-							int sort_ = this.apdat_.chipModels_[this.list1_[num45 - 1]].sort_;
-							int sort_2 = this.apdat_.chipModels_[this.list1_[num45]].sort_;
-							if (sort_ > sort_2)
+							int earlierSort = this.apdat_.chipModels_[this.list1_[pos - 1]].sort_;
+							int laterSort = this.apdat_.chipModels_[this.list1_[pos]].sort_;
+							if (earlierSort > laterSort)
 							{
-								int num46 = this.list1_[num45];
-								this.list1_[num45] = this.list1_[num45 - 1];
-								this.list1_[num45 - 1] = num46;
+								int temp = this.list1_[pos];
+								this.list1_[pos] = this.list1_[pos - 1];
+								this.list1_[pos - 1] = temp;
 							}
 						}
 					}
@@ -808,35 +808,35 @@ namespace form
 					this.ary1_ = new Vector();
 					if (this.chipModel_ == null)
 					{
-						for (int num47 = 0; num47 < this.apdat_.maps_[0].buildings_.Size(); num47++)
+						for (int buildingIndex = 0; buildingIndex < this.apdat_.maps_[0].buildings_.Size(); buildingIndex++)
 						{
-							Building building4 = (Building)this.apdat_.maps_[0].buildings_.ElementAt(num47);
-							if (building4.Check(16384) && building4.Check(65536))
+							Building building = (Building)this.apdat_.maps_[0].buildings_.ElementAt(buildingIndex);
+							if (building.Check(16384) && building.Check(65536))
 							{
-								this.ary1_.AddElement(building4);
+								this.ary1_.AddElement(building);
 							}
 						}
 					}
 					else
 					{
-						for (int num48 = 0; num48 < this.apdat_.maps_[0].modelTable_[this.chipModel_.id_].Size(); num48++)
+						for (int buildingIndex = 0; buildingIndex < this.apdat_.maps_[0].modelTable_[this.chipModel_.id_].Size(); buildingIndex++)
 						{
-							this.ary1_.AddElement(this.apdat_.maps_[0].modelTable_[this.chipModel_.id_].ElementAt(num48));
+							this.ary1_.AddElement(this.apdat_.maps_[0].modelTable_[this.chipModel_.id_].ElementAt(buildingIndex));
 						}
 					}
 					// This sorts by attraction, highest first, and keeps equal attractions in
 					// their original order.
-					for (int num49 = 0; num49 < this.ary1_.Size() - 1; num49++)
+					for (int pass = 0; pass < this.ary1_.Size() - 1; pass++)
 					{
-						for (int num50 = this.ary1_.Size() - 1; num50 > num49; num50--)
+						for (int pos = this.ary1_.Size() - 1; pos > pass; pos--)
 						{
-							Building building5 = (Building)this.ary1_.ElementAt(num50 - 1);
-							Building building6 = (Building)this.ary1_.ElementAt(num50);
-							if (building5.attraction_ < building6.attraction_)
+							Building earlierBuilding = (Building)this.ary1_.ElementAt(pos - 1);
+							Building laterBuilding = (Building)this.ary1_.ElementAt(pos);
+							if (earlierBuilding.attraction_ < laterBuilding.attraction_)
 							{
-								object obj2 = this.ary1_.ElementAt(num50);
-								this.ary1_.SetElementAt(this.ary1_.ElementAt(num50 - 1), num50);
-								this.ary1_.SetElementAt(obj2, num50 - 1);
+								object entry = this.ary1_.ElementAt(pos);
+								this.ary1_.SetElementAt(this.ary1_.ElementAt(pos - 1), pos);
+								this.ary1_.SetElementAt(entry, pos - 1);
 							}
 						}
 					}
@@ -844,108 +844,108 @@ namespace form
 				else if (this.type_ == SubForm.TYPE_LODGING_GROUP_LIST)
 				{
 					game.Human[] lodgingCustomers = this.apdat_.GetLodgingCustomers();
-					int[] array8 = new int[this.apdat_.characters_.Length];
-					for (int num51 = 0; num51 < lodgingCustomers.Length; num51++)
+					int[] guestCounts = new int[this.apdat_.characters_.Length];
+					for (int customerIndex = 0; customerIndex < lodgingCustomers.Length; customerIndex++)
 					{
-						array8[lodgingCustomers[num51].characterIndex_]++;
+						guestCounts[lodgingCustomers[customerIndex].characterIndex_]++;
 					}
 					vector = new Vector();
-					for (int num52 = 0; num52 < array8.Length; num52++)
+					for (int characterIndex = 0; characterIndex < guestCounts.Length; characterIndex++)
 					{
-						if (array8[num52] > 0)
+						if (guestCounts[characterIndex] > 0)
 						{
-							vector.AddElement(new JInteger(num52));
+							vector.AddElement(new JInteger(characterIndex));
 						}
 					}
 					this.list1_ = this.apdat_.IntegerVectorToIntAry(vector);
-					for (int num53 = 0; num53 < this.list1_.Length - 1; num53++)
+					for (int pass = 0; pass < this.list1_.Length - 1; pass++)
 					{
-						for (int num54 = this.list1_.Length - 1; num54 > num53; num54--)
+						for (int pos = this.list1_.Length - 1; pos > pass; pos--)
 						{
-							data.Character character2 = this.apdat_.characters_[this.list1_[num54 - 1]];
-							data.Character character3 = this.apdat_.characters_[this.list1_[num54]];
+							data.Character earlierCharacter = this.apdat_.characters_[this.list1_[pos - 1]];
+							data.Character laterCharacter = this.apdat_.characters_[this.list1_[pos]];
 							// Characters with flag 16 go after those without it. Among flag 16
 							// characters, those with flag 4096 go last, ordered by ascending
 							// gender_.
-							bool flag3 = false;
-							if (character2.Check(16) && !character3.Check(16))
+							bool outOfOrder = false;
+							if (earlierCharacter.Check(16) && !laterCharacter.Check(16))
 							{
-								flag3 = true;
+								outOfOrder = true;
 							}
-							if (character2.Check(16) && character3.Check(16))
+							if (earlierCharacter.Check(16) && laterCharacter.Check(16))
 							{
-								if (character2.Check(4096) && !character3.Check(4096))
+								if (earlierCharacter.Check(4096) && !laterCharacter.Check(4096))
 								{
-									flag3 = true;
+									outOfOrder = true;
 								}
-								if (character2.Check(4096) && character3.Check(4096) && character2.gender_ > character3.gender_)
+								if (earlierCharacter.Check(4096) && laterCharacter.Check(4096) && earlierCharacter.gender_ > laterCharacter.gender_)
 								{
-									flag3 = true;
+									outOfOrder = true;
 								}
 							}
-							if (flag3)
+							if (outOfOrder)
 							{
-								int num55 = this.list1_[num54];
-								this.list1_[num54] = this.list1_[num54 - 1];
-								this.list1_[num54 - 1] = num55;
+								int temp = this.list1_[pos];
+								this.list1_[pos] = this.list1_[pos - 1];
+								this.list1_[pos - 1] = temp;
 							}
 						}
 					}
 					// list2_ holds the guest count for each sorted character.
 					this.list2_ = new int[this.list1_.Length];
-					for (int num56 = 0; num56 < this.list1_.Length; num56++)
+					for (int row = 0; row < this.list1_.Length; row++)
 					{
-						this.list2_[num56] = array8[this.list1_[num56]];
+						this.list2_[row] = guestCounts[this.list1_[row]];
 					}
 				}
 				else if (this.type_ == SubForm.TYPE_LODGING_LIST)
 				{
-					game.Human[] lodgingCustomers2 = this.apdat_.GetLodgingCustomers();
+					game.Human[] lodgingCustomers = this.apdat_.GetLodgingCustomers();
 					this.ary1_ = new Vector();
-					for (int num57 = 0; num57 < lodgingCustomers2.Length; num57++)
+					for (int customerIndex = 0; customerIndex < lodgingCustomers.Length; customerIndex++)
 					{
-						if (lodgingCustomers2[num57].characterIndex_ == this.chara_.id_)
+						if (lodgingCustomers[customerIndex].characterIndex_ == this.chara_.id_)
 						{
-							this.ary1_.AddElement(lodgingCustomers2[num57]);
+							this.ary1_.AddElement(lodgingCustomers[customerIndex]);
 						}
 					}
 				}
 				else if (this.type_ == SubForm.TYPE_MOOD_TOP10)
 				{
 					vector = new Vector();
-					for (int num58 = 0; num58 < this.apdat_.maps_[0].buildings_.Size(); num58++)
+					for (int buildingIndex = 0; buildingIndex < this.apdat_.maps_[0].buildings_.Size(); buildingIndex++)
 					{
-						Building building7 = (Building)this.apdat_.maps_[0].buildings_.ElementAt(num58);
-						data.ChipModel chipModel5 = building7.model_;
-						if (chipModel5.Check(65536))
+						Building building = (Building)this.apdat_.maps_[0].buildings_.ElementAt(buildingIndex);
+						data.ChipModel chipModel = building.model_;
+						if (chipModel.Check(65536))
 						{
-							if (chipModel5.Check(16384))
+							if (chipModel.Check(16384))
 							{
-								vector.AddElement(new JInteger(num58));
+								vector.AddElement(new JInteger(buildingIndex));
 							}
 						}
 					}
-					int[] array9 = this.apdat_.IntegerVectorToIntAry(vector);
-					for (int num59 = 0; num59 < array9.Length - 1; num59++)
+					int[] buildingIndices = this.apdat_.IntegerVectorToIntAry(vector);
+					for (int pass = 0; pass < buildingIndices.Length - 1; pass++)
 					{
-						for (int num60 = array9.Length - 1; num60 > num59; num60--)
+						for (int pos = buildingIndices.Length - 1; pos > pass; pos--)
 						{
-							Building building8 = (Building)this.apdat_.maps_[0].buildings_.ElementAt(array9[num60 - 1]);
-							Building building9 = (Building)this.apdat_.maps_[0].buildings_.ElementAt(array9[num60]);
-							if (building8.attraction_ < building9.attraction_)
+							Building earlierBuilding = (Building)this.apdat_.maps_[0].buildings_.ElementAt(buildingIndices[pos - 1]);
+							Building laterBuilding = (Building)this.apdat_.maps_[0].buildings_.ElementAt(buildingIndices[pos]);
+							if (earlierBuilding.attraction_ < laterBuilding.attraction_)
 							{
-								int num61 = array9[num60];
-								array9[num60] = array9[num60 - 1];
-								array9[num60 - 1] = num61;
+								int temp = buildingIndices[pos];
+								buildingIndices[pos] = buildingIndices[pos - 1];
+								buildingIndices[pos - 1] = temp;
 							}
 						}
 					}
 					// Only the top 10 by attraction are kept, or fewer when there are fewer
 					// buildings.
-					this.list1_ = new int[AppData.ClampMax(array9.Length, 10)];
-					for (int num62 = 0; num62 < this.list1_.Length; num62++)
+					this.list1_ = new int[AppData.ClampMax(buildingIndices.Length, 10)];
+					for (int rank = 0; rank < this.list1_.Length; rank++)
 					{
-						this.list1_[num62] = array9[num62];
+						this.list1_[rank] = buildingIndices[rank];
 					}
 				}
 				else if (this.type_ == SubForm.TYPE_DICTIONARY)
@@ -953,11 +953,11 @@ namespace form
 					// A list1_ set before Init is kept, so the caller can supply its own list.
 					if (this.list1_ == null)
 					{
-						for (int num63 = 0; num63 < this.apdat_.bonusData_.Length; num63++)
+						for (int bonusIndex = 0; bonusIndex < this.apdat_.bonusData_.Length; bonusIndex++)
 						{
-							if (this.apdat_.bonusData_[num63].state_ == 1 && this.apdat_.bonusData_[num63].type_ == 1)
+							if (this.apdat_.bonusData_[bonusIndex].state_ == 1 && this.apdat_.bonusData_[bonusIndex].type_ == 1)
 							{
-								vector.AddElement(new JInteger(num63));
+								vector.AddElement(new JInteger(bonusIndex));
 							}
 						}
 						this.list1_ = this.apdat_.IntegerVectorToIntAry(vector);
@@ -972,14 +972,14 @@ namespace form
 				{
 					if (this.list1_ == null)
 					{
-						for (int num64 = 0; num64 < this.apdat_.itemData_.Length; num64++)
+						for (int itemIndex = 0; itemIndex < this.apdat_.itemData_.Length; itemIndex++)
 						{
-							if (this.apdat_.itemData_[num64] != null && this.apdat_.itemData_[num64].category_ == 8)
+							if (this.apdat_.itemData_[itemIndex] != null && this.apdat_.itemData_[itemIndex].category_ == 8)
 							{
-								data.ItemData itemData2 = this.apdat_.itemData_[num64];
-								if (itemData2.data_[0][0] != 6 || itemData2.state_ == 1)
+								data.ItemData itemData = this.apdat_.itemData_[itemIndex];
+								if (itemData.data_[0][0] != 6 || itemData.state_ == 1)
 								{
-									vector.AddElement(new JInteger(num64));
+									vector.AddElement(new JInteger(itemIndex));
 								}
 							}
 						}
@@ -1002,12 +1002,12 @@ namespace form
 				{
 					if (this.list1_ == null)
 					{
-						for (int num65 = 0; num65 < this.apdat_.countryData_.Length; num65++)
+						for (int countryIndex = 0; countryIndex < this.apdat_.countryData_.Length; countryIndex++)
 						{
-							data.CountryData countryData = this.apdat_.countryData_[num65];
+							data.CountryData countryData = this.apdat_.countryData_[countryIndex];
 							if (countryData.state_ == 2)
 							{
-								vector.AddElement(new JInteger(num65));
+								vector.AddElement(new JInteger(countryIndex));
 							}
 						}
 						this.list1_ = this.apdat_.IntegerVectorToIntAry(vector);
@@ -1022,30 +1022,30 @@ namespace form
 						{
 							// Every country recorded in the system save is reset through NewGame
 							// while it is being listed.
-							for (int num66 = 0; num66 < this.apdat_.sysSave_.bins[3].Length; num66++)
+							for (int countryIndex = 0; countryIndex < this.apdat_.sysSave_.bins[3].Length; countryIndex++)
 							{
-								if ((int)this.apdat_.sysSave_.bins[3][num66] > 0)
+								if ((int)this.apdat_.sysSave_.bins[3][countryIndex] > 0)
 								{
-									data.CountryData countryData2 = this.apdat_.countryData_[num66];
-									countryData2.NewGame();
-									vector.AddElement(new JInteger(num66));
+									data.CountryData countryData = this.apdat_.countryData_[countryIndex];
+									countryData.NewGame();
+									vector.AddElement(new JInteger(countryIndex));
 								}
 							}
 						}
 						else
 						{
-							for (int num67 = 0; num67 < this.apdat_.countryData_.Length; num67++)
+							for (int countryIndex = 0; countryIndex < this.apdat_.countryData_.Length; countryIndex++)
 							{
-								data.CountryData countryData3 = this.apdat_.countryData_[num67];
-								if (countryData3.state_ == 2)
+								data.CountryData countryData = this.apdat_.countryData_[countryIndex];
+								if (countryData.state_ == 2)
 								{
 									// The list opens on the country whose index is stored in the
 									// save.
-									if (this.apdat_.save_.ints[SubForm.TYPE_INDUSTRY_SELECT] == num67)
+									if (this.apdat_.save_.ints[SubForm.TYPE_INDUSTRY_SELECT] == countryIndex)
 									{
 										this.page_ = vector.Size();
 									}
-									vector.AddElement(new JInteger(num67));
+									vector.AddElement(new JInteger(countryIndex));
 								}
 							}
 						}
@@ -1056,12 +1056,12 @@ namespace form
 				{
 					if (this.list1_ == null)
 					{
-						for (int num68 = 0; num68 < this.apdat_.characters_.Length; num68++)
+						for (int characterIndex = 0; characterIndex < this.apdat_.characters_.Length; characterIndex++)
 						{
-							data.Character character4 = this.apdat_.characters_[num68];
-							if (character4.Check(1) && character4.state_ == 2)
+							data.Character character = this.apdat_.characters_[characterIndex];
+							if (character.Check(1) && character.state_ == 2)
 							{
-								vector.AddElement(new JInteger(num68));
+								vector.AddElement(new JInteger(characterIndex));
 							}
 						}
 						this.list1_ = this.apdat_.IntegerVectorToIntAry(vector);
@@ -1117,11 +1117,11 @@ namespace form
 					};
 					this.SetEvent(0);
 					this.ary1_ = new Vector();
-					for (int num69 = 0; num69 < this.apdat_.maps_.Length; num69++)
+					for (int mapIndex = 0; mapIndex < this.apdat_.maps_.Length; mapIndex++)
 					{
-						for (int num70 = 0; num70 < this.apdat_.maps_[num69].humans_[1].Size(); num70++)
+						for (int humanIndex = 0; humanIndex < this.apdat_.maps_[mapIndex].humans_[1].Size(); humanIndex++)
 						{
-							game.Human human = (game.Human)this.apdat_.maps_[num69].humans_[1].ElementAt(num70);
+							game.Human human = (game.Human)this.apdat_.maps_[mapIndex].humans_[1].ElementAt(humanIndex);
 							if (human.excursionResult_ != null)
 							{
 								this.ary1_.AddElement(human);
@@ -1129,10 +1129,10 @@ namespace form
 						}
 					}
 					this.list1_ = new int[this.ary1_.Size()];
-					for (int num71 = 0; num71 < this.list1_.Length; num71++)
+					for (int row = 0; row < this.list1_.Length; row++)
 					{
 						// Rows are laid out TYPE_GUIDEBOOK units apart, starting at 218.
-						this.list1_[num71] = 218 + num71 * SubForm.TYPE_GUIDEBOOK;
+						this.list1_[row] = 218 + row * SubForm.TYPE_GUIDEBOOK;
 					}
 					this.ary2_ = new Vector();
 					this.y_ -= 12;
@@ -1142,9 +1142,9 @@ namespace form
 				else if (this.type_ == SubForm.TYPE_START_COUNTRY_SELECT)
 				{
 					vector = new Vector();
-					for (int num72 = 0; num72 < this.apdat_.countryData_.Length; num72++)
+					for (int countryIndex = 0; countryIndex < this.apdat_.countryData_.Length; countryIndex++)
 					{
-						vector.AddElement(new JInteger(num72));
+						vector.AddElement(new JInteger(countryIndex));
 					}
 					this.list1_ = this.apdat_.IntegerVectorToIntAry(vector);
 				}
@@ -1152,40 +1152,40 @@ namespace form
 				{
 					this.list1_ = new int[5];
 					this.list2_ = new int[5];
-					for (int num73 = 0; num73 < this.list1_.Length; num73++)
+					for (int slot = 0; slot < this.list1_.Length; slot++)
 					{
-						this.list1_[num73] = -1;
-						this.list2_[num73] = -10;
+						this.list1_[slot] = -1;
+						this.list2_[slot] = -10;
 					}
-					int num74 = this.apdat_.examSection_;
-					if (this.apdat_.examScore_[num74] > 0)
+					int section = this.apdat_.examSection_;
+					if (this.apdat_.examScore_[section] > 0)
 					{
 						// The bonus is 20 per section count, and the score is kept between 0 and
 						// the section maximum.
-						int num75 = this.apdat_.sectionCount_[num74] * 20;
+						int bonus = this.apdat_.sectionCount_[section] * 20;
 						// The exam log entry is raised only when it matches the current section
 						// score, so the two stay equal.
-						if (this.apdat_.examScore_[num74] == this.apdat_.examLog_[1].score_)
+						if (this.apdat_.examScore_[section] == this.apdat_.examLog_[1].score_)
 						{
-							this.apdat_.examLog_[1].score_ = AppData.Clamp(this.apdat_.examLog_[1].score_ + num75, 0, this.apdat_.examMaxScore_[num74]);
+							this.apdat_.examLog_[1].score_ = AppData.Clamp(this.apdat_.examLog_[1].score_ + bonus, 0, this.apdat_.examMaxScore_[section]);
 						}
-						this.apdat_.examScore_[num74] = AppData.Clamp(this.apdat_.examScore_[num74] + num75, 0, this.apdat_.examMaxScore_[this.apdat_.examSection_]);
+						this.apdat_.examScore_[section] = AppData.Clamp(this.apdat_.examScore_[section] + bonus, 0, this.apdat_.examMaxScore_[this.apdat_.examSection_]);
 					}
 					this.value1_ = 0;
 					this.value2_ = 0;
-					for (int num76 = 0; num76 < this.apdat_.examScore_.Length; num76++)
+					for (int sectionIndex = 0; sectionIndex < this.apdat_.examScore_.Length; sectionIndex++)
 					{
-						this.value1_ += this.apdat_.examScore_[num76];
-						this.value2_ += this.apdat_.examMaxScore_[num76];
+						this.value1_ += this.apdat_.examScore_[sectionIndex];
+						this.value2_ += this.apdat_.examMaxScore_[sectionIndex];
 					}
 					this.value3_ = 0;
 					// The rank is the first entry whose third value is at least the total score.
 					// If none matches, the rank stays 0.
-					for (int num77 = 0; num77 < AppData.EXAM_RANK_PARAM.Length; num77++)
+					for (int rank = 0; rank < AppData.EXAM_RANK_PARAM.Length; rank++)
 					{
-						if (this.value1_ <= AppData.EXAM_RANK_PARAM[num77][2])
+						if (this.value1_ <= AppData.EXAM_RANK_PARAM[rank][2])
 						{
-							this.value3_ = num77;
+							this.value3_ = rank;
 							break;
 						}
 					}
@@ -1197,11 +1197,11 @@ namespace form
 					this.resEvents_[0] = new ResourceManager("img" + 2 + ".inf", "seb" + 2 + ".inf", null, null, null, null, null);
 					this.resEvents_[0].Load(RecordStore.ReadRecord(1, 3), 3);
 					vector = new Vector();
-					for (int num78 = 0; num78 < this.apdat_.characters_.Length; num78++)
+					for (int characterIndex = 0; characterIndex < this.apdat_.characters_.Length; characterIndex++)
 					{
-						if (this.apdat_.characters_[num78].Check(256))
+						if (this.apdat_.characters_[characterIndex].Check(256))
 						{
-							vector.AddElement(new JInteger(num78));
+							vector.AddElement(new JInteger(characterIndex));
 						}
 					}
 					this.list1_ = this.apdat_.IntegerVectorToIntAry(vector);
