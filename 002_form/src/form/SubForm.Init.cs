@@ -34,13 +34,13 @@ namespace form
 			this.makeChartResource_ = false;
 			// The shared chart resources are loaded once, only for the chart-using screen types.
 			// The flag records whether this form created them.
-			if (AppData.p904_ && this.apdat_.resChart_ == null && (this.type_ == 7 || this.type_ == SubForm.TYPE_DIPLOMATIC_RELATIONS || this.type_ == SubForm.TYPE_CRUISE_PLAN || this.type_ == SubForm.TYPE_CRUISE_PLAN_CHANGE || this.type_ == SubForm.TYPE_COUNTRY || this.type_ == SubForm.TYPE_OPEN_COUNTRY_SELECT || this.type_ == SubForm.TYPE_START_COUNTRY_SELECT))
+			if (AppData.p904_ && this.apdat_.resChart_ == null && (this.type_ == SubForm.TYPE_MANUAL || this.type_ == SubForm.TYPE_DIPLOMATIC_RELATIONS || this.type_ == SubForm.TYPE_CRUISE_PLAN || this.type_ == SubForm.TYPE_CRUISE_PLAN_CHANGE || this.type_ == SubForm.TYPE_COUNTRY || this.type_ == SubForm.TYPE_OPEN_COUNTRY_SELECT || this.type_ == SubForm.TYPE_START_COUNTRY_SELECT))
 			{
 				this.apdat_.resChart_ = new ResourceManager();
 				this.apdat_.resChart_.Load(RecordStore.ReadRecord(1, 14), 3);
 				this.makeChartResource_ = true;
 			}
-			if (this.type_ == 2)
+			if (this.type_ == SubForm.TYPE_MAIN_MENU)
 			{
 				int unlockFlags = this.apdat_.save_.ints[6];
 				this.menus_ = null;
@@ -59,7 +59,7 @@ namespace form
 				this.AddMenu(0, 1);
 				this.value1_ = 0;
 			}
-			else if (this.type_ == 4)
+			else if (this.type_ == SubForm.TYPE_SYSTEM_MENU)
 			{
 				this.AddMenu(1, 1);
 				this.AddMenu(2, 1);
@@ -71,7 +71,7 @@ namespace form
 					this.AddMenu(17, 1);
 				}
 			}
-			else if (this.type_ == 3)
+			else if (this.type_ == SubForm.TYPE_INFO_MENU)
 			{
 				this.AddMenu(19, 1);
 				this.AddMenu(11, 1);
@@ -83,7 +83,7 @@ namespace form
 					this.AddMenu(31, 1);
 				}
 			}
-			else if (this.type_ == 7)
+			else if (this.type_ == SubForm.TYPE_MANUAL)
 			{
 				this.textLay_ = new TextLayout();
 				if (SubForm.Jp())
@@ -101,14 +101,14 @@ namespace form
 				this.textLay_.SetText(this.apdat_.manualTexts_[this.page_]);
 				this.textLay_.Flush();
 			}
-			else if (this.type_ == 8)
+			else if (this.type_ == SubForm.TYPE_SAVE)
 			{
 				base.InitDialog("游戏保存中", string.Empty);
 			}
-			else if (this.type_ == 9)
+			else if (this.type_ == SubForm.TYPE_NEWS)
 			{
 			}
-			else if (this.type_ == 11)
+			else if (this.type_ == SubForm.TYPE_CLEARPOINT)
 			{
 				// Values 5 and 10 start at zero and are filled only by the subtotal loops below;
 				// every slot is multiplied by POINT_MUL, so that table needs at least 11 entries.
@@ -162,7 +162,7 @@ namespace form
 						values[8]++;
 					}
 				}
-				values[9] = this.apdat_.save_.ints[SubForm.TYPE_LODGING_LIST];
+				values[9] = this.apdat_.save_.ints[33];
 				for (int itemIndex = 0; itemIndex < values.Length; itemIndex++)
 				{
 					this.edPoints_[itemIndex] = values[itemIndex] * SubForm.POINT_MUL[itemIndex];
@@ -201,12 +201,12 @@ namespace form
 					}
 				}
 			}
-			else if (this.type_ == 5)
+			else if (this.type_ == SubForm.TYPE_EVENT)
 			{
 				this.resEvents_ = new ResourceManager[4];
 				this.SetEvent(0);
 			}
-			else if (this.type_ == 23)
+			else if (this.type_ == SubForm.TYPE_COME_INVITE_CUSTOMER)
 			{
 				this.resEvents_ = new ResourceManager[4];
 				this.eventIds_ = new int[]
@@ -215,13 +215,13 @@ namespace form
 				};
 				this.SetEvent(0);
 			}
-			else if (this.type_ == 14)
+			else if (this.type_ == SubForm.TYPE_SAVE_MENU)
 			{
 				this.AddMenu(6, 1);
 				this.AddMenu(7, 1);
 				this.AddMenu(8, 1);
 			}
-			if (this.type_ == 15)
+			if (this.type_ == SubForm.TYPE_BUILD)
 			{
 				Vector[] categoryModels = new Vector[3];
 				for (int category = 0; category < categoryModels.Length; category++)
@@ -323,7 +323,7 @@ namespace form
 					this.apdat_.ExecEvent(101, null, null);
 				}
 			}
-			else if (this.type_ == 16)
+			else if (this.type_ == SubForm.TYPE_BUILD_INFO)
 			{
 				if (this.mapchip_ != null)
 				{
@@ -490,7 +490,7 @@ namespace form
 					}
 				}
 			}
-			else if (this.type_ == 17 || this.type_ == SubForm.TYPE_DIPLOMATIC_RELATIONS || this.type_ == SubForm.TYPE_NEW_DANCE)
+			else if (this.type_ == SubForm.TYPE_NEW_BUILD || this.type_ == SubForm.TYPE_DIPLOMATIC_RELATIONS || this.type_ == SubForm.TYPE_NEW_DANCE)
 			{
 				this.resEvents_ = new ResourceManager[4];
 				this.eventIds_ = new int[]
@@ -499,7 +499,7 @@ namespace form
 				};
 				this.SetEvent(0);
 			}
-			else if (this.type_ == 29)
+			else if (this.type_ == SubForm.TYPE_NEW_CUSTOMER)
 			{
 				this.resEvents_ = new ResourceManager[4];
 				this.eventIds_ = new int[]
@@ -508,10 +508,10 @@ namespace form
 				};
 				this.SetEvent(0);
 			}
-			else if (this.type_ == 20)
+			else if (this.type_ == SubForm.TYPE_CUSTOMER)
 			{
 			}
-			else if (this.type_ == 21)
+			else if (this.type_ == SubForm.TYPE_PURCHASE)
 			{
 				this.ary1_ = new Vector();
 				for (int itemIndex = 0; itemIndex < this.apdat_.itemData_.Length; itemIndex++)
@@ -531,7 +531,7 @@ namespace form
 					this.apdat_.ExecEvent(119, null, null);
 				}
 			}
-			else if (this.type_ == 26)
+			else if (this.type_ == SubForm.TYPE_INVEST_LIST)
 			{
 				for (int investIndex = 0; investIndex < this.apdat_.investData_.Length; investIndex++)
 				{
@@ -560,7 +560,7 @@ namespace form
 				this.list1_ = this.apdat_.IntegerVectorToIntAry(vector);
 				this.list2_ = new int[this.apdat_.investData_.Length];
 			}
-			else if (this.type_ == 22)
+			else if (this.type_ == SubForm.TYPE_USE_ITEM_EFFECT)
 			{
 				Building building = this.mapchip_.GetBuilding();
 				int[][] effects = null;
@@ -613,11 +613,11 @@ namespace form
 								if (target < 1000)
 								{
 									// An affinity gain is capped so that the affinity does not
-									// pass TYPE_GUIDEBOOK. A gain that keeps the affinity within
+									// pass 50. A gain that keeps the affinity within
 									// the same step of 5 is applied at once. One that crosses a
 									// step boundary is instead listed for display; for example, 12
 									// + 2 is applied, but 13 + 3 is listed.
-									amount = AppData.ClampMax(amount, SubForm.TYPE_GUIDEBOOK - (int)this.chipModel_.affinities_[target]);
+									amount = AppData.ClampMax(amount, 50 - (int)this.chipModel_.affinities_[target]);
 									if (amount != 0)
 									{
 										int newAffinity = (int)this.chipModel_.affinities_[target] + amount;
@@ -703,7 +703,7 @@ namespace form
 					this.item_.useNum_++;
 				}
 			}
-			else if (this.type_ == 27)
+			else if (this.type_ == SubForm.TYPE_INVEST_INFO)
 			{
 				vector = new Vector();
 				for (int investIndex = 0; investIndex < this.apdat_.investData_.Length; investIndex++)
@@ -721,7 +721,7 @@ namespace form
 				}
 				this.list1_ = this.apdat_.IntegerVectorToIntAry(vector);
 			}
-			else if (this.type_ == 28)
+			else if (this.type_ == SubForm.TYPE_UPKEEP)
 			{
 				int[] modelCounts = new int[this.apdat_.chipModels_.Length];
 				for (int modelIndex = 0; modelIndex < this.apdat_.chipModels_.Length; modelIndex++)
@@ -767,7 +767,7 @@ namespace form
 			}
 			else
 			{
-				if (this.type_ == 30)
+				if (this.type_ == SubForm.TYPE_FACILITY_GROUP_LIST)
 				{
 					vector = new Vector();
 					for (int modelIndex = 0; modelIndex < this.apdat_.chipModels_.Length; modelIndex++)
@@ -803,7 +803,7 @@ namespace form
 						}
 					}
 				}
-				else if (this.type_ == 31)
+				else if (this.type_ == SubForm.TYPE_FACILITY_LIST)
 				{
 					this.ary1_ = new Vector();
 					if (this.chipModel_ == null)
@@ -1041,7 +1041,7 @@ namespace form
 								{
 									// The list opens on the country whose index is stored in the
 									// save.
-									if (this.apdat_.save_.ints[SubForm.TYPE_INDUSTRY_SELECT] == countryIndex)
+									if (this.apdat_.save_.ints[42] == countryIndex)
 									{
 										this.page_ = vector.Size();
 									}
@@ -1097,7 +1097,7 @@ namespace form
 						this.value1_ = this.value1_ * industryCountry.resortGrowthRate_ / 100;
 						this.value1_ = this.value1_ * (90 + AppData.Random(20)) / 100;
 					}
-					this.value3_ = SubForm.TYPE_SORT_MENU;
+					this.value3_ = 36;
 					// When either save counter is positive, there is a 1 in 6 chance of using 29
 					// instead.
 					if (this.apdat_.save_.ints[59] > 0 || this.apdat_.save_.ints[60] > 0)
@@ -1131,8 +1131,8 @@ namespace form
 					this.list1_ = new int[this.ary1_.Size()];
 					for (int row = 0; row < this.list1_.Length; row++)
 					{
-						// Rows are laid out TYPE_GUIDEBOOK units apart, starting at 218.
-						this.list1_[row] = 218 + row * SubForm.TYPE_GUIDEBOOK;
+						// Rows are laid out 50 units apart, starting at 218.
+						this.list1_[row] = 218 + row * 50;
 					}
 					this.ary2_ = new Vector();
 					this.y_ -= 12;
@@ -1208,7 +1208,7 @@ namespace form
 				}
 				else if (this.type_ == SubForm.TYPE_CRUISE_PLAN_CHANGE)
 				{
-					this.apdat_.save_.ints[SubForm.TYPE_OPEN_COUNTRY_SELECT] = 0;
+					this.apdat_.save_.ints[48] = 0;
 				}
 			}
 			return true;
