@@ -237,7 +237,7 @@ namespace form
 							data.ChipModel chipModel = this.apdat_.chipModels_[modelIndex];
 							if (chipModel.Check(65536))
 							{
-								int index = AppData.ClampMin((int)chipModel.category_, 0);
+								int index = AppData.ClampMin(chipModel.category_, 0);
 								categoryModels[index].AddElement(new JInteger(modelIndex));
 							}
 						}
@@ -329,7 +329,7 @@ namespace form
 				{
 					this.chipModel_ = this.mapchip_.GetModel();
 				}
-				this.buildFrame_ = (int)(this.chipModel_.frame_ * 100);
+				this.buildFrame_ = this.chipModel_.frame_ * 100;
 				this.workerFrame_ = 0;
 				Building building = null;
 				if (this.mapchip_ != null)
@@ -466,7 +466,7 @@ namespace form
 					}
 					if (this.mapchip_.deck_ == mapChip.deck_)
 					{
-						Map.RouteNode[][] routeMapDFS = map.GetRouteMapDFS((int)mapChip.deck_, (int)mapChip.xi_, (int)mapChip.yi_);
+						Map.RouteNode[][] routeMapDFS = map.GetRouteMapDFS(mapChip.deck_, mapChip.xi_, mapChip.yi_);
 						// The route target is moved to the lowest map chip when one exists, before
 						// the neighbour search.
 						MapChip lowestMapChip = this.apdat_.GetLowestMapChip(map, routeMapDFS, targetChip.deck_, targetChip.xi_, targetChip.yi_);
@@ -645,8 +645,8 @@ namespace form
 				}
 				if (this.list1_[0] > 0)
 				{
-					int charge = (int)this.chipModel_.GetCharge();
-					int chargeMax_ = (int)this.chipModel_.chargeMax_;
+					int charge = this.chipModel_.GetCharge();
+					int chargeMax_ = this.chipModel_.chargeMax_;
 					int chargeGain = this.list1_[0];
 					// Charge past the maximum counts at one fifth. For example, with charge 80,
 					// maximum 100 and a gain of 40, the result is 20 + 20 / 5 = 24.
@@ -658,18 +658,18 @@ namespace form
 						chargeGain -= countedGain;
 					}
 				}
-				this.list1_[0] = AppData.ClampMax(this.list1_[0], (int)this.chipModel_.GetCharge());
-				this.list1_[1] = AppData.ClampMax(this.list1_[1], (int)this.chipModel_.GetQuality());
+				this.list1_[0] = AppData.ClampMax(this.list1_[0], this.chipModel_.GetCharge());
+				this.list1_[1] = AppData.ClampMax(this.list1_[1], this.chipModel_.GetQuality());
 				this.list3_ = new int[4];
 				// The bonus totals are sampled before and after the extra charge and quality are
 				// applied. The shown gains become the real differences, including any limits
 				// applied inside the getters.
-				this.list3_[0] = (int)this.chipModel_.GetInitialCharge() + building.GetChargeBonus();
-				this.list3_[1] = (int)this.chipModel_.GetInitialQuality() + building.GetQualityBonus();
+				this.list3_[0] = this.chipModel_.GetInitialCharge() + building.GetChargeBonus();
+				this.list3_[1] = this.chipModel_.GetInitialQuality() + building.GetQualityBonus();
 				this.chipModel_.extraCharge_ += (sbyte)this.list1_[0];
 				this.chipModel_.extraQuality_ += (sbyte)this.list1_[1];
-				this.list3_[2] = (int)this.chipModel_.GetInitialCharge() + building.GetChargeBonus();
-				this.list3_[3] = (int)this.chipModel_.GetInitialQuality() + building.GetQualityBonus();
+				this.list3_[2] = this.chipModel_.GetInitialCharge() + building.GetChargeBonus();
+				this.list3_[3] = this.chipModel_.GetInitialQuality() + building.GetQualityBonus();
 				this.list1_[0] = this.list3_[2] - this.list3_[0];
 				this.list1_[1] = this.list3_[3] - this.list3_[1];
 				this.ary1_ = new Vector();
@@ -699,7 +699,7 @@ namespace form
 				// fits the sbyte.
 				if (this.item_.Check(16))
 				{
-					this.chipModel_.itemUseNum_[this.item_.id_] = (sbyte)AppData.ClampMax((int)(this.chipModel_.itemUseNum_[this.item_.id_] + 1), 99);
+					this.chipModel_.itemUseNum_[this.item_.id_] = (sbyte)AppData.ClampMax(this.chipModel_.itemUseNum_[this.item_.id_] + 1, 99);
 					this.item_.useNum_++;
 				}
 			}
@@ -740,12 +740,12 @@ namespace form
 					if (modelCounts[modelIndex] != 0)
 					{
 						this.value1_ += modelCounts[modelIndex];
-						this.value2_ += (int)this.apdat_.chipModels_[modelIndex].upkeep_ * modelCounts[modelIndex];
+						this.value2_ += this.apdat_.chipModels_[modelIndex].upkeep_ * modelCounts[modelIndex];
 						this.ary1_.AddElement(new int[]
 						{
 							modelIndex,
 							modelCounts[modelIndex],
-							(int)this.apdat_.chipModels_[modelIndex].upkeep_ * modelCounts[modelIndex]
+							this.apdat_.chipModels_[modelIndex].upkeep_ * modelCounts[modelIndex]
 						});
 					}
 				}
