@@ -379,10 +379,10 @@ namespace form
 					}
 
 					// 階段体は空きスペースにのみ設置可能
-					ChipModel mod2 = msh.GetModel();
-					int tmpId = mod2.id_;
+					ChipModel cellModel = msh.GetModel();
+					int tmpId = cellModel.id_;
 					if (selModel.id_ == 117) {
-						if (!mod2.IsEmptyChip()) {
+						if (!cellModel.IsEmptyChip()) {
 							return 1;
 						}
 					} else {
@@ -457,15 +457,15 @@ namespace form
 							} while (false);
 						}
 						// 撤去可能なモデルか
-						if (mod2.removalTermScript_.Length > 0 && !apdat_.CheckTermScript(mod2.removalTermScript_)) {
+						if (cellModel.removalTermScript_.Length > 0 && !apdat_.CheckTermScript(cellModel.removalTermScript_)) {
 							return 1;
 						}
 						// 階段室の場合
 						if (selModel.id_ == 116) {
 							// The stairwell may cover type-1 cells freely. Any other cell needs
 							// flag 8 and must not be type 16.
-							if (mod2.type_ != 1) {	// 地面には設置できるように・・・
-								if (!mod2.Check(8) || mod2.type_ == 16) {
+							if (cellModel.type_ != 1) {	// 地面には設置できるように・・・
+								if (!cellModel.Check(8) || cellModel.type_ == 16) {
 									return 1;
 								}
 							}
@@ -475,14 +475,14 @@ namespace form
 							// result is 8 when flag 1048576 is set, then 7 when flag 65536 is set,
 							// then 1.
 							if (selModel.buildGrounds_.Length == 0) {
-								int id3 = apdat_.chipModels_[tmpId].type_;
-								if (id3 != 1) {	// 地面系はおけない
+								int cellType = apdat_.chipModels_[tmpId].type_;
+								if (cellType != 1) {	// 地面系はおけない
 									// 壁と重なる
-									if (mod2.Check(1048576)) {
+									if (cellModel.Check(1048576)) {
 										return 8;
 									}
 									// 他の設備と重なる
-									if (mod2.Check(65536)) {
+									if (cellModel.Check(65536)) {
 										return 7;
 									}
 									return 1;

@@ -394,8 +394,8 @@ namespace form
 				// Example: with 21 columns, 40 rows and open deck 0, startY is 39 and endY is
 				// 39-16-2=21.
 				int endY = startY - ((map0.GetWidthNum() + 1) / 2 - 3) * 2 - 2;
-				int startX2 = map0.GetWidthNum() - 1;
-				int startY2 = 1;
+				int endShadowX = map0.GetWidthNum() - 1;
+				int endShadowY = 1;
 
 				int startDrawX;
 				int startDrawY;
@@ -413,7 +413,7 @@ namespace form
 				depthEndDrawX = wk[0];
 				depthEndDrawY = wk[1];
 
-				wk = apdat_.GetIsometric(startX2, startY2);
+				wk = apdat_.GetIsometric(endShadowX, endShadowY);
 				endShadowDrawX = wk[0] + 6;
 				endShadowDrawY = wk[1] - 3;
 
@@ -483,18 +483,18 @@ namespace form
 							{
 								continue;
 							}
-							int[] ip2 = apdat_.GetIsometric(px, py);
-							ip2[1] -= map.GetDeckHeight(deck.deckNo_);
-							ip2[0] += ofs[0] + delta_x;
-							ip2[1] += ofs[1] + delta_y;
+							int[] isoPoint = apdat_.GetIsometric(px, py);
+							isoPoint[1] -= map.GetDeckHeight(deck.deckNo_);
+							isoPoint[0] += ofs[0] + delta_x;
+							isoPoint[1] += ofs[1] + delta_y;
 							int ng = GetStairwayNg(deck.deckNo_, px, py, stairway[i][j]);
 							if (stairwayBuildInfo_ != 0 && ng != 0)
 							{
-								apdat_.resGame_.DrawSeb(g, ip2[0], ip2[1], 2, 1);
+								apdat_.resGame_.DrawSeb(g, isoPoint[0], isoPoint[1], 2, 1);
 							}
 							else
 							{
-								apdat_.resGame_.DrawSeb(g, ip2[0], ip2[1], 2);
+								apdat_.resGame_.DrawSeb(g, isoPoint[0], isoPoint[1], 2);
 							}
 						}
 					}
@@ -598,12 +598,12 @@ namespace form
 								for (int x = 0; x < r[2]; x++)
 								{
 									ip = apdat_.GetIsometric(r[0] + x, r[1] + y);
-									int x2 = ip[0] + apdat_.maps_[0].offset_[0] + offset_x;
-									int y2 = ip[1] + apdat_.maps_[0].offset_[1] + offset_y - height;
-									int[] rs = apdat_.GetBRectSeb(apdat_.resGame_.seb[43], x2, y2, 5);
+									int tileDrawX = ip[0] + apdat_.maps_[0].offset_[0] + offset_x;
+									int tileDrawY = ip[1] + apdat_.maps_[0].offset_[1] + offset_y - height;
+									int[] rs = apdat_.GetBRectSeb(apdat_.resGame_.seb[43], tileDrawX, tileDrawY, 5);
 									if (BririlinMath.CheckHitRect(0, VIEW_Y, VIEW_W, VIEW_H, rs[0], rs[1], rs[2], rs[3]))
 									{
-										apdat_.resGame_.seb[43].DrawFrame(g, x2, y2, apdat_.resGame_.img, 5, -1);
+										apdat_.resGame_.seb[43].DrawFrame(g, tileDrawX, tileDrawY, apdat_.resGame_.img, 5, -1);
 									}
 								}
 							}

@@ -84,9 +84,9 @@ namespace form {
 				// The ground image is queued apart from the model. When neither bit 2 nor bit 4 is
 				// set, the ground is all this chip draws.
 				if(!mapChip.IsConstructing() && (mapChip.viewFlag_&16)!=0){
-					int viewFlag2=4;
+					int groundViewFlag=4;
 					int[] rect=apdat_.GetBRectSeb(GetChipSeb(apdat_.chipModels_[mapChip.groundModel_]),drawX,drawY,mapChip.groundFrame_);
-					int bits=GetZListBits(frontClips,viewFlag2,rect);
+					int bits=GetZListBits(frontClips,groundViewFlag,rect);
 					if (bits!=0) {
 						// This depth is the deck base less DLGID_TESTLIMIT, so the ground sorts
 						// behind every object based on that deck.
@@ -117,9 +117,9 @@ namespace form {
 						for (int x=0;x<m.sizeWidth_;x++) {
 							// The owning chip is the bottom-right corner of the footprint. Rows
 							// yi-(h-1)..yi and columns xi-(w-1)..xi must exist on this deck.
-							MapChip mapChip2=mapChip.map_.deck_[mapChip.deck_].mapchips_[mapChip.yi_-(m.sizeHeight_-1)+y][mapChip.xi_-(m.sizeWidth_-1)+x];
-							drawX=mapChip2.drawX_+calcZOffsetX;
-							drawY=mapChip2.drawY_+calcZOffsetY;
+							MapChip tileChip=mapChip.map_.deck_[mapChip.deck_].mapchips_[mapChip.yi_-(m.sizeHeight_-1)+y][mapChip.xi_-(m.sizeWidth_-1)+x];
+							drawX=tileChip.drawX_+calcZOffsetX;
+							drawY=tileChip.drawY_+calcZOffsetY;
 							int[] rect=apdat_.GetBRectSeb(apdat_.resChip_.seb[apdat_.chipModels_[8].seb_],drawX,drawY,frame);
 							int bits=GetZListBits(frontClips,drawViewFlag,rect);
 							if (bits!=0) {
@@ -313,16 +313,16 @@ namespace form {
 						if(tenshiFlag || mapChip.deck_==apdat_.save_.ints[37]){
 							int zz=GetZListBits(frontClips,4,rect);
 							if(zz!=0){
-								MapChip mapChip2=mapChip.map_.deck_[mapChip.deck_].mapchips_[mapChip.yi_][mapChip.xi_+1];
-								int drawX2=mapChip2.drawX_+calcZOffsetX;
-								int drawY2=mapChip2.drawY_+calcZOffsetY;
+								MapChip rightChip=mapChip.map_.deck_[mapChip.deck_].mapchips_[mapChip.yi_][mapChip.xi_+1];
+								int rightDrawX=rightChip.drawX_+calcZOffsetX;
+								int rightDrawY=rightChip.drawY_+calcZOffsetY;
 								// This reads the deck above (deck_-1), so this model must never
 								// sit on deck 0.
 								MapChip up=mapChip.map_.deck_[mapChip.deck_-1].mapchips_[mapChip.yi_][mapChip.xi_+1];
 								if(up.GetModelId()==117){
-									DrawLayout(mapChip2,zz,drawX2,drawY2,48,2,viewFlag);
+									DrawLayout(rightChip,zz,rightDrawX,rightDrawY,48,2,viewFlag);
 								}else{
-									DrawLayout(mapChip2,zz,drawX2,drawY2,48,1,viewFlag);
+									DrawLayout(rightChip,zz,rightDrawX,rightDrawY,48,1,viewFlag);
 								}
 							}
 						}
@@ -380,12 +380,12 @@ namespace form {
 							int icondrawX=drawX;
 							int icondrawY=drawY;
 							if(task!=null){
-								int fr2=3;
+								int iconFrame=3;
 								// Frames 1 and 2 alternate every 2 ticks until 8 ticks before
 								// task[1], then frame 3 holds. Example: with task[1]=40, frame 3
 								// shows from 32.
 								if(taskId<task[1]-8){
-									fr2=1+(taskId/2)%2;
+									iconFrame=1+(taskId/2)%2;
 								}
 								// task[2] is the side the user arrived from: 0 for left, 1 for
 								// right.
@@ -394,7 +394,7 @@ namespace form {
 								}else if(task[2]==1){	//右から
 									icondrawX-=4;icondrawY+=2;
 								}
-								DrawLayout(mapChip,zwithouthidemode,icondrawX,icondrawY,29,fr2,viewFlag);
+								DrawLayout(mapChip,zwithouthidemode,icondrawX,icondrawY,29,iconFrame,viewFlag);
 							}else{
 								DrawLayout(mapChip,zwithouthidemode,icondrawX,icondrawY,29,0,viewFlag);
 							}
@@ -537,16 +537,16 @@ namespace form {
 							int number=nodeArg[0];
 							int state=nodeArg[1];
 							int number2=nodeArg[2];
-							int state2=nodeArg[6];
+							int mirrorFlag=nodeArg[6];
 							//左右対称に反転
-							if(state2==1){
+							if(mirrorFlag==1){
 								number*=-1;
 								number2*=-1;
 							}
-							// The node table row comes from the mirror flag state2, not from i2,
+							// The node table row comes from the mirror flag mirrorFlag, not from i2,
 							// so mirrored nodes share row 1's anchor.
-							int icondrawX=drawX+m.nodeTable_[0][state2][2];
-							int icondrawY=drawY+m.nodeTable_[0][state2][3];
+							int icondrawX=drawX+m.nodeTable_[0][mirrorFlag][2];
+							int icondrawY=drawY+m.nodeTable_[0][mirrorFlag][3];
 							// Example: number 4000 and number2 1000 give x += 8-2 = 6 and y +=
 							// -4-1 = -5.
 							icondrawX+=number*2/1000-number2*2/1000;
@@ -686,17 +686,17 @@ namespace form {
 									new int[]{-10,-1,2000},
 									new int[]{10,-8,1000}
 								};
-								int[] ary2=tableOfsPos[i2];
+								int[] itemOffset=tableOfsPos[i2];
 								if(item.category_==5){
 									// Category 5 items read rows 2+i2, so this only stays in range
 									// for nodes 0 and 1.
-									ary2=tableOfsPos[2+i2];
+									itemOffset=tableOfsPos[2+i2];
 								}
-								iconDrawX+=ary2[0];
-								iconDrawY+=ary2[1];
+								iconDrawX+=itemOffset[0];
+								iconDrawY+=itemOffset[1];
 								// Example: 2000*40000/4999 = 16003 and 1000*40000/4999 = 8001 in
 								// integer maths. The products stay far below int overflow.
-								iconDrawZ=mapChip.GetDepth(mapChip.ScreenToLocalY(iconDrawY-calcZOffsetY))+ary2[2]*40000/4999;
+								iconDrawZ=mapChip.GetDepth(mapChip.ScreenToLocalY(iconDrawY-calcZOffsetY))+itemOffset[2]*40000/4999;
 							}
 							if(item.category_==4){
 								InsertGameObject(zwithouthidemode,4,0,iconDrawZ-DLGID_TESTLIMIT,89,0,iconDrawX, iconDrawY,viewFlag);
