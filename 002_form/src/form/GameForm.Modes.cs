@@ -29,9 +29,9 @@ namespace form
 
 			// Flag bit 128 chooses state 2 instead of 1.
 			if (BitUtil.Check(model.flag_, 128)) {
-				ChangeState(2);
+				ChangeState(STATE_BUILD_ROAD);
 			} else {
-				ChangeState(1);
+				ChangeState(STATE_BUILD);
 			}
 
 			Map currentMap = apdat_.maps_[0];
@@ -128,7 +128,7 @@ namespace form
 		public bool DestructMode()
 		{
 			Map currentMap = apdat_.maps_[0];
-			ChangeState(3);
+			ChangeState(STATE_DESTRUCT);
 
 			// 道を設置して建築する為の始点情報を初期化
 			buildRoadStartX_ = -1;
@@ -272,7 +272,7 @@ namespace form
 			}
 			// This must come after BuildMode, which sets state 1 or 2 itself; swapping the order
 			// would leave replace mode in plain build state.
-			ChangeState(4);
+			ChangeState(STATE_REPLACE);
 			buildTouchFrame_ = 0;
 			focus_ = null;
 			trackingFocus_ = false;
@@ -313,7 +313,7 @@ namespace form
 			MapChip[][] deckMapChips = map.GetDeckMapChips(deck);
 
 			// 建設できるデッキかどうか判定
-			if (apdat_.chipModels_[116].state_ == 0 && deck > map.GetOpenDeck()) {
+			if (apdat_.chipModels_[116].state_ == ChipModel.STATE_NONE && deck > map.GetOpenDeck()) {
 				return 2;
 			}
 
@@ -700,7 +700,7 @@ namespace form
 		public void BuildAfter()
 		{
 			// Destruct mode never clears NEW marks.
-			if (state_ == 3) return;
+			if (state_ == STATE_DESTRUCT) return;
 			if (buildNo_ == -1) return;
 			// 建設モードが開始された時点で NEW マークがついている場合
 			if (apdat_.chipModels_[buildNo_].new_) {
@@ -718,7 +718,7 @@ namespace form
 			catchFrame_ = 0;
 			catchStartCursorX_ = apdat_.save_.ints[4];
 			catchStartCursorY_ = apdat_.save_.ints[5];
-			ChangeState(5);
+			ChangeState(STATE_CATCH);
 
 			trackingFocus_ = true;
 		}
@@ -739,7 +739,7 @@ namespace form
 			catchFrame_ = 0;
 			catchStartCursorX_ = apdat_.save_.ints[4];
 			catchStartCursorY_ = apdat_.save_.ints[5];
-			ChangeState(5);
+			ChangeState(STATE_CATCH);
 
 			trackingFocus_ = false;
 		}
@@ -820,7 +820,7 @@ namespace form
 			// The duration is 60*60*8*60 = 1,728,000.
 			apdat_.AddPopupMessage(0, guideRoomText_, DLGID_TESTLIMIT, 10, 60 * 60 * 8 * 60, 0);
 
-			ChangeState(7);
+			ChangeState(STATE_GUIDE_ROOM);
 		}
 
 		public void GuideRoomMode(Human humant)
@@ -848,7 +848,7 @@ namespace form
 			}
 			apdat_.AddPopupMessage(0, guideRoomText_, DLGID_TESTLIMIT, 10, 60 * 60 * 8 * 60, 0);
 
-			ChangeState(7);
+			ChangeState(STATE_GUIDE_ROOM);
 		}
 
 		public void ChangeDeck(int deck)

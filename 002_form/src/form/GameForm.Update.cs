@@ -152,7 +152,7 @@ namespace form
 				// yields a non-negative scroll phase. Example: e_=0, wait=0, camX_=100 gives
 				// (40000-200)/2=19900, and 19900%44=12, so sx=-32.
 				int xPos = (40000 + e_ * 2 + wait * 2 - camX_ * 2) / 2 % 44;
-				int yPos = (40000 + e_ - wait + camY_ * 2) / 2 % BOTTOM_INFO_BAR;
+				int yPos = (40000 + e_ - wait + camY_ * 2) / 2 % 22;
 				// Starting one period left of the phase and running 80 past the right edge leaves
 				// no uncovered strip at either side while scrolling.
 				int sx = -44 + xPos;
@@ -179,31 +179,31 @@ namespace form
 				bool drawCursorFlag = (cursorChip != null);
 				if (drawCursorFlag)
 				{
-					if (state_ == 0 || state_ == 5)
+					if (state_ == STATE_MAIN || state_ == STATE_CATCH)
 					{
 						if (!cursorChip.Check(16))
 						{
 							drawCursorFlag = false;
 						}
 					}
-					else if (state_ == 6)
+					else if (state_ == STATE_DECK)
 					{
 						drawCursorFlag = false;
 					}
 					else
 					{
-						if (state_ == 1)
+						if (state_ == STATE_BUILD)
 						{
 							// The counter cycles 0..19. The tile cursor is drawn only on 10..19
 							// and the model preview only on 0..9, so in state 1 the two alternate
 							// every 10 frames.
 							constructBlinkWait_ = (constructBlinkWait_ + 1) % 20;
 						}
-						else if (state_ == 4)
+						else if (state_ == STATE_REPLACE)
 						{
 							constructBlinkWait_ = (constructBlinkWait_ + 1) % 20;
 						}
-						else if (state_ == 8)
+						else if (state_ == STATE_BUILD_STAIRWAY)
 						{
 							drawCursorFlag = false;
 						}
@@ -213,7 +213,7 @@ namespace form
 				errLine_ = 16;
 				bool areaMarkDraw = (apdat_.save_.ints[12] == 1);
 				areaMarkDraw = true;
-				if (state_ == 1)
+				if (state_ == STATE_BUILD)
 				{
 					if (apdat_.chipModels_[buildNo_].type_ == 5)
 					{
@@ -222,7 +222,7 @@ namespace form
 				}
 				if (areaMarkDraw)
 				{
-					if (state_ == 1 || state_ == 4 || (state_ == 2 && buildRoadStartX_ == -1) || (state_ == 3 && buildRoadStartX_ == -1))
+					if (state_ == STATE_BUILD || state_ == STATE_REPLACE || (state_ == STATE_BUILD_ROAD && buildRoadStartX_ == -1) || (state_ == STATE_DESTRUCT && buildRoadStartX_ == -1))
 					{
 						for (int m = 0; m < buildAreaPermissions_.Length; m++)
 						{
@@ -242,7 +242,7 @@ namespace form
 								{
 									int ml = 1;
 									int fr = 0;
-									if (state_ == 1 && buildNo_ == 116)
+									if (state_ == STATE_BUILD && buildNo_ == 116)
 									{
 										ml = 1;
 										fr = 4;
@@ -253,7 +253,7 @@ namespace form
 						}
 					}
 				}
-				if (state_ == 1 || (state_ == 4 && buildNo_ != -1))
+				if (state_ == STATE_BUILD || (state_ == STATE_REPLACE && buildNo_ != -1))
 				{
 					if (apdat_.chipModels_[buildNo_].Check(262144) && cursorChip != null)
 					{
@@ -297,14 +297,14 @@ namespace form
 				errLine_ = 17;
 				if (drawCursorFlag)
 				{
-					if (cursorHideWait_ > 0 && showStates || (state_ == 3 || state_ == 1 || state_ == 2 || state_ == 4))
+					if (cursorHideWait_ > 0 && showStates || (state_ == STATE_DESTRUCT || state_ == STATE_BUILD || state_ == STATE_BUILD_ROAD || state_ == STATE_REPLACE))
 					{
 						if (cursorChip != null)
 						{
-							if (state_ != 1 || constructBlinkWait_ >= 10)
+							if (state_ != STATE_BUILD || constructBlinkWait_ >= 10)
 							{
 								int seb = 122;
-								if (state_ == 3)
+								if (state_ == STATE_DESTRUCT)
 								{
 									seb = 2;
 								}
@@ -332,7 +332,7 @@ namespace form
 										fr = (loopCounter_ / 4) % apdat_.resGame_.seb[122].GetMaxFrame();
 									}
 									apdat_.InsertGameObject(0, 4, cursorChip.yi_ * DLGID_TESTLIMIT + cursorChip.xi_, cd, seb, fr, cursorChip.drawX_ + offset_x, cursorChip.drawY_ + offset_y);
-									if (state_ == 4 && buildNo_ == -1)
+									if (state_ == STATE_REPLACE && buildNo_ == -1)
 									{
 										apdat_.InsertGameObject(0, 4, cursorChip.yi_ * DLGID_TESTLIMIT + cursorChip.xi_, cursorChip.GetParent().depth_ + 40000 - 1, 132, 1, cursorChip.drawX_ + offset_x, cursorChip.drawY_ + offset_y - 5);
 									}
@@ -343,14 +343,14 @@ namespace form
 				}
 
 				game.MapChip cursor = GetCursorChip();
-				if (state_ == 1 || state_ == 2 || (state_ == 4 && replaceFromDeck_ != -1) || (state_ == 3 && buildRoadStartX_ != -1))
+				if (state_ == STATE_BUILD || state_ == STATE_BUILD_ROAD || (state_ == STATE_REPLACE && replaceFromDeck_ != -1) || (state_ == STATE_DESTRUCT && buildRoadStartX_ != -1))
 				{
 					// fr cycles 0..19. The scale grows from 1.1 to 1.48 while alpha eases from 128
 					// to 0, and subtracting half the growth keeps the pulse centred.
 					int fr = (buildTouchFrame_ + 14) % 20;
 					int seb = 0;
 					int frame = 0;
-					if (state_ == 3)
+					if (state_ == STATE_DESTRUCT)
 					{
 						seb = 2;
 						frame = 1;
@@ -363,7 +363,7 @@ namespace form
 					int h = (int)(sprite[5] * RATE);
 
 					game.MapChip chip = GetCursorChip();
-					if (state_ == 2 || (state_ == 3 && buildRoadStartX_ != -1))
+					if (state_ == STATE_BUILD_ROAD || (state_ == STATE_DESTRUCT && buildRoadStartX_ != -1))
 					{
 						chip = GetBuildRoadLast();
 					}
@@ -464,7 +464,7 @@ namespace form
 				apdat_.DrawZSortObjectsDepthLayer_ = maxDepthLayer;
 
 				errLine_ = 20;
-				if (state_ == 8)
+				if (state_ == STATE_BUILD_STAIRWAY)
 				{
 					data.ChipModel model = apdat_.chipModels_[stairwayBuildModel_];
 					int dx = stairwayBuildX_ - (model.sizeWidth_ - 1) + -1;
@@ -501,7 +501,7 @@ namespace form
 				}
 				if (drawCursorFlag)
 				{
-					if (state_ == 1 || (state_ == 4 && buildNo_ != -1))
+					if (state_ == STATE_BUILD || (state_ == STATE_REPLACE && buildNo_ != -1))
 					{
 						if (constructBlinkWait_ < 10 && cursorChip != null)
 						{
@@ -539,14 +539,14 @@ namespace form
 
 				errLine_ = 21;
 
-				errLine_ = BOTTOM_INFO_BAR;
+				errLine_ = 22;
 				apdat_.DrawZSortObjects(g, 0, 64 * 9 + 1);
 				maxDepthLayer++;
 				g.GetMeshManager().SetDepthLayer(maxDepthLayer);
 				apdat_.DrawZSortObjectsDepthLayer_ = maxDepthLayer;
 				errLine_ = 23;
 
-				if (state_ == 1)
+				if (state_ == STATE_BUILD)
 				{
 					data.ChipModel cm = apdat_.chipModels_[buildNo_];
 					if (cursorChip != null)
@@ -558,7 +558,7 @@ namespace form
 					}
 				}
 
-				errLine_ = VIEW_Y;
+				errLine_ = 24;
 
 				errLine_ = 26;
 				// The loop runs backwards because smokes are removed by index. A negative frame is
@@ -585,7 +585,7 @@ namespace form
 				errLine_ = 27;
 
 				errLine_ = 29;
-				if (state_ == 2 || (state_ == 3 && buildRoadStartX_ != -1))
+				if (state_ == STATE_BUILD_ROAD || (state_ == STATE_DESTRUCT && buildRoadStartX_ != -1))
 				{
 					int[] r = GetBuildRoadRect();
 					if (r != null)
@@ -624,10 +624,10 @@ namespace form
 				}
 				if (apdat_.IsTopForm(this) && cursorHideWait_ > 0 && !trackingFocus_ && showStates)
 				{
-					if (state_ != 6)
+					if (state_ != STATE_DECK)
 					{
 						int errFrame = 0;
-						if (state_ == 1 || state_ == 3 || state_ == 4)
+						if (state_ == STATE_BUILD || state_ == STATE_DESTRUCT || state_ == STATE_REPLACE)
 						{
 							// A missing cursor chip is tested first, so the permission arrays are
 							// read only with a valid chip.
@@ -636,11 +636,11 @@ namespace form
 								errFrame = 1;
 							}
 						}
-						if (state_ == 1 && buildEffectWait_ > 0)
+						if (state_ == STATE_BUILD && buildEffectWait_ > 0)
 						{
 							errFrame = 0;
 						}
-						if (state_ == 7)
+						if (state_ == STATE_GUIDE_ROOM)
 						{
 							game.Map map = apdat_.maps_[0];
 							if (cursorChip == null)
@@ -662,7 +662,7 @@ namespace form
 							}
 						}
 
-						if (state_ != 8)
+						if (state_ != STATE_BUILD_STAIRWAY)
 						{
 							apdat_.resCom_.DrawSeb(g, apdat_.save_.ints[4] + offset_x, apdat_.save_.ints[5] + offset_y, 35, errFrame);
 						}
@@ -705,15 +705,15 @@ namespace form
 		/// </summary>
 		public void AddCommandWait(int wait)
 		{
-			script_.AddElement(new int[] {1, wait});
+			script_.AddElement(new int[] {SCR_WAIT, wait});
 		}
 		public void AddCommandEvent(int evtId)
 		{
-			script_.AddElement(new int[] {0, evtId});
+			script_.AddElement(new int[] {SCR_EVENT, evtId});
 		}
 		public void AddCommandScene(int on)
 		{
-			script_.AddElement(new int[] {2, on});
+			script_.AddElement(new int[] {SCR_SCENE, on});
 		}
 		/// <summary>
 		/// A null argument becomes an empty array, giving the bare command {3}. Otherwise the
@@ -726,7 +726,7 @@ namespace form
 				arg = new int[0];
 			}
 			int[] add = new int[arg.Length + 1];
-			add[0] = 3;
+			add[0] = SCR_SPECIAL;
 			if (arg.Length > 0)
 			{
 				System.Array.Copy(arg, 0, add, 1, arg.Length);
@@ -743,23 +743,23 @@ namespace form
 			{
 				int[] curr = GetFirstScript();
 				int com = curr[0];
-				if (com == 1)
+				if (com == SCR_WAIT)
 				{
 					base.Push(SubForm.MakeWait(curr[1]));
 					script_.RemoveElementAt(0);
 				}
-				else if (com == 0)
+				else if (com == SCR_EVENT)
 				{
 					apdat_.ExecEvent(curr[1], apdat_.save_.strs[0], null);
 					script_.RemoveElementAt(0);
 				}
-				else if (com == 2)
+				else if (com == SCR_SCENE)
 				{
 					sceneMode_ = (curr[1] == 1);
 					script_.RemoveElementAt(0);
 					continue;
 				}
-				else if (com == 3)
+				else if (com == SCR_SPECIAL)
 				{
 					if (curr.Length > 1 && curr[1] == 0)
 					{
@@ -796,20 +796,20 @@ namespace form
 			{
 				// The double-speed toggle works only when the system save enables it. The value
 				// alternates between 0 and 1.
-				if (apdat_.sysSave_.ints[MINI_SIZE_W] == 1)
+				if (apdat_.sysSave_.ints[11] == 1)
 				{
-					apdat_.save_.ints[MINI_SIZE_W] = (apdat_.save_.ints[MINI_SIZE_W] + 1) % 2;
+					apdat_.save_.ints[11] = (apdat_.save_.ints[11] + 1) % 2;
 				}
 			}
 
 			// Double speed is used only in states 0 and 6. A touch skip or DEBUG_FAST overrides it
 			// afterwards.
 			int loop = 1;
-			if (apdat_.save_.ints[MINI_SIZE_W] == 1)
+			if (apdat_.save_.ints[11] == 1)
 			{
 				loop = 2;
 			}
-			if (state_ != 0 && state_ != 6)
+			if (state_ != STATE_MAIN && state_ != STATE_DECK)
 			{
 				loop = 1;
 			}
@@ -843,10 +843,10 @@ namespace form
 			}
 			if (apdat_.IsPushSoftLabel(19))
 			{
-				ChangeState(6);
+				ChangeState(STATE_DECK);
 			}
 
-			if (state_ == 9)
+			if (state_ == STATE_MAP)
 			{
 				int openDeck = apdat_.maps_[0].GetOpenDeck();
 				if (canvas_.CheckKeyRepeat(131072))
@@ -873,7 +873,7 @@ namespace form
 				// leaves it, and the normal update then runs in the same frame.
 				if (apdat_.IsPushSoftLabel(3))
 				{
-					ChangeState(0);
+					ChangeState(STATE_MAIN);
 				}
 				else
 				{
@@ -881,7 +881,7 @@ namespace form
 				}
 			}
 
-			if (!apdat_.CheckAlreadyEvent(222) && apdat_.chipModels_[143].state_ == 1)
+			if (!apdat_.CheckAlreadyEvent(222) && apdat_.chipModels_[143].state_ == data.ChipModel.SELECT)
 			{
 				apdat_.ExecEvent(222, null, null);
 			}

@@ -162,7 +162,7 @@ namespace form {
 					}
 					// A type 0 room whose first occupant is in state 5 is tinted whenever time
 					// effects are on, even by day.
-					if (m.type_==0 && apdat_.IsTimeEffectEnable() && building.humans_.Size()>0 && ((Human)(building.humans_.FirstElement())).state_==5) {
+					if (m.type_==0 && apdat_.IsTimeEffectEnable() && building.humans_.Size()>0 && ((Human)(building.humans_.FirstElement())).state_==Human.STATE_SLEEP) {
 						viewFlag|=1;
 					}
 					Seb seb=null;
@@ -236,7 +236,7 @@ namespace form {
 								if (m.id_==108 && apdat_.CheckNightTime() && apdat_.save_.ints[68]==1) {
 									int orgFrame=frame;
 									if(frame==7)frame=29;
-									if(frame==MINI_SIZE_W)frame=30;
+									if(frame==11)frame=30;
 									if(frame==1)frame=38;
 									if(frame==26){
 										InsertGameObjectLayer(z1,3,m.id_*10000+coordY*DLGID_TESTLIMIT+coordX,z,m.seb_,frame,drawX,drawY,viewFlag,1);
@@ -244,7 +244,7 @@ namespace form {
 									}
 									if(frame==2)frame=39;
 									if(frame==3)frame=39;
-									if(frame==BOTTOM_INFO_BAR){
+									if(frame==22){
 										InsertGameObjectLayer(z1,3,m.id_*10000+coordY*DLGID_TESTLIMIT+coordX,z,m.seb_,frame,drawX,drawY,viewFlag,1);
 										frame=39;
 									}
@@ -262,7 +262,7 @@ namespace form {
 										InsertGameObjectLayer(z1,3,m.id_*10000+coordY*DLGID_TESTLIMIT+coordX,z,m.seb_,frame,drawX,drawY,viewFlag,1);
 										frame=41;
 									}
-									if(frame==VIEW_Y){
+									if(frame==24){
 										InsertGameObjectLayer(z1,3,m.id_*10000+coordY*DLGID_TESTLIMIT+coordX,z,m.seb_,frame,drawX,drawY,viewFlag,1);
 										frame=41;
 									}
@@ -340,7 +340,7 @@ namespace form {
 							}
 						}
 						int seb_gameModel=50;
-						if(mapChip.GetFrame()==1)seb_gameModel=MINI_SIZE_W;
+						if(mapChip.GetFrame()==1)seb_gameModel=11;
 
 						int layerofs=0;
 						if (apdat_.CheckNightTime() && apdat_.save_.ints[68]==1) {
@@ -612,7 +612,7 @@ namespace form {
 									if(taskId==16)liftpieceframe=1;
 									if(taskId==17)liftpieceframe=2;
 									if(taskId>=18)liftpieceframe=3;
-									int liftDrawX=iconDrawX+2*liftpieceframe+MINI_SIZE_W;
+									int liftDrawX=iconDrawX+2*liftpieceframe+11;
 									int liftDrawY=iconDrawY+1*liftpieceframe-6;
 									int liftDrawZ=mapChip.GetDepth(mapChip.ScreenToLocalY(liftDrawY-calcZOffsetY));
 									if(task[2]==0){	//左から
@@ -634,7 +634,7 @@ namespace form {
 									deskFrame=3;
 								}else if(taskId<15){
 									deskFrame=4;
-								}else if(taskId<BOTTOM_INFO_BAR){
+								}else if(taskId<22){
 									deskFrame=5;
 								}else{
 									deskFrame=3;
@@ -762,7 +762,7 @@ namespace form {
 								tableFrame=1;
 							}else if(taskId<20){
 								tableFrame=2;
-							}else if(taskId<VIEW_Y){
+							}else if(taskId<24){
 								tableFrame=3;
 							}else{
 								tableFrame=0;
@@ -823,9 +823,9 @@ namespace form {
 								facingType=1;
 							}else if(taskId<20){
 								facingType=2;
-							}else if(taskId<BOTTOM_INFO_BAR){
+							}else if(taskId<22){
 								facingType=3;
-							}else if(taskId<VIEW_Y){
+							}else if(taskId<24){
 								facingType=4;
 							}else if(taskId<26){
 								facingType=5;
@@ -910,7 +910,7 @@ namespace form {
 					if(m.id_==65 && zwithouthidemode!=0){
 						Human nodeHuman=apdat_.GetNodeHuman(building,0);
 						int chairFrame=0;
-						if(nodeHuman!=null && nodeHuman.state_==3){
+						if(nodeHuman!=null && nodeHuman.state_==Human.STATE_VISIT){
 							chairFrame=1;
 							if(nodeHuman.characterIndex_==14){
 								chairFrame=2;
@@ -961,7 +961,7 @@ namespace form {
 							frame=0;
 							if(0<building.humans_.Size()){
 								Human human=(Human)building.humans_.FirstElement();
-								if(human.state_==5){
+								if(human.state_==Human.STATE_SLEEP){
 									// The bedding alternates frames every 16 visit ticks while the
 									// first occupant is in state 5.
 									frame=1+human.visitTime_/16%2;
@@ -997,17 +997,17 @@ namespace form {
 						// pixels as its frame advances.
 						if(building.checkInFrame_<int.MaxValue){
 							int notice_drawX=drawX;
-							int notice_drawY=drawY-MINI_SIZE_W;
+							int notice_drawY=drawY-11;
 							if (m.id_==2) {
-								notice_drawX+=BOTTOM_INFO_BAR;
-								notice_drawY+=MINI_SIZE_W;
+								notice_drawX+=22;
+								notice_drawY+=11;
 							}
 							if (m.id_==28) {
 								notice_drawX+=33;
 								notice_drawY+=5;
 							}
 							if (m.id_==46) {
-								notice_drawX+=BOTTOM_INFO_BAR;
+								notice_drawX+=22;
 							}
 							int noticeFrame=building.checkInFrame_;
 							notice_drawY=Graph.Easing(notice_drawY,notice_drawY-15,apdat_.resGame_.seb[40].GetMaxFrame()-10,noticeFrame,50);
@@ -1016,7 +1016,7 @@ namespace form {
 						if(building.inviteInvestId_!=-1){
 							int hukidasidrawY=drawY-25;
 							// The bubble bobs up one pixel for part of each 30-tick cycle.
-							if(loopCounter_%30 < VIEW_Y) hukidasidrawY--;
+							if(loopCounter_%30 < 24) hukidasidrawY--;
 							InsertGameObject(zwithouthidemode,5,coordY*DLGID_TESTLIMIT+coordX,mapChip.depth_+40000-1000,86,0,drawX+BOTTOM_INFO_BAR,hukidasidrawY);
 						}
 					}
@@ -1045,8 +1045,8 @@ namespace form {
 								idata=apdat_.itemData_[ornum];
 								bosses=ChipModel.THEATER_DANCERS_PARAM[idata.data_[0][0]];
 							}
-							int icondrawX=drawX+BOTTOM_INFO_BAR-4-VIEW_Y;
-							int icondrawY=drawY+MINI_SIZE_W-42+2+8;
+							int icondrawX=drawX+22-4-24;
+							int icondrawY=drawY+11-42+2+8;
 							int dancerSeb=72;
 							int dancerFrame=0;
 							if(task==null || idata==null){
