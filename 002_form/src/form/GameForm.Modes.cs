@@ -296,7 +296,7 @@ namespace form
 
 		public int GetBuildPossible(int id, int deck, int xi, int yi)
 		{
-			return GetBuildPossible(id, deck, xi, yi, (MapChip)null);
+			return GetBuildPossible(id, deck, xi, yi, null);
 		}
 		public int GetBuildPossible(int id, int deck, int xi, int yi, bool once)
 		{
@@ -398,7 +398,7 @@ namespace form
 						// 配置可能地形である
 						if (selModel.type_ == 1 && msh.CheckSpace() && msh.groundModel_ != selModel.id_) {
 							if (selModel.buildGrounds_.Length == 0) {
-								if (msh.groundModel_ != -1 && apdat_.chipModels_[(int)msh.groundModel_].type_ == 1) {
+								if (msh.groundModel_ != -1 && apdat_.chipModels_[msh.groundModel_].type_ == 1) {
 									return 0;
 								}
 							} else {
