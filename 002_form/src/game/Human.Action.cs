@@ -12,14 +12,14 @@ namespace game
 				return MoveTarget();
 			}
 		}
-		data.Character @char = GetCharacter();
+		data.Character character = GetCharacter();
 		if (type_ == 0) {
 			return WorkerAction();
 		}
 		if (Check(FLAG_RETURN)) {
-			int poker = apdat_.save_.ints[SCR_POKER];
+			int progress = apdat_.save_.ints[SCR_POKER];
 			if (state_ == 4) {
-				if (poker == 3) {
+				if (progress == 3) {
 					flag_ |= FLAG_TRUNK;
 					ReturnExit();
 					return true;
@@ -28,7 +28,7 @@ namespace game
 			}
 			return false;
 		}
-		if (@char.Check(FLAG_TRUNK)) {
+		if (character.Check(FLAG_TRUNK)) {
 			return false;
 		}
 		// A pending excursion overrides normal choice and breaks up any group first; visit_ is
@@ -125,17 +125,17 @@ namespace game
 					continue;
 				}
 				
-				Building[] @object = apdat_.BuildingVectorToArray(map_.modelTable_[model.id_]);
+				Building[] buildings = apdat_.BuildingVectorToArray(map_.modelTable_[model.id_]);
 				
-				for (int j = 0; j < @object.Length; j++) {
-					MapChip chip = @object[j].mapchip_;
+				for (int j = 0; j < buildings.Length; j++) {
+					MapChip chip = buildings[j].mapchip_;
 					
 					if (chip.deck_ == deck_) {
 						chip = apdat_.GetLowestMapChip(map_, route, chip.deck_, (int) chip.xi_, (int) chip.yi_);
 					}
 					
 					if (chip == null) {
-						chip = @object[j].mapchip_;
+						chip = buildings[j].mapchip_;
 					}
 					
 					int obj_priority = priority[i];
@@ -170,8 +170,8 @@ namespace game
 					int x3 = main.AppData.ClampMax(people_queue, 1) * SCR_SET_NODE_ARG / 2;
 					priority_final = x1 + x2 + x3;
 					
-					int affinity_bonus = @object[j].GetAffinityBonus(GetCharacter());
-					int attraction_bonus = @object[j].attraction_;
+					int affinity_bonus = buildings[j].GetAffinityBonus(GetCharacter());
+					int attraction_bonus = buildings[j].attraction_;
 					// Affinity scales the score by (200 - bonus)/100 within 0..2, so a bonus of
 					// 100 halves it and 200 or more zeroes it. Attraction is capped to a factor of
 					// 1..2, so it can only raise the score toward the default, never lower it
@@ -196,13 +196,13 @@ namespace game
 				Map map = apdat_.maps_[0];
 				data.ChipModel model = apdat_.chipModels_[SCR_INVITE_FINISH];
 				for (int i = 0; i < map.modelTable_[SCR_INVITE_FINISH].Size(); i++) {
-					Building @object = map.modelTable_[SCR_INVITE_FINISH].ElementAt(i) as Building;
+					Building building = map.modelTable_[SCR_INVITE_FINISH].ElementAt(i) as Building;
 					
-					MapChip chip = @object.mapchip_;
+					MapChip chip = building.mapchip_;
 					chip = apdat_.GetLowestMapChip(map_, route, chip.deck_, (int) chip.xi_, (int) chip.yi_);
 					
 					if (chip == null) {
-						chip = @object.mapchip_;
+						chip = building.mapchip_;
 					}
 					
 					int priority_final = 0;

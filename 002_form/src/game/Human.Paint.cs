@@ -74,12 +74,12 @@ namespace game {
 
 			int cx = drawX_;
 			int cy = drawY_;
-			int y2 = cy - GetHeight();
+			int raisedY = cy - GetHeight();
 
 			int[] paintInfo = paintInfo_[0];
 			paintInfo[PI_LOOP_NUM] = -1;
 			paintInfo[PI_X] = cx + offsetX;
-			paintInfo[PI_Y] = y2 + offsetY - h_;
+			paintInfo[PI_Y] = raisedY + offsetY - h_;
 			if (map_.type_ == 0)
 			{
 				paintInfo[PI_TYPE] = 1;
@@ -148,23 +148,23 @@ namespace game {
 				int ds = 1000000000 * map_.type_ + 50000000 * deck_;
 				if (mc != null)
 				{
-					ds = mc.GetDepth(y2 + map_.GetDeckHeight(deck_));
+					ds = mc.GetDepth(raisedY + map_.GetDeckHeight(deck_));
 				}
 
 				// While climbing into a vehicle, the person follows the vehicle's own ascent
 				// offset so both sprites move together.
 				if (Check(FLAG_CLIMB_HELI) && vehicle_ != null)
 				{
-					int[] sc2 = vehicle_.GetFirstScript();
-					if (sc2 != null && sc2[JOB_SCRIPTID] == SCR_ASCEND_DESCENT)
+					int[] vehicleScript = vehicle_.GetFirstScript();
+					if (vehicleScript != null && vehicleScript[JOB_SCRIPTID] == SCR_ASCEND_DESCENT)
 					{
-						if (vehicle_.deck_ < sc2[1])
+						if (vehicle_.deck_ < vehicleScript[1])
 						{
-							paintInfo[PI_Y] -= sc2[2];
+							paintInfo[PI_Y] -= vehicleScript[2];
 						}
 						else
 						{
-							paintInfo[PI_Y] += sc2[2];
+							paintInfo[PI_Y] += vehicleScript[2];
 						}
 					}
 				}
@@ -192,10 +192,10 @@ namespace game {
 					{
 						if (sc[JOB_SCRIPTID] == SCR_CLIMB_UP && deck_ + 1 < map_.deck_.Length)
 						{
-							MapChip mc2 = map_.GetMapChip(deck_ + 1, x_, y_);
-							if (mc2 != null)
+							MapChip upperChip = map_.GetMapChip(deck_ + 1, x_, y_);
+							if (upperChip != null)
 							{
-								ds = mc2.depth_ + 1;
+								ds = upperChip.depth_ + 1;
 							}
 						}
 						else
@@ -229,7 +229,7 @@ namespace game {
 					return ;
 				}
 
-				paintInfo[PI_DEPTH] = mc.GetDepth(y2 + map_.GetDeckHeight(deck_));
+				paintInfo[PI_DEPTH] = mc.GetDepth(raisedY + map_.GetDeckHeight(deck_));
 				paintInfo[PI_SEB] = 5 + dir_;
 				paintInfo[PI_FRAME] = frame_;
 
@@ -1032,8 +1032,8 @@ namespace game {
 								// Only saved values 5, 6 and 7 in this slot switch to the
 								// satisfaction animation; any other value keeps the current set at
 								// frame 0.
-								int pokerCnt = apdat_.save_.ints[SCR_POKER];
-								if (pokerCnt == 7 || pokerCnt == 5 || pokerCnt == 6)
+								int progress = apdat_.save_.ints[SCR_POKER];
+								if (progress == 7 || progress == 5 || progress == 6)
 								{
 									paintInfo[PI_SEB] = SCR_SATISFACTION;
 									paintInfo[PI_FRAME] = (frame_ / AppData.BODY_PARAMS[SCR_SATISFACTION][1]) % apdat_.resBody_.seb[SCR_SATISFACTION].GetMaxFrame();
@@ -1248,8 +1248,8 @@ namespace game {
 										int[] iso = apdat_.TransformTopView((int)(x_), (int)(y_));
 										int cx1 = iso[0];
 										int cy1 = iso[1];
-										int[] iso2 = apdat_.GetIsometric(mc.xi_, mc.yi_);
-										iso = apdat_.TransformTopView(iso2[0] + SCR_CHECK_IN, iso2[1] + SCR_IDLE);
+										int[] chipIso = apdat_.GetIsometric(mc.xi_, mc.yi_);
+										iso = apdat_.TransformTopView(chipIso[0] + SCR_CHECK_IN, chipIso[1] + SCR_IDLE);
 										int w = SCR_SMOKE * mcm.sizeWidth_;
 										int h = SCR_IDLE * mcm.sizeHeight_;
 										if (BririlinMath.CheckHitPointRect(cx1, cy1, iso[0] - w + 15, iso[1] - h + 4, w - SCR_DECK_CHANGE, h - 12))
@@ -1260,9 +1260,9 @@ namespace game {
 									}
 									else if (mcid == 131)
 									{
-										int[] iso2 = apdat_.GetIsometric(mc.xi_, mc.yi_);
-										int dx = iso2[0] + SCR_CHECK_IN - (int)(x_);
-										int dy = iso2[1] - 1 - (int)(y_);
+										int[] chipIso = apdat_.GetIsometric(mc.xi_, mc.yi_);
+										int dx = chipIso[0] + SCR_CHECK_IN - (int)(x_);
+										int dy = chipIso[1] - 1 - (int)(y_);
 										// Scaling dx before the test turns the circle into an
 										// ellipse. 144 is a radius of 12.
 										dx = dx * SCR_IDLE / SCR_VISIT;

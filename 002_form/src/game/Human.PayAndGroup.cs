@@ -464,8 +464,8 @@ namespace game
 			// is then dissolved.
 			if (human.followers_ != null && human.followers_.Size() > 0) {
 				for (int i = 0; i < human.followers_.Size(); i++) {
-					Human human2 = (Human)human.followers_.ElementAt(i);
-					JoinGroupMember(human2);
+					Human follower = (Human)human.followers_.ElementAt(i);
+					JoinGroupMember(follower);
 				}
 				human.followers_.RemoveAllElements();
 				human.traceRecords_ = null;

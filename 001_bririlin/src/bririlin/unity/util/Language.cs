@@ -666,10 +666,10 @@ namespace bririlin.unity.util
                 // step changed anything. The translation columns are shared with the original row.
                 if (!converted.Equals(text))
                 {
-                    var table2 = new string[table.Length];
-                    Array.Copy(table, table2, table.Length);
-                    table2[0] = converted;
-                    tableArray.Add(table2);
+                    var variantRow = new string[table.Length];
+                    Array.Copy(table, variantRow, table.Length);
+                    variantRow[0] = converted;
+                    tableArray.Add(variantRow);
                 }
                 text = converted;
                 // Adds a variant where the full-width tilde U+FF5E is replaced by the wave dash
@@ -677,10 +677,10 @@ namespace bririlin.unity.util
                 converted = converted.Replace("\uff5e", "\u301c");
                 if (!converted.Equals(text))
                 {
-                    var table2 = new string[table.Length];
-                    Array.Copy(table, table2, table.Length);
-                    table2[0] = converted;
-                    tableArray.Add(table2);
+                    var variantRow = new string[table.Length];
+                    Array.Copy(table, variantRow, table.Length);
+                    variantRow[0] = converted;
+                    tableArray.Add(variantRow);
                 }
             }
             int maxLength = 0;
@@ -979,19 +979,19 @@ namespace bririlin.unity.util
         /// </summary>
         private static string _translateText(string text)
         {
-            string text2 = text;
+            string bodyText = text;
             string macro = null;
             int pos;
-            if (text2.StartsWith("<po="))
+            if (bodyText.StartsWith("<po="))
             {
-                pos = text2.IndexOf('>');
+                pos = bodyText.IndexOf('>');
                 if (pos != -1)
                 {
-                    macro = text2.Substring(0, pos + 1);
-                    text2 = text2.Substring(pos + 1);
+                    macro = bodyText.Substring(0, pos + 1);
+                    bodyText = bodyText.Substring(pos + 1);
                 }
             }
-            int len = text2.Length;
+            int len = bodyText.Length;
             // Lengths at or beyond the table size cannot have an entry.
             if (textTable_ != null && len < textTable_.Length)
             {
@@ -999,7 +999,7 @@ namespace bririlin.unity.util
                 {
                     for (int i = 0; i < textTable_[len].Length; ++i)
                     {
-                        if (text2.Equals(textTable_[len][i][0]))
+                        if (bodyText.Equals(textTable_[len][i][0]))
                         {
                             if (macro != null)
                             {
@@ -1035,7 +1035,7 @@ namespace bririlin.unity.util
                         {
                             for (int i = 0; i < builtInTextTable_[len].Length; ++i)
                             {
-                                if (text2.Equals(builtInTextTable_[len][i][0]))
+                                if (bodyText.Equals(builtInTextTable_[len][i][0]))
                                 {
                                     // Built-in rows have two columns, so any language index past
                                     // English uses English.
@@ -1053,12 +1053,12 @@ namespace bririlin.unity.util
                 {
                 }
             }
-            text2 = TranslateSoftLabel(text2);
+            bodyText = TranslateSoftLabel(bodyText);
             if (macro != null)
             {
-                return macro + text2;
+                return macro + bodyText;
             }
-            return text2;
+            return bodyText;
         }
         /// <summary>
         /// The language index is not checked against the array. Only 0 and 1 have folders.
