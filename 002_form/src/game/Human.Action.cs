@@ -5,7 +5,7 @@ namespace game
 	public partial class Human {
 
 	public bool Action() {
-		if (state_ == 0 || state_ == 7) {
+		if (state_ == STATE_NORMAL || state_ == STATE_GANGWAYOFF_WAIT) {
 			if (targetType_ != -1) {
 				ClearQueue();
 				ClearScript();
@@ -13,12 +13,12 @@ namespace game
 			}
 		}
 		data.Character character = GetCharacter();
-		if (type_ == 0) {
+		if (type_ == TYPE_WORKER) {
 			return WorkerAction();
 		}
 		if (Check(FLAG_RETURN)) {
-			int progress = apdat_.save_.ints[SCR_POKER];
-			if (state_ == 4) {
+			int progress = apdat_.save_.ints[45];
+			if (state_ == STATE_HOME) {
 				if (progress == 3) {
 					flag_ |= FLAG_TRUNK;
 					ReturnExit();
@@ -166,8 +166,8 @@ namespace game
 					// distance (capped at 2) and walking cost, and x3 adds a fixed penalty once
 					// anyone queues beyond capacity.
 					int x1 = 200 - obj_priority;
-					int x2 = main.AppData.ClampMax(xd, 2) * SCR_SET_NODE_ARG / 2 + main.AppData.ClampMax(queue_cost, SCR_DECK_CHANGE) * SCR_SET_NODE_ARG / SCR_DECK_CHANGE;
-					int x3 = main.AppData.ClampMax(people_queue, 1) * SCR_SET_NODE_ARG / 2;
+					int x2 = main.AppData.ClampMax(xd, 2) * 50 / 2 + main.AppData.ClampMax(queue_cost, 30) * 50 / 30;
+					int x3 = main.AppData.ClampMax(people_queue, 1) * 50 / 2;
 					priority_final = x1 + x2 + x3;
 					
 					int affinity_bonus = buildings[j].GetAffinityBonus(GetCharacter());
@@ -189,14 +189,14 @@ namespace game
 			}
 			
 			bool isFindFood = false;
-			// When nothing is affordable and money is under ATM_MIN, only SCR_INVITE_FINISH
+			// When nothing is affordable and money is under ATM_MIN, only model 66
 			// buildings on the first map are considered; each person already queued adds 1000 so
 			// the emptiest wins.
 			if (candidate.Size() == 0 && money_ < ATM_MIN) {
 				Map map = apdat_.maps_[0];
-				data.ChipModel model = apdat_.chipModels_[SCR_INVITE_FINISH];
-				for (int i = 0; i < map.modelTable_[SCR_INVITE_FINISH].Size(); i++) {
-					Building building = map.modelTable_[SCR_INVITE_FINISH].ElementAt(i) as Building;
+				data.ChipModel model = apdat_.chipModels_[66];
+				for (int i = 0; i < map.modelTable_[66].Size(); i++) {
+					Building building = map.modelTable_[66].ElementAt(i) as Building;
 					
 					MapChip chip = building.mapchip_;
 					chip = apdat_.GetLowestMapChip(map_, route, chip.deck_, (int) chip.xi_, (int) chip.yi_);
@@ -222,7 +222,7 @@ namespace game
 					
 					people_queue = main.AppData.ClampMin(people_queue, 0);
 					
-					int x2 = main.AppData.ClampMax(xd, 2) * SCR_DECK_CHANGE / 2 + main.AppData.ClampMax(queue_cost, SCR_DECK_CHANGE) * SCR_DECK_CHANGE / SCR_DECK_CHANGE;
+					int x2 = main.AppData.ClampMax(xd, 2) * 30 / 2 + main.AppData.ClampMax(queue_cost, 30) * 30 / 30;
 					int x3 = people_queue * 1000;
 					priority_final = x2 + x3;
 					
@@ -234,8 +234,8 @@ namespace game
 					}
 				}
 				
-				if (candidate.Size() == 0 && state_ == 4 && visitTime_ % 180 < SCR_DECK_CHANGE && apdat_.chipModels_[SCR_INVITE_FINISH].state_ == 1) {
-					SetFukidashi(SCR_POKER, SCR_DANCE_SINGLE);
+				if (candidate.Size() == 0 && state_ == STATE_HOME && visitTime_ % 180 < 30 && apdat_.chipModels_[66].state_ == 1) {
+					SetFukidashi(45, 40);
 				}
 				
 				isFindFood = true;
@@ -263,9 +263,9 @@ namespace game
 				} else {
 				
 					// Weighted pick over the lowest-scored candidates: the first
-					// Size*SCR_DECK_CHANGE/100 entries, raised to at least 3 but never beyond the
+					// Size*30/100 entries, raised to at least 3 but never beyond the
 					// candidate count.
-					int index = candidate.Size() * SCR_DECK_CHANGE / 100;
+					int index = candidate.Size() * 30 / 100;
 					if (index <= 3) {
 						index = main.AppData.ClampMax(3, candidate.Size());
 					}
@@ -300,8 +300,8 @@ namespace game
 				
 				if (MoveTarget()) {
 					ChangeState(0);
-					// Arriving clears only the SCR_POKER balloon set by the cash-point branch.
-					if (fukidashiNo_ == SCR_POKER) {
+					// Arriving clears only balloon 45 set by the cash-point branch.
+					if (fukidashiNo_ == 45) {
 						fukidashiNo_ = -1;
 					}
 					return true;
@@ -321,7 +321,7 @@ namespace game
 	}
 
 	public ResourceManager GetResource() {
-		if (type_ == 2) {
+		if (type_ == TYPE_VEHICLE) {
 			return apdat_.resVehicle_;
 		} else {
 			return apdat_.resBody_;

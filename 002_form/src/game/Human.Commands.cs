@@ -193,7 +193,7 @@ namespace game
 				AddCommandMove(apdat_.GetCellCenter(node.x_, node.y_, offset, offset), z);
 			}
 			if (step)
-				AddCommandMoveStep(x, y, z, dir_ == 1 || dir_ == 3);
+				AddCommandMoveStep(x, y, z, dir_ == DIR_RIGHT || dir_ == DIR_LEFT);
 			else
 				AddCommandMove(x, y, z);
 		}
@@ -326,8 +326,8 @@ namespace game
 		public void AddCommandSetVisitNodeArg(int node, int index, int value) { AddScript(new int[] { SCR_SET_NODE_ARG, node, index, value }); }
 		// Takes the goods for 40 ticks, then holds order.
 		public void AddCommandGetCommodity(int order) { AddScript(new int[] { SCR_GET_COMMODITY, 0, 40, order }); }
-		// At the till from count on, as long as its task (SCR_NODE_QUEUE ticks); pays at tick 36.
-		public void AddCommandRegi(int count) { AddScript(new int[] { SCR_REGI, count, SCR_NODE_QUEUE }); }
+		// At the till from count on, as long as its task (54 ticks); pays at tick 36.
+		public void AddCommandRegi(int count) { AddScript(new int[] { SCR_REGI, count, 54 }); }
 		public void AddCommandStartNodeQueue(int node) { AddScript(new int[] { SCR_START_NODE_QUEUE, node }); }
 		public void AddCommandNodeQueue(int node) { AddScript(new int[] { SCR_NODE_QUEUE, node }); }
 		public void AddCommandEmbark() { AddScript(new int[] { SCR_EMBARK, 0, 0 }); }

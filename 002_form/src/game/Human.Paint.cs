@@ -32,8 +32,8 @@ namespace game {
 				pi[PI_TYPE] = 1;
 				pi[PI_X] = drawX_ + offsetX;
 				pi[PI_Y] = drawY_ + offsetY - map_.GetDeckHeight(deck_);
-				pi[PI_SEB] = SCR_ORDER;
-				pi[PI_FRAME] = frame_ % apdat_.resBody_.seb[SCR_ORDER].GetMaxFrame();
+				pi[PI_SEB] = 49;
+				pi[PI_FRAME] = frame_ % apdat_.resBody_.seb[49].GetMaxFrame();
 				pi[PI_DEPTH] = int.MaxValue;
 
 				int backDeck = 1;
@@ -141,7 +141,7 @@ namespace game {
 					idx++;
 				}
 			}
-			else if (state_ == 16)
+			else if (state_ == STATE_CLIMB)
 			{
 				int[] sc = GetFirstScript();
 				MapChip mc = map_.GetMapChip(deck_, x_, y_);
@@ -171,7 +171,7 @@ namespace game {
 				if (sc == null || (sc[JOB_SCRIPTID] != SCR_CLIMB_UP && sc[JOB_SCRIPTID] != SCR_CLIMB_DOWN))
 				{
 					paintInfo[PI_DEPTH] = 1000000000 * map_.type_ + 50000000 * deck_;
-					paintInfo[PI_SEB] = SCR_HEAD_DIR;
+					paintInfo[PI_SEB] = 58;
 					paintInfo[PI_FRAME] = 0;
 				}
 				else
@@ -204,13 +204,13 @@ namespace game {
 						}
 					}
 					paintInfo[PI_DEPTH] = ds;
-					paintInfo[PI_SEB] = SCR_HEAD_DIR;
+					paintInfo[PI_SEB] = 58;
 					if (up)
 					{
 						// The climb frame comes from the script counter sc[3] divided by the
 						// per-set frame length. For example, sc[3] 25 with length 5 and 4 frames
 						// gives 5 % 4 = 1.
-						paintInfo[PI_FRAME] = (sc[3] / AppData.BODY_PARAMS[SCR_HEAD_DIR][1]) % apdat_.resBody_.seb[SCR_HEAD_DIR].GetMaxFrame();
+						paintInfo[PI_FRAME] = (sc[3] / AppData.BODY_PARAMS[58][1]) % apdat_.resBody_.seb[58].GetMaxFrame();
 					}
 					else
 					{
@@ -346,12 +346,12 @@ namespace game {
 							}
 							break;
 						case 35: // ドリンクを運ぶ
-							paintInfo[PI_SEB] = dir_ + SCR_DRINK;
+							paintInfo[PI_SEB] = dir_ + 35;
 							if (scriptCount < 15)
 							{
 								paintInfo[PI_FRAME] = 0;
 							}
-							else if (scriptCount < SCR_DANCE_SINGLE)
+							else if (scriptCount < 40)
 							{
 								paintInfo[PI_FRAME] = 1;
 							}
@@ -369,24 +369,24 @@ namespace game {
 							}
 							break;
 						case 79:	// チンパンジー: バナナの話し合い
-							paintInfo[PI_SEB] = SCR_CHIMPAN_STAND_BANANA;
+							paintInfo[PI_SEB] = 76;
 							if (scriptCount < 10)
 							{
 								paintInfo[PI_FRAME] = 0;
 							}
-							else if (scriptCount < SCR_ESTIMATION)
+							else if (scriptCount < 25)
 							{
 								paintInfo[PI_FRAME] = 2;
 							}
-							else if (scriptCount < SCR_POKER)
+							else if (scriptCount < 45)
 							{
 								paintInfo[PI_FRAME] = 3;
 							}
-							else if (scriptCount < SCR_AURA)
+							else if (scriptCount < 60)
 							{
 								paintInfo[PI_FRAME] = 4;
 							}
-							else if (scriptCount < SCR_CHIMPAN_SIT_BANANA)
+							else if (scriptCount < 75)
 							{
 								paintInfo[PI_FRAME] = 5;
 							}
@@ -407,13 +407,13 @@ namespace game {
 								JSystem.Arraycopy(paintInfo_[0], 0, paintInfo_[idx], 0, paintInfo_[0].Length);	
 								paintInfo_[idx][PI_TYPE] = PT_GLASSES;
 								paintInfo_[idx][PI_DEPTH] = paintInfo[PI_DEPTH] + 1;
-								paintInfo_[idx][PI_SEB] = SCR_BRIRILIN_STAND_SLEEP;
+								paintInfo_[idx][PI_SEB] = 77;
 								paintInfo_[idx][PI_FRAME] = ch.sunglasses_;
 								idx++;
 							}
 							break;
 						case 44: // リフトの乗り降り
-							paintInfo[PI_SEB] = SCR_ASCEND_DESCENT;
+							paintInfo[PI_SEB] = 67;
 							int f44c = 0;
 							// f44c grows to the cumulative thresholds 18, 36, 40, 42, 44, 46, 48,
 							// 50, 60; past 60 the pose returns to frame 2.
@@ -467,14 +467,14 @@ namespace game {
 							}
 							break;
 						case 45: // ロープの上り下り
-							paintInfo[PI_SEB] = SCR_ROPE;
+							paintInfo[PI_SEB] = 68;
 							int f45c = 0;
 							int f45s = scriptCount;
 							if (f45s < (f45c += 5))
 							{
 								paintInfo[PI_FRAME] = 1;
 							}
-							else if (f45s < (f45c += SCR_DECK_CHANGE))
+							else if (f45s < (f45c += 30))
 							{
 								paintInfo[PI_FRAME] = 2;
 							}
@@ -495,7 +495,7 @@ namespace game {
 							}
 							break;
 						case 46: // 梯子の上り下り
-							paintInfo[PI_SEB] = SCR_CLIMB_UP;
+							paintInfo[PI_SEB] = 69;
 
 							int f46c = 0;
 							if (scriptCount < (f46c += 1))
@@ -523,7 +523,7 @@ namespace game {
 							}
 							break;
 						case 36: // ダンス(1人)
-							paintInfo[PI_SEB] = SCR_DANCE_SINGLE;
+							paintInfo[PI_SEB] = 40;
 							if (scriptCount < 5)
 							{
 								paintInfo[PI_FRAME] = 0;
@@ -536,11 +536,11 @@ namespace game {
 							{
 								paintInfo[PI_FRAME] = 2;
 							}
-							else if (scriptCount < SCR_DANCE_SINGLE)
+							else if (scriptCount < 40)
 							{
 								paintInfo[PI_FRAME] = 3;
 							}
-							else if (scriptCount < SCR_SET_NODE_ARG)
+							else if (scriptCount < 50)
 							{
 								paintInfo[PI_FRAME] = 4;
 							}
@@ -558,7 +558,7 @@ namespace game {
 							}
 							break;
 						case 37: // ポーカー
-							paintInfo[PI_SEB] = SCR_POKER;
+							paintInfo[PI_SEB] = 45;
 							if (an != null)
 							{
 								paintInfo[PI_X] += an[NODE_OFSX];
@@ -567,7 +567,7 @@ namespace game {
 							}
 							break;
 						case 38: // 交換待ち
-							paintInfo[PI_SEB] = dir_ + SCR_EXCHANGE_CHECK;
+							paintInfo[PI_SEB] = dir_ + 61;
 							if (scriptCount < 6)
 							{
 								paintInfo[PI_FRAME] = 0;
@@ -597,7 +597,7 @@ namespace game {
 							}
 							break;
 						case 39:
-							paintInfo[PI_SEB] = SCR_PAY_VISIT_SATISFACTION;
+							paintInfo[PI_SEB] = 57;
 							int f39c = 0;
 							if (scriptCount < (f39c += 10))
 							{
@@ -619,7 +619,7 @@ namespace game {
 							{
 								paintInfo[PI_FRAME] = 3;
 							}
-							else if (scriptCount < (f39c += SCR_ESTIMATION))
+							else if (scriptCount < (f39c += 25))
 							{
 								paintInfo[PI_FRAME] = 4;
 							}
@@ -648,7 +648,7 @@ namespace game {
 							}
 							break;
 						case 74:
-							paintInfo[PI_SEB] = SCR_EXCURSION_WAIT;
+							paintInfo[PI_SEB] = 71;
 							int f74c = 0;
 							if (scriptCount < (f74c += 10))
 							{
@@ -670,7 +670,7 @@ namespace game {
 							{
 								paintInfo[PI_FRAME] = 3;
 							}
-							else if (scriptCount < (f74c += SCR_ESTIMATION))
+							else if (scriptCount < (f74c += 25))
 							{
 								paintInfo[PI_FRAME] = 4;
 							}
@@ -684,7 +684,7 @@ namespace game {
 							}
 							else
 							{
-								paintInfo[PI_SEB] = SCR_IMPRESSION;
+								paintInfo[PI_SEB] = 73;
 								if (scriptCount < (f74c += 5))
 								{
 									paintInfo[PI_FRAME] = 0;
@@ -709,7 +709,7 @@ namespace game {
 							}
 							break;
 						case 75:
-							paintInfo[PI_SEB] = SCR_EXCURSION_RESULT;
+							paintInfo[PI_SEB] = 72;
 							int f75c = 0;
 							if (scriptCount < (f75c += 5))
 							{
@@ -732,7 +732,7 @@ namespace game {
 							}
 							break;
 						case 76:
-							paintInfo[PI_SEB] = SCR_IMPRESSION;
+							paintInfo[PI_SEB] = 73;
 							int f76c = 0;
 							if (scriptCount < (f76c += 5))
 							{
@@ -755,7 +755,7 @@ namespace game {
 							}
 							break;
 						case 78:  // チンパンジー: 待ち
-							paintInfo[PI_SEB] = SCR_CHIMPAN_SIT_BANANA;
+							paintInfo[PI_SEB] = 75;
 							if (scriptCount < 10)
 							{
 								paintInfo[PI_FRAME] = 0;
@@ -776,7 +776,7 @@ namespace game {
 							}
 							break;
 						case 77:  // チンパンジー: ゴルフ
-							paintInfo[PI_SEB] = SCR_CHIMPAN_GOLF;
+							paintInfo[PI_SEB] = 74;
 							if (scriptCount < 10)
 							{
 								paintInfo[PI_FRAME] = 0;
@@ -804,9 +804,9 @@ namespace game {
 							// steps the other way. Outside both ranges the walking pose and frame
 							// stay.
 							int f40d = paintInfo[PI_FRAME];
-							if (SCR_DECK_CHANGE <= f40d && f40d < SCR_VENDOR)
+							if (30 <= f40d && f40d < 36)
 							{
-								int f40d2 = f40d - SCR_DECK_CHANGE;
+								int f40d2 = f40d - 30;
 								if (f40d2 < 2)
 								{
 									paintInfo[PI_SEB] = (dir_ + 1) % 4 + 5;
@@ -821,9 +821,9 @@ namespace game {
 								}
 								paintInfo[PI_FRAME] = 0;
 							}
-							if (SCR_INVITE_FINISH <= f40d && f40d < SCR_EXCURSION_RESULT)
+							if (66 <= f40d && f40d < 72)
 							{
-								int f40d2 = f40d - SCR_INVITE_FINISH;
+								int f40d2 = f40d - 66;
 								if (f40d2 < 2)
 								{
 									paintInfo[PI_SEB] = (dir_ + 3) % 4 + 5;
@@ -848,23 +848,23 @@ namespace game {
 						case 41:
 							paintInfo[PI_SEB] = dir_ + 5;
 							// Nothing changes for the first 20 counts. After that the count
-							// repeats in cycles of SCR_AURA, and only the listed positions keep
+							// repeats in cycles of 60, and only the listed positions keep
 							// the walking pose; every other position shows the idle set at frame
 							// 1.
 							int f41d = script[1] - 20;
-							int f41m = f41d % SCR_AURA;
+							int f41m = f41d % 60;
 							if (f41d < 0)
 							{
 							}
 							else if (f41m == 0 || f41m == 1 || f41m == 2 ||
-									 f41m == SCR_POKER || f41m == SCR_ROULETTE || f41m == SCR_VISIT ||
+									 f41m == 45 || f41m == 46 || f41m == 47 ||
 									 f41m == 15 || f41m == 16 || f41m == 17 ||
-									 f41m == SCR_DECK_CHANGE || f41m == SCR_MAP_CHANGE || f41m == 32)
+									 f41m == 30 || f41m == 31 || f41m == 32)
 							{
 							}
 							else
 							{
-								paintInfo[PI_SEB] = dir_ + SCR_IDLE;
+								paintInfo[PI_SEB] = dir_ + 21;
 								paintInfo[PI_FRAME] = 1;
 							}
 							if (an != null)
@@ -875,20 +875,20 @@ namespace game {
 							}
 							break;
 						case 42:
-							if (dir_ == 1 || dir_ == 0)
+							if (dir_ == DIR_RIGHT || dir_ == DIR_UP)
 							{
-								paintInfo[PI_SEB] = SCR_ROULETTE;
+								paintInfo[PI_SEB] = 46;
 							}
 							else
 							{
-								paintInfo[PI_SEB] = SCR_VISIT;
+								paintInfo[PI_SEB] = 47;
 							}
 							int f42c = 5;
 							int f42d = script[1] - f42c;
 							paintInfo[PI_FRAME] = 0;
 							if (0 <= f42d)
 							{
-								f42d = f42d % SCR_DECK_CHANGE;
+								f42d = f42d % 30;
 								int f42di = 0;
 								if (f42d < (f42di += 2))
 								{
@@ -923,13 +923,13 @@ namespace game {
 							}
 							break;
 						case 43:
-							if (dir_ == 1 || dir_ == 0)
+							if (dir_ == DIR_RIGHT || dir_ == DIR_UP)
 							{
-								paintInfo[PI_SEB] = SCR_ROULETTE;
+								paintInfo[PI_SEB] = 46;
 							}
 							else
 							{
-								paintInfo[PI_SEB] = SCR_VISIT;
+								paintInfo[PI_SEB] = 47;
 							}
 							int f43c = 8;
 							int f43d = scriptCount - f43c;
@@ -941,7 +941,7 @@ namespace game {
 							paintInfo[PI_FRAME] = 0;
 							if (0 <= f43d)
 							{
-								f43d = f43d % SCR_SATISFACTION;
+								f43d = f43d % 24;
 								int f43di = 0;
 								if (f43d < (f43di += 2))
 								{
@@ -976,9 +976,9 @@ namespace game {
 							}
 							break;
 						case 51:
-							if (15 <= scriptCount && scriptCount < SCR_ESTIMATION)
+							if (15 <= scriptCount && scriptCount < 25)
 							{
-								paintInfo[PI_SEB] = SCR_DANCE_PAIR + dir_;
+								paintInfo[PI_SEB] = 41 + dir_;
 								paintInfo[PI_FRAME] = 1;
 							}
 							else
@@ -996,12 +996,12 @@ namespace game {
 						case 52:
 							if (1 <= scriptCount && scriptCount < 8)
 							{
-								paintInfo[PI_SEB] = SCR_DANCE_PAIR + dir_;
+								paintInfo[PI_SEB] = 41 + dir_;
 								paintInfo[PI_FRAME] = 1;
 							}
-							else if (SCR_DRINK <= scriptCount && scriptCount < SCR_POKER)
+							else if (35 <= scriptCount && scriptCount < 45)
 							{
-								paintInfo[PI_SEB] = SCR_DANCE_PAIR + dir_;
+								paintInfo[PI_SEB] = 41 + dir_;
 								paintInfo[PI_FRAME] = 1;
 							}
 							else
@@ -1016,42 +1016,42 @@ namespace game {
 							}
 							break;
 						default:
-							if (state_ == 17 && script_.Size() == 0)
+							if (state_ == STATE_HELI_WAIT && script_.Size() == 0)
 							{
-								paintInfo[PI_SEB] = SCR_CHECK_IN;
-								paintInfo[PI_FRAME] = (frame_ / AppData.BODY_PARAMS[SCR_CHECK_IN][1]) % apdat_.resBody_.seb[SCR_CHECK_IN].GetMaxFrame();
+								paintInfo[PI_SEB] = 22;
+								paintInfo[PI_FRAME] = (frame_ / AppData.BODY_PARAMS[22][1]) % apdat_.resBody_.seb[22].GetMaxFrame();
 							}
-							else if (state_ == 13)
+							else if (state_ == STATE_SHIP_WAIT)
 							{
-								paintInfo[PI_SEB] = SCR_SATISFACTION;
-								paintInfo[PI_FRAME] = (frame_ / AppData.BODY_PARAMS[SCR_SATISFACTION][1]) % apdat_.resBody_.seb[SCR_SATISFACTION].GetMaxFrame();
+								paintInfo[PI_SEB] = 24;
+								paintInfo[PI_FRAME] = (frame_ / AppData.BODY_PARAMS[24][1]) % apdat_.resBody_.seb[24].GetMaxFrame();
 							}
-							else if (state_ == 14)
+							else if (state_ == STATE_SHIP_SEND_OFF)
 							{
 								paintInfo[PI_FRAME] = 0;
 								// Only saved values 5, 6 and 7 in this slot switch to the
 								// satisfaction animation; any other value keeps the current set at
 								// frame 0.
-								int progress = apdat_.save_.ints[SCR_POKER];
+								int progress = apdat_.save_.ints[45];
 								if (progress == 7 || progress == 5 || progress == 6)
 								{
-									paintInfo[PI_SEB] = SCR_SATISFACTION;
-									paintInfo[PI_FRAME] = (frame_ / AppData.BODY_PARAMS[SCR_SATISFACTION][1]) % apdat_.resBody_.seb[SCR_SATISFACTION].GetMaxFrame();
+									paintInfo[PI_SEB] = 24;
+									paintInfo[PI_FRAME] = (frame_ / AppData.BODY_PARAMS[24][1]) % apdat_.resBody_.seb[24].GetMaxFrame();
 								}
 							}
-							else if (state_ == 12)
+							else if (state_ == STATE_EMBARK)
 							{
 								paintInfo[PI_FRAME] = 0;
-								if (type_ == 1)
+								if (type_ == TYPE_CUSTOMER)
 								{
 									if (0 <= frame_ && frame_ < 10)
 									{
-										paintInfo[PI_SEB] = SCR_TENNIS_PAIR;
+										paintInfo[PI_SEB] = 43;
 										paintInfo[PI_FRAME] = 1;
 									}
-									if (SCR_DECK_CHANGE <= frame_ && frame_ < SCR_DANCE_SINGLE)
+									if (30 <= frame_ && frame_ < 40)
 									{
-										paintInfo[PI_SEB] = SCR_TENNIS_PAIR;
+										paintInfo[PI_SEB] = 43;
 										paintInfo[PI_FRAME] = 1;
 									}
 								}
@@ -1059,17 +1059,17 @@ namespace game {
 								{
 									if (5 <= frame_ && frame_ < 15)
 									{
-										paintInfo[PI_SEB] = SCR_DANCE_PAIR;
+										paintInfo[PI_SEB] = 41;
 										paintInfo[PI_FRAME] = 2;
 									}
-									if (SCR_ESTIMATION <= frame_ && frame_ < SCR_DRINK)
+									if (25 <= frame_ && frame_ < 35)
 									{
-										paintInfo[PI_SEB] = SCR_DANCE_PAIR;
+										paintInfo[PI_SEB] = 41;
 										paintInfo[PI_FRAME] = 2;
 									}
-									if (SCR_TENNIS_PAIR <= frame_)
+									if (43 <= frame_)
 									{
-										paintInfo[PI_SEB] = SCR_NODE_QUEUE;
+										paintInfo[PI_SEB] = 54;
 										paintInfo[PI_FRAME] = 0;
 									}
 
@@ -1093,7 +1093,7 @@ namespace game {
 										}
 										idx++;
 									}
-									if (SCR_ESTIMATION < frame_ && frame_ < SCR_DANCE_SINGLE)
+									if (25 < frame_ && frame_ < 40)
 									{
 										JSystem.Arraycopy(paintInfo_[0], 0, paintInfo_[idx], 0, paintInfo_[0].Length);	
 										paintInfo_[idx][PI_TYPE] = PT_GLASSES;
@@ -1113,7 +1113,7 @@ namespace game {
 									}
 								}
 							}
-							else if (state_ == 4)
+							else if (state_ == STATE_HOME)
 							{
 								if (home_ != null)
 								{
@@ -1136,7 +1136,7 @@ namespace game {
 							}
 							else 
 							{
-								if ((state_ == 3 || scriptId == SCR_VISIT) && visit_ != null)
+								if ((state_ == STATE_VISIT || scriptId == SCR_VISIT) && visit_ != null)
 								{
 									ChipModel visitModel = visit_.model_;
 									int vt = visitTime_;
@@ -1154,15 +1154,15 @@ namespace game {
 										}
 										if (visitModel.id_ == 136 && vt >= 8)
 										{
-											seb = SCR_GOLF;
+											seb = 39;
 										}
-										if (visitModel.id_ == SCR_INVITE_FINISH && 5 <= vt && vt < visitModel.useTime_ - 10)
+										if (visitModel.id_ == 66 && 5 <= vt && vt < visitModel.useTime_ - 10)
 										{
-											seb = SCR_CLIMB_DOWN;
+											seb = 70;
 										}
-										if (visitModel.id_ == SCR_EMBARK && !ch.IsChimpan() && !ch.IsBririlin())
+										if (visitModel.id_ == 55 && !ch.IsChimpan() && !ch.IsBririlin())
 										{
-											seb = SCR_EMBARK;
+											seb = 55;
 										}
 										paintInfo[PI_SEB] = seb;
 										paintInfo[PI_X] += an[NODE_OFSX];
@@ -1172,33 +1172,33 @@ namespace game {
 										// 1208. For example, vt 23 with length 5 gives frame 4.
 										// Model-specific overrides below replace this result.
 										paintInfo[PI_FRAME] = vt / AppData.BODY_PARAMS[seb][1];
-										if (visitModel.id_ == SCR_SET_QUEUE && Check(FLAG_POKER))
+										if (visitModel.id_ == 59 && Check(FLAG_POKER))
 										{
-											paintInfo[PI_SEB] = SCR_ROPE;
+											paintInfo[PI_SEB] = 68;
 											paintInfo[PI_FRAME] = 2;
 										}
 										// Inside the window, the override shows only during even
 										// blocks of 6 counts.
-										if (visitModel.id_ == 138 && SCR_TENNIS_PAIR <= vt && vt < 180 && (vt / 6) % 2 == 0)
+										if (visitModel.id_ == 138 && 43 <= vt && vt < 180 && (vt / 6) % 2 == 0)
 										{
-											paintInfo[PI_SEB] = SCR_EXCHANGE_CHECK;
+											paintInfo[PI_SEB] = 61;
 											paintInfo[PI_FRAME] = 2;
 										}
 									}
 
 									// Glasses are added only when the final set, after the
-									// overrides above, is SCR_ESTIMATION.
-									if (paintInfo[PI_SEB] == SCR_ESTIMATION && ch.sunglasses_ != -1)
+									// overrides above, is set 25.
+									if (paintInfo[PI_SEB] == 25 && ch.sunglasses_ != -1)
 									{
 										JSystem.Arraycopy(paintInfo_[0], 0, paintInfo_[idx], 0, paintInfo_[0].Length);	
 										paintInfo_[idx][PI_TYPE] = PT_GLASSES;
 										paintInfo_[idx][PI_DEPTH] = paintInfo[PI_DEPTH] + 1;
-										paintInfo_[idx][PI_SEB] = SCR_BRIRILIN_STAND_SLEEP;
+										paintInfo_[idx][PI_SEB] = 77;
 										paintInfo_[idx][PI_FRAME] = ch.sunglasses_;
 										idx++;
 									}
 								}
-								else if (state_ == 5)
+								else if (state_ == STATE_SLEEP)
 								{
 									int vt = visitTime_;
 									if (scriptId == SCR_VISIT)
@@ -1219,21 +1219,21 @@ namespace game {
 										paintInfo[PI_FRAME] = vt / AppData.BODY_PARAMS[seb][1];
 									}
 								}
-								else if (state_ == 19)
+								else if (state_ == STATE_ROOM_SEARCH)
 								{
-									if (visitTime_ >= SCR_DANCE_SINGLE)
+									if (visitTime_ >= 40)
 									{
 										paintInfo[PI_SEB] = 11;
-										if (dir_ == 0 || dir_ == 1)
+										if (dir_ == DIR_UP || dir_ == DIR_RIGHT)
 										{
 											paintInfo[PI_SEB] = 10;
 										}
 										paintInfo[PI_FRAME] = 0;
 									}
 								}
-								else if (state_ == 7)
+								else if (state_ == STATE_GANGWAYOFF_WAIT)
 								{
-									paintInfo[PI_SEB] = SCR_CHECK_IN;
+									paintInfo[PI_SEB] = 22;
 									paintInfo[PI_FRAME] = frame_ / AppData.BODY_PARAMS[paintInfo[PI_SEB]][1];
 								}
 								else if (state_ == STATE_ON_DECK && mc != null && !mc.IsConstructing())
@@ -1249,10 +1249,10 @@ namespace game {
 										int cx1 = iso[0];
 										int cy1 = iso[1];
 										int[] chipIso = apdat_.GetIsometric(mc.xi_, mc.yi_);
-										iso = apdat_.TransformTopView(chipIso[0] + SCR_CHECK_IN, chipIso[1] + SCR_IDLE);
-										int w = SCR_SMOKE * mcm.sizeWidth_;
-										int h = SCR_IDLE * mcm.sizeHeight_;
-										if (BririlinMath.CheckHitPointRect(cx1, cy1, iso[0] - w + 15, iso[1] - h + 4, w - SCR_DECK_CHANGE, h - 12))
+										iso = apdat_.TransformTopView(chipIso[0] + 22, chipIso[1] + 21);
+										int w = 44 * mcm.sizeWidth_;
+										int h = 21 * mcm.sizeHeight_;
+										if (BririlinMath.CheckHitPointRect(cx1, cy1, iso[0] - w + 15, iso[1] - h + 4, w - 30, h - 12))
 										{
 											paintInfo[PI_SEB] = 17 + dir_;
 											paintInfo[PI_FRAME] = frame_ / AppData.BODY_PARAMS[paintInfo[PI_SEB]][1];
@@ -1261,11 +1261,11 @@ namespace game {
 									else if (mcid == 131)
 									{
 										int[] chipIso = apdat_.GetIsometric(mc.xi_, mc.yi_);
-										int dx = chipIso[0] + SCR_CHECK_IN - (int)(x_);
+										int dx = chipIso[0] + 22 - (int)(x_);
 										int dy = chipIso[1] - 1 - (int)(y_);
 										// Scaling dx before the test turns the circle into an
 										// ellipse. 144 is a radius of 12.
-										dx = dx * SCR_IDLE / SCR_VISIT;
+										dx = dx * 21 / 47;
 										if (dx * dx + dy * dy < 144)
 										{
 											paintInfo[PI_SEB] = 17 + dir_;
@@ -1318,17 +1318,17 @@ namespace game {
 								{
 									paintInfo_[idx][PI_DEPTH] = paintInfo[PI_DEPTH] - 2;
 								}
-								paintInfo_[idx][PI_SEB] = SCR_ASCEND_DESCENT + bagDir;
+								paintInfo_[idx][PI_SEB] = 67 + bagDir;
 								idx++;
 							}
 						}
 
 						// This runs after the wrap and after the overlays are copied, so overlays
 						// keep the unshifted set index and only the body is moved by
-						// SCR_ESTIMATION.
+						// 25.
 						if (ch.id_ == 2 && followers_ != null && followers_.Size() > 0)
 						{
-							paintInfo[PI_SEB] += SCR_ESTIMATION;
+							paintInfo[PI_SEB] += 25;
 						}
 					}
 					catch (System.Exception)

@@ -15,7 +15,7 @@ namespace game
 			charge = charge * affinity / 100;
 			// These three facility models get a one-in-four chance of a 50% surcharge on top of
 			// the affinity scaling.
-			if (model.id_ == SCR_HEAD_DIR || model.id_ == SCR_SET_QUEUE || model.id_ == SCR_AURA) {
+			if (model.id_ == 58 || model.id_ == 59 || model.id_ == 60) {
 				if (main.AppData.Random(4) == 0) {
 					charge = charge * 150 / 100;
 				}
@@ -31,8 +31,8 @@ namespace game
 			int rate = charge * 100 / character.GetMoney();
 			// Each band above its threshold counts only half, e.g. with the second band a rate of
 			// 100 becomes 80 + 20/2 = 90.
-			if (rate > SCR_DANCE_SINGLE) {
-				rate = SCR_DANCE_SINGLE + (rate - SCR_DANCE_SINGLE) / 2;
+			if (rate > 40) {
+				rate = 40 + (rate - 40) / 2;
 			}
 			if (rate > 80) {
 				rate = 80 + (rate - 80) / 2;
@@ -67,15 +67,15 @@ namespace game
 			if (pair) {
 				// A pair visit raises satisfaction by 20% and also feeds the exchange points.
 				satisfaction = satisfaction * 120 / 100;
-				AddExchangePoint(SCR_DECK_CHANGE);
+				AddExchangePoint(30);
 			}
 
 			// Characters without FLAG_TRUNK take the satisfaction path; the others vote on contest
 			// facilities instead and return -1.
 			if (!character.Check(FLAG_TRUNK)) {
 				int[] satList = {
-					10, SCR_CHECK_IN, SCR_EAT, SCR_SLOT, SCR_TENNIS_SINGLE, SCR_VISIT, SCR_REGI, SCR_PAY_VISIT_SATISFACTION, SCR_EXCHANGE_CALL,
-					SCR_CLIMB_UP, SCR_CHIMPAN_GOLF, SCR_SUNBATH_DRINK, 84, 89, 94, 99,
+					10, 22, 34, 38, 42, 47, 52, 57, 62,
+					69, 74, 79, 84, 89, 94, 99,
 					104, 109, 114, 119, 124, 129, 134, 139, 144, 149,
 				};
 				// The threshold grows with hope_, and hope_ above the table is clamped to the last
@@ -122,10 +122,10 @@ namespace game
 				data.ChipModel model = facility.model_;
 				// Each of these one-time events fires on the first satisfied visit to its facility
 				// model.
-				if (model.id_ == SCR_START_NODE_QUEUE && !apdat_.CheckAlreadyEvent(232)) {
+				if (model.id_ == 53 && !apdat_.CheckAlreadyEvent(232)) {
 					apdat_.ExecEvent(232, apdat_.save_.strs[0] + "\t" + character.name_, null);
 				}
-				if (model.id_ == SCR_AURA && !apdat_.CheckAlreadyEvent(233)) {
+				if (model.id_ == 60 && !apdat_.CheckAlreadyEvent(233)) {
 					apdat_.ExecEvent(233, apdat_.save_.strs[0] + "\t" + character.name_, null);
 				}
 				if (model.id_ == 138 && !apdat_.CheckAlreadyEvent(234)) {
@@ -144,15 +144,15 @@ namespace game
 				int r = main.AppData.Random(100);
 				if (visitModel.examType_ == apdat_.examSection_) {
 					if (r < 15) {
-						SetFukidashi(SCR_DANCE_PAIR, 20);
-					} else if (r < SCR_DECK_CHANGE) {
-						SetFukidashi(SCR_TENNIS_SINGLE, 20);
+						SetFukidashi(41, 20);
+					} else if (r < 30) {
+						SetFukidashi(42, 20);
 					}
 				} else {
 					if (r < 15) {
-						SetFukidashi(SCR_GOLF, 20);
-					} else if (r < SCR_DECK_CHANGE) {
-						this.SetFukidashi(SCR_DANCE_SINGLE, 20);
+						SetFukidashi(39, 20);
+					} else if (r < 30) {
+						this.SetFukidashi(40, 20);
 					}
 				}
 			}
@@ -198,7 +198,7 @@ namespace game
 					affinity = 100 + (affinity - 100) / 2;
 					// Section 3 also scales by the current country's resort value, e.g. resort 50
 					// gives quality * 15.
-					int resort = apdat_.countryData_[apdat_.save_.ints[SCR_TENNIS_SINGLE]].resort_;
+					int resort = apdat_.countryData_[apdat_.save_.ints[42]].resort_;
 					resort = 100 + resort;
 					point = quality * 10 * resort / 100;
 					break;
@@ -217,7 +217,7 @@ namespace game
 			apdat_.examLog_[0].score_ = point;
 			// Record the country index with the log entry for model 143.
 			if (model.id_ == 143) {
-				apdat_.examLog_[0].item_ = new int[]{apdat_.save_.ints[SCR_TENNIS_SINGLE]};
+				apdat_.examLog_[0].item_ = new int[]{apdat_.save_.ints[42]};
 			} else if (apdat_.examSection_ == 0 && section == 0 && this.home_ != null) {
 				// In section 0, a home next to model 115 on either side marks the log entry.
 				MapChip[][] mapchips =  map_.deck_[this.home_.mapchip_.deck_].mapchips_;
@@ -271,7 +271,7 @@ namespace game
 			}
 			int moneyOld = money_;
 			if (pair) {
-				this.AddExchangePoint(SCR_DECK_CHANGE);
+				this.AddExchangePoint(30);
 			}
 			int charge = this.GetVisitCharge(facility, pair);
 			// Enchant state 0 adds a surcharge that drops from 50% to 30% to 10% over three
@@ -299,7 +299,7 @@ namespace game
 			}
 			facility.AddVisitorRecord(this, charge, -1);
 			this.AddActionRecord(facility, charge, -1);
-			apdat_.save_.ints[SCR_CLIMB_DOWN] += charge;
+			apdat_.save_.ints[70] += charge;
 			// Fires once, when this payment takes the guest from positive money to exactly zero.
 			if (moneyOld > 0 && this.money_ == 0 && !apdat_.CheckAlreadyEvent(126)) {
 				apdat_.ExecEvent(126, apdat_.save_.strs[0] + "\t" + this.GetCharacter().name_, null);
@@ -444,8 +444,8 @@ namespace game
 				int oldExchange = exchangeDec_old * 100 / max;
 				int newExchange = exchangeDecimal_ * 100 / max;
 				// Without a level-up, sparkle when the fill percentage crosses a multiple of
-				// SCR_ESTIMATION.
-				if (oldExchange / SCR_ESTIMATION < newExchange / SCR_ESTIMATION) {
+				// 25.
+				if (oldExchange / 25 < newExchange / 25) {
 					apdat_.AddEffectKirakira(this);
 				}
 			}
@@ -563,12 +563,12 @@ namespace game
 			java.util.Vector humans = map_.humans_[1];
 			for (int i = 0; i < humans.Size(); i++) {
 				Human other = (Human)humans.ElementAt(i);
-				if (other.queueXi_ == -1 || other.queueBaseNode_ == -1 || other.visit_ != this.visit_ || other.state_ != 3 || other == this) {
+				if (other.queueXi_ == -1 || other.queueBaseNode_ == -1 || other.visit_ != this.visit_ || other.state_ != STATE_VISIT || other == this) {
 					continue;
 				}
 				// On these three facilities, pair talks are skipped when either side is a
 				// chimpanzee or bririlin.
-				if ((model.id_ == SCR_START_NODE_QUEUE || model.id_ == SCR_EMBARK || model.id_ == SCR_MAP_CHANGE)
+				if ((model.id_ == 53 || model.id_ == 55 || model.id_ == 31)
 						&& (this.GetCharacter().IsChimpan() || other.GetCharacter().IsChimpan() || this.GetCharacter().IsBririlin() || other.GetCharacter().IsBririlin())) {
 					continue;
 				}
@@ -681,9 +681,9 @@ namespace game
 			int waitMax = 0;
 			int waitMin = 0;
 
-			int waitRate = SCR_SET_NODE_ARG;
+			int waitRate = 50;
 			// Low values may skip the visit with a 0 result, more often the lower the value.
-			if (value <= SCR_SET_NODE_ARG && value / 2 <= main.AppData.Random(100)) {
+			if (value <= 50 && value / 2 <= main.AppData.Random(100)) {
 				return 0;
 			}
 			// The result is a fixed share of the value plus a random part of the rest.
@@ -701,7 +701,7 @@ namespace game
 				flag_ |= FLAG_NEED_SLEEP;
 				// Bedtime is picked between minutes 1380 and 1499, wrapped into one day of 1440
 				// minutes, then scaled.
-				bedtime_ = (1380 + main.AppData.Random(120)) % 1440 * SCR_AURA;
+				bedtime_ = (1380 + main.AppData.Random(120)) % 1440 * 60;
 			}
 		}
 
@@ -750,9 +750,9 @@ namespace game
 			case 2:
 				if (modelId == 136) {
 					return 140;
-				} else if (modelId == SCR_NODE_QUEUE) {
+				} else if (modelId == 54) {
 					return 140;
-				} else if (modelId == SCR_AURA) {
+				} else if (modelId == 60) {
 					return 120;
 				}
 				break;
@@ -773,14 +773,14 @@ namespace game
 			case 6:
 				if (modelId == 16) {
 					return 140;
-				} else if (modelId == SCR_BRIRILIN_STAND_SLEEP) {
+				} else if (modelId == 77) {
 					return 140;
 				}
 				break;
 			case 7:
-				if (modelId == SCR_EMBARK) {
+				if (modelId == 55) {
 					return 140;
-				} else if (modelId == SCR_MAP_CHANGE) {
+				} else if (modelId == 31) {
 					return 140;
 				} else if (modelId == 132) {
 					return 140;
@@ -788,13 +788,13 @@ namespace game
 				break;
 			case 8:
 				if (modelId == 131) {
-					return SCR_SET_NODE_ARG;
+					return 50;
 				}
 				break;
 			case 9:
 				if (modelId == 16) {
 					return 120;
-				} else if (modelId == SCR_SET_QUEUE) {
+				} else if (modelId == 59) {
 					return 120;
 				}
 				break;
@@ -802,7 +802,7 @@ namespace game
 				if (modelId == 133) {
 					return 120;
 				} else if (modelId == 131) {
-					return SCR_AURA;
+					return 60;
 				} else if (modelId == 132) {
 					return 80;
 				}

@@ -14,7 +14,7 @@ namespace game
         /// </summary>
         public float GetMoveSpeed()
         {
-            if (type_ == 2)
+            if (type_ == TYPE_VEHICLE)
             {
                 return 4.46f;
             }
@@ -222,7 +222,7 @@ namespace game
             int rank = building.GetAffinityRank(ch_);
             // Chance in percent, indexed by affinity rank. Ranks past the end use the last entry,
             // and rank 0 is always 0.
-            int[] rankProbabilitys = { 0, 4, 14, 17, 20, SCR_CHECK_IN, SCR_SATISFACTION, SCR_SCRIPT_BIND, SCR_SET_VISITTIME, SCR_SET_LODGING_FRAME, SCR_DECK_CHANGE, SCR_MAP_CHANGE, 32, SCR_DUMP_PASSENGER, SCR_EAT };
+            int[] rankProbabilitys = { 0, 4, 14, 17, 20, 22, 24, 26, 28, 29, 30, 31, 32, 33, 34 };
             int probability = rankProbabilitys[main.AppData.ClampMax(rank, rankProbabilitys.Length - 1)];
             if (probability > 0)
             {
@@ -241,29 +241,29 @@ namespace game
             bool satisfied = main.AppData.Random(100) < probability;
             if (satisfied)
             {
-                if (model_.id_ == SCR_CHIMPAN_STAND_BANANA)
+                if (model_.id_ == 76)
                 {
                     SetFukidashi(2, 20);
                 }
                 else if (model_.id_ == 129)
                 {
-                    SetFukidashi(SCR_ROULETTE, 20);
+                    SetFukidashi(46, 20);
                 }
                 else if (model_.id_ == 134)
                 {
-                    SetFukidashi(SCR_VISIT, 20);
+                    SetFukidashi(47, 20);
                 }
                 else if (model_.id_ == 136)
                 {
-                    SetFukidashi(SCR_START_NODE_QUEUE, 20);
+                    SetFukidashi(53, 20);
                 }
-                else if (model_.id_ == SCR_HEAD_DIR)
+                else if (model_.id_ == 58)
                 {
-                    SetFukidashi(SCR_SET_VISIT_NODE, 20);
+                    SetFukidashi(48, 20);
                 }
                 else if (model_.id_ == 131)
                 {
-                    SetFukidashi(SCR_ORDER, 20);
+                    SetFukidashi(49, 20);
                 }
                 else if (model_.id_ == 132)
                 {
@@ -277,53 +277,53 @@ namespace game
                 {
                     SetFukidashi(2, 20);
                 }
-                else if (model_.id_ == SCR_BRIRILIN_STAND_SLEEP)
+                else if (model_.id_ == 77)
                 {
                     SetFukidashi(2, 20);
                 }
-                else if (model_.id_ == SCR_PAY_VISIT_CHARGE)
+                else if (model_.id_ == 56)
                 {
                     SetFukidashi(2, 20);
                 }
                 else if (model_.id_ == 138)
                 {
-                    SetFukidashi(SCR_SET_NODE_ARG, 20);
+                    SetFukidashi(50, 20);
                 }
                 else if (model_.id_ == 3)
                 {
-                    SetFukidashi(SCR_GET_COMMODITY, 20);
+                    SetFukidashi(51, 20);
                 }
-                else if (model_.id_ == SCR_COME_INVITE)
+                else if (model_.id_ == 65)
                 {
-                    SetFukidashi(SCR_ORDER, 20);
+                    SetFukidashi(49, 20);
                 }
-                else if (model_.id_ == SCR_EMBARK)
-                {
-                    SetFukidashi(3, 20);
-                }
-                else if (model_.id_ == SCR_MAP_CHANGE)
+                else if (model_.id_ == 55)
                 {
                     SetFukidashi(3, 20);
                 }
-                else if (model_.id_ == SCR_START_NODE_QUEUE)
-                {
-                    SetFukidashi(SCR_REGI, 20);
-                }
-                else if (model_.id_ == SCR_DECK_CHANGE)
-                {
-                    SetFukidashi(SCR_START_NODE_QUEUE, 20);
-                }
-                else if (model_.id_ == SCR_NODE_QUEUE)
+                else if (model_.id_ == 31)
                 {
                     SetFukidashi(3, 20);
                 }
-                else if (model_.id_ == SCR_SET_QUEUE)
+                else if (model_.id_ == 53)
                 {
-                    SetFukidashi(SCR_SET_VISIT_NODE, 20);
+                    SetFukidashi(52, 20);
                 }
-                else if (model_.id_ == SCR_AURA)
+                else if (model_.id_ == 30)
                 {
-                    SetFukidashi(SCR_SET_VISIT_NODE, 20);
+                    SetFukidashi(53, 20);
+                }
+                else if (model_.id_ == 54)
+                {
+                    SetFukidashi(3, 20);
+                }
+                else if (model_.id_ == 59)
+                {
+                    SetFukidashi(48, 20);
+                }
+                else if (model_.id_ == 60)
+                {
+                    SetFukidashi(48, 20);
                 }
                 else if (model_.id_ == 4)
                 {
@@ -344,7 +344,7 @@ namespace game
         /// </summary>
         public void InviteInvestFinish()
         {
-            if (inviteInvest_ == -1 || type_ == 2)
+            if (inviteInvest_ == -1 || type_ == TYPE_VEHICLE)
             {
                 return;
             }
@@ -413,7 +413,7 @@ namespace game
             bool up = false;
             // An empty chip (model 0) under a stair, atrium or ramp on the deck above means the
             // visitor is on the upper half of that structure. The chip above is used instead, and
-            // the base is lowered by SCR_DECK_CHANGE.
+            // the base is lowered by 30.
             if (modelId == 0)
             {
                 // GetMapChip on deck_ - 1 is dereferenced without a null check.
@@ -422,7 +422,7 @@ namespace game
                 if (upModelId == 116 || upModelId == 117 || upModelId == 124)
                 {
                     mapChip = upMapChip;
-                    height = height - SCR_DECK_CHANGE;
+                    height = height - 30;
                     up = true;
                 }
             }
@@ -453,17 +453,17 @@ namespace game
                     else if (bx == 1 && by == 1)
                     {
                         int diffy1 = bhy - hcy + 11;
-                        height = height + diffy1 * 15 / SCR_IDLE;
+                        height = height + diffy1 * 15 / 21;
                     }
                     else if (bx == 0 && by == 0)
                     {
-                        int diffx1 = SCR_SMOKE - (hcx - bhx - SCR_CHECK_IN);
-                        height = height + 15 + diffx1 * 15 / SCR_SMOKE;
+                        int diffx1 = 44 - (hcx - bhx - 22);
+                        height = height + 15 + diffx1 * 15 / 44;
                     }
                     else if (bx == 2 && by == 0)
                     {
-                        int diffx1 = hcx - bhx - SCR_CHECK_IN;
-                        height = height + 15 + diffx1 * 15 / SCR_SMOKE;
+                        int diffx1 = hcx - bhx - 22;
+                        height = height + 15 + diffx1 * 15 / 44;
                     }
                 }
                 else if (modelId == 117)
@@ -483,13 +483,13 @@ namespace game
                         int hcx = cell[0];
                         if (bx == 0 && by == 0)
                         {
-                            int diffx1 = SCR_SMOKE - (hcx - bhx - SCR_CHECK_IN);
-                            height = height + diffx1 * 15 / SCR_SMOKE - 15;
+                            int diffx1 = 44 - (hcx - bhx - 22);
+                            height = height + diffx1 * 15 / 44 - 15;
                         }
                         else if (bx == 2 && by == 0)
                         {
-                            int diffx1 = hcx - bhx - SCR_CHECK_IN;
-                            height = height + diffx1 * 15 / SCR_SMOKE - 15;
+                            int diffx1 = hcx - bhx - 22;
+                            height = height + diffx1 * 15 / 44 - 15;
                         }
                     }
                     else
@@ -510,23 +510,23 @@ namespace game
                         }
                         else if (bx == 0 && by == 1)
                         {
-                            int diffx1 = hcx - bhx - SCR_CHECK_IN;
-                            height = height + diffx1 * 15 / SCR_SMOKE;
+                            int diffx1 = hcx - bhx - 22;
+                            height = height + diffx1 * 15 / 44;
                         }
                         else if (bx == 2 && by == 1)
                         {
-                            int diffx1 = SCR_SMOKE - (hcx - bhx - SCR_CHECK_IN);
-                            height = height + diffx1 * 15 / SCR_SMOKE;
+                            int diffx1 = 44 - (hcx - bhx - 22);
+                            height = height + diffx1 * 15 / 44;
                         }
                         else if (bx == 0 && by == 0)
                         {
-                            int diffx1 = SCR_SMOKE - (hcx - bhx - SCR_CHECK_IN);
-                            height = height + 15 + diffx1 * 15 / SCR_SMOKE;
+                            int diffx1 = 44 - (hcx - bhx - 22);
+                            height = height + 15 + diffx1 * 15 / 44;
                         }
                         else if (bx == 2 && by == 0)
                         {
-                            int diffx1 = hcx - bhx - SCR_CHECK_IN;
-                            height = height + 15 + diffx1 * 15 / SCR_SMOKE;
+                            int diffx1 = hcx - bhx - 22;
+                            height = height + 15 + diffx1 * 15 / 44;
                         }
                     }
                 }
@@ -540,9 +540,9 @@ namespace game
                         int hcy = apdat_.TransformTopViewY((int)x_, (int)y_);
                         int diffy1 = bhy - hcy + 9;
                         // Ramp: the height falls linearly with the visitor's top-view Y distance
-                        // from the building origin, scaled by SCR_DECK_CHANGE / SCR_TENNIS_SINGLE,
+                        // from the building origin, scaled by 30 / 42,
                         // with a fixed adjustment of 2.
-                        height = height - (diffy1 * SCR_DECK_CHANGE / SCR_TENNIS_SINGLE - 2);
+                        height = height - (diffy1 * 30 / 42 - 2);
                     }
                 }
                 data.ChipModel model = mapChip.GetModel();
@@ -606,7 +606,7 @@ namespace game
 
         /// <summary>
         /// Re-validates the target and clears it when the cell emptied or a type-0 target's model
-        /// changed. A map-1 target is also dropped when map 1 is gone, or when save slot SCR_POKER
+        /// changed. A map-1 target is also dropped when map 1 is gone, or when save slot 45
         /// is not 3 and this visitor is not type 0.
         /// </summary>
         public bool CheckTarget()
@@ -617,7 +617,7 @@ namespace game
             }
             if (targetMap_ == 1)
             {
-                if (apdat_.maps_[1] == null || type_ != 0 && apdat_.save_.ints[SCR_POKER] != 3)
+                if (apdat_.maps_[1] == null || type_ != TYPE_WORKER && apdat_.save_.ints[45] != 3)
                 {
                     ClearTarget();
                 }
@@ -633,7 +633,7 @@ namespace game
                 }
                 else
                 {
-                    if (targetType_ == 0 && mapchip.GetModel() != targetModel_)
+                    if (targetType_ == TARGETTYPE_MODEL && mapchip.GetModel() != targetModel_)
                     {
                         ClearTarget();
                     }
@@ -810,7 +810,7 @@ namespace game
             }
             data.ChipModel model = mapChipNode.mapchip_.GetModel();
             // Wall climb: walk to the wall centre, play state 16 while changing deck, then step
-            // 11,-5 and SCR_CHECK_IN,-11 off the wall edge.
+            // 11,-5 and 22,-11 off the wall edge.
             if (climbUp)
             {
                 ChangeState(0);
@@ -820,7 +820,7 @@ namespace game
                 AddCommandClimbUp(deck_ + 1);
                 AddCommandState(0);
                 AddCommandMove(cell[0] + 11, cell[1] - 5, -1);
-                AddCommandMove(cell[0] + SCR_CHECK_IN, cell[1] - 11, 0);
+                AddCommandMove(cell[0] + 22, cell[1] - 11, 0);
                 AddCommandAction();
                 return true;
             }
@@ -952,7 +952,7 @@ namespace game
                 AddCommandMoveRoute(apdat_.GetCellCenter(dx - 1, dy), 0, 0);
                 if (Check(FLAG_RETURN))
                 {
-                    int return_total = apdat_.save_.ints[SCR_CHIMPAN_SIT_BANANA];
+                    int return_total = apdat_.save_.ints[75];
                     int returnImpressionProbability = 0;
                     if (return_total < 4)
                     {
@@ -984,23 +984,23 @@ namespace game
                         }
                         else if (im == 1)
                         {
-                            returnImpression = SCR_SMOKE;
+                            returnImpression = 44;
                         }
                         else if (im == 2)
                         {
-                            returnImpression = SCR_DECK_CHANGE;
+                            returnImpression = 30;
                         }
                         else if (im == 3)
                         {
-                            returnImpression = SCR_IDLE;
+                            returnImpression = 21;
                         }
                         else if (im == 4)
                         {
-                            returnImpression = SCR_SCRIPT_BIND;
+                            returnImpression = 26;
                         }
                         else if (im == 5)
                         {
-                            returnImpression = SCR_SET_VISITTIME;
+                            returnImpression = 28;
                         }
                         AddCommandImpression(returnImpression, 20, main.AppData.Random(20));
                     }
@@ -1154,7 +1154,7 @@ namespace game
             satisfaction = satisfaction * characterBonus / 100;
             satisfaction = satisfaction * specialBonus / 100;
             int rank = building.GetAffinityRank(ch_);
-            int[] randomValues = { SCR_CLIMB_DOWN, SCR_CHIMPAN_SIT_BANANA, 80, 85, 90, 92, 94, 96, 98, 99, 100 };
+            int[] randomValues = { 70, 75, 80, 85, 90, 92, 94, 96, 98, 99, 100 };
             int randomValue = randomValues[main.AppData.ClampMax(rank, randomValues.Length - 1)];
             satisfaction = satisfaction * (randomValue + main.AppData.Random(20)) / 100;
             if (model_.GetInitialQuality() > 0 && satisfaction == 0)
