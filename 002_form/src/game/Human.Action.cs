@@ -131,7 +131,7 @@ namespace game
 					MapChip chip = buildings[j].mapchip_;
 					
 					if (chip.deck_ == deck_) {
-						chip = apdat_.GetLowestMapChip(map_, route, chip.deck_, (int) chip.xi_, (int) chip.yi_);
+						chip = apdat_.GetLowestMapChip(map_, route, chip.deck_, chip.xi_, chip.yi_);
 					}
 					
 					if (chip == null) {
@@ -148,10 +148,10 @@ namespace game
 					int xd = java.lang.JMath.Abs(chip.deck_ - deck_);
 					int queue_cost = 0;
 					
-					int people_queue = apdat_.GetQueueNum(map_, chip.deck_, (int) chip.xi_, (int) chip.yi_, 1);
+					int people_queue = apdat_.GetQueueNum(map_, chip.deck_, chip.xi_, chip.yi_, 1);
 					
 					if (chip.deck_ == deck_) {
-						Map.RouteNode node = apdat_.GetNearNeighborNode(map_, route, chip.deck_, (int) chip.xi_, (int) chip.yi_, 0);
+						Map.RouteNode node = apdat_.GetNearNeighborNode(map_, route, chip.deck_, chip.xi_, chip.yi_, 0);
 						// A same-deck chip with no reachable neighbour node is skipped.
 						if (node == null) {
 							xd = 1;
@@ -199,7 +199,7 @@ namespace game
 					Building building = map.modelTable_[66].ElementAt(i) as Building;
 					
 					MapChip chip = building.mapchip_;
-					chip = apdat_.GetLowestMapChip(map_, route, chip.deck_, (int) chip.xi_, (int) chip.yi_);
+					chip = apdat_.GetLowestMapChip(map_, route, chip.deck_, chip.xi_, chip.yi_);
 					
 					if (chip == null) {
 						chip = building.mapchip_;
@@ -209,10 +209,10 @@ namespace game
 					int xd = java.lang.JMath.Abs(chip.deck_ - deck_);
 					int queue_cost = 0;
 					
-					int people_queue = apdat_.GetQueueNum(map_, chip.deck_, (int) chip.xi_, (int) chip.yi_, 1);
+					int people_queue = apdat_.GetQueueNum(map_, chip.deck_, chip.xi_, chip.yi_, 1);
 					
 					if (chip.deck_ == deck_) {
-						Map.RouteNode node = apdat_.GetNearNeighborNode(map_, route, chip.deck_, (int) chip.xi_, (int) chip.yi_, 0);
+						Map.RouteNode node = apdat_.GetNearNeighborNode(map_, route, chip.deck_, chip.xi_, chip.yi_, 0);
 						if (node == null) {
 							xd = 1;
 							continue;
@@ -316,8 +316,7 @@ namespace game
 
 	public int[] GetBoundingRect() {
 		ResourceManager resource = GetResource();
-		int[] r = apdat_.GetBRectSeb(resource.seb[paintInfo_[0][3]], paintInfo_[0][5], paintInfo_[0][6], paintInfo_[0][4]);
-		return r;
+		return apdat_.GetBRectSeb(resource.seb[paintInfo_[0][3]], paintInfo_[0][5], paintInfo_[0][6], paintInfo_[0][4]);
 	}
 
 	public ResourceManager GetResource() {

@@ -1245,7 +1245,7 @@ namespace game {
 										// The person and the chip corner are both converted to top
 										// view, and the pose changes only inside a rectangle
 										// scaled by the model's width and height.
-										int[] iso = apdat_.TransformTopView((int)(x_), (int)(y_));
+										int[] iso = apdat_.TransformTopView((int)x_, (int)y_);
 										int cx1 = iso[0];
 										int cy1 = iso[1];
 										int[] chipIso = apdat_.GetIsometric(mc.xi_, mc.yi_);
@@ -1261,8 +1261,8 @@ namespace game {
 									else if (mcid == 131)
 									{
 										int[] chipIso = apdat_.GetIsometric(mc.xi_, mc.yi_);
-										int dx = chipIso[0] + 22 - (int)(x_);
-										int dy = chipIso[1] - 1 - (int)(y_);
+										int dx = chipIso[0] + 22 - (int)x_;
+										int dy = chipIso[1] - 1 - (int)y_;
 										// Scaling dx before the test turns the circle into an
 										// ellipse. 144 is a radius of 12.
 										dx = dx * 21 / 47;

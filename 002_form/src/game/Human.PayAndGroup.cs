@@ -620,8 +620,7 @@ namespace game
 				}
 			} else {
 				int rand = main.AppData.Random(priority0.Size()); // 随机的空房
-				Building room = (Building)priority0.ElementAt(rand);
-				return room;
+				return (Building)priority0.ElementAt(rand);
 			}
 			return null;
 		}

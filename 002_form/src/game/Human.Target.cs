@@ -128,8 +128,7 @@ namespace game
         public int GetGender()
         {
             data.Character ch_ = GetCharacter();
-            int g_ = ch_.gender_;
-            return g_;
+            return ch_.gender_;
         }
 
         /// <summary>
@@ -190,16 +189,14 @@ namespace game
 
         public int GetLastQueueIndex(int xi, int yi, int type)
         {
-            int lastQueueIndex = apdat_.GetLastQueueIndex(map_, deck_, xi, yi, type, this);
-            return lastQueueIndex;
+            return apdat_.GetLastQueueIndex(map_, deck_, xi, yi, type, this);
         }
 
         public int GetQueueNum(int xi, int yi, int type)
         {
             // mapchips is fetched but not used further in this method.
             MapChip[][] mapchips = map_.GetDeckMapChips(deck_);
-            int queueNum = apdat_.GetQueueNum(map_, deck_, xi, yi, type, this);
-            return queueNum;
+            return apdat_.GetQueueNum(map_, deck_, xi, yi, type, this);
         }
 
         /// <summary>
@@ -226,7 +223,7 @@ namespace game
             int probability = rankProbabilitys[main.AppData.ClampMax(rank, rankProbabilitys.Length - 1)];
             if (probability > 0)
             {
-                int floorCount = ((java.util.Vector)apdat_.maps_[0].humans_[1]).Size();
+                int floorCount = apdat_.maps_[0].humans_[1].Size();
                 // The chance drops by 10 percentage points of itself for each entry in
                 // maps_[0].humans_[1], down to a minimum of 0. For example, 20 with 3 entries
                 // gives 20 - 20*30/100 = 14, and 10 or more entries give 0.
@@ -668,7 +665,7 @@ namespace game
             // node. The lowest reachable chip of the target building is preferred.
             if (tgtChip.deck_ == deck_)
             {
-                Map.RouteNode[][] routeNodes = map_.GetRouteMapDFS(deck_, (int)curChip.xi_, (int)curChip.yi_);
+                Map.RouteNode[][] routeNodes = map_.GetRouteMapDFS(deck_, curChip.xi_, curChip.yi_);
                 MapChip lowChip = apdat_.GetLowestMapChip(map_, routeNodes, tgtChip.deck_, tgtChip.xi_, tgtChip.yi_);
                 if (lowChip != null)
                 {
@@ -693,7 +690,7 @@ namespace game
                         MapChipNode node = (MapChipNode)mapChipNodes.ElementAt(j);
                         Building building = node.mapchip_.GetBuilding();
                         costs[j] = node.cost_;
-                        costs[j] = costs[j] + apdat_.GetQueueNum(map, (int)building.mapchip_.deck_, (int)building.mapchip_.xi_, (int)building.mapchip_.yi_, 1) * 10 * 2;
+                        costs[j] = costs[j] + apdat_.GetQueueNum(map, building.mapchip_.deck_, building.mapchip_.xi_, building.mapchip_.yi_, 1) * 10 * 2;
                     }
                     int _cost = int.MaxValue;
                     for (int j = 0; j < costs.Length; j++)
@@ -1084,15 +1081,15 @@ namespace game
             ChangeState(0);
             if (workshop_ != null && mapChipNode.mapchip_.GetBuilding() == workshop_)
             {
-                SetQueue(7, (int)mapChipNode.mapchip_.xi_, (int)mapChipNode.mapchip_.yi_, 0, -1);
+                SetQueue(7, mapChipNode.mapchip_.xi_, mapChipNode.mapchip_.yi_, 0, -1);
             }
             else if (mapChipNode.mapchip_.GetModel().type_ == 0)
             {
-                SetQueue(0, (int)mapChipNode.mapchip_.xi_, (int)mapChipNode.mapchip_.yi_, 0, -1);
+                SetQueue(0, mapChipNode.mapchip_.xi_, mapChipNode.mapchip_.yi_, 0, -1);
             }
             else
             {
-                SetQueue(4, (int)mapChipNode.mapchip_.xi_, (int)mapChipNode.mapchip_.yi_, 0, -1);
+                SetQueue(4, mapChipNode.mapchip_.xi_, mapChipNode.mapchip_.yi_, 0, -1);
             }
             return true;
         }

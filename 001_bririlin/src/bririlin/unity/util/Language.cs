@@ -540,7 +540,7 @@ namespace bririlin.unity.util
                             len = matches[i + 1].Index;
                         }
 
-                        sb.Append(to.Substring((oMath.Index + oMath.Length), len - (oMath.Index + oMath.Length)));
+                        sb.Append(to.Substring(oMath.Index + oMath.Length, len - (oMath.Index + oMath.Length)));
                     }
                     to = sb.ToString();
                 }
@@ -570,7 +570,7 @@ namespace bririlin.unity.util
                             len = matches[i + 1].Index;
                         }
 
-                        sb.Append(to.Substring((oMath.Index + oMath.Length), len - (oMath.Index + oMath.Length)));
+                        sb.Append(to.Substring(oMath.Index + oMath.Length, len - (oMath.Index + oMath.Length)));
                     }
                     to = sb.ToString();
                 }
@@ -658,7 +658,7 @@ namespace bririlin.unity.util
                             len = matches[j + 1].Index;
                         }
 
-                        sb.Append(converted.Substring((oMath.Index + oMath.Length), len - (oMath.Index + oMath.Length)));
+                        sb.Append(converted.Substring(oMath.Index + oMath.Length, len - (oMath.Index + oMath.Length)));
                     }
                     converted = sb.ToString();
                 }
@@ -698,8 +698,7 @@ namespace bririlin.unity.util
             for (int i = 0; i < tableArray.Count; ++i)
             {
                 var table = tableArray[i];
-                var textVector = table[0];
-                int len = textVector.Length;
+                int len = table[0].Length;
                 // Rows are grouped into slots by source length. A later lookup compares only rows
                 // whose length equals the input's length.
                 if (textTableList[len] == null)
@@ -854,8 +853,7 @@ namespace bririlin.unity.util
         /// </summary>
         public static string LT(string text, string arg = "")
         {
-            string translated = Language.TranslateText(text, true);
-            return StringUtil.Replace(translated, arg);
+            return StringUtil.Replace(Language.TranslateText(text, true), arg);
         }
         public static string LT(string text, long arg)
         {
@@ -907,7 +905,7 @@ namespace bririlin.unity.util
                         {
                             len = matches[i + 1].Index;
                         }
-                        sb.Append(text.Substring((oMath.Index + oMath.Length), (len - (oMath.Index + oMath.Length))));
+                        sb.Append(text.Substring(oMath.Index + oMath.Length, len - (oMath.Index + oMath.Length)));
                     }
                     text = sb.ToString();
                 }
