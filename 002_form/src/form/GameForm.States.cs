@@ -107,7 +107,7 @@ namespace form {
 										map.UpdateOffset();
 						}
 				}
-				catch (Exception e3)
+				catch (Exception e)
 				{
 				}
 				
@@ -253,19 +253,19 @@ namespace form {
 										apdat_.save_.ints[20] = 0;
 						}
 
-						int i3 = 0;
+						int eventIndex = 0;
 						int eventCount = apdat_.updateEventData_.Length;
 						// At most one update event fires per frame, and firing it ends the frame
 						// so the event can take over.
-						for (; i3 < eventCount; i3++)
+						for (; eventIndex < eventCount; eventIndex++)
 						{
-								if (apdat_.CheckAlreadyEvent(apdat_.updateEventData_[i3].id_))
+								if (apdat_.CheckAlreadyEvent(apdat_.updateEventData_[eventIndex].id_))
 								{
 										continue;
 								}
-								if (apdat_.CheckTermScript(apdat_.updateEventData_[i3].termsScript_))
+								if (apdat_.CheckTermScript(apdat_.updateEventData_[eventIndex].termsScript_))
 								{
-										apdat_.ExecEvent(apdat_.updateEventData_[i3].id_, null, null);
+										apdat_.ExecEvent(apdat_.updateEventData_[eventIndex].id_, null, null);
 										return false;
 								}
 						}
@@ -303,11 +303,11 @@ namespace form {
 						
 						int delaySize = apdat_.delayEvents_.Size();
 						// Removing an entry while walking the list forward is handled by stepping
-						// k2 back and shrinking delaySize, so the element that shifts into the
+						// delayIndex back and shrinking delaySize, so the element that shifts into the
 						// slot is not skipped.
-						for (int k2 = 0; k2 < delaySize; k2++)
+						for (int delayIndex = 0; delayIndex < delaySize; delayIndex++)
 						{
-								DelayEvent delay = (DelayEvent)apdat_.delayEvents_.ElementAt(k2);
+								DelayEvent delay = (DelayEvent)apdat_.delayEvents_.ElementAt(delayIndex);
 								// An hour-bound delay waits until that clock hour is reached. It
 								// then clears hour_ to -1, so its wait_ countdown starts on later
 								// frames too.
@@ -320,8 +320,8 @@ namespace form {
 								delay.wait_--;
 								if (delay.wait_ <= 0)
 								{
-										apdat_.delayEvents_.RemoveElementAt(k2);
-										k2--;
+										apdat_.delayEvents_.RemoveElementAt(delayIndex);
+										delayIndex--;
 										delaySize--;
 										// ints[8] holds the character that the delayed script acts
 										// on; it must be set before ExecuteScript runs.
@@ -409,12 +409,12 @@ namespace form {
 						// rolls over.
 						if ((section == 3 || section == 4) && apdat_.GetTime () < 86400 && 86400 <= apdat_.GetTime () + delta) {
 								Map map = apdat_.maps_ [0];
-								Map map2 = apdat_.maps_ [1];
+								Map portMap = apdat_.maps_ [1];
 
 								Vector shoudWakeup = new Vector ();
 
-								for (int i = 0; i < map2.humans_[1].Size (); i++) {
-										Human human = (Human)map2.humans_[1].ElementAt (i);
+								for (int i = 0; i < portMap.humans_[1].Size (); i++) {
+										Human human = (Human)portMap.humans_[1].ElementAt (i);
 										if (human.home_ != null || human.CheckOnGangway () || human.inviteInvest_ != -1) {
 												// An invited guest still on the pier is flown in again at the next port.
 												if (human.inviteInvest_ != -1) {
@@ -431,8 +431,8 @@ namespace form {
 										}
 								}
 
-								for (int i = 0; i < map2.humans_[0].Size (); i++) {
-										Human human = (Human)map2.humans_[0].ElementAt (i);
+								for (int i = 0; i < portMap.humans_[0].Size (); i++) {
+										Human human = (Human)portMap.humans_[0].ElementAt (i);
 										shoudWakeup.AddElement (human);
 								}
 
@@ -445,8 +445,8 @@ namespace form {
 								}
 
 
-								for (int i = 0; i < map2.humans_[2].Size (); i++) {
-										Human human = (Human)map2.humans_[2].ElementAt (i);
+								for (int i = 0; i < portMap.humans_[2].Size (); i++) {
+										Human human = (Human)portMap.humans_[2].ElementAt (i);
 										
 										shoudWakeup.AddElement (human);
 								}
@@ -520,7 +520,7 @@ namespace form {
 						
 						if (apdat_.maps_[1] != null) {
 								if (section == 2 || section == 3) {
-										Map map2 = apdat_.maps_ [1];
+										Map portMap = apdat_.maps_ [1];
 						
 										// Walks backwards so that RemoveElementAt(c) does not
 										// shift entries that have not been visited yet. invite[2]
@@ -531,23 +531,23 @@ namespace form {
 												if ((invite[2] -= 1) > 0) continue;
 												
 												MapChip pos=null;
-												Vector targets = map2.modelTable_[139];
+												Vector targets = portMap.modelTable_[139];
 												// Assumes model 139 exists on the port map; an empty
 												// list would make the random index invalid.
 												Building target = (Building)targets.ElementAt(AppData.Random(targets.Size()));
 										
 												Character chara = apdat_.characters_[invite[0]];
-												Human visitor = apdat_.CreateHuman(map2, 1, chara.id_);
+												Human visitor = apdat_.CreateHuman(portMap, 1, chara.id_);
 												visitor.customerType_ = invite[1];
-												MapChip chip1 = target.mapchip_;
-												Building gw = map2.GetGangway(137, 1);
-												MapChip chip2 = gw.mapchip_;
-												visitor.SetPosition(chip1.GetCenter()[0], chip1.GetCenter()[1], 3);
-												visitor.deck_ = chip1.deck_;
+												MapChip targetChip = target.mapchip_;
+												Building gw = portMap.GetGangway(137, 1);
+												MapChip gangwayChip = gw.mapchip_;
+												visitor.SetPosition(targetChip.GetCenter()[0], targetChip.GetCenter()[1], 3);
+												visitor.deck_ = targetChip.deck_;
 												visitor.flag_ |= 256;
 												visitor.dir_ = 3;
 												visitor.ChangeState(0);
-												visitor.SetQueue(5, (int)chip2.xi_ + 1, (int)chip2.yi_ - 1, (int)0);
+												visitor.SetQueue(5, (int)gangwayChip.xi_ + 1, (int)gangwayChip.yi_ - 1, (int)0);
 												
 												apdat_.customerTask_.RemoveElementAt(c);
 										}
@@ -568,15 +568,15 @@ namespace form {
 										InvestData investData = apdat_.investData_[i];
 										if (investData.state_ == 2 && investData.developTimeMax_ - 1 <= investData.developTime_ && investData.type_ == 1 && (apdat_.save_.ints[45] == 1 || apdat_.save_.ints[45] == 2)) {
 												
-												Map map2 = apdat_.maps_ [1];
+												Map portMap = apdat_.maps_ [1];
 												
-												Building authorityOffice = (Building)map2.modelTable_[144].FirstElement();
-												Building signalSpot = (Building)map2.modelTable_[145].FirstElement();
-												Building gangway = (Building)map2.modelTable_[146].FirstElement();
+												Building authorityOffice = (Building)portMap.modelTable_[144].FirstElement();
+												Building signalSpot = (Building)portMap.modelTable_[145].FirstElement();
+												Building gangway = (Building)portMap.modelTable_[146].FirstElement();
 
 												int[] spot = apdat_.GetCellCenter(gangway.mapchip_.xi_ - 5, (int)authorityOffice.mapchip_.yi_);
 												
-												Human officer = apdat_.CreateHuman(map2, 2, 9);
+												Human officer = apdat_.CreateHuman(portMap, 2, 9);
 												officer.flag_ |= 512;
 												officer.deck_ = 7;
 												officer.SetPosition(spot[0], spot[1], 2);
@@ -612,7 +612,7 @@ namespace form {
 												}
 										
 										
-												Human visitor = apdat_.CreateHuman(map2, 1, chara.id_);
+												Human visitor = apdat_.CreateHuman(portMap, 1, chara.id_);
 												visitor.customerType_ = 0;
 												visitor.inviteInvest_ = investData.id_;
 												visitor.vehicle_ = officer;
@@ -1103,17 +1103,17 @@ namespace form {
 										apdat_.save_.ints[46] = apdat_.save_.ints[46] + 1;
 							
 										if (apdat_.save_.ints[46] > 20) {
-												int opening2 = -apdat_.save_.ints[43];
-												int length2 = 2;
-												if (opening2 < BOTTOM_INFO_BAR)
+												int opening = -apdat_.save_.ints[43];
+												int length = 2;
+												if (opening < BOTTOM_INFO_BAR)
 												{
-														length2 = 1;
+														length = 1;
 												}
-												apdat_.save_.ints[43] = (apdat_.save_.ints[43] - length2);
+												apdat_.save_.ints[43] = (apdat_.save_.ints[43] - length);
 								
 												if (apdat_.save_.ints[43] <= -apdat_.GetPortOutLength())
 												{
-														length2 = 0;
+														length = 0;
 
 														apdat_.save_.ints[42] = -1;
 														apdat_.save_.ints[43] = (0);
@@ -1127,7 +1127,7 @@ namespace form {
 												}
 								
 								
-												moveLength = length2;
+												moveLength = length;
 										}
 						
 										errLine_ = 117;
@@ -1383,29 +1383,29 @@ namespace form {
 						idx = apdat_.allHumans_.Size() - 1;
 						while (idx >= 0)
 						{
-								Human human2 = (Human)apdat_.allHumans_.ElementAt(idx);
-								dbgHuman = human2;
+								Human human = (Human)apdat_.allHumans_.ElementAt(idx);
+								dbgHuman = human;
 								try
 								{
-										bool all = human2.Update(-1);
+										bool all = human.Update(-1);
 										if (!all)
 										{
 												if (invalidHumans == null)
 												{
 														invalidHumans = new Vector();
 												}
-												invalidHumans.AddElement(human2);
+												invalidHumans.AddElement(human);
 										}
 										else
 										{
-												human2.RecordPosition();
+												human.RecordPosition();
 										}
 								}
-								catch (Exception ex2)
+								catch (Exception ex)
 								{
 										if (bririlin.common.cfg.Config.PRINT)
 										{
-												Log.Info(ex2);
+												Log.Info(ex);
 												Log.Info("human.update[" + idx + "]发生错误", (Exception)null);
 												Log.Info("" + dbgHuman.characterIndex_ + ":" + dbgHuman.GetCharacter().name_, (Exception)null);
 										}
@@ -1413,7 +1413,7 @@ namespace form {
 										{
 												invalidHumans = new Vector();
 										}
-										invalidHumans.AddElement(human2);
+										invalidHumans.AddElement(human);
 								}
 								idx--;
 						}
@@ -1429,7 +1429,7 @@ namespace form {
 										{
 												apdat_.RemoveHuman((Human)invalidHumans.ElementAt(j));
 										}
-										catch (Exception e2)
+										catch (Exception e)
 										{
 										}
 								}
@@ -1497,19 +1497,19 @@ namespace form {
 				bool moved = MoveCursor();
 				if (moved)
 				{
-					Human human2 = GetHuman();
+					Human cursorHuman = GetHuman();
 					if (focus_ != null && apdat_.maps_[0].allHumans_.IndexOf(focus_) == -1)
 					{
 						focus_ = null;
 					}
-					if (human2 == null)
+					if (cursorHuman == null)
 					{
 						if (focus_ != null)
 						{
-							MapChip chip3 = GetCursorChip();
-							if (chip3 != null)
+							MapChip cursorChip = GetCursorChip();
+							if (cursorChip != null)
 							{
-								if (chip3.Check(16))
+								if (cursorChip.Check(16))
 								{
 									focus_ = null;
 								}
@@ -1522,17 +1522,17 @@ namespace form {
 					}
 					else
 					{
-						focus_ = human2;
+						focus_ = cursorHuman;
 						focusWait_ = 6;
 					}
 					trackingFocus_ = false;
 				}
 				else if (!trackingFocus_ && cursorHideWait_ > 0)
 				{
-					Human human3 = GetHuman();
-					if (human3 != null)
+					Human cursorHuman = GetHuman();
+					if (cursorHuman != null)
 					{
-						focus_ = human3;
+						focus_ = cursorHuman;
 						focusWait_ = 6;
 					}
 				}
@@ -1562,12 +1562,12 @@ namespace form {
 						StartCatch(focus_);
 						return false;
 					}
-					MapChip chip4 = GetCursorChip();
-					if (chip4 != null && (chip4.Check(16) || chip4.GetModelType() == 1))
+					MapChip cursorChip = GetCursorChip();
+					if (cursorChip != null && (cursorChip.Check(16) || cursorChip.GetModelType() == 1))
 					{
-						SubForm subForm2 = new SubForm(16);
-						subForm2.mapchip_ = chip4;
-						return Push(subForm2);
+						SubForm buildInfoForm = new SubForm(16);
+						buildInfoForm.mapchip_ = cursorChip;
+						return Push(buildInfoForm);
 					}
 				}
 			}
@@ -1581,12 +1581,12 @@ namespace form {
 			if (frameCount == 0)
 			{
 				MoveCursor();
-				MapChip mapChip4 = GetCursorChip();
-				if (mapChip4 == null || (buildEffectWait_ > 0 && (mapChip4.xi_ != buildEffectX_ || mapChip4.yi_ != buildEffectY_)))
+				MapChip cursorChip = GetCursorChip();
+				if (cursorChip == null || (buildEffectWait_ > 0 && (cursorChip.xi_ != buildEffectX_ || cursorChip.yi_ != buildEffectY_)))
 				{
 					buildEffectWait_ = 0;
 				}
-				if (canvas_.CheckKeyPulse(1048576) && mapChip4 != null)
+				if (canvas_.CheckKeyPulse(1048576) && cursorChip != null)
 				{
 					ChipModel chipModel = apdat_.chipModels_[buildNo_];
 									
@@ -1602,18 +1602,18 @@ namespace form {
 											
 											
 											if ((int) apdat_.save_.ints[37] == (apdat_.maps_[0].deck_.Length - 1)) {
-													return Push (SubForm.MakeDialog (GetBuildImpossibleExplain(buildPerInfo_[(int) mapChip4.yi_][(int) mapChip4.xi_])));
+													return Push (SubForm.MakeDialog (GetBuildImpossibleExplain(buildPerInfo_[(int) cursorChip.yi_][(int) cursorChip.xi_])));
 											}
-											stairwayBuildX_ = (int) mapChip4.xi_;
-											stairwayBuildY_ = (int) mapChip4.yi_;
+											stairwayBuildX_ = (int) cursorChip.xi_;
+											stairwayBuildY_ = (int) cursorChip.yi_;
 
-											stairwayBuildInfo_ = buildPerInfo_[(int) mapChip4.yi_][(int) mapChip4.xi_];
+											stairwayBuildInfo_ = buildPerInfo_[(int) cursorChip.yi_][(int) cursorChip.xi_];
 											
 											stairwayBuildModel_ = chipModel.id_;
 											
 											// Model 117 is used instead when the cell already
 											// holds an empty chip.
-											if (mapChip4.map_.deck_[(int) mapChip4.deck_].mapchips_[stairwayBuildY_][stairwayBuildX_] != null &&  mapChip4.map_.deck_[(int) mapChip4.deck_].mapchips_[stairwayBuildY_][stairwayBuildX_].IsEmptyChip()) {
+											if (cursorChip.map_.deck_[(int) cursorChip.deck_].mapchips_[stairwayBuildY_][stairwayBuildX_] != null &&  cursorChip.map_.deck_[(int) cursorChip.deck_].mapchips_[stairwayBuildY_][stairwayBuildX_].IsEmptyChip()) {
 													stairwayBuildModel_ = 117;
 											}
 
@@ -1630,7 +1630,7 @@ namespace form {
 											// floor chip under the footprint is pushed onto its
 											// under-stack, so that it can be restored. The loop
 											// uses sizeHeight_ for both axes.
-											if (buildPermissions_[(int) mapChip4.yi_][(int) mapChip4.xi_])
+											if (buildPermissions_[(int) cursorChip.yi_][(int) cursorChip.xi_])
 											{
 													if (chipModel.price_ > ((long) apdat_.save_.lngs[0]))
 													{
@@ -1641,18 +1641,18 @@ namespace form {
 													apdat_.AddReport(1, 2, chipModel.price_);
 													apdat_.PlaySe(8);
 													BuildBefore();
-													for (int num1 = 0; num1 < chipModel.sizeHeight_; num1++)
+													for (int offsetY = 0; offsetY < chipModel.sizeHeight_; offsetY++)
 													{
-															for (int num2 = 0; num2 < chipModel.sizeHeight_; num2++)
+															for (int offsetX = 0; offsetX < chipModel.sizeHeight_; offsetX++)
 															{
-																	int xi = (int) mapChip4.xi_ - num2;
-																	int yi = (int) mapChip4.yi_ - num1;
-																	MapChip mapChip5 = mapChip4.map_.deck_[(int) mapChip4.deck_].mapchips_[yi][xi];
-																	if (mapChip5.Check(1024) || mapChip5.GetModelType() == 1)
+																	int xi = (int) cursorChip.xi_ - offsetX;
+																	int yi = (int) cursorChip.yi_ - offsetY;
+																	MapChip footprintChip = cursorChip.map_.deck_[(int) cursorChip.deck_].mapchips_[yi][xi];
+																	if (footprintChip.Check(1024) || footprintChip.GetModelType() == 1)
 																	{
-																			if (!mapChip5.CheckEqualUnderStack(mapChip5.GetModelId()))
+																			if (!footprintChip.CheckEqualUnderStack(footprintChip.GetModelId()))
 																			{
-																					mapChip5.InsertUnderStack((int) mapChip5.GetModelId(), (int) mapChip5.GetFrame(), 0);
+																					footprintChip.InsertUnderStack((int) footprintChip.GetModelId(), (int) footprintChip.GetFrame(), 0);
 																			}
 																	}
 															}
@@ -1664,7 +1664,7 @@ namespace form {
 															// stock runs out.
 															apdat_.haveChipModels_[(int) buildNo_] = AppData.ClampMin(apdat_.haveChipModels_[(int) buildNo_] - 1, 0);
 													}
-													apdat_.maps_[0].Build(buildNo_, (int) mapChip4.deck_, (int) mapChip4.xi_, (int) mapChip4.yi_, false);
+													apdat_.maps_[0].Build(buildNo_, (int) cursorChip.deck_, (int) cursorChip.xi_, (int) cursorChip.yi_, false);
 
 													if (apdat_.chipModels_[buildNo_].Check(32) && apdat_.haveChipModels_[buildNo_] <= 0) {
 															apdat_.RemovePopupMessages(DLGID_TESTLIMIT);
@@ -1673,8 +1673,8 @@ namespace form {
 															BuildMode(buildNo_);
 													}
 
-													buildEffectX_ = (int) mapChip4.xi_;
-													buildEffectY_ = (int) mapChip4.yi_;
+													buildEffectX_ = (int) cursorChip.xi_;
+													buildEffectY_ = (int) cursorChip.yi_;
 													buildEffectWait_ = 40;
 
 													BuildAfter();
@@ -1682,7 +1682,7 @@ namespace form {
 											}
 											else
 											{
-													return Push(SubForm.MakeDialog(GetBuildImpossibleExplain(buildPerInfo_[(int) mapChip4.yi_][(int) mapChip4.xi_])));
+													return Push(SubForm.MakeDialog(GetBuildImpossibleExplain(buildPerInfo_[(int) cursorChip.yi_][(int) cursorChip.xi_])));
 											}
 									}
 					}
@@ -1706,7 +1706,7 @@ namespace form {
 									ChipModel chipModel = apdat_.chipModels_[buildNo_];
 									int xi;
 									int yi;
-									MapChip mapChip6;
+									MapChip belowChip;
 
 									// A nonzero stairwayBuildInfo_ is the reason the build is
 									// impossible.
@@ -1718,31 +1718,31 @@ namespace form {
 						// kept on the under-stack, and other chips are destroyed with stock
 						// refunded.
 						if (buildNo_ == 116) {
-										for (int num1 = 0; num1 < chipModel.sizeHeight_; num1++)
+										for (int offsetY = 0; offsetY < chipModel.sizeHeight_; offsetY++)
 										{
-												for (int num2 = 0; num2 < chipModel.sizeWidth_; num2++)
+												for (int offsetX = 0; offsetX < chipModel.sizeWidth_; offsetX++)
 												{
-														xi = (int) stairwayBuildX_ - num2;
-														yi = (int) stairwayBuildY_ - num1;
-														mapChip6 = apdat_.maps_[0].deck_[apdat_.save_.ints[37] - 1].mapchips_[yi][xi];
-														if (!mapChip6.Check(8))
+														xi = (int) stairwayBuildX_ - offsetX;
+														yi = (int) stairwayBuildY_ - offsetY;
+														belowChip = apdat_.maps_[0].deck_[apdat_.save_.ints[37] - 1].mapchips_[yi][xi];
+														if (!belowChip.Check(8))
 														{
 																continue;
 														}
-														if (mapChip6.GetModelType() == 1)
+														if (belowChip.GetModelType() == 1)
 														{
-																if (!mapChip6.CheckEqualUnderStack(mapChip6.GetModelId()))
+																if (!belowChip.CheckEqualUnderStack(belowChip.GetModelId()))
 																{
-																		mapChip6.InsertUnderStack((int) mapChip6.GetModelId(), (int) mapChip6.GetFrame(), 0);
+																		belowChip.InsertUnderStack((int) belowChip.GetModelId(), (int) belowChip.GetFrame(), 0);
 																}
 														}
 														else
 														{
-																if (mapChip6.Check(32))
+																if (belowChip.Check(32))
 																{
-																		apdat_.haveChipModels_[(int) mapChip6.GetModelId()]++;
+																		apdat_.haveChipModels_[(int) belowChip.GetModelId()]++;
 																}
-																apdat_.maps_[0].Destruct(mapChip6, true);
+																apdat_.maps_[0].Destruct(belowChip, true);
 														}
 												}
 										}
@@ -1809,19 +1809,19 @@ namespace form {
 										int[] rect = GetBuildRoadRect();
 										if (rect != null)
 										{
-												for (int num = 0; num < rect[3]; num++)
+												for (int offsetY = 0; offsetY < rect[3]; offsetY++)
 												{
-														for (int num2 = 0; num2 < rect[2]; num2++)
+														for (int offsetX = 0; offsetX < rect[2]; offsetX++)
 														{
-																int xi = rect[0] + num2;
-																int yi = rect[1] + num;
-																MapChip mapChip4 = apdat_.maps_[0].deck_[buildRoadStartDeck_].mapchips_[yi][xi];
-																if (mapChip4 != null)
+																int xi = rect[0] + offsetX;
+																int yi = rect[1] + offsetY;
+																MapChip roadChip = apdat_.maps_[0].deck_[buildRoadStartDeck_].mapchips_[yi][xi];
+																if (roadChip != null)
 																{
-																		ChipModel model2 = mapChip4.GetModel();
-																		if (model2 != null && model2.id_ == destructRoadModel_)
+																		ChipModel roadModel = roadChip.GetModel();
+																		if (roadModel != null && roadModel.id_ == destructRoadModel_)
 																		{
-																				apdat_.maps_[0].Destruct(mapChip4, true);
+																				apdat_.maps_[0].Destruct(roadChip, true);
 																		}
 																}
 														}
@@ -1837,22 +1837,22 @@ namespace form {
 						}
 						else
 						{							
-								MapChip mapChip4 = GetCursorChip();
-								if (mapChip4 != null && ((int) mapChip4.deck_ == buildPerDeck_[(int) mapChip4.yi_][(int) mapChip4.xi_] && buildPermissions_[(int) mapChip4.yi_][(int) mapChip4.xi_]))
+								MapChip cursorChip = GetCursorChip();
+								if (cursorChip != null && ((int) cursorChip.deck_ == buildPerDeck_[(int) cursorChip.yi_][(int) cursorChip.xi_] && buildPermissions_[(int) cursorChip.yi_][(int) cursorChip.xi_]))
 								{
 										// A chip with flag 128 starts a rectangle removal. Any
 										// other chip is removed at once for its cost, and stocked
 										// models are refunded, with 117 counted as 116.
-										if (mapChip4.Check(128))
+										if (cursorChip.Check(128))
 										{						
-												destructRoadModel_ = (int) mapChip4.GetModelId();
-												buildRoadStartDeck_ = (int) mapChip4.deck_;
-												buildRoadStartX_ = (int) mapChip4.xi_;
-												buildRoadStartY_ = (int) mapChip4.yi_;
+												destructRoadModel_ = (int) cursorChip.GetModelId();
+												buildRoadStartDeck_ = (int) cursorChip.deck_;
+												buildRoadStartX_ = (int) cursorChip.xi_;
+												buildRoadStartY_ = (int) cursorChip.yi_;
 										}
 										else
 										{
-												int price = (int) mapChip4.GetDestructCost();
+												int price = (int) cursorChip.GetDestructCost();
 												if (price > 0 && price > ((long) apdat_.save_.lngs[0]))
 												{
 							soundErr = true;
@@ -1863,8 +1863,8 @@ namespace form {
 														BuildBefore();
 														apdat_.SubMoney(price);
 														apdat_.AddReport(1, 2, price);
-														int id = (int) mapChip4.GetModelId();
-														if (mapChip4.Check(32))
+														int id = (int) cursorChip.GetModelId();
+														if (cursorChip.Check(32))
 														{
 																if (id == 117)
 																{
@@ -1872,7 +1872,7 @@ namespace form {
 																}
 																apdat_.haveChipModels_[id]++;
 														}
-														apdat_.maps_[0].Destruct(mapChip4, true);
+														apdat_.maps_[0].Destruct(cursorChip, true);
 														DestructMode();
 														BuildAfter();
 												}
@@ -1897,18 +1897,18 @@ namespace form {
 						if (frameCount == 0)
 			{
 				MoveCursor();
-				MapChip mapChip4 = GetCursorChip();
+				MapChip cursorChip = GetCursorChip();
 				if (canvas_.CheckKeyPulse(1048576))
 				{
 					// Building road is done in two clicks. The first fixes the start. The second
 					// charges GetBuildRoadPrice and fills each buildable cell in the rectangle.
 					if (buildRoadStartX_ == -1)
 					{
-						if (mapChip4 != null)
+						if (cursorChip != null)
 						{
-							buildRoadStartDeck_ = (int)mapChip4.deck_;
-							buildRoadStartX_ = (int)mapChip4.xi_;
-							buildRoadStartY_ = (int)mapChip4.yi_;
+							buildRoadStartDeck_ = (int)cursorChip.deck_;
+							buildRoadStartX_ = (int)cursorChip.xi_;
+							buildRoadStartY_ = (int)cursorChip.yi_;
 							SetSoftLabel(AppData.softLabels_[0], AppData.softLabels_[18], (string)null, (string)null);
 						}
 					}
@@ -1937,90 +1937,90 @@ namespace form {
 									int yi = buildRoadRect[(int)(1)] + i;
 									if (IsBuildPossible(apdat_.chipModels_[buildNo_].id_, buildRoadStartDeck_, xi, yi))
 									{
-										MapChip mapChip8 = apdat_.maps_[0].deck_[buildRoadStartDeck_].mapchips_[yi][xi];
-										ChipModel model3 = mapChip8.GetModel();
-										if (mapChip8.CheckSpace())
+										MapChip roadChip = apdat_.maps_[0].deck_[buildRoadStartDeck_].mapchips_[yi][xi];
+										ChipModel existingModel = roadChip.GetModel();
+										if (roadChip.CheckSpace())
 										{
-											bool flag3 = false;
-											int num9 = AppData.ClampMin(apdat_.chipModels_[buildNo_].frame_, 0);
-											if (buildNo_ == 27 && mapChip8.map_.deck_[mapChip8.deck_].CheckShipIndoor(mapChip8.xi_, mapChip8.yi_))
+											bool replacedInStack = false;
+											int groundFrame = AppData.ClampMin(apdat_.chipModels_[buildNo_].frame_, 0);
+											if (buildNo_ == 27 && roadChip.map_.deck_[roadChip.deck_].CheckShipIndoor(roadChip.xi_, roadChip.yi_))
 											{
-												num9 = 1;
+												groundFrame = 1;
 											}
 											// If the cell already has this ground or its joined
 											// family in the under-stack, that entry is replaced in
 											// place instead of stacking a duplicate.
-											for (int k = 0; k < mapChip8.GetUnderStackSize(); k++)
+											for (int k = 0; k < roadChip.GetUnderStackSize(); k++)
 											{
-												short[] underStack = mapChip8.GetUnderStack(k);
-												if (underStack[0] == mapChip8.groundModel_ || (apdat_.chipModels_[(int)(underStack[0])].jointMapChip_ != -1 && apdat_.chipModels_[(int)(underStack[0])].jointMapChip_ == apdat_.chipModels_[(int)(mapChip8.groundModel_)].jointMapChip_))
+												short[] underStack = roadChip.GetUnderStack(k);
+												if (underStack[0] == roadChip.groundModel_ || (apdat_.chipModels_[(int)(underStack[0])].jointMapChip_ != -1 && apdat_.chipModels_[(int)(underStack[0])].jointMapChip_ == apdat_.chipModels_[(int)(roadChip.groundModel_)].jointMapChip_))
 												{
 													underStack[0] = (short)buildNo_;
-													underStack[1] = (short)num9;
-													flag3 = true;
+													underStack[1] = (short)groundFrame;
+													replacedInStack = true;
 													break;
 												}
 											}
-											if (flag3)
+											if (replacedInStack)
 											{
-												mapChip8.UpdateGround();
+												roadChip.UpdateGround();
 											}
-											else if (!mapChip8.CheckEqualUnderStack(buildNo_))
+											else if (!roadChip.CheckEqualUnderStack(buildNo_))
 											{
-												mapChip8.InsertUnderStack(buildNo_, num9, 0);
+												roadChip.InsertUnderStack(buildNo_, groundFrame, 0);
 											}
-											if (mapChip8.groundModel_ != -1 && apdat_.chipModels_[(int)(mapChip8.groundModel_)].Check(64))
+											if (roadChip.groundModel_ != -1 && apdat_.chipModels_[(int)(roadChip.groundModel_)].Check(64))
 											{
-												int mergeFrame = mapChip8.map_.GetMergeFrame(mapChip8.deck_, mapChip8.xi_, mapChip8.yi_, mapChip8.groundModel_);
+												int mergeFrame = roadChip.map_.GetMergeFrame(roadChip.deck_, roadChip.xi_, roadChip.yi_, roadChip.groundModel_);
 												if (mergeFrame == -1)
 												{
-													mapChip8.groundModel_ = mapChip8.groundModel_;
-													mapChip8.groundFrame_ = 0;
+													roadChip.groundModel_ = roadChip.groundModel_;
+													roadChip.groundFrame_ = 0;
 												}
 												else
 												{
-													mapChip8.groundModel_ = (short)apdat_.chipModels_[(int)(mapChip8.groundModel_)].jointMapChip_;
-													mapChip8.groundFrame_ = (short)mergeFrame;
+													roadChip.groundModel_ = (short)apdat_.chipModels_[(int)(roadChip.groundModel_)].jointMapChip_;
+													roadChip.groundFrame_ = (short)mergeFrame;
 												}
 											}
-											mapChip8.MergeAround();
-											mapChip8.UpdateAroundInfluence();
+											roadChip.MergeAround();
+											roadChip.UpdateAroundInfluence();
 										}
 										else
 										{
-											if (mapChip8.Check(1024) || (apdat_.chipModels_[buildNo_].CheckSpace(AppData.ClampMin(apdat_.chipModels_[buildNo_].frame_, 0)) && model3.type_ == 1))
+											if (roadChip.Check(1024) || (apdat_.chipModels_[buildNo_].CheckSpace(AppData.ClampMin(apdat_.chipModels_[buildNo_].frame_, 0)) && existingModel.type_ == 1))
 											{
-												if (!mapChip8.CheckEqualUnderStack(mapChip8.GetModelId()))
+												if (!roadChip.CheckEqualUnderStack(roadChip.GetModelId()))
 												{
-													mapChip8.InsertUnderStack(mapChip8.GetModelId(), mapChip8.GetFrame(), 0);
+													roadChip.InsertUnderStack(roadChip.GetModelId(), roadChip.GetFrame(), 0);
 												}
 											}
-											mapChip8 = apdat_.maps_[0].Build(buildNo_, (int)(mapChip8.deck_), xi, yi, false);
-											ChipModel chipModel2 = apdat_.chipModels_[buildNo_];
+											roadChip = apdat_.maps_[0].Build(buildNo_, (int)(roadChip.deck_), xi, yi, false);
+											ChipModel builtModel = apdat_.chipModels_[buildNo_];
 											// The first outdoor facility built triggers a hint.
 											// Event 242 fires if it is weaker outdoors and 241 if
 											// it is stronger, checking attraction before energy.
-											if (chipModel2.type_ == 1 && !apdat_.CheckAlreadyEvent(241) && !apdat_.CheckAlreadyEvent(242) && mapChip8.CheckOutdoor())
+											if (builtModel.type_ == 1 && !apdat_.CheckAlreadyEvent(241) && !apdat_.CheckAlreadyEvent(242) && roadChip.CheckOutdoor())
 											{
-												int attraction = chipModel2.GetAttraction(true);
-												int energy = chipModel2.GetEnergy(true);
-												int attraction2 = chipModel2.GetAttraction(false);
-												int energy2 = chipModel2.GetEnergy(false);
-												if (attraction < attraction2)
+												int attraction = builtModel.GetAttraction(true);
+												int energy = builtModel.GetEnergy(true);
+												int outdoorAttraction = builtModel.GetAttraction(false);
+												int outdoorEnergy = builtModel.GetEnergy(false);
+												if (attraction < outdoorAttraction)
 												{
-													apdat_.ExecEvent(242, chipModel2.name_ + "\t" + LT("室外") + "\t" + LT("魅力"), null);
+													apdat_.ExecEvent(242, builtModel.name_ + "\t" + LT("室外") + "\t" + LT("魅力"), null);
 												}
-												else if (energy < energy2)
+												else if (energy < outdoorEnergy)
 												{
-													apdat_.ExecEvent(242, chipModel2.name_ + "\t" + LT("室外") + "\t" + LT("活力"), null);
+													apdat_.ExecEvent(242, builtModel.name_ + "\t" + LT("室外") + "\t" + LT("活力"), null);
 												}
-												else if (attraction2 < attraction)
+												else if (outdoorAttraction < attraction)
 												{
-													apdat_.ExecEvent(241, chipModel2.name_ + "\t" + LT("室外") + "\t" + LT("魅力"), null);
+													apdat_.ExecEvent(241, builtModel.name_ + "\t" + LT("室外") + "\t" + LT("魅力"), null);
 												}
-												else if (energy2 < energy)
+												else if (outdoorEnergy < energy)
 												{
-													apdat_.ExecEvent(241, chipModel2.name_ + "\t" + LT("室外") + "\t" + LT("活力"), null);
+													apdat_.ExecEvent(241, builtModel.name_ + "\t" + LT("室外") + "\t" + LT("活力"), null);
 												}
 											}
 										}
@@ -2201,22 +2201,22 @@ namespace form {
 				{
 					if (mapChip.GetModel().type_ == 0)
 					{
-						Building building2 = mapChip.GetBuilding();
+						Building cabin = mapChip.GetBuilding();
 						// Assigning a guest evicts the current occupants, and those in state 4 or
 						// 5 are sent back. With no guest, the cabin is booked for the investment
 						// instead, and booking is refused if it is already booked.
 						if (guideHuman_ != null)
 						{
-							if (building2.IsConstructing())
+							if (cabin.IsConstructing())
 							{
 								return Push(SubForm.MakeDialog("那个客舱正在建造中"));
 							}
-							building2.inviteInvestId_ = -1;
-							building2.reserve_ = false;
+							cabin.inviteInvestId_ = -1;
+							cabin.reserve_ = false;
 							int i = 0;
-							while (i < building2.humans_.Size())
+							while (i < cabin.humans_.Size())
 							{
-								Human human = (Human)building2.humans_.ElementAt(i);
+								Human human = (Human)cabin.humans_.ElementAt(i);
 								human.home_ = null;
 								if (human.state_ == 4 || human.state_ == 5)
 								{
@@ -2224,20 +2224,20 @@ namespace form {
 								}
 								i++;
 							}
-							guideHuman_.home_ = building2;
+							guideHuman_.home_ = cabin;
 							apdat_.save_.ints[8] = guideHuman_.characterIndex_;
 							apdat_.ExecEvent(193, null, null);
-							building2.map_.UpdateBuildingList(building2);
+							cabin.map_.UpdateBuildingList(cabin);
 						}
 						else
 						{
-							if (building2.inviteInvestId_ != -1)
+							if (cabin.inviteInvestId_ != -1)
 							{
 								return Push(SubForm.MakeDialog("已经被准备招待的客人预约了"));
 							}
-							building2.inviteInvestId_ = inviteInvest_.id_;
+							cabin.inviteInvestId_ = inviteInvest_.id_;
 							apdat_.StartInvest(inviteInvest_);
-							building2.map_.UpdateBuildingList(building2);
+							cabin.map_.UpdateBuildingList(cabin);
 						}
 						apdat_.RemovePopupMessages(DLGID_TESTLIMIT);
 						ChangeState(0);
@@ -2267,81 +2267,81 @@ namespace form {
 								// still swapped.
 								for (int i = 0; i < typeMapChips.Length - 1; i++)
 								{
-									int num = typeMapChips.Length - 1;
-									while (num > i)
+									int j = typeMapChips.Length - 1;
+									while (j > i)
 									{
-										if (typeMapChips[num - 1].GetQuality() <= typeMapChips[num].GetQuality())
+										if (typeMapChips[j - 1].GetQuality() <= typeMapChips[j].GetQuality())
 										{
-											Building building3 = typeMapChips[num];
-											typeMapChips[num] = typeMapChips[num - 1];
-											typeMapChips[num - 1] = building3;
+											Building swap = typeMapChips[j];
+											typeMapChips[j] = typeMapChips[j - 1];
+											typeMapChips[j - 1] = swap;
 										}
-										num--;
+										j--;
 									}
 								}
-								Building building4 = null;
-								int num2 = 0;
+								Building chosenCabin = null;
+								int cabinIndex = 0;
 								// Auto-assign picks the best finished cabin that is empty or holds
 								// no invited guest, falling back to the best finished cabin.
-								while (num2 < typeMapChips.Length)
+								while (cabinIndex < typeMapChips.Length)
 								{
-									if (!typeMapChips[num2].IsConstructing())
+									if (!typeMapChips[cabinIndex].IsConstructing())
 									{
-										if (typeMapChips[num2].humans_.Size() == 0)
+										if (typeMapChips[cabinIndex].humans_.Size() == 0)
 										{
-											building4 = typeMapChips[num2];
+											chosenCabin = typeMapChips[cabinIndex];
 										}
 										else
 										{
-											Human human2 = (Human)typeMapChips[num2].humans_.FirstElement();
-											if (human2.inviteInvest_ == -1)
+											Human firstOccupant = (Human)typeMapChips[cabinIndex].humans_.FirstElement();
+											if (firstOccupant.inviteInvest_ == -1)
 											{
-												building4 = typeMapChips[num2];
+												chosenCabin = typeMapChips[cabinIndex];
 											}
 										}
-										if (building4 != null)
+										if (chosenCabin != null)
 										{
 											break;
 										}
 									}
-									num2++;
+									cabinIndex++;
 								}
-								if (building4 == null)
+								if (chosenCabin == null)
 								{
 									int j = 0;
 									while (j < typeMapChips.Length)
 									{
 										if (!typeMapChips[j].IsConstructing())
 										{
-											building4 = typeMapChips[j];
+											chosenCabin = typeMapChips[j];
 											break;
 										}
 										j++;
 									}
 								}
-								if (building4 != null)
+								if (chosenCabin != null)
 								{
-									building4.inviteInvestId_ = -1;
-									building4.reserve_ = false;
+									chosenCabin.inviteInvestId_ = -1;
+									chosenCabin.reserve_ = false;
 									int k = 0;
-									while (k < building4.humans_.Size())
+									while (k < chosenCabin.humans_.Size())
 									{
-										Human human3 = (Human)building4.humans_.ElementAt(k);
-										human3.home_ = null;
-										if (human3.state_ == 4 || human3.state_ == 5)
+										Human occupant = (Human)chosenCabin.humans_.ElementAt(k);
+										occupant.home_ = null;
+										if (occupant.state_ == 4 || occupant.state_ == 5)
 										{
-											human3.ReturnHome();
+											occupant.ReturnHome();
 										}
 										k++;
 									}
-									guideHuman_.home_ = building4;
+									guideHuman_.home_ = chosenCabin;
 									apdat_.save_.ints[8] = guideHuman_.characterIndex_;
 									apdat_.ExecEvent(193, null, null);
 									apdat_.RemovePopupMessages(DLGID_TESTLIMIT);
 									ChangeState(0);
 									formMan_.MoveToDown(this);
 									result_ = 1;
-									building4.map_.UpdateBuildingList(building4);
+									chosenCabin.map_.UpdateBuildingList(chosenCabin);
 									return true;
 								}
 							}
@@ -2394,11 +2394,11 @@ namespace form {
 										building.UpdateAroundInfluence(true);
 						}
 				}
-				catch (Exception ex3)
+				catch (Exception ex)
 				{
 						if (Config.PRINT)
 						{
-								Log.Info(ex3);
+								Log.Info(ex);
 						}
 				}
 				
