@@ -114,7 +114,7 @@ namespace form {
 				// Camera glide used for the catch state (5) and for build tracking. The cursor
 				// eases from the catch start toward the target over frames 0..5. On frame 6 it
 				// leaves the glide, returning to state 0 or clearing isBuildTrack_.
-				if (state_ == 5 || isBuildTrack_)
+				if (state_ == STATE_CATCH || isBuildTrack_)
 				{			// カメラの移動
 						int targetX;
 						int targetY;
@@ -130,8 +130,8 @@ namespace form {
 						}
 						else
 						{
-								targetX = catchMapChip_.drawX_ + BOTTOM_INFO_BAR;
-								targetY = catchMapChip_.drawY_ + MINI_SIZE_W;
+								targetX = catchMapChip_.drawX_ + 22;
+								targetY = catchMapChip_.drawY_ + 11;
 						}
 						targetX = Graph.Easing(catchStartCursorX_, targetX, 5, catchFrame_, 0);
 						targetY = Graph.Easing(catchStartCursorY_, targetY, 5, catchFrame_, 0);
@@ -139,8 +139,8 @@ namespace form {
 						cursorHideWait_ = 40;						
 						if ((catchFrame_ += 1) >= 6)
 						{
-								if (state_ == 5)
-										ChangeState(0);
+								if (state_ == STATE_CATCH)
+										ChangeState(STATE_MAIN);
 								else
 									isBuildTrack_ = false;
 						}
@@ -157,7 +157,7 @@ namespace form {
 				// State 6 is deck selection. Left and right cycle ints[37] only through the real
 				// decks, skipping the first GetDummyDeckNum() dummy decks. Confirm returns to
 				// whichever mode opened the selector.
-				if (state_ == 6 && frameCount == 0) {
+				if (state_ == STATE_DECK && frameCount == 0) {
 						// カーソル移動
 
 	
@@ -178,20 +178,20 @@ namespace form {
 								apdat_.save_.ints[37] = sDeck + (apdat_.save_.ints[37] - sDeck - 1 + deckNum) % deckNum;
 						} else
 						if (canvas_.CheckKeyPulse(1048576) || canvas_.CheckKeyRepeat(65536) || canvas_.CheckKeyRepeat(262144) || apdat_.IsPushSoftLabel(3)) {
-								if (beforeDeckState_ == 1) {
+								if (beforeDeckState_ == STATE_BUILD) {
 										BuildMode(buildNo_);
 								} else
-								if (beforeDeckState_ == 3) {
+								if (beforeDeckState_ == STATE_DESTRUCT) {
 										DestructMode();
 								} else
-								if (beforeDeckState_ == 4) {
+								if (beforeDeckState_ == STATE_REPLACE) {
 										if (replaceFromDeck_ != -1)
 												ReplaceMode(apdat_.maps_[0].deck_[replaceFromDeck_].mapchips_[replaceFromY_][replaceFromX_]);
 										else
 												ReplaceMode(null);
 								} else
-										if (beforeDeckState_ == 7) {
-												state_ = 7;
+										if (beforeDeckState_ == STATE_GUIDE_ROOM) {
+												state_ = STATE_GUIDE_ROOM;
 												apdat_.RemovePopupMessages(DLGID_TESTLIMIT);
 												if (guideHuman_ == null)
 														GuideRoomMode(inviteInvest_, true);
@@ -218,7 +218,7 @@ namespace form {
 
 				// State 0 is normal play. This is the only state in which time advances, ports
 				// progress and humans move.
-				if (state_ == 0) {
+				if (state_ == STATE_MAIN) {
 
 						errLine_ = 10;
 
@@ -271,14 +271,14 @@ namespace form {
 						}
 						this.Script();
 
-						errLine_ = MINI_SIZE_W;
+						errLine_ = 11;
 						
 
 						// A running script or a state change made by Script() pauses the rest of
 						// the simulation for this frame.
 						if (script_.Size() > 0)
 								return true;
-						if (state_ != 0 && state_ != 6)
+						if (state_ != STATE_MAIN && state_ != STATE_DECK)
 								return true;
 
 						errLine_ = 12;
@@ -369,7 +369,7 @@ namespace form {
 
 										for (int i = 0; i < apdat_.maps_ [0].humans_ [1]. Size (); i++) {
 												Human  human = (Human)apdat_.maps_ [0].humans_ [1].ElementAt (i);
-												if (human.state_ == 5) {
+												if (human.state_ == Human.STATE_SLEEP) {
 														human.wakeupTime_ = apdat_.GetTime ();
 												}
 												human.flag_ |= 0x80;
@@ -390,14 +390,14 @@ namespace form {
 
 										for (int i = 0; i < apdat_.maps_ [1].humans_ [1].Size (); i++) {
 												Human human = (Human)apdat_.maps_ [1].humans_ [1].ElementAt (i);
-												if (human.state_ == 14 || human.Check (4)) {
+												if (human.state_ == Human.STATE_SHIP_SEND_OFF || human.Check (4)) {
 														continue;
 												}
 												human.ClearQueue ();
 												human.ClearScript ();
 												human.ClearTarget ();
 												human.dir_ = 3;
-												human.ChangeState (14);
+												human.ChangeState (Human.STATE_SHIP_SEND_OFF);
 										}
 								}
 
@@ -546,7 +546,7 @@ namespace form {
 												visitor.deck_ = targetChip.deck_;
 												visitor.flag_ |= 256;
 												visitor.dir_ = 3;
-												visitor.ChangeState(0);
+												visitor.ChangeState(Human.STATE_NORMAL);
 												visitor.SetQueue(5, (int)gangwayChip.xi_ + 1, (int)gangwayChip.yi_ - 1, (int)0);
 												
 												apdat_.customerTask_.RemoveElementAt(c);
@@ -580,7 +580,7 @@ namespace form {
 												officer.flag_ |= 512;
 												officer.deck_ = 7;
 												officer.SetPosition(spot[0], spot[1], 2);
-												officer.ChangeState(0);
+												officer.ChangeState(Human.STATE_NORMAL);
 												officer.inviteInvest_ = investData.id_;
 
 
@@ -588,7 +588,7 @@ namespace form {
 												
 												officer.AddCommandMove(spot[0], spot[1], 0);
 												officer.AddCommandWait(5, false);
-												officer.AddCommandState(15);
+												officer.AddCommandState(Human.STATE_HOVERING);
 												officer.AddCommandWait(15, false);
 												officer.AddCommandAscendDescent((int)(authorityOffice.mapchip_.deck_+3));
 												officer.AddCommandWait(20, false);
@@ -618,7 +618,7 @@ namespace form {
 												visitor.vehicle_ = officer;
 												visitor.deck_ = officer.deck_;
 												visitor.flag_ |= 256;
-												visitor.ChangeState(10);
+												visitor.ChangeState(Human.STATE_RIDE);
 												officer.followers_ = new Vector();
 												officer.followers_.AddElement(visitor);
 
@@ -635,11 +635,11 @@ namespace form {
 						// it from firing again, and the system save records it across saves.
 						if (apdat_.save_.ints[13] == 0 && apdat_.save_.ints[0] == 15 && apdat_.save_.ints[1] == 2 && apdat_.save_.ints[2] == 3 && apdat_.save_.ints[3] + delta >= 86400) {
 								apdat_.save_.ints[13] = 1;
-								apdat_.sysSave_.ints[MINI_SIZE_W] = 1;
+								apdat_.sysSave_.ints[11] = 1;
 								apdat_.SaveSystem();
 								
 								apdat_.ExecEvent(102, apdat_.save_.strs[0] + "\t" + 15, null);
-								return base.Push(new SubForm(MINI_SIZE_W));
+								return base.Push(new SubForm(SubForm.TYPE_CLEARPOINT));
 						}
 
 						if (apdat_.save_.ints[62] > 0) {
@@ -808,14 +808,14 @@ namespace form {
 						errLine_ = 102;
 
 						// Section 1 is the arrival approach. ints[43] counts down the remaining
-						// distance, slowing to 1 per frame within the last BOTTOM_INFO_BAR. After
+						// distance, slowing to 1 per frame within the last 22. After
 						// it reaches 0, ints[46] and ints[44] hold a short pause before moving to
 						// section 2.
 						if (section == 1) {
 								errLine_ = 103;
 								int opening = apdat_.save_.ints[43];
 								int length = 2;
-								if (opening < BOTTOM_INFO_BAR)
+								if (opening < 22)
 								{
 										length = 1;
 								}
@@ -1055,7 +1055,7 @@ namespace form {
 									Vector free = apdat_.maps_[1].humans_[1];
 									for(int fc=0;fc<free.Size();fc++) {
 										Human human = (Human)free.ElementAt(fc);
-										if (human.state_ == 14) {
+										if (human.state_ == Human.STATE_SHIP_SEND_OFF) {
 											// Each idle departing human has a 3 in 6 chance of
 											// showing one of three speech bubbles.
 											int rand = AppData.Random(6);
@@ -1105,7 +1105,7 @@ namespace form {
 										if (apdat_.save_.ints[46] > 20) {
 												int opening = -apdat_.save_.ints[43];
 												int length = 2;
-												if (opening < BOTTOM_INFO_BAR)
+												if (opening < 22)
 												{
 														length = 1;
 												}
@@ -1170,7 +1170,7 @@ namespace form {
 												} else {
 														apdat_.ExecEvent(186, JString.ValueOf(month + 1), null);
 												}
-												SubForm report = new SubForm(38);
+												SubForm report = new SubForm(SubForm.TYPE_CRUISE_PLAN_CHANGE);
 												Push(report);
 										}
 								}
@@ -1213,7 +1213,7 @@ namespace form {
 								// Elsewhere the ship leaves at 16:00 or later once no one is
 								// ashore or lodged at the port, and the remaining free port humans
 								// are sent off.
-								if ((state_ == 0 || state_ == 6) && apdat_.save_.ints[55] != -1 && apdat_.save_.ints[42] == apdat_.GetStartPort()) {
+								if ((state_ == STATE_MAIN || state_ == STATE_DECK) && apdat_.save_.ints[55] != -1 && apdat_.save_.ints[42] == apdat_.GetStartPort()) {
 
 										if (!goGround && apdat_.maps_[0].humans_[1].Size() == 0) {
 												apdat_.DeparturePort(true);
@@ -1229,7 +1229,7 @@ namespace form {
 																human.ClearScript();
 																human.ClearTarget();
 																human.dir_ = 3;
-																human.ChangeState(14);
+																human.ChangeState(Human.STATE_SHIP_SEND_OFF);
 														}
 												}
 
@@ -1288,7 +1288,7 @@ namespace form {
 												int[] score = human.GetFirstScript();
 												// Pending script steps of type 7 on port humans are
 												// dropped, because the re-arrival makes them stale.
-												if (score != null && score[0] == 7) {
+												if (score != null && score[0] == Human.SCR_WAIT) {
 														human.script_.RemoveElementAt(0);
 												}
 										}
@@ -1335,10 +1335,10 @@ namespace form {
 						}
 
 						errLine_ = 132;
-						// ints[39] is the sailing scroll phase in [0, BOTTOM_INFO_BAR). ints[40]
+						// ints[39] is the sailing scroll phase in [0, 22). ints[40]
 						// is a wake animation phase in [0, 1000), with -1 meaning stopped, so that
 						// it restarts from 0 on the next move.
-						apdat_.save_.ints[39] = (apdat_.save_.ints[39] + moveLength) % BOTTOM_INFO_BAR;
+						apdat_.save_.ints[39] = (apdat_.save_.ints[39] + moveLength) % 22;
 						if (moveLength == 0) {
 								apdat_.save_.ints[40] = -1;
 						} else {
@@ -1486,12 +1486,12 @@ namespace form {
 						}
 						
 						errLine_ = 21;
-						errLine_ = BOTTOM_INFO_BAR;
+						errLine_ = 22;
 			// Cursor hover. Landing on a human focuses them for 6 frames. An empty cell keeps that
 			// focus until the wait runs out or the cell is a facility. Confirming on a tracked
 			// focus opens its detail, confirming on an untracked one starts the catch glide, and
 			// confirming on a facility opens the facility info.
-			if (frameCount == 0 && state_ == 0)
+			if (frameCount == 0 && state_ == STATE_MAIN)
 			{
 				focusWait_--;
 				bool moved = MoveCursor();
@@ -1553,7 +1553,7 @@ namespace form {
 					{
 						if (trackingFocus_)
 						{
-							SubForm subForm = new SubForm(20);
+							SubForm subForm = new SubForm(SubForm.TYPE_CUSTOMER);
 							subForm.human_ = focus_;
 							subForm.chara_ = focus_.GetCharacter();
 							Push(subForm);
@@ -1565,14 +1565,14 @@ namespace form {
 					MapChip cursorChip = GetCursorChip();
 					if (cursorChip != null && (cursorChip.Check(16) || cursorChip.GetModelType() == 1))
 					{
-						SubForm buildInfoForm = new SubForm(16);
+						SubForm buildInfoForm = new SubForm(SubForm.TYPE_BUILD_INFO);
 						buildInfoForm.mapchip_ = cursorChip;
 						return Push(buildInfoForm);
 					}
 				}
 			}
 						
-				} else if (state_ == 1) {
+				} else if (state_ == STATE_BUILD) {
 
 						if (buildEffectWait_ > 0) {
 								buildEffectWait_--;
@@ -1624,7 +1624,7 @@ namespace form {
 											apdat_.RemovePopupMessages(DLGID_TESTLIMIT);
 											apdat_.AddPopupMessage(0, "<co=c80000>红框</co>的范围将被破坏", DLGID_TESTLIMIT, 10, 88, 0);
 											
-											ChangeState(8);
+											ChangeState(STATE_BUILD_STAIRWAY);
 									} else {
 											// Before a normal build, any existing facility or
 											// floor chip under the footprint is pushed onto its
@@ -1668,7 +1668,7 @@ namespace form {
 
 													if (apdat_.chipModels_[buildNo_].Check(32) && apdat_.haveChipModels_[buildNo_] <= 0) {
 															apdat_.RemovePopupMessages(DLGID_TESTLIMIT);
-															ChangeState(0);
+															ChangeState(STATE_MAIN);
 													} else {
 															BuildMode(buildNo_);
 													}
@@ -1690,14 +1690,14 @@ namespace form {
 					{
 							if (apdat_.IsPushSoftLabel(3)) {
 									apdat_.RemovePopupMessages(DLGID_TESTLIMIT);
-									ChangeState(0);
+									ChangeState(STATE_MAIN);
 							} else
 							if (apdat_.IsPushSoftLabel(17))
 							{
 							}
 					}
 			}
-		} else if (state_ == 8) {
+		} else if (state_ == STATE_BUILD_STAIRWAY) {
 			if (frameCount == 0)
 			{
 				MoveCursor(false);
@@ -1764,7 +1764,7 @@ namespace form {
 									}
 									apdat_.maps_[0].Build(stairwayBuildModel_, apdat_.save_.ints[37] - 1, stairwayBuildX_, stairwayBuildY_, true);
 									apdat_.RemovePopupMessages(DLGID_TESTLIMIT);
-									ChangeState(0);
+									ChangeState(STATE_MAIN);
 									buildEffectWait_ = 40;
 									BuildAfter();
 				} 
@@ -1778,10 +1778,10 @@ namespace form {
 								
 								ChangeDeck(apdat_.save_.ints[37] - 1);
 								
-								ChangeState(1);
+								ChangeState(STATE_BUILD);
 				}
 			}
-		} else if (state_ == 3) {
+		} else if (state_ == STATE_DESTRUCT) {
 
 			if (frameCount == 0)
 			{
@@ -1889,11 +1889,11 @@ namespace form {
 								if (apdat_.IsPushSoftLabel(3))
 								{
 										apdat_.RemovePopupMessages(DLGID_TESTLIMIT);
-										ChangeState(0);
+										ChangeState(STATE_MAIN);
 								}
 				}
 			}
-		} else if (state_ == 2) {
+		} else if (state_ == STATE_BUILD_ROAD) {
 						if (frameCount == 0)
 			{
 				MoveCursor();
@@ -2040,7 +2040,7 @@ namespace form {
 					if (apdat_.IsPushSoftLabel(3))
 					{
 						apdat_.RemovePopupMessages(DLGID_TESTLIMIT);
-						ChangeState(0);
+						ChangeState(STATE_MAIN);
 					}
 					else
 					{
@@ -2055,7 +2055,7 @@ namespace form {
 				}
 			}
 		}
-						else if (state_ == 4)
+						else if (state_ == STATE_REPLACE)
 		{
 			if (frameCount == 0)
 			{
@@ -2157,12 +2157,12 @@ namespace form {
 					if (apdat_.IsPushSoftLabel(3))
 					{
 						apdat_.RemovePopupMessages(DLGID_TESTLIMIT);
-						ChangeState(0);
+						ChangeState(STATE_MAIN);
 					}
 				}
 			}
 		}
-		else if (state_ == 7)
+		else if (state_ == STATE_GUIDE_ROOM)
 		{
 			if (frameCount == 0)
 			{
@@ -2218,7 +2218,7 @@ namespace form {
 							{
 								Human human = (Human)cabin.humans_.ElementAt(i);
 								human.home_ = null;
-								if (human.state_ == 4 || human.state_ == 5)
+								if (human.state_ == Human.STATE_HOME || human.state_ == Human.STATE_SLEEP)
 								{
 									human.ReturnHome();
 								}
@@ -2240,7 +2240,7 @@ namespace form {
 							cabin.map_.UpdateBuildingList(cabin);
 						}
 						apdat_.RemovePopupMessages(DLGID_TESTLIMIT);
-						ChangeState(0);
+						ChangeState(STATE_MAIN);
 						formMan_.MoveToDown(this);
 						result_ = 1;
 						return true;
@@ -2251,7 +2251,7 @@ namespace form {
 					if (apdat_.IsPushSoftLabel(3))
 					{
 						apdat_.RemovePopupMessages(DLGID_TESTLIMIT);
-						ChangeState(0);
+						ChangeState(STATE_MAIN);
 						formMan_.MoveToDown(this);
 						result_ = 0;
 						return true;
@@ -2328,7 +2328,7 @@ namespace form {
 									{
 										Human occupant = (Human)chosenCabin.humans_.ElementAt(k);
 										occupant.home_ = null;
-										if (occupant.state_ == 4 || occupant.state_ == 5)
+										if (occupant.state_ == Human.STATE_HOME || occupant.state_ == Human.STATE_SLEEP)
 										{
 											occupant.ReturnHome();
 										}
@@ -2338,7 +2338,7 @@ namespace form {
 									apdat_.save_.ints[8] = guideHuman_.characterIndex_;
 									apdat_.ExecEvent(193, null, null);
 									apdat_.RemovePopupMessages(DLGID_TESTLIMIT);
-									ChangeState(0);
+									ChangeState(STATE_MAIN);
 									formMan_.MoveToDown(this);
 									result_ = 1;
 									chosenCabin.map_.UpdateBuildingList(chosenCabin);
@@ -2360,14 +2360,14 @@ namespace form {
 						}
 						else if (apdat_.IsPushSoftLabel(7))
 						{
-								return Push(new SubForm(8));
-						} else if (apdat_.IsPushSoftLabel(MINI_SIZE_W)) {
+								return Push(new SubForm(SubForm.TYPE_SAVE));
+						} else if (apdat_.IsPushSoftLabel(11)) {
 								// ints[12] switches the yellow-frame guide between 0 and 1.
 								apdat_.save_.ints[12] = (apdat_.save_.ints[12] + 1) % 2;
 								
 								
 								if (apdat_.save_.ints[12] == 1) {
-										if (state_ == 1 || state_ == 2) {
+										if (state_ == STATE_BUILD || state_ == STATE_BUILD_ROAD) {
 												apdat_.AddPopupMessage(0, "可以建筑的地方用黄框表示", DLGID_TESTLIMIT, 10, 44, 0);
 										} else {
 												apdat_.AddPopupMessage(0, "可以撤去的地方用黄框表示", DLGID_TESTLIMIT, 10, 44, 0);
@@ -2382,7 +2382,7 @@ namespace form {
 				errLine_ = 23;
 				apdat_.UpdatePopupMessage();
 				
-				errLine_ = VIEW_Y;
+				errLine_ = 24;
 				try
 				{
 						// Buildings are walked backwards to refresh stale influence, and the list
