@@ -210,7 +210,7 @@ namespace form {
 								// cursor stays on the same spot on the new deck.
 								int buildDeck = apdat_.save_.ints[37] - oldSelect;
 								if (beforeDeckState_ != 0) {
-										SetCursor(apdat_.save_.ints[(4)], apdat_.save_.ints[5] - buildDeck * 30);
+										SetCursor(apdat_.save_.ints[4], apdat_.save_.ints[5] - buildDeck * 30);
 								}
 						}
 			
@@ -326,7 +326,7 @@ namespace form {
 										// ints[8] holds the character that the delayed script acts
 										// on; it must be set before ExecuteScript runs.
 										apdat_.save_.ints[8] = delay.rideChara_;
-										apdat_.ExecuteScript(apdat_.GetDelayScript(delay.delayId_), true, (string) delay.args_, (int[]) delay.argi_, delay.line_);
+										apdat_.ExecuteScript(apdat_.GetDelayScript(delay.delayId_), true, delay.args_, delay.argi_, delay.line_);
 								}
 								
 						}
@@ -540,14 +540,13 @@ namespace form {
 												Human visitor = apdat_.CreateHuman(portMap, 1, chara.id_);
 												visitor.customerType_ = invite[1];
 												MapChip targetChip = target.mapchip_;
-												Building gw = portMap.GetGangway(137, 1);
-												MapChip gangwayChip = gw.mapchip_;
+												MapChip gangwayChip = portMap.GetGangway(137, 1).mapchip_;
 												visitor.SetPosition(targetChip.GetCenter()[0], targetChip.GetCenter()[1], 3);
 												visitor.deck_ = targetChip.deck_;
 												visitor.flag_ |= 256;
 												visitor.dir_ = 3;
 												visitor.ChangeState(Human.STATE_NORMAL);
-												visitor.SetQueue(5, (int)gangwayChip.xi_ + 1, (int)gangwayChip.yi_ - 1, (int)0);
+												visitor.SetQueue(5, gangwayChip.xi_ + 1, gangwayChip.yi_ - 1, 0);
 												
 												apdat_.customerTask_.RemoveElementAt(c);
 										}
@@ -574,7 +573,7 @@ namespace form {
 												Building signalSpot = (Building)portMap.modelTable_[145].FirstElement();
 												Building gangway = (Building)portMap.modelTable_[146].FirstElement();
 
-												int[] spot = apdat_.GetCellCenter(gangway.mapchip_.xi_ - 5, (int)authorityOffice.mapchip_.yi_);
+												int[] spot = apdat_.GetCellCenter(gangway.mapchip_.xi_ - 5, authorityOffice.mapchip_.yi_);
 												
 												Human officer = apdat_.CreateHuman(portMap, 2, 9);
 												officer.flag_ |= 512;
@@ -590,7 +589,7 @@ namespace form {
 												officer.AddCommandWait(5, false);
 												officer.AddCommandState(Human.STATE_HOVERING);
 												officer.AddCommandWait(15, false);
-												officer.AddCommandAscendDescent((int)(authorityOffice.mapchip_.deck_+3));
+												officer.AddCommandAscendDescent(authorityOffice.mapchip_.deck_+3);
 												officer.AddCommandWait(20, false);
 												officer.AddCommandRope(90, 9);
 												officer.AddCommandWait(20, false);
@@ -867,7 +866,7 @@ namespace form {
 												MapChip  chip = map.deck_[gangwayData[1]].mapchips_[gangwayData[3]][gangwayData[2]];
 												
 												if (chip == null) {
-														chip = map.Build(gangwayData[4], gangwayData[1], gangwayData[2], gangwayData[3], true, (int) gangwayData[5]);
+														chip = map.Build(gangwayData[4], gangwayData[1], gangwayData[2], gangwayData[3], true, gangwayData[5]);
 												} else {
 														int modelId = chip.GetModelId();
 														int frame = chip.GetFrame();
@@ -880,7 +879,7 @@ namespace form {
 																// section 5 can later show it again.
 																map.Destruct(chip);
 
-																chip = map.Build(gangwayData[4], chip.deck_, chip.xi_, chip.yi_, true, (int) gangwayData[5]);
+																chip = map.Build(gangwayData[4], chip.deck_, chip.xi_, chip.yi_, true, gangwayData[5]);
 																if (!chip.CheckEqualUnderStack(modelId))
 																		chip.InsertUnderStack(modelId, frame, 0);
 
@@ -928,7 +927,7 @@ namespace form {
 										
 										if (apdat_.countryData_[apdat_.save_.ints[42]].portInCount_ == 1 && !countryData.finishedPortInEvent_) {
 												countryData.finishedPortInEvent_ = true;
-												apdat_.ExecuteScript(countryData.portInEvent_, true, (string) (apdat_.save_.strs[0] + "\t" + countryData.name_), (int[]) null, 0);
+												apdat_.ExecuteScript(countryData.portInEvent_, true, apdat_.save_.strs[0] + "\t" + countryData.name_, (int[]) null, 0);
 										}
 								
 										
@@ -1170,8 +1169,7 @@ namespace form {
 												} else {
 														apdat_.ExecEvent(186, JString.ValueOf(month + 1), null);
 												}
-												SubForm report = new SubForm(SubForm.TYPE_CRUISE_PLAN_CHANGE);
-												Push(report);
+												Push(new SubForm(SubForm.TYPE_CRUISE_PLAN_CHANGE));
 										}
 								}
 
@@ -1265,7 +1263,7 @@ namespace form {
 												apdat_.maps_[0].ExtendDeck();
 										else {
 												for(int k=0;k<apdat_.maps_[0].deck_.Length;k++) {
-														apdat_.maps_[0].deck_[k].Expand((int)apdat_.save_.ints[74], true);
+														apdat_.maps_[0].deck_[k].Expand(apdat_.save_.ints[74], true);
 												}
 										}
 
@@ -1387,8 +1385,7 @@ namespace form {
 								dbgHuman = human;
 								try
 								{
-										bool all = human.Update(-1);
-										if (!all)
+										if (!human.Update(-1))
 										{
 												if (invalidHumans == null)
 												{
@@ -1595,29 +1592,29 @@ namespace form {
 									// view moves up one deck to show the area that will be broken
 									// (state 8).
 									if (chipModel.id_ == 116 || chipModel.id_ == 117) {
-											if (chipModel.price_ > ((long) apdat_.save_.lngs[0]))
+											if (chipModel.price_ > apdat_.save_.lngs[0])
 											{
 													return Push(SubForm.MakeDialog("资金不足"));
 											}
 											
 											
-											if ((int) apdat_.save_.ints[37] == (apdat_.maps_[0].deck_.Length - 1)) {
-													return Push (SubForm.MakeDialog (GetBuildImpossibleExplain(buildPerInfo_[(int) cursorChip.yi_][(int) cursorChip.xi_])));
+											if (apdat_.save_.ints[37] == (apdat_.maps_[0].deck_.Length - 1)) {
+													return Push (SubForm.MakeDialog (GetBuildImpossibleExplain(buildPerInfo_[cursorChip.yi_][cursorChip.xi_])));
 											}
-											stairwayBuildX_ = (int) cursorChip.xi_;
-											stairwayBuildY_ = (int) cursorChip.yi_;
+											stairwayBuildX_ = cursorChip.xi_;
+											stairwayBuildY_ = cursorChip.yi_;
 
-											stairwayBuildInfo_ = buildPerInfo_[(int) cursorChip.yi_][(int) cursorChip.xi_];
+											stairwayBuildInfo_ = buildPerInfo_[cursorChip.yi_][cursorChip.xi_];
 											
 											stairwayBuildModel_ = chipModel.id_;
 											
 											// Model 117 is used instead when the cell already
 											// holds an empty chip.
-											if (cursorChip.map_.deck_[(int) cursorChip.deck_].mapchips_[stairwayBuildY_][stairwayBuildX_] != null &&  cursorChip.map_.deck_[(int) cursorChip.deck_].mapchips_[stairwayBuildY_][stairwayBuildX_].IsEmptyChip()) {
+											if (cursorChip.map_.deck_[cursorChip.deck_].mapchips_[stairwayBuildY_][stairwayBuildX_] != null &&  cursorChip.map_.deck_[cursorChip.deck_].mapchips_[stairwayBuildY_][stairwayBuildX_].IsEmptyChip()) {
 													stairwayBuildModel_ = 117;
 											}
 
-											SetCursor(apdat_.save_.ints[(4)], apdat_.save_.ints[5] - 30);
+											SetCursor(apdat_.save_.ints[4], apdat_.save_.ints[5] - 30);
 											
 											ChangeDeck(apdat_.save_.ints[37] + 1);
 											
@@ -1630,9 +1627,9 @@ namespace form {
 											// floor chip under the footprint is pushed onto its
 											// under-stack, so that it can be restored. The loop
 											// uses sizeHeight_ for both axes.
-											if (buildPermissions_[(int) cursorChip.yi_][(int) cursorChip.xi_])
+											if (buildPermissions_[cursorChip.yi_][cursorChip.xi_])
 											{
-													if (chipModel.price_ > ((long) apdat_.save_.lngs[0]))
+													if (chipModel.price_ > apdat_.save_.lngs[0])
 													{
 															return Push(SubForm.MakeDialog("资金不足"));
 													}
@@ -1645,14 +1642,14 @@ namespace form {
 													{
 															for (int offsetX = 0; offsetX < chipModel.sizeHeight_; offsetX++)
 															{
-																	int xi = (int) cursorChip.xi_ - offsetX;
-																	int yi = (int) cursorChip.yi_ - offsetY;
-																	MapChip footprintChip = cursorChip.map_.deck_[(int) cursorChip.deck_].mapchips_[yi][xi];
+																	int xi = cursorChip.xi_ - offsetX;
+																	int yi = cursorChip.yi_ - offsetY;
+																	MapChip footprintChip = cursorChip.map_.deck_[cursorChip.deck_].mapchips_[yi][xi];
 																	if (footprintChip.Check(1024) || footprintChip.GetModelType() == 1)
 																	{
 																			if (!footprintChip.CheckEqualUnderStack(footprintChip.GetModelId()))
 																			{
-																					footprintChip.InsertUnderStack((int) footprintChip.GetModelId(), (int) footprintChip.GetFrame(), 0);
+																					footprintChip.InsertUnderStack(footprintChip.GetModelId(), footprintChip.GetFrame(), 0);
 																			}
 																	}
 															}
@@ -1662,9 +1659,9 @@ namespace form {
 															// Placing a stocked model uses up one piece, and the
 															// count never goes below 0. Build mode ends when the
 															// stock runs out.
-															apdat_.haveChipModels_[(int) buildNo_] = AppData.ClampMin(apdat_.haveChipModels_[(int) buildNo_] - 1, 0);
+															apdat_.haveChipModels_[buildNo_] = AppData.ClampMin(apdat_.haveChipModels_[buildNo_] - 1, 0);
 													}
-													apdat_.maps_[0].Build(buildNo_, (int) cursorChip.deck_, (int) cursorChip.xi_, (int) cursorChip.yi_, false);
+													apdat_.maps_[0].Build(buildNo_, cursorChip.deck_, cursorChip.xi_, cursorChip.yi_, false);
 
 													if (apdat_.chipModels_[buildNo_].Check(32) && apdat_.haveChipModels_[buildNo_] <= 0) {
 															apdat_.RemovePopupMessages(DLGID_TESTLIMIT);
@@ -1673,8 +1670,8 @@ namespace form {
 															BuildMode(buildNo_);
 													}
 
-													buildEffectX_ = (int) cursorChip.xi_;
-													buildEffectY_ = (int) cursorChip.yi_;
+													buildEffectX_ = cursorChip.xi_;
+													buildEffectY_ = cursorChip.yi_;
 													buildEffectWait_ = 40;
 
 													BuildAfter();
@@ -1682,7 +1679,7 @@ namespace form {
 											}
 											else
 											{
-													return Push(SubForm.MakeDialog(GetBuildImpossibleExplain(buildPerInfo_[(int) cursorChip.yi_][(int) cursorChip.xi_])));
+													return Push(SubForm.MakeDialog(GetBuildImpossibleExplain(buildPerInfo_[cursorChip.yi_][cursorChip.xi_])));
 											}
 									}
 					}
@@ -1722,8 +1719,8 @@ namespace form {
 										{
 												for (int offsetX = 0; offsetX < chipModel.sizeWidth_; offsetX++)
 												{
-														xi = (int) stairwayBuildX_ - offsetX;
-														yi = (int) stairwayBuildY_ - offsetY;
+														xi = stairwayBuildX_ - offsetX;
+														yi = stairwayBuildY_ - offsetY;
 														belowChip = apdat_.maps_[0].deck_[apdat_.save_.ints[37] - 1].mapchips_[yi][xi];
 														if (!belowChip.Check(8))
 														{
@@ -1733,14 +1730,14 @@ namespace form {
 														{
 																if (!belowChip.CheckEqualUnderStack(belowChip.GetModelId()))
 																{
-																		belowChip.InsertUnderStack((int) belowChip.GetModelId(), (int) belowChip.GetFrame(), 0);
+																		belowChip.InsertUnderStack(belowChip.GetModelId(), belowChip.GetFrame(), 0);
 																}
 														}
 														else
 														{
 																if (belowChip.Check(32))
 																{
-																		apdat_.haveChipModels_[(int) belowChip.GetModelId()]++;
+																		apdat_.haveChipModels_[belowChip.GetModelId()]++;
 																}
 																apdat_.maps_[0].Destruct(belowChip, true);
 														}
@@ -1760,7 +1757,7 @@ namespace form {
 
 									if (chipModel.Check(32))
 									{
-											apdat_.haveChipModels_[(int) buildNo_] = AppData.ClampMin(apdat_.haveChipModels_[(int) buildNo_] - 1, 0);
+											apdat_.haveChipModels_[buildNo_] = AppData.ClampMin(apdat_.haveChipModels_[buildNo_] - 1, 0);
 									}
 									apdat_.maps_[0].Build(stairwayBuildModel_, apdat_.save_.ints[37] - 1, stairwayBuildX_, stairwayBuildY_, true);
 									apdat_.RemovePopupMessages(DLGID_TESTLIMIT);
@@ -1774,7 +1771,7 @@ namespace form {
 
 								// Cancel undoes the move from state 1, one deck down and 30
 								// pixels.
-								SetCursor(apdat_.save_.ints[(4)], apdat_.save_.ints[5] + 30);
+								SetCursor(apdat_.save_.ints[4], apdat_.save_.ints[5] + 30);
 								
 								ChangeDeck(apdat_.save_.ints[37] - 1);
 								
@@ -1795,7 +1792,7 @@ namespace form {
 						{
 								int price = GetDestructRoadPrice(destructRoadModel_);
 							
-								if (price > 0 && price > ((long) apdat_.save_.lngs[0]))
+								if (price > 0 && price > apdat_.save_.lngs[0])
 								{
 										soundErr = true;
 								}
@@ -1838,22 +1835,22 @@ namespace form {
 						else
 						{							
 								MapChip cursorChip = GetCursorChip();
-								if (cursorChip != null && ((int) cursorChip.deck_ == buildPerDeck_[(int) cursorChip.yi_][(int) cursorChip.xi_] && buildPermissions_[(int) cursorChip.yi_][(int) cursorChip.xi_]))
+								if (cursorChip != null && (cursorChip.deck_ == buildPerDeck_[cursorChip.yi_][cursorChip.xi_] && buildPermissions_[cursorChip.yi_][cursorChip.xi_]))
 								{
 										// A chip with flag 128 starts a rectangle removal. Any
 										// other chip is removed at once for its cost, and stocked
 										// models are refunded, with 117 counted as 116.
 										if (cursorChip.Check(128))
 										{						
-												destructRoadModel_ = (int) cursorChip.GetModelId();
-												buildRoadStartDeck_ = (int) cursorChip.deck_;
-												buildRoadStartX_ = (int) cursorChip.xi_;
-												buildRoadStartY_ = (int) cursorChip.yi_;
+												destructRoadModel_ = cursorChip.GetModelId();
+												buildRoadStartDeck_ = cursorChip.deck_;
+												buildRoadStartX_ = cursorChip.xi_;
+												buildRoadStartY_ = cursorChip.yi_;
 										}
 										else
 										{
-												int price = (int) cursorChip.GetDestructCost();
-												if (price > 0 && price > ((long) apdat_.save_.lngs[0]))
+												int price = cursorChip.GetDestructCost();
+												if (price > 0 && price > apdat_.save_.lngs[0])
 												{
 							soundErr = true;
 												}
@@ -1863,7 +1860,7 @@ namespace form {
 														BuildBefore();
 														apdat_.SubMoney(price);
 														apdat_.AddReport(1, 2, price);
-														int id = (int) cursorChip.GetModelId();
+														int id = cursorChip.GetModelId();
 														if (cursorChip.Check(32))
 														{
 																if (id == 117)
@@ -1906,9 +1903,9 @@ namespace form {
 					{
 						if (cursorChip != null)
 						{
-							buildRoadStartDeck_ = (int)cursorChip.deck_;
-							buildRoadStartX_ = (int)cursorChip.xi_;
-							buildRoadStartY_ = (int)cursorChip.yi_;
+							buildRoadStartDeck_ = cursorChip.deck_;
+							buildRoadStartX_ = cursorChip.xi_;
+							buildRoadStartY_ = cursorChip.yi_;
 							SetSoftLabel(AppData.softLabels_[0], AppData.softLabels_[18], (string)null, (string)null);
 						}
 					}
@@ -1916,7 +1913,7 @@ namespace form {
 					{
 						int buildRoadPrice = GetBuildRoadPrice(buildNo_);
 						ChipModel chipModel = apdat_.chipModels_[buildNo_];
-						if (buildRoadPrice > ((long)apdat_.save_.lngs[0]))
+						if (buildRoadPrice > apdat_.save_.lngs[0])
 						{
 							return Push(SubForm.MakeDialog("资金不足"));
 						}
@@ -1933,8 +1930,8 @@ namespace form {
 							{
 								for (int j = 0; j < buildRoadRect[2]; j++)
 								{
-									int xi = buildRoadRect[(int)(0)] + j;
-									int yi = buildRoadRect[(int)(1)] + i;
+									int xi = buildRoadRect[0] + j;
+									int yi = buildRoadRect[1] + i;
 									if (IsBuildPossible(apdat_.chipModels_[buildNo_].id_, buildRoadStartDeck_, xi, yi))
 									{
 										MapChip roadChip = apdat_.maps_[0].deck_[buildRoadStartDeck_].mapchips_[yi][xi];
@@ -1953,7 +1950,7 @@ namespace form {
 											for (int k = 0; k < roadChip.GetUnderStackSize(); k++)
 											{
 												short[] underStack = roadChip.GetUnderStack(k);
-												if (underStack[0] == roadChip.groundModel_ || (apdat_.chipModels_[(int)(underStack[0])].jointMapChip_ != -1 && apdat_.chipModels_[(int)(underStack[0])].jointMapChip_ == apdat_.chipModels_[(int)(roadChip.groundModel_)].jointMapChip_))
+												if (underStack[0] == roadChip.groundModel_ || (apdat_.chipModels_[(int)underStack[0]].jointMapChip_ != -1 && apdat_.chipModels_[(int)underStack[0]].jointMapChip_ == apdat_.chipModels_[(int)roadChip.groundModel_].jointMapChip_))
 												{
 													underStack[0] = (short)buildNo_;
 													underStack[1] = (short)groundFrame;
@@ -1969,7 +1966,7 @@ namespace form {
 											{
 												roadChip.InsertUnderStack(buildNo_, groundFrame, 0);
 											}
-											if (roadChip.groundModel_ != -1 && apdat_.chipModels_[(int)(roadChip.groundModel_)].Check(64))
+											if (roadChip.groundModel_ != -1 && apdat_.chipModels_[(int)roadChip.groundModel_].Check(64))
 											{
 												int mergeFrame = roadChip.map_.GetMergeFrame(roadChip.deck_, roadChip.xi_, roadChip.yi_, roadChip.groundModel_);
 												if (mergeFrame == -1)
@@ -1979,7 +1976,7 @@ namespace form {
 												}
 												else
 												{
-													roadChip.groundModel_ = (short)apdat_.chipModels_[(int)(roadChip.groundModel_)].jointMapChip_;
+													roadChip.groundModel_ = apdat_.chipModels_[(int)roadChip.groundModel_].jointMapChip_;
 													roadChip.groundFrame_ = (short)mergeFrame;
 												}
 											}
@@ -1995,7 +1992,7 @@ namespace form {
 													roadChip.InsertUnderStack(roadChip.GetModelId(), roadChip.GetFrame(), 0);
 												}
 											}
-											roadChip = apdat_.maps_[0].Build(buildNo_, (int)(roadChip.deck_), xi, yi, false);
+											roadChip = apdat_.maps_[0].Build(buildNo_, roadChip.deck_, xi, yi, false);
 											ChipModel builtModel = apdat_.chipModels_[buildNo_];
 											// The first outdoor facility built triggers a hint.
 											// Event 242 fires if it is weaker outdoors and 241 if
@@ -2065,9 +2062,9 @@ namespace form {
 					if (replaceFromDeck_ != -1)
 					{
 						MapChip mapChip = GetCursorChip();
-						if (mapChip != null && buildPermissions_[(int)(mapChip.yi_)][(int)(mapChip.xi_)])
+						if (mapChip != null && buildPermissions_[mapChip.yi_][mapChip.xi_])
 						{
-							if (((int)mapChip.deck_) == replaceFromDeck_ && mapChip.xi_ == replaceFromX_ && mapChip.yi_ == replaceFromY_)
+							if (mapChip.deck_ == replaceFromDeck_ && mapChip.xi_ == replaceFromX_ && mapChip.yi_ == replaceFromY_)
 							{
 								ReplaceMode(null);
 							}
@@ -2106,7 +2103,7 @@ namespace form {
 								{
 									int xi = mapChip.xi_ - j;
 									int yi = mapChip.yi_ - i;
-									mapChip2 = mapChip.map_.deck_[(int)(mapChip.deck_)].mapchips_[yi][xi];
+									mapChip2 = mapChip.map_.deck_[mapChip.deck_].mapchips_[yi][xi];
 									if (mapChip2.Check(1024) || mapChip2.GetModelType() == 1)
 									{
 										if (!mapChip2.CheckEqualUnderStack(mapChip2.GetModelId()))
@@ -2116,7 +2113,7 @@ namespace form {
 									}
 								}
 							}
-							mapChip2 = apdat_.maps_[0].Build(chipModel.id_, (int)(mapChip.deck_), mapChip.xi_, mapChip.yi_, false);
+							mapChip2 = apdat_.maps_[0].Build(chipModel.id_, mapChip.deck_, mapChip.xi_, mapChip.yi_, false);
 							building = mapChip2.GetBuilding();
 							building.name_ = name;
 							building.visitorRecord_ = visitorRecord;
@@ -2140,11 +2137,11 @@ namespace form {
 					else
 					{
 						MapChip mapChip = GetCursorChip();
-						if (mapChip != null && (((int)mapChip.deck_) == buildPerDeck_[(int)(mapChip.yi_)][(int)(mapChip.xi_)] && buildPermissions_[(int)(mapChip.yi_)][(int)(mapChip.xi_)]))
+						if (mapChip != null && (mapChip.deck_ == buildPerDeck_[mapChip.yi_][mapChip.xi_] && buildPermissions_[mapChip.yi_][mapChip.xi_]))
 						{
 							// The 20000 move fee is checked when the source is picked, and it is
 							// not checked again at placement.
-							if (20000L > ((long)apdat_.save_.lngs[0]))
+							if (20000L > apdat_.save_.lngs[0])
 							{
 								return Push(SubForm.MakeDialog("资金不足"));
 							}
