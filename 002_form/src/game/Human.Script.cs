@@ -135,8 +135,8 @@ namespace game
 						
 						if (commands[1] % 20 == 5 || home_ != null)
 						{
-							Human h1 = map_.GetWorker(0);
-							if (h1 != null && (h1.state_ == 12 || h1.state_ == 6))
+							Human worker = map_.GetWorker(0);
+							if (worker != null && (worker.state_ == 12 || worker.state_ == 6))
 							{
 								dir_ = 2;
 								if (!apdat_.CheckAlreadyEvent(175) && customerType_ == 1)
@@ -149,7 +149,7 @@ namespace game
 							{
 								dir_ = 3;
 							}
-							if (h1 != null && h1.state_ == 6)
+							if (worker != null && worker.state_ == 6)
 							{
                                
                                 // Only on the first pass, with commands[2] still 0, is the
@@ -195,7 +195,7 @@ namespace game
 										// / 20 == 2, show the worker's speech bubble.
 										if (commands[1] / 20 == 2)
 										{
-											h1.SetFukidashi(15, 20);
+											worker.SetFukidashi(15, 20);
 										}
 
 										// The full-rooms event fires only in the second half of
@@ -243,7 +243,7 @@ namespace game
 											}
 										}
 									}
-                                    h1.ChangeState(12);
+                                    worker.ChangeState(12);
 									ChangeState(12);
 									// Everyone previously attached to the room loses it. Those in
 									// states 4 or 5 are sent back home first, and then this guest
@@ -315,17 +315,17 @@ namespace game
 						continue;
 						
 					case 12: 
-						MapChip mc2 = mapChips[queueYi_][queueXi_];
+						MapChip queueChip = mapChips[queueYi_][queueXi_];
 						
 						// The queue cell was removed or replaced by another model, so the guest
 						// abandons the line.
-						if (mc2 == null || mc2.GetModelId() != queueModelId_)
+						if (queueChip == null || queueChip.GetModelId() != queueModelId_)
 						{
 							ReturnQueue(false);
 							return true;
 						}
 						
-						data.ChipModel cm = apdat_.chipModels_[mc2.GetModelId()];
+						data.ChipModel cm = apdat_.chipModels_[queueChip.GetModelId()];
 						
 						if (queueIndex_ == - 1)
 						{
@@ -369,7 +369,7 @@ namespace game
 							//受付の場合、人がいない受付に移動する
 							if (cm.id_ == SCR_INVITE_FINISH)
 							{
-								Building from = mc2.GetBuilding();
+								Building from = queueChip.GetBuilding();
 								bool c = false;
 								
 								for (int i = 0; i < map_.humans_[1].Size(); i ++)
@@ -431,7 +431,7 @@ namespace game
 										}
 										// The counter this guest is already lined up at is never
 										// picked as the alternative.
-										if (tgtMc == mc2)
+										if (tgtMc == queueChip)
 										{
 											continue;
 										}
@@ -470,9 +470,9 @@ namespace game
 						// the decrement of queueIndex_ moves this guest up a slot on the next
 						// tick.
 						int[] pos = apdat_.GetOrderPosition(map_, deck_, queueXi_, queueYi_, queueDirection_, queueIndex_, this);
-						bool flag2 = Move(pos[0], pos[1], 0); // 列に移動する「その1」
+						bool arrived = Move(pos[0], pos[1], 0); // 列に移動する「その1」
 						
-						if (flag2)
+						if (arrived)
 						{
 							dir_ = (queueDirection_ + 2) % 4;
 							if (pos[2] != - 1)
@@ -510,7 +510,7 @@ namespace game
 							
 							if (queueIndex_ <= 0)
 							{
-								Building from = mc2.GetBuilding();
+								Building from = queueChip.GetBuilding();
 								Human h = null;
 								// One entry per base node of the model. A node is marked true when
 								// another guest at the same building or queue cell already holds
@@ -605,7 +605,7 @@ namespace game
 							}
 							else
 							{
-								Building from = mc2.GetBuilding();
+								Building from = queueChip.GetBuilding();
 								int order = - 1;
 								
 								// Target slot is one ahead. It is cancelled below if a guest or
@@ -776,9 +776,9 @@ namespace game
 						
 					case 27: 
 						
-						bool flag3 = Action();
+						bool acted = Action();
 						
-						if (!flag3)
+						if (!acted)
 						{
 							ReturnHome(false);
 						}
@@ -820,12 +820,12 @@ namespace game
 						continue;
 						
 					case 65:
-						form.SubForm subForm2 = new form.SubForm(SCR_CHECK_OUT);
+						form.SubForm inviteForm = new form.SubForm(SCR_CHECK_OUT);
 						
-						subForm2.invest_ = apdat_.investData_[commands[2]];
-						subForm2.chara_ = apdat_.characters_[commands[1]];
+						inviteForm.invest_ = apdat_.investData_[commands[2]];
+						inviteForm.chara_ = apdat_.characters_[commands[1]];
 						
-						apdat_.Push(subForm2);
+						apdat_.Push(inviteForm);
 						script_.RemoveElementAt(0);
 						continue;
 
@@ -1418,19 +1418,19 @@ namespace game
                         // velocity.
                         if (commands[1] < 20)
                         {
-                            flag2 = false;
+                            arrived = false;
                             if (queueBaseNode_ == 0)
                             {
-                                flag2 = Move(toPos[0] - 8, toPos[1] - 4 - 2, 1); // 移動する「その0」
-                                if (flag2)
+                                arrived = Move(toPos[0] - 8, toPos[1] - 4 - 2, 1); // 移動する「その0」
+                                if (arrived)
                                 {
                                     dir_ = 1;
                                 }
                             }
                             if (queueBaseNode_ == 1)
                             {
-                                flag2 = Move(toPos[0] + 3, toPos[1] + 1 - 5, 1); // 移動する「その0」
-                                if (flag2)
+                                arrived = Move(toPos[0] + 3, toPos[1] + 1 - 5, 1); // 移動する「その0」
+                                if (arrived)
                                 {
                                     dir_ = 3;
                                 }
@@ -1740,11 +1740,11 @@ namespace game
                     case 49:
                         if (visit_ != null)
                         {
-                            data.ChipModel model1 = visit_.model_;
+                            data.ChipModel visitModel = visit_.model_;
                             data.ItemData item = apdat_.itemData_[commands[1]];
                             // The task added depends on the model and the item category. The order
                             // is recorded for every model except SCR_SET_QUEUE.
-                            if (model1.id_ == SCR_BRIRILIN_STAND_SLEEP)
+                            if (visitModel.id_ == SCR_BRIRILIN_STAND_SLEEP)
                             {
                                 if (item.category_ == 4)
                                 {
@@ -1756,7 +1756,7 @@ namespace game
                                 }
                             }
 
-                            if (model1.id_ == 16)
+                            if (visitModel.id_ == 16)
                             {
                                 if (item.category_ == 4)
                                 {
@@ -1768,17 +1768,17 @@ namespace game
                                 }
                             }
 
-                            if (model1.id_ == SCR_PAY_VISIT_CHARGE && item.category_ == 7)
+                            if (visitModel.id_ == SCR_PAY_VISIT_CHARGE && item.category_ == 7)
                             {
                                 visit_.AddTask(new int[] {0, 20, queueBaseNode_, item.id_});
                             }
 
-                            if (model1.id_ == SCR_SET_QUEUE)
+                            if (visitModel.id_ == SCR_SET_QUEUE)
                             {
                                 visit_.AddTask(new int[] {-5, 15, queueBaseNode_, 0});
                             }
 
-                            if (model1.id_ != SCR_SET_QUEUE)
+                            if (visitModel.id_ != SCR_SET_QUEUE)
                             {
                                 order_ = item.id_;
                             }
@@ -1847,8 +1847,8 @@ namespace game
                         // Joins the end of the node's line and queues the walk to the slot,
                         // followed by the node-queue command.
                         queueIndex_ = apdat_.GetLastQueueIndexNode(visit_, queueThisNode_, this) + 1;
-                        int[] pos1 = apdat_.GetOrderNodePosition(visit_, queueThisNode_, queueIndex_, this);
-                        this.AddCommandMoveRoute(pos1, 0, 0);
+                        int[] joinPos = apdat_.GetOrderNodePosition(visit_, queueThisNode_, queueIndex_, this);
+                        this.AddCommandMoveRoute(joinPos, 0, 0);
                         this.AddCommandNodeQueue(queueThisNode_);
 
                         script_.RemoveElementAt(0);
@@ -1863,10 +1863,10 @@ namespace game
 
                         data.ChipModel model = visit_.model_;
                         int[] node = model.nodes_[queueThisNode_];
-                        int[] pos2 = apdat_.GetOrderNodePosition(visit_, queueThisNode_, queueIndex_, this);
-                        bool flag5 = Move(pos2[0], pos2[1], 0); // 列に移動する「その1」
+                        int[] slotPos = apdat_.GetOrderNodePosition(visit_, queueThisNode_, queueIndex_, this);
+                        bool arrivedInLine = Move(slotPos[0], slotPos[1], 0); // 列に移動する「その1」
 
-                        if (flag5)
+                        if (arrivedInLine)
                         {
                             dir_ = (node[9] + 2) % 4;
                             frame_ = 0;
@@ -1928,23 +1928,23 @@ namespace game
 
                     case 56:
 
-                        Building b2 = visit_;
+                        Building chargedBuilding = visit_;
                         // In state 4 the bill goes to home_, otherwise to visit_. Nothing is paid
                         // if that is null.
                         if (state_ == 4)
                         {
-                            b2 = home_;
+                            chargedBuilding = home_;
                         }
                         else
                         {
-                            b2 = visit_;
+                            chargedBuilding = visit_;
                         }
 
-                        if (b2 != null)
+                        if (chargedBuilding != null)
                         {
-                            int money2 = PayVisitCharge(b2);
-                            b2.AddVisitorRecord(this, money2, -1);
-                            AddActionRecord(b2, money2, -1);
+                            int chargeMoney = PayVisitCharge(chargedBuilding);
+                            chargedBuilding.AddVisitorRecord(this, chargeMoney, -1);
+                            AddActionRecord(chargedBuilding, chargeMoney, -1);
 
                         }
 
@@ -1955,7 +1955,7 @@ namespace game
 
                     case 57:
 
-                        Building b3 = null;
+                        Building satisfiedBuilding = null;
 
                         // With a character index given, satisfaction goes to that character's
                         // workshop. Nothing is paid if the character is not found.
@@ -1965,28 +1965,28 @@ namespace game
                             Human h = apdat_.SearchHumanId(map_, characterIndex);
                             if (h != null)
                             {
-                                b3 = h.workshop_;
+                                satisfiedBuilding = h.workshop_;
                             }
                         }
                         else if (state_ == 4)
                         {
-                            b3 = home_;
+                            satisfiedBuilding = home_;
                         }
                         else
                         {
-                            b3 = visit_;
+                            satisfiedBuilding = visit_;
                         }
 
-                        if (b3 != null)
+                        if (satisfiedBuilding != null)
                         {
-                            int money3 = PayVisitSatisfaction(b3);
+                            int satisfactionMoney = PayVisitSatisfaction(satisfiedBuilding);
                             // The event fires once per save and only for a positive payout.
-                            if (!apdat_.CheckAlreadyEvent(140) && money3 > 0)
+                            if (!apdat_.CheckAlreadyEvent(140) && satisfactionMoney > 0)
                             {
-                                apdat_.ExecEvent(140, b3.model_.name_ + "\t" + money3, null);
+                                apdat_.ExecEvent(140, satisfiedBuilding.model_.name_ + "\t" + satisfactionMoney, null);
                             }
-                            b3.AddVisitorRecord(this, - 1, money3);
-                            AddActionRecord(b3, - 1, money3);
+                            satisfiedBuilding.AddVisitorRecord(this, - 1, satisfactionMoney);
+                            AddActionRecord(satisfiedBuilding, - 1, satisfactionMoney);
                         }
 
                         script_.RemoveElementAt(0);
@@ -2120,10 +2120,10 @@ namespace game
                             {
                                 target.headDir_ = - 1;
                                 
-                                int index2 = target.SearchScript(SCR_EXCHANGE_CALL_RECV);
-                                if (index2 != - 1)
+                                int recvIndex = target.SearchScript(SCR_EXCHANGE_CALL_RECV);
+                                if (recvIndex != - 1)
                                 {
-                                    target.script_.RemoveElementAt(index2);
+                                    target.script_.RemoveElementAt(recvIndex);
                                 }
                             }
                             headDir_ = - 1;

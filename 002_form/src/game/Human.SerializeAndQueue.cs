@@ -424,7 +424,7 @@ namespace game {
 			if (map_ != null && queueType_ != -1 && queueXi_ != -1 && queueYi_ != -1) {
 				MapChip[][] mapchips = map_.deck_[deck_].mapchips_;
 				if (mapchips[queueYi_][queueXi_] != null) {
-					Building building0 = mapchips[queueYi_][queueXi_].GetBuilding();
+					Building queueBuilding = mapchips[queueYi_][queueXi_].GetBuilding();
 					for (int i = 0; i < map_.humans_[1].Size(); i++) {
 						Human h = (Human)map_.humans_[1].ElementAt(i);
 						if (h == this || h.queueType_ == -1 || h.queueBaseNode_ != -1 || h.deck_ != this.deck_) continue;
@@ -433,8 +433,8 @@ namespace game {
 							// Humans whose queue cell has no chip are skipped rather than
 							// dereferenced.
 							if (mapchips[h.queueYi_][h.queueXi_] == null) continue;
-							Building building1 = mapchips[h.queueYi_][h.queueXi_].GetBuilding();
-							bool condition = (building0 != null && building0 == building1) || (h.queueXi_ == queueXi_ && h.queueYi_ == queueYi_);
+							Building otherBuilding = mapchips[h.queueYi_][h.queueXi_].GetBuilding();
+							bool condition = (queueBuilding != null && queueBuilding == otherBuilding) || (h.queueXi_ == queueXi_ && h.queueYi_ == queueYi_);
 							if (condition) script[2] = h.queueIndex_ + 1;
 						}
 					}
@@ -496,8 +496,8 @@ namespace game {
 				for (int i = 0; i < map_.humans_[1].Size(); i++) {
 					Human h = (Human)map_.humans_[1].ElementAt(i);
 					if (h == this || h.queueType_ == -1 || h.queueBaseNode_ == -1 || h.deck_ != this.deck_) continue;
-					Building building0 = mapChips[h.queueYi_][h.queueXi_].GetBuilding();
-					if ((building != null && building == building0) || (h.queueXi_ == queueXi_ && h.queueYi_ == queueYi_)) {
+					Building otherBuilding = mapChips[h.queueYi_][h.queueXi_].GetBuilding();
+					if ((building != null && building == otherBuilding) || (h.queueXi_ == queueXi_ && h.queueYi_ == queueYi_)) {
 						// queueBaseNode_ of other humans is used as a seat index, so it must be
 						// below capacity_.
 						seats[h.queueBaseNode_] = true;
@@ -533,9 +533,9 @@ namespace game {
 			// The x difference is halved, presumably for the isometric ratio, so the walk is
 			// skipped when the squared distance is under 4. For example, dx 4 and dy 1 give 2*2 +
 			// 1*1 = 5, so the human moves.
-			int dstDis = ((int)dstX - (int)x_) / 2;
-			int dstDis2 = ((int)dstY - (int)y_);
-			if (dstDis * dstDis + dstDis2 * dstDis2 >= 2 * 2) {
+			int halfDx = ((int)dstX - (int)x_) / 2;
+			int dy = ((int)dstY - (int)y_);
+			if (halfDx * halfDx + dy * dy >= 2 * 2) {
 				AddCommandMoveRoute(dstX, dstY, 0, 0);
 			}
 			// A node direction of -1 means no rotation.
@@ -578,9 +578,9 @@ namespace game {
 			}
 			else if (queueType_ == 6) {
 				for (int i = 0; i < followers_.Size(); i++) {
-					Human x = (Human)followers_.ElementAt(i);
-					x.dir_ = 1;
-					x.frame_ = 0;
+					Human follower = (Human)followers_.ElementAt(i);
+					follower.dir_ = 1;
+					follower.frame_ = 0;
 				}
 				AddCommandState(8);
 			}

@@ -319,16 +319,16 @@ namespace game
 						if(model.itemUseNum_[itemIndex] > 0)
 							adults.AddElement(new JInteger(itemIndex));
 					}
-					int itemIndex2 = ((JInteger)adults.ElementAt(AppData.Random(adults.Size()))).IntValue();
+					int chosenItem = ((JInteger)adults.ElementAt(AppData.Random(adults.Size()))).IntValue();
 					if(!Language.Japanese())
-						itemIndex2 = SCR_SCRIPT_BIND;
+						chosenItem = SCR_SCRIPT_BIND;
 
 					AddCommandWait(5);
-					AddCommandOrder(itemIndex2);
+					AddCommandOrder(chosenItem);
 					AddCommandVisit(int.MaxValue, int.MaxValue);
 
 					if(player.Check(FLAG_TRUNK))
-						apdat_.examLog_[0].item_ = new int[] { itemIndex2 };
+						apdat_.examLog_[0].item_ = new int[] { chosenItem };
 				}
 				else if(model.id_ == SCR_SET_QUEUE)
 				{
@@ -369,12 +369,12 @@ namespace game
 						int itemIndex = model.registEnableItems_[i];
 						if(model.itemUseNum_[itemIndex] > 0) keys.AddElement(new JInteger(itemIndex));
 					}
-					int itemIndex2 = ((JInteger)keys.ElementAt(AppData.Random(keys.Size()))).IntValue();
+					int chosenItem = ((JInteger)keys.ElementAt(AppData.Random(keys.Size()))).IntValue();
 
-					AddCommandVendor(itemIndex2);
+					AddCommandVendor(chosenItem);
 
 					if(player.Check(FLAG_TRUNK))
-						apdat_.examLog_[0].item_ = new int[] { itemIndex2 };
+						apdat_.examLog_[0].item_ = new int[] { chosenItem };
 				}
 				else if(model.id_ == SCR_DECK_CHANGE)
 				{
@@ -385,11 +385,11 @@ namespace game
 						if(model.itemUseNum_[itemIndex] > 0)
 							adults.AddElement(new JInteger(itemIndex));
 					}
-					int itemIndex2 = ((JInteger)adults.ElementAt(AppData.Random(adults.Size()))).IntValue();
-					AddCommandRead(itemIndex2, true);
+					int chosenItem = ((JInteger)adults.ElementAt(AppData.Random(adults.Size()))).IntValue();
+					AddCommandRead(chosenItem, true);
 
 					if(player.Check(FLAG_TRUNK))
-						apdat_.examLog_[0].item_ = new int[] { itemIndex2 };
+						apdat_.examLog_[0].item_ = new int[] { chosenItem };
 				}
 				else if(model.id_ == SCR_HEAD_DIR) AddCommandSlot();
 				else if(model.id_ == SCR_START_NODE_QUEUE)
@@ -619,23 +619,23 @@ namespace game
 
 						int x = x0 + vx0;
 						int y = y0 + vy0;
-						int width_ = width;
-						int height_ = height * 2 + 10;
-						int x_ = x1;
-						int y_ = y1;
-						int width__ = width;
-						int height__ = height * 2 + 10;
+						int nextWidth = width;
+						int nextHeight = height * 2 + 10;
+						int otherX = x1;
+						int otherY = y1;
+						int otherWidth = width;
+						int otherHeight = height * 2 + 10;
 
 						// Box overlap in top view between the next position and the other visitor.
 						// The boxes are 44 wide and 52 tall (21*2+10).
-						if(!(x <= x_ + width__ && y <= y_ + height__ && x + width_ >= x_ && y + height_ >= y_))
+						if(!(x <= otherX + otherWidth && y <= otherY + otherHeight && x + nextWidth >= otherX && y + nextHeight >= otherY))
 						    continue;
 
 						int dist = (x0 - x1) * (x0 - x1) + (y0 - y1) * (y0 - y1);
-						int dist2 = (x0 + vx0 - x1) * (x0 + vx0 - x1) + (y0 + vy0 - y1) * (y0 + vy0 - y1);
+						int nextDist = (x0 + vx0 - x1) * (x0 + vx0 - x1) + (y0 + vy0 - y1) * (y0 + vy0 - y1);
 						// Movement stops only when it would bring the visitor closer to the other,
 						// so visitors that already overlap can still move apart.
-						if(dist2 < dist)
+						if(nextDist < dist)
 						{
 							vx_ = 0;
 							vy_ = 0;
