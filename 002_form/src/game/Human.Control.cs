@@ -14,7 +14,7 @@ namespace game {
                 // A follower of a type_ 1 leader leaves the group when it must go home, or when an
                 // excursion is pending from hour 7 on. The leader is checked again afterwards
                 // because leaving may clear follow_.
-                if (this.follow_.type_ == 1) {
+                if (this.follow_.type_ == TYPE_CUSTOMER) {
                     if (this.Check(FLAG_RETURN)) {
                         this.LeaveGroupMember();
                     } else if (this.excursion_ != null && 7 <= hour) {
@@ -22,11 +22,11 @@ namespace game {
                     }
                 }
                 if (this.follow_ != null) {
-                    if (this.follow_.type_ == 1 && this.state_ != this.follow_.state_) {
+                    if (this.follow_.type_ == TYPE_CUSTOMER && this.state_ != this.follow_.state_) {
                         // States 4, 5 and 19 (home, asleep, homeless wandering) are tied to each
                         // person's own room, so the member splits off instead of copying the
                         // state.
-                        if (this.follow_.state_ == 4 || this.follow_.state_ == 5 || this.follow_.state_ == 19) {
+                        if (this.follow_.state_ == STATE_HOME || this.follow_.state_ == STATE_SLEEP || this.follow_.state_ == STATE_ROOM_SEARCH) {
                             this.LeaveGroupMember();
                         } else {
                             this.ClearQueue();
@@ -40,18 +40,18 @@ namespace game {
             }
             // State 10 is set for passengers that have boarded the bus, and they get no further
             // control.
-            if (this.state_ == 10) {
+            if (this.state_ == STATE_RIDE) {
                 return;
             }
-            if (this.type_ == 2) {
+            if (this.type_ == TYPE_VEHICLE) {
                 // Only a type_ 2 vehicle with characterIndex_ 3, in state 9 and with followers,
                 // leaves once every follower has reached state 10. Any one follower not yet in 10
                 // holds it in place for this tick.
-                if (this.characterIndex_ == 3 && this.state_ == 9 && this.followers_ != null && this.followers_.Size() > 0) {
+                if (this.characterIndex_ == 3 && this.state_ == STATE_VEHICLE_READY && this.followers_ != null && this.followers_.Size() > 0) {
                     bool allBoarded = true;
                     for (int i = 0; i < this.followers_.Size(); i++) {
                         Human h = (Human)this.followers_.ElementAt(i);
-                        if (h.state_ != 10) {
+                        if (h.state_ != STATE_RIDE) {
                             allBoarded = false;
                         }
                     }
@@ -61,19 +61,19 @@ namespace game {
                         MapChip mc = ((Building)this.map_.modelTable_[145].FirstElement()).mapchip_;
                         int xi = (int)mc.xi_;
                         int yi = (int)mc.yi_;
-                        this.ChangeState(0);
+                        this.ChangeState(STATE_NORMAL);
                         this.AddCommandWait(20);
                         this.AddCommandMove(Human.apdat_.GetCellCenter(xi, yi), 0);
-                        this.AddCommandState(1);
+                        this.AddCommandState(STATE_HIDE);
                         this.AddCommandExcursionWait();
-                        this.AddCommandState(11);
-                        CountryData cd = Human.apdat_.countryData_[Human.apdat_.save_.ints[Human.SCR_TENNIS_SINGLE]];
+                        this.AddCommandState(STATE_EXCURSION_EXEC);
+                        CountryData cd = Human.apdat_.countryData_[Human.apdat_.save_.ints[42]];
                         int nextEvent = cd.excursionNextEvent_;
                         int gauge = cd.excursionGauge_;
                         int[] weights = new int[this.followers_.Size()];
                         for (int k = 0; k < this.followers_.Size(); k++) {
                             Human h = (Human)this.followers_.ElementAt(k);
-                            if (h.type_ == 0) {
+                            if (h.type_ == TYPE_WORKER) {
                                 continue;
                             }
                             weights[k] = h.excursionParam_[2];
@@ -84,14 +84,14 @@ namespace game {
                         int chosen = Human.apdat_.RandomChoice(weights);
                         for (int k = 0; k < this.followers_.Size(); k++) {
                             Human h = (Human)this.followers_.ElementAt(k);
-                            if (h.type_ == 0) {
+                            if (h.type_ == TYPE_WORKER) {
                                 continue;
                             }
                             // Each member after index 0 gets a pause between excursion ticks. When
                             // index 0 is skipped for being type_ 0, the first counted member still
                             // waits.
                             if (k != 0) {
-                                this.AddCommandWait(Human.SCR_CHECK_IN);
+                                this.AddCommandWait(22);
                             }
                             bool boosted = false;
                             if (chosen == k || h.auraLevel_ > 0) {
@@ -140,12 +140,12 @@ namespace game {
                                     }
                                 }
                             }
-                            this.AddCommandExcursion(Human.apdat_.save_.ints[Human.SCR_TENNIS_SINGLE], gain, k, boosted);
+                            this.AddCommandExcursion(Human.apdat_.save_.ints[42], gain, k, boosted);
                         }
                         // This final call with gain 0 and index -1 ends the excursion run after
                         // every member's step has been queued.
-                        this.AddCommandExcursion(Human.apdat_.save_.ints[Human.SCR_TENNIS_SINGLE], 0, -1, false);
-                        this.AddCommandWait(Human.SCR_DANCE_SINGLE);
+                        this.AddCommandExcursion(Human.apdat_.save_.ints[42], 0, -1, false);
+                        this.AddCommandWait(40);
                     }
                 }
                 return;
@@ -159,17 +159,17 @@ namespace game {
                     this.flag_ |= 8;
                 }
             }
-            if (this.Check(FLAG_RETURN) && this.state_ == 0 && this.visit_ != this.home_) {
-                // A guest returning home is not pulled away from the building with id
-                // SCR_PAY_VISIT_SATISFACTION.
-                if (this.visit_ == null || this.visit_.model_.id_ != Human.SCR_PAY_VISIT_SATISFACTION) {
+            if (this.Check(FLAG_RETURN) && this.state_ == STATE_NORMAL && this.visit_ != this.home_) {
+                // A guest returning home is not pulled away from the building with model id
+                // 57.
+                if (this.visit_ == null || this.visit_.model_.id_ != 57) {
                     this.ClearQueue();
                     this.ClearScript();
                     this.ClearTarget();
                     this.ReturnHome();
                 }
             }
-            if (this.excursion_ != null && 7 <= hour && this.state_ == 0 && this.visit_ != this.excursion_) {
+            if (this.excursion_ != null && 7 <= hour && this.state_ == STATE_NORMAL && this.visit_ != this.excursion_) {
                 // Flag 260 is matched with Check, whose exact semantics are not shown. When it
                 // matches, the pending excursion is dropped. Either way, any queued work is
                 // cleared so the guest can head out.
@@ -180,14 +180,14 @@ namespace game {
                 this.ClearScript();
                 this.ClearTarget();
             }
-            if (this.state_ == 0 || this.state_ == 7) {
+            if (this.state_ == STATE_NORMAL || this.state_ == STATE_GANGWAYOFF_WAIT) {
                 // MoveTarget running means this tick is spent walking, and no new action is
                 // chosen.
                 if (this.script_.Size() == 0 && this.targetType_ != -1 && this.MoveTarget()) {
                     return;
                 }
             }
-            if (this.state_ == 3) {
+            if (this.state_ == STATE_VISIT) {
                 if (this.visit_ == null) {
                     this.ReturnQueue(false);
                     return;
@@ -202,46 +202,46 @@ namespace game {
             if (this.script_.Size() > 0) {
                 return;
             }
-            if (this.type_ == 1) {
-                if (this.state_ == 12) {
+            if (this.type_ == TYPE_CUSTOMER) {
+                if (this.state_ == STATE_EMBARK) {
                     // State 12 is a timed animation. When it ends, a guest with no home, or with
                     // no gangway on map 1, embarks directly. Otherwise the guest walks to that
                     // gangway.
-                    if (this.frame_ >= Human.SCR_POKER) {
+                    if (this.frame_ >= 45) {
                         Building cm = Human.apdat_.maps_[1].GetGangway(137, 1);
-                        this.ChangeState(0);
+                        this.ChangeState(STATE_NORMAL);
                         if (this.home_ == null || cm == null) {
                             this.AddCommandEmbark();
                         } else {
                             this.visit_ = cm;
-                            this.SetTarget(this.map_, this.visit_.mapchip_.deck_, this.visit_.mapchip_.xi_, this.visit_.mapchip_.yi_, 0);
+                            this.SetTarget(this.map_, this.visit_.mapchip_.deck_, this.visit_.mapchip_.xi_, this.visit_.mapchip_.yi_, TARGETTYPE_MODEL);
                             if (AppData.Random(2) == 0) {
                                 this.AddCommandFukidashi(0, 20, 20);
                             }
                             this.AddCommandClearQueue();
-                            this.AddCommandMove((int)this.x_ - Human.SCR_CHECK_IN, (int)this.y_ - 11, 0);
+                            this.AddCommandMove((int)this.x_ - 22, (int)this.y_ - 11, 0);
                         }
                     }
-                } else if (this.state_ == 0 || this.state_ == 7) {
+                } else if (this.state_ == STATE_NORMAL || this.state_ == STATE_GANGWAYOFF_WAIT) {
                     bool acted = this.Action();
                     // If no action is found, the guest goes back to its room.
                     if (!acted) {
                         this.ReturnHome();
                     }
-                } else if (this.state_ == 4) {
+                } else if (this.state_ == STATE_HOME) {
                     if (this.visit_ != null && this.visit_ != this.home_) {
                         this.visit_ = this.home_;
                     }
                     if (this.home_ == null) {
-                        this.ChangeState(19);
+                        this.ChangeState(STATE_ROOM_SEARCH);
                         return;
                     }
                     this.visitTime_++;
                     this.visitTotalTime_++;
                     int useTime = this.home_.model_.useTime_;
-                    // The room is rechecked first at exactly useTime, then every SCR_DECK_CHANGE
+                    // The room is rechecked first at exactly useTime, then every 30
                     // ticks after that.
-                    if (this.visitTime_ == useTime || useTime < this.visitTime_ && this.visitTime_ % Human.SCR_DECK_CHANGE == 0) {
+                    if (this.visitTime_ == useTime || useTime < this.visitTime_ && this.visitTime_ % 30 == 0) {
                         bool sleep = false;
                         if (this.Check(FLAG_NEED_SLEEP)) {
                             // A bedtime after noon means the sleep window crosses midnight, so it
@@ -267,14 +267,14 @@ namespace game {
                             // data_[0] nonzero marks rooms where the guest must first step to node
                             // 1 before lying down.
                             if (this.home_.model_.data_[0] != 0) {
-                                this.ChangeState(0);
+                                this.ChangeState(STATE_NORMAL);
                                 this.AddCommandMoveStep(pos[0] + node[2], pos[1] + node[3], 0, true);
                             }
-                            this.AddCommandState(4);
+                            this.AddCommandState(STATE_HOME);
                             this.AddCommandSetVisitNode(2);
                             this.AddCommandWait(10);
                             this.AddCommandSetVisitNode(1);
-                            this.AddCommandState(5);
+                            this.AddCommandState(STATE_SLEEP);
                             // Wake up 2 to 3 hours from now, wrapped into one day. Example: time
                             // 82800 plus 7200 plus 0 gives 3600.
                             this.wakeupTime_ = (time + 7200 + AppData.Random(3600)) % 86400;
@@ -282,13 +282,13 @@ namespace game {
                             this.Action();
                         }
                     }
-                } else if (this.state_ == 19) {
+                } else if (this.state_ == STATE_ROOM_SEARCH) {
                     if (this.Check(FLAG_RETURN)) {
-                        int progress = Human.apdat_.save_.ints[Human.SCR_POKER];
+                        int progress = Human.apdat_.save_.ints[45];
                         // While returning, a homeless guest leaves through the exit only when the
-                        // save progress equals 3, and only on the SCR_AURA cycle.
+                        // save progress equals 3, and only on the 60-tick cycle.
                         if (progress == 3) {
-                            if ((this.visitTime_ += 1) % Human.SCR_AURA == 10) {
+                            if ((this.visitTime_ += 1) % 60 == 10) {
                                 this.ReturnExit();
                             }
                         }
@@ -296,12 +296,12 @@ namespace game {
                         this.ReturnExit();
                     } else {
                         this.visitTime_++;
-                        if (this.visitTime_ % Human.SCR_AURA == 10) {
+                        if (this.visitTime_ % 60 == 10) {
                             Building room = this.GetRoom();
                             // A room is taken only if it is built and no balloon is showing on it.
                             // The guest is added to it and its reservation is cleared.
                             if (room != null && !room.IsConstructing() && room.fukidashiNo_ == -1) {
-                                if (this.fukidashiNo_ == Human.SCR_DRINK) {
+                                if (this.fukidashiNo_ == 35) {
                                     this.fukidashiNo_ = -1;
                                 }
                                 this.home_ = room;
@@ -313,9 +313,9 @@ namespace game {
                             }
                         }
                         if (this.visitTime_ % 120 == 20 && this.home_ == null) {
-                            this.SetFukidashi(Human.SCR_DRINK, Human.SCR_DANCE_SINGLE);
+                            this.SetFukidashi(35, 40);
                         }
-                        if (this.home_ == null && this.visitTime_ % Human.SCR_AURA == 10 && this.script_.Size() == 0) {
+                        if (this.home_ == null && this.visitTime_ % 60 == 10 && this.script_.Size() == 0) {
                             MapChip mc = this.map_.GetMapChip(this.deck_, (int)this.x_, (int)this.y_);
                             // Wander only when standing off a type 1 chip, or outdoors on a lower
                             // deck. Outdoor chips count only on the top deck.
@@ -331,7 +331,7 @@ namespace game {
                                         if (chip == null || (!chip.CheckIndoor() && this.deck_ != this.map_.deck_.Length - 1 || chip.IsEmptyChip())) {
                                             continue;
                                         }
-                                        if (chip.GetModelId() == Human.SCR_SCRIPT_BIND) {
+                                        if (chip.GetModelId() == 26) {
                                             special.AddElement(chip);
                                         } else if (chip.GetModelType() == 1) {
                                             candidates.AddElement(chip);
@@ -343,7 +343,7 @@ namespace game {
                                     }
                                 }
                                 // Fallback order for the target is type 1 chips first, then
-                                // SCR_SCRIPT_BIND chips, then flag 65536 chips, then any other
+                                // model 26 chips, then flag 65536 chips, then any other
                                 // chip.
                                 if (candidates.Size() == 0) {
                                     candidates = special;
@@ -356,7 +356,7 @@ namespace game {
                                 }
                                 if (candidates.Size() > 0) {
                                     MapChip target = (MapChip)candidates.ElementAt(AppData.Random(candidates.Size()));
-                                    this.AddCommandState(0);
+                                    this.AddCommandState(STATE_NORMAL);
                                     this.AddCommandMoveRoute(target.GetCenter(), 0, 0);
                                 }
                             }
@@ -371,7 +371,7 @@ namespace game {
                             // This uses the same ranking as the fallback order above, with lower
                             // numbers preferred. Neighbours of equal or better rank are the only
                             // ones picked. current is known to be non-null here.
-                            if (current.GetModelId() == Human.SCR_SCRIPT_BIND) {
+                            if (current.GetModelId() == 26) {
                                 rank = 1;
                             } else if (current.GetModelType() == 1) {
                                 rank = 0;
@@ -391,7 +391,7 @@ namespace game {
                                     continue;
                                 }
                                 int nextRank = 0;
-                                if (next.GetModelId() == Human.SCR_SCRIPT_BIND) {
+                                if (next.GetModelId() == 26) {
                                     nextRank = 1;
                                 } else if (next.GetModelType() == 1) {
                                     nextRank = 0;
@@ -406,17 +406,17 @@ namespace game {
                             }
                             if (neighbors.Size() > 0) {
                                 MapChip target = (MapChip)neighbors.ElementAt(AppData.Random(neighbors.Size()));
-                                this.AddCommandState(0);
+                                this.AddCommandState(STATE_NORMAL);
                                 this.AddCommandMoveRoute(target.GetCenter(), 0, 0);
                             }
                         }
                     }
-                } else if (this.state_ == 5) {
+                } else if (this.state_ == STATE_SLEEP) {
                     if (this.visit_ != null && this.visit_ != this.home_) {
                         this.visit_ = this.home_;
                     }
                     if (this.home_ == null) {
-                        this.ChangeState(19);
+                        this.ChangeState(STATE_ROOM_SEARCH);
                         return;
                     }
                     this.visitTime_++;
@@ -437,27 +437,27 @@ namespace game {
                     if (wake) {
                         int[] pos = Human.apdat_.GetIsometric(this.home_.mapchip_.xi_, this.home_.mapchip_.yi_);
                         int[] node = this.home_.model_.nodes_[0];
-                        this.AddCommandState(4);
+                        this.AddCommandState(STATE_HOME);
                         this.AddCommandSetVisitNode(2);
                         this.AddCommandWait(20);
                         if (this.home_.model_.data_[0] != 0) {
-                            this.AddCommandState(0);
+                            this.AddCommandState(STATE_NORMAL);
                             this.AddCommandMoveStep(pos[0] + node[2], pos[1] + node[3], 0, false);
                         }
                         this.AddCommandSetVisitNode(0);
-                        this.AddCommandState(4);
+                        this.AddCommandState(STATE_HOME);
                         this.flag_ = BitUtil.Off(this.flag_, FLAG_NEED_SLEEP);
                     }
-                } else if (this.state_ == 3) {
+                } else if (this.state_ == STATE_VISIT) {
                     if (this.visit_ == null) {
                         this.ReturnQueue(false);
                         return;
                     }
-                    if (this.type_ == 1) {
+                    if (this.type_ == TYPE_CUSTOMER) {
                         this.VisitAction();
                     }
                 } else {
-                    if (this.state_ == 13) {
+                    if (this.state_ == STATE_SHIP_WAIT) {
                         Map port = Human.apdat_.maps_[0];
                         int[] link = port.gangWayLink_[1];
                         int gangwayY = Human.apdat_.GetIsometricY(link[1], link[2]) - port.GetDeckHeight(link[0]) + port.GetOffset()[1];
@@ -473,37 +473,37 @@ namespace game {
                             this.AddCommandWait(wait, false);
                             int balloon = AppData.Random(6);
                             if (balloon == 0) {
-                                this.SetFukidashi(17, 20, wait - 10 + AppData.Random(Human.SCR_DANCE_SINGLE));
+                                this.SetFukidashi(17, 20, wait - 10 + AppData.Random(40));
                             }
                             if (balloon == 1) {
-                                this.SetFukidashi(18, 20, wait - 10 + AppData.Random(Human.SCR_DANCE_SINGLE));
+                                this.SetFukidashi(18, 20, wait - 10 + AppData.Random(40));
                             }
                             if (balloon == 2) {
-                                this.SetFukidashi(9, 20, wait - 10 + AppData.Random(Human.SCR_DANCE_SINGLE));
+                                this.SetFukidashi(9, 20, wait - 10 + AppData.Random(40));
                             }
                             Building gangway = this.map_.GetGangway(137, 1);
                             if (gangway != null) {
                                 MapChip gangwayChip = gangway.mapchip_;
-                                int offset = Human.SCR_CHECK_IN;
+                                int offset = 22;
                                 // Odd rows shift one more cell to stagger the line. The shift is
                                 // stepped back while the target would land at column 5 or beyond.
-                                offset += row % 2 * Human.SCR_CHECK_IN;
+                                offset += row % 2 * 22;
                                 MapChip chip = this.map_.GetMapChip(this.deck_, (int)this.x_ + offset, (int)this.y_ + offset / 2);
                                 if (5 <= chip.xi_) {
-                                    offset -= Human.SCR_CHECK_IN;
+                                    offset -= 22;
                                     chip = this.map_.GetMapChip(this.deck_, (int)this.x_ + offset, (int)this.y_ + offset / 2);
                                     if (5 <= chip.xi_) {
-                                        offset -= Human.SCR_CHECK_IN;
+                                        offset -= 22;
                                     }
                                 }
-                                this.AddCommandState(0);
+                                this.AddCommandState(STATE_NORMAL);
                                 this.AddCommandMove((int)this.x_ + offset, (int)this.y_ + offset / 2, 0);
-                                this.AddCommandSetQueue(5, gangwayChip.xi_ + 1, gangwayChip.yi_ - 1, 0, -1);
+                                this.AddCommandSetQueue(QUEUETYPE_EMBARK, gangwayChip.xi_ + 1, gangwayChip.yi_ - 1, 0, -1);
                             }
                         }
                         return;
                     }
-                    if (this.state_ == 17) {
+                    if (this.state_ == STATE_HELI_WAIT) {
                         Human heli = null;
                         // Keep the last helicopter in the list whose inviteInvest_ matches this
                         // guest's.
@@ -523,44 +523,44 @@ namespace game {
                             this.AddCommandWait(10);
                             this.AddCommandInviteFinish();
                             this.AddCommandFlagOn(FLAG_FLY);
-                            this.AddCommandState(16);
+                            this.AddCommandState(STATE_CLIMB);
                             this.AddCommandClimbUp(this.deck_ + 1);
                             this.AddCommandClearQueue();
                             this.AddCommandFlagOn(FLAG_CLIMB_HELI);
                             this.AddCommandWait(5);
                             this.AddCommandHeadDir(1);
-                            this.AddCommandWait(Human.SCR_DANCE_SINGLE);
-                            this.AddCommandFukidashi(Human.SCR_ACTION, 20);
+                            this.AddCommandWait(40);
+                            this.AddCommandFukidashi(27, 20);
                             this.AddCommandWait(2000);
                             // The helicopter's script waits first, then rises, then flies off
                             // diagonally and is removed.
-                            heli.AddCommandWait(Human.SCR_AURA, false);
+                            heli.AddCommandWait(60, false);
                             heli.AddCommandAscendDescent(heli.deck_ + 1);
                             heli.AddCommandWait(5, false);
-                            heli.AddCommandState(0);
+                            heli.AddCommandState(STATE_NORMAL);
                             heli.AddCommandWait(5, false);
-                            heli.AddCommandState(0);
+                            heli.AddCommandState(STATE_NORMAL);
                             heli.AddCommandMove((int)heli.x_ - 330, (int)heli.y_ + 165, 0);
                             heli.AddCommandRemove();
                         }
                     }
                 }
-            } else if (this.type_ == 0) {
-                if (this.state_ == 6) {
+            } else if (this.type_ == TYPE_WORKER) {
+                if (this.state_ == STATE_EMBARK_WAIT) {
                     return;
                 }
-                if (this.state_ == 12) {
-                    if (this.frame_ >= Human.SCR_REGI) {
-                        this.ChangeState(6);
+                if (this.state_ == STATE_EMBARK) {
+                    if (this.frame_ >= 52) {
+                        this.ChangeState(STATE_EMBARK_WAIT);
                     }
-                } else if (this.state_ == 0 || this.state_ == 7) {
+                } else if (this.state_ == STATE_NORMAL || this.state_ == STATE_GANGWAYOFF_WAIT) {
                     this.Action();
-                } else if (this.state_ == 2) {
+                } else if (this.state_ == STATE_WORKSHOP) {
                     int modelId = this.workshop_.model_.id_;
                     // A model 143 workshop starts the excursion when the save progress equals 3.
                     // Every guest tied to it must be waiting in state 3, with at least one
                     // present. Otherwise it retries after a random delay.
-                    if (modelId == 143 && Human.apdat_.save_.ints[Human.SCR_POKER] == 3) {
+                    if (modelId == 143 && Human.apdat_.save_.ints[45] == 3) {
                         int waiting = 0;
                         bool ready = true;
                         for (int i = 0; i < this.map_.humans_[1].Size(); i++) {
@@ -568,7 +568,7 @@ namespace game {
                             if (h.excursion_ == this.workshop_) {
                                 ready = false;
                             } else if (h.visit_ == this.workshop_) {
-                                if (h.state_ == 3) {
+                                if (h.state_ == STATE_VISIT) {
                                     waiting++;
                                 } else {
                                     ready = false;
@@ -577,16 +577,16 @@ namespace game {
                         }
                         if (ready && 0 < waiting) {
                             this.AddCommandFukidashi(19, 20);
-                            this.AddCommandWait(Human.SCR_ESTIMATION);
+                            this.AddCommandWait(25);
                             this.AddCommandExcursionStart();
                             if (!Human.apdat_.CheckAlreadyEvent(223)) {
-                                Human.apdat_.ExecEvent(223, Human.apdat_.countryData_[Human.apdat_.save_.ints[Human.SCR_TENNIS_SINGLE]].name_, null);
+                                Human.apdat_.ExecEvent(223, Human.apdat_.countryData_[Human.apdat_.save_.ints[42]].name_, null);
                             }
                         } else {
-                            this.AddCommandWait(10 + AppData.Random(Human.SCR_DECK_CHANGE));
+                            this.AddCommandWait(10 + AppData.Random(30));
                         }
                     }
-                } else if (this.state_ == 8) {
+                } else if (this.state_ == STATE_EXCURSION_WAIT) {
                     int[] cell = this.map_.GetCellLocation((int)this.x_, (int)this.y_);
                     MapChip current = this.map_.deck_[this.deck_].mapchips_[cell[1]][cell[0]];
                     MapChip head = ((Building)this.map_.modelTable_[147].FirstElement()).mapchip_;
@@ -596,7 +596,7 @@ namespace game {
                         Human bus = null;
                         for (int i = 0; i < this.map_.humans_[2].Size(); i++) {
                             Human h = (Human)this.map_.humans_[2].ElementAt(i);
-                            if (h.state_ == 9) {
+                            if (h.state_ == STATE_VEHICLE_READY) {
                                 bus = h;
                                 break;
                             }
@@ -614,13 +614,13 @@ namespace game {
                             this.AddCommandWait(10);
                             for (int i = 0; i < this.followers_.Size(); i++) {
                                 Human h = (Human)this.followers_.ElementAt(i);
-                                h.flag_ = BitUtil.Off(h.flag_, 64);
+                                h.flag_ = BitUtil.Off(h.flag_, FLAG_TRACE);
                                 h.vehicle_ = bus;
                                 bus.followers_.AddElement(h);
                                 h.AddCommandWait(15 + i);
-                                h.AddCommandState(0);
+                                h.AddCommandState(STATE_NORMAL);
                                 h.AddCommandMove((int)bus.x_ - 4, (int)bus.y_ - 2, 0);
-                                h.AddCommandState(10);
+                                h.AddCommandState(STATE_RIDE);
                             }
                             Human last = (Human)bus.followers_.LastElement();
                             int px = (int)(bus.x_ - 4 - last.x_);
@@ -629,10 +629,10 @@ namespace game {
                             // door takes, plus one tick for each follower, so it boards last.
                             int ticks = (int)(FastMath.Sqrt(px * px + py * py) / last.GetMoveSpeed()) + 1;
                             this.AddCommandWait(ticks + this.followers_.Size());
-                            this.AddCommandState(0);
+                            this.AddCommandState(STATE_NORMAL);
                             this.AddCommandMove((int)this.x_, (int)this.y_, 0);
                             this.AddCommandMove((int)bus.x_ - 4, (int)bus.y_ - 2, 0);
-                            this.AddCommandState(10);
+                            this.AddCommandState(STATE_RIDE);
                             this.AddCommandClearQueue();
                         }
                     } else {
@@ -655,15 +655,15 @@ namespace game {
                             this.queueModelId_ = front.GetModelId();
                             this.queueXi_ = (int)front.xi_;
                             this.queueYi_ = (int)front.yi_;
-                            this.ChangeState(0);
-                            // Each row forward moves the sprite by SCR_CHECK_IN and 11 pixels.
+                            this.ChangeState(STATE_NORMAL);
+                            // Each row forward moves the sprite by 22 and 11 pixels.
                             // Followers move by the same offset to keep the formation.
-                            this.AddCommandMove((int)this.x_ - steps * Human.SCR_CHECK_IN, (int)this.y_ + steps * 11, 0);
+                            this.AddCommandMove((int)this.x_ - steps * 22, (int)this.y_ + steps * 11, 0);
                             this.AddCommandRotate(1);
-                            this.AddCommandState(8);
+                            this.AddCommandState(STATE_EXCURSION_WAIT);
                             for (int i = 0; i < this.followers_.Size(); i++) {
                                 Human p = (Human)this.followers_.ElementAt(i);
-                                p.AddCommandMove((int)p.x_ - steps * Human.SCR_CHECK_IN, (int)p.y_ + steps * 11, 0);
+                                p.AddCommandMove((int)p.x_ - steps * 22, (int)p.y_ + steps * 11, 0);
                                 p.AddCommandRotate(1);
                             }
                         }
@@ -733,16 +733,16 @@ namespace game {
         }
 
         public bool WorkerAction() {
-            if (this.workType_ == 0) {
+            if (this.workType_ == WORKTYPE_EMBARK) {
                 if (this.map_.type_ == 0) {
                     // When the save progress equals 4, staff walk out via column 13 and row 1 and
                     // are removed at cell 12,1.
-                    if (Human.apdat_.save_.ints[Human.SCR_POKER] == 4) {
+                    if (Human.apdat_.save_.ints[45] == 4) {
                         int[] cell = this.map_.GetCellLocation((int)this.x_, (int)this.y_);
                         int[] pos = Human.apdat_.GetIsometric(13, cell[1]);
-                        this.AddCommandMove(pos[0] + Human.SCR_CHECK_IN, pos[1] + 11, 0);
+                        this.AddCommandMove(pos[0] + 22, pos[1] + 11, 0);
                         pos = Human.apdat_.GetIsometric(13, 1);
-                        this.AddCommandMove(pos[0] + Human.SCR_CHECK_IN, pos[1] + 11, 0);
+                        this.AddCommandMove(pos[0] + 22, pos[1] + 11, 0);
                         pos = Human.apdat_.GetIsometric(12, 1);
                         this.AddCommandFlagOn(FLAG_CLIP);
                         this.AddCommandMove(pos[0], pos[1], 0);
@@ -753,16 +753,16 @@ namespace game {
                         // Staff stand just left of the gangway link. When the progress equals 3
                         // they walk to the gangway of model 123. Otherwise they idle in state 7.
                         if (mc != null && mc.xi_ == link[1] - 1 && mc.yi_ == link[2]) {
-                            if (Human.apdat_.save_.ints[Human.SCR_POKER] == 3) {
+                            if (Human.apdat_.save_.ints[45] == 3) {
                                 Building gangway = this.map_.GetGangway(123, 1);
                                 if (gangway != null) {
                                     this.visit_ = gangway;
-                                    this.SetTarget(this.map_, gangway.mapchip_.deck_, gangway.mapchip_.xi_, gangway.mapchip_.yi_, 0);
+                                    this.SetTarget(this.map_, gangway.mapchip_.deck_, gangway.mapchip_.xi_, gangway.mapchip_.yi_, TARGETTYPE_MODEL);
                                 }
                             } else {
                                 this.dir_ = 1;
-                                if (this.state_ != 7) {
-                                    this.ChangeState(7);
+                                if (this.state_ != STATE_GANGWAYOFF_WAIT) {
+                                    this.ChangeState(STATE_GANGWAYOFF_WAIT);
                                     this.SetFukidashi(0, 20);
                                 }
                             }
@@ -779,16 +779,16 @@ namespace game {
                     }
                     this.AddCommandMoveRoute(Human.apdat_.GetCellCenter((int)mc.xi_ + 1, mc.yi_), 0, 0);
                     this.AddCommandRotate(0);
-                    this.AddCommandState(6);
+                    this.AddCommandState(STATE_EMBARK_WAIT);
                 }
-            } else if (this.workType_ == 1) {
+            } else if (this.workType_ == WORKTYPE_EXCURSION) {
                 if (this.map_.type_ == 0) {
                     if (this.workshop_ == null) {
-                        this.flag_ |= 4;
+                        this.flag_ |= FLAG_EXIT;
                         this.AddCommandRemove();
                     } else {
                         MapChip mc = this.workshop_.mapchip_;
-                        this.SetTarget(this.map_, mc.deck_, mc.xi_, mc.yi_, 0);
+                        this.SetTarget(this.map_, mc.deck_, mc.xi_, mc.yi_, TARGETTYPE_MODEL);
                     }
                 } else if (this.map_.type_ == 1) {
                     MapChip mc = ((Building)this.map_.modelTable_[147].FirstElement()).mapchip_;
@@ -807,8 +807,8 @@ namespace game {
                     int[] cell = this.map_.GetCellLocation((int)this.x_, (int)this.y_);
                     this.AddCommandMove(Human.apdat_.GetCellCenter(cell[0] + 2, cell[1]), 0);
                     this.AddCommandMove(Human.apdat_.GetCellCenter(cell[0] + 2, (int)mc.yi_), 0);
-                    this.AddCommandSetQueue(6, (int)mc.xi_, (int)mc.yi_, 0, 0);
-                    this.queueType_ = 6;
+                    this.AddCommandSetQueue(QUEUETYPE_EXCURSION, (int)mc.xi_, (int)mc.yi_, 0, 0);
+                    this.queueType_ = QUEUETYPE_EXCURSION;
                     this.queueXi_ = (int)mc.xi_;
                     this.queueYi_ = (int)mc.yi_;
                     this.queueModelId_ = mc.GetModelId();

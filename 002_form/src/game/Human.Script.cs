@@ -30,12 +30,12 @@ namespace game
 					switch (type)
 					{
 						
-					case 2: 
+					case SCR_MOVE_ROUTE: 
 						MoveStart(commands[1], commands[2], commands[3], false, commands[4]);
 						script_.RemoveElementAt(0);
 						continue;
 						
-					case 0: 
+					case SCR_MOVE: 
 						if (Move(commands[1], commands[2], commands[3]))
 						{
 							script_.RemoveElementAt(0);
@@ -43,7 +43,7 @@ namespace game
 						}
 						break;
 						
-					case 1: 
+					case SCR_MOVE_STEP: 
 						bool flag = commands[4] == 1;
 						if (commands[4] == - 1)
 						{
@@ -55,7 +55,7 @@ namespace game
 						script_.RemoveElementAt(0);
 						continue;
 						
-					case 5: 
+					case SCR_STATE: 
 						if (commands[2] == 1)
 						{
 							ChangeState(commands[1]);
@@ -71,10 +71,10 @@ namespace game
 						}
 						continue;
 						
-					case 6: 
+					case SCR_REMOVE: 
 						return false;
 						
-					case 7: 
+					case SCR_WAIT: 
 						// A flag of 1 resets the animation frame on every tick of the wait.
 						if (commands[2] == 1)
 						{
@@ -90,7 +90,7 @@ namespace game
 						}
 						break;
 						
-					case 4: 
+					case SCR_ROTATE: 
 						if (commands[2] > 0)
 						{
 							commands[2]--;
@@ -123,7 +123,7 @@ namespace game
 						}
 						break;
 						
-					case 55: 
+					case SCR_EMBARK: 
 						
 						data.Character chara_ = GetCharacter();
 
@@ -136,10 +136,10 @@ namespace game
 						if (commands[1] % 20 == 5 || home_ != null)
 						{
 							Human worker = map_.GetWorker(0);
-							if (worker != null && (worker.state_ == 12 || worker.state_ == 6))
+							if (worker != null && (worker.state_ == STATE_EMBARK || worker.state_ == STATE_EMBARK_WAIT))
 							{
 								dir_ = 2;
-								if (!apdat_.CheckAlreadyEvent(175) && customerType_ == 1)
+								if (!apdat_.CheckAlreadyEvent(175) && customerType_ == CUSTOMERTYPE_TRAVELER)
 								{
 									apdat_.save_.ints[8] = characterIndex_;
 									apdat_.ExecEvent(175, apdat_.save_.strs[0] + "\t" + GetCharacter().name_, null);
@@ -149,7 +149,7 @@ namespace game
 							{
 								dir_ = 3;
 							}
-							if (worker != null && worker.state_ == 6)
+							if (worker != null && worker.state_ == STATE_EMBARK_WAIT)
 							{
                                
                                 // Only on the first pass, with commands[2] still 0, is the
@@ -217,7 +217,7 @@ namespace game
 									chara_ = GetCharacter();
 									chara_.lodgingCount_ = main.AppData.ClampMax(chara_.lodgingCount_ + 1, 9999);
 									
-									apdat_.save_.ints[SCR_IDLE] ++;
+									apdat_.save_.ints[21] ++;
 									apdat_.AddReport(0, 7, 1);
 									// The investor id is cleared from the room that matches it. If
 									// no room matches, every building with that id is cleared.
@@ -243,8 +243,8 @@ namespace game
 											}
 										}
 									}
-                                    worker.ChangeState(12);
-									ChangeState(12);
+                                    worker.ChangeState(STATE_EMBARK);
+									ChangeState(STATE_EMBARK);
 									// Everyone previously attached to the room loses it. Those in
 									// states 4 or 5 are sent back home first, and then this guest
 									// becomes the only occupant.
@@ -252,7 +252,7 @@ namespace game
 									{
 										Human h = (Human) home_.humans_.ElementAt(sy);
 										h.home_ = null;
-										if (h.state_ == 4 || h.state_ == 5)
+										if (h.state_ == STATE_HOME || h.state_ == STATE_SLEEP)
 										{
 											h.ReturnHome();
 										}
@@ -265,7 +265,7 @@ namespace game
 										home_.inviteInvestId_ = - 1;
 										home_.map_.UpdateBuildingList(home_);
 									}
-                                    apdat_.save_.ints[SCR_CLIMB_UP]++;
+                                    apdat_.save_.ints[69]++;
                                     script_.RemoveElementAt(0);
 									continue;
 								}
@@ -273,7 +273,7 @@ namespace game
 						}
 						break;
 						
-					case 8: 
+					case SCR_ANIMATION: 
 						overwriteSeb_ = commands[1];
 						ResourceManager rm = GetResource();
 						
@@ -290,31 +290,31 @@ namespace game
 						}
 						return false;
 						
-					case 9: 
+					case SCR_FUKIDASHI: 
 						SetFukidashi(commands[1], commands[2], commands[3]);
 						script_.RemoveElementAt(0);
 						continue;
 
-					case 73:
+					case SCR_IMPRESSION:
                         // A global cooldown shared by all guests. The bubble shows only when it
                         // has run out, and the cooldown is then re-armed.
-                        if (apdat_.save_.ints[SCR_CHIMPAN_STAND_BANANA] <= 0)
+                        if (apdat_.save_.ints[76] <= 0)
 						{
 							SetFukidashi(commands[1], commands[2], commands[3]);
-							apdat_.save_.ints[SCR_CHIMPAN_STAND_BANANA] = SCR_AURA;
+							apdat_.save_.ints[76] = 60;
 						}
 						script_.RemoveElementAt(0);
 						continue;
 						
-					case 11: 
+					case SCR_PUT: 
 						script_.RemoveElementAt(0);
 						continue;
 						
-					case 10: 
+					case SCR_PICK: 
 						script_.RemoveElementAt(0);
 						continue;
 						
-					case 12: 
+					case SCR_QUEUE: 
 						MapChip queueChip = mapChips[queueYi_][queueXi_];
 						
 						// The queue cell was removed or replaced by another model, so the guest
@@ -337,7 +337,7 @@ namespace game
 							// character flag jumps to index 0. Every waiting guest at the same
 							// cell with index >= 0 is pushed back one, so no two guests share an
 							// index.
-							if (queueType_ == 5)
+							if (queueType_ == QUEUETYPE_EMBARK)
 							{
 								if (inviteInvest_ != - 1
                                     || GetCharacter().Check(FLAG_TRUNK))
@@ -361,13 +361,13 @@ namespace game
 							}
 							// A group leader reaching this model breaks up the group before the
 							// empty-counter search.
-							if (cm.id_ == SCR_INVITE_FINISH && followers_ != null
+							if (cm.id_ == 66 && followers_ != null
 							    && followers_.Size() > 0)
 							{
 								DissolveGroup();
 							}
 							//受付の場合、人がいない受付に移動する
-							if (cm.id_ == SCR_INVITE_FINISH)
+							if (cm.id_ == 66)
 							{
 								Building from = queueChip.GetBuilding();
 								bool c = false;
@@ -404,9 +404,9 @@ namespace game
 									Map.RouteNode[][] rn = null;
 									MapChip minMc = null;
 									int minCost = System.Int32.MaxValue;
-									for (int i = 0; i < map_.modelTable_[SCR_INVITE_FINISH].Size(); i ++)
+									for (int i = 0; i < map_.modelTable_[66].Size(); i ++)
 									{
-										Building tgt = (Building) map_.modelTable_[SCR_INVITE_FINISH].ElementAt(i);
+										Building tgt = (Building) map_.modelTable_[66].ElementAt(i);
 										MapChip tgtMc = tgt.mapchip_;
 										if (tgtMc.deck_ != deck_)
 										{
@@ -459,7 +459,7 @@ namespace game
 										ClearTarget();
 										ClearScript();
 										visit_ = minMc.GetBuilding();
-										SetTarget(map_, minMc.deck_, minMc.xi_, minMc.yi_, 0);
+										SetTarget(map_, minMc.deck_, minMc.xi_, minMc.yi_, TARGETTYPE_MODEL);
 										return true;
 									}
 								}
@@ -559,7 +559,7 @@ namespace game
 									max = main.AppData.ClampMax(followers_.Size() + 1, freeNode.Length);
 								}
 								
-								if (queueType_ == 5)
+								if (queueType_ == QUEUETYPE_EMBARK)
 								{
 									//個人投資家が来た場合
 									if (inviteInvest_ != - 1 
@@ -572,7 +572,7 @@ namespace game
 										if (h != null)
 										{
 											Human worker = map_.GetWorker(0); 
-											if (worker != null && worker.state_ == 6 && h.home_ == null && h.inviteInvest_ == - 1
+											if (worker != null && worker.state_ == STATE_EMBARK_WAIT && h.home_ == null && h.inviteInvest_ == - 1
 											    && ! h.GetCharacter().Check(FLAG_TRUNK))
 											{
 												h.queueType_ = queueType_;
@@ -583,7 +583,7 @@ namespace game
 												h.queueIndex_ = queueIndex_;
 												h.queueBaseNode_ = queueBaseNode_;
 												h.queueThisNode_ = queueThisNode_;
-												h.ChangeState(0);
+												h.ChangeState(STATE_NORMAL);
 												h.ClearScript();
 												h.AddCommandQueue(- 1);
 												freeNodeNum = 1;
@@ -684,12 +684,12 @@ namespace game
 						}
 						break;
 
-					case 13:
-						if (type_ == 0)
+					case SCR_RETURN:
+						if (type_ == TYPE_WORKER)
 						{
 							ReturnHome();
 						}
-						else if (type_ == 1)
+						else if (type_ == TYPE_CUSTOMER)
 						{
 							if (home_ == null)
 							{
@@ -705,66 +705,66 @@ namespace game
 						// calls leave.
 						continue;
 						
-					case 14: 
+					case SCR_CHARA_STATE: 
 						data.Character chara = GetCharacter();
 						chara.ChangeState(commands[1]);
 						script_.RemoveElementAt(0);
 						continue;
 						
-					case 15: 
+					case SCR_EVENT: 
 						apdat_.ExecEvent(commands[1], apdat_.save_.strs[0] + "\t" + GetCharacter().name_, null);
 						script_.RemoveElementAt(0);
 						continue;
 						
-					case 16: 
+					case SCR_FLAG: 
 						flag_ = commands[1];
 						script_.RemoveElementAt(0);
 						continue;
 						
-					case 17: 
+					case SCR_FLAG_ON: 
 						flag_ = BitUtil.On(flag_, commands[1]);
 						script_.RemoveElementAt(0);
 						continue;
 						
-					case 18: 
+					case SCR_FLAG_OFF: 
 						flag_ = BitUtil.Off(flag_, commands[1]);
 						script_.RemoveElementAt(0);
 						continue;
 						
-					case 19: 
+					case SCR_RECEPTION: 
 						script_.RemoveElementAt(0);
 						continue;
 						
-					case 20: 
+					case SCR_CLEAR_QUEUE: 
 						ClearQueue();
 						script_.RemoveElementAt(0);
 						continue;
 						
-					case 21:
+					case SCR_IDLE:
 						ClearQueue();
 						workshop_ = null;
-						ChangeState(0);
+						ChangeState(STATE_NORMAL);
                         script_.RemoveElementAt(0);
                         continue;
 						
-					case 22: 
+					case SCR_CHECK_IN: 
 						script_.RemoveElementAt(0);
 						continue;
 						
-					case 23: 
+					case SCR_CHECK_OUT: 
 						script_.RemoveElementAt(0);
 						continue;
 					
-					case 24: 
+					case SCR_SATISFACTION: 
 						AddEstimation(commands[1]);
 						script_.RemoveElementAt(0);
 						continue;
 						
-					case 25: 
+					case SCR_ESTIMATION: 
 						script_.RemoveElementAt(0);
 						continue;
 						
-					case 26: 
+					case SCR_SCRIPT_BIND: 
 						apdat_.save_.ints[8] = characterIndex_;
 						// Drops the command type and passes the rest to the script runner. Save
 						// slot 8 is set first so the script sees this character's index.
@@ -774,7 +774,7 @@ namespace game
 						script_.RemoveElementAt(0);
 						continue;
 						
-					case 27: 
+					case SCR_ACTION: 
 						
 						bool acted = Action();
 						
@@ -791,23 +791,23 @@ namespace game
 						}
 						continue;
 						
-					case 28: 
+					case SCR_SET_VISITTIME: 
 						visitTime_ = commands[1];
 						visitTotalTime_ = commands[1];
 						script_.RemoveElementAt(0);
 						continue;
 						
-					case 29: 
+					case SCR_SET_LODGING_FRAME: 
 						script_.RemoveElementAt(0);
 						continue;
 						
 						// 指定フロアに変更する
-					case 30: 
+					case SCR_DECK_CHANGE: 
 						deck_ = commands[1];
 						script_.RemoveElementAt(0);
 						continue;
 						
-					case 31: 
+					case SCR_MAP_CHANGE: 
 						if (commands[1] == 0)
 						{
 							ChangeMap(apdat_.maps_[0]);
@@ -819,8 +819,8 @@ namespace game
 						script_.RemoveElementAt(0);
 						continue;
 						
-					case 65:
-						form.SubForm inviteForm = new form.SubForm(SCR_CHECK_OUT);
+					case SCR_COME_INVITE:
+						form.SubForm inviteForm = new form.SubForm(form.SubForm.TYPE_COME_INVITE_CUSTOMER);
 						
 						inviteForm.invest_ = apdat_.investData_[commands[2]];
 						inviteForm.chara_ = apdat_.characters_[commands[1]];
@@ -829,7 +829,7 @@ namespace game
 						script_.RemoveElementAt(0);
 						continue;
 
-                    case 33:
+                    case SCR_DUMP_PASSENGER:
                         Building leaveBuilding = (Building) apdat_.maps_[1].modelTable_[145].FirstElement();
                         Building lineupBuilding = (Building) apdat_.maps_[1].modelTable_[147].FirstElement();
                         Building stairs = apdat_.maps_[1].GetGangway(137, 0);
@@ -863,11 +863,11 @@ namespace game
                                     Human h = (Human)followers_.ElementAt(i);
                                     h.deck_ = deck_;
                                     h.SetPosition(x_ - 4, y_ - 2, 3);
-                                    h.ChangeState(1);
+                                    h.ChangeState(STATE_HIDE);
                                     h.AddCommandWait(min);
-                                    h.AddCommandState(0);
+                                    h.AddCommandState(STATE_NORMAL);
                                     MapChip mc = gangway.mapchip_;
-                                    h.SetQueue(5, mc.xi_ + 1, mc.yi_ - 1, 0);
+                                    h.SetQueue(QUEUETYPE_EMBARK, mc.xi_ + 1, mc.yi_ - 1, 0);
                                     min += 10;
                                 }
                             }
@@ -889,18 +889,18 @@ namespace game
                                     Human h = (Human)followers_.ElementAt(i);
                                     h.deck_ = deck_;
                                     h.SetPosition(x_, y_, 3);
-                                    h.ChangeState(1);
+                                    h.ChangeState(STATE_HIDE);
                                     h.flag_ |= FLAG_FLY;
                                     h.AddCommandWait(min);
-                                    h.AddCommandState(16);
+                                    h.AddCommandState(STATE_CLIMB);
                                     MapChip mc = gangway.mapchip_;
                                     h.AddCommandClimbDown(map_.GetOpenDeck());
-                                    h.AddCommandState(0);
+                                    h.AddCommandState(STATE_NORMAL);
                                     h.AddCommandFlagOff(FLAG_FLY);
                                     h.AddCommandWait(10);
                                     h.AddCommandComeInvite(characterIndex_, inviteInvest_);
                                     h.AddCommandWait(10);
-                                    h.AddCommandSetQueue(5, mc.xi_ + 1, mc.yi_ - 1, 0, - 1);
+                                    h.AddCommandSetQueue(QUEUETYPE_EMBARK, mc.xi_ + 1, mc.yi_ - 1, 0, - 1);
                                     h.vehicle_ = null;
                                 }
                             }
@@ -910,7 +910,7 @@ namespace game
                         else if (characterIndex_ == 3) //宿泊客でもない場合にはエクスカーション
                         {
                             Human last = null;
-                            min = SCR_ESTIMATION;
+                            min = 25;
                             if (stairs != null)
                             {
                                 // Type-0 members take the lead pose. Others get staggered waits
@@ -926,10 +926,10 @@ namespace game
                                         h.Votes(143, h.excursionParam_[0], h.excursionParam_[2]);
                                     }
                                     h.SetPosition(x_ - 2, y_ - 1, 3);
-                                    if (h.type_ == 0)
+                                    if (h.type_ == TYPE_WORKER)
                                     {
                                         h.followers_.RemoveAllElements();
-                                        h.AddCommandState(0);
+                                        h.AddCommandState(STATE_NORMAL);
                                         h.AddCommandMove(pos[0], pos[1], 0);
                                         h.AddCommandMove(pos[0] + 8, pos[1] - 4, 0);
                                         h.AddCommandRotate(1);
@@ -942,7 +942,7 @@ namespace game
                                         h.follow_ = null;
                                         h.debug_ = 1;
                                         h.AddCommandWait(min);
-                                        h.AddCommandState(0);
+                                        h.AddCommandState(STATE_NORMAL);
                                         h.AddCommandMove(pos[0], pos[1], 0);
                                         if (h.excursionResult_ != null)
                                         {
@@ -952,10 +952,10 @@ namespace game
                                             }
                                             else if (h.excursionResult_[0] == 1)
                                             {
-                                                h.AddCommandFukidashi(SCR_IDLE, 20);
+                                                h.AddCommandFukidashi(21, 20);
                                             }
                                         }
-                                        h.SetTarget(map_, stairs.mapchip_.deck_, stairs.mapchip_.xi_, stairs.mapchip_.yi_, 0);
+                                        h.SetTarget(map_, stairs.mapchip_.deck_, stairs.mapchip_.xi_, stairs.mapchip_.yi_, TARGETTYPE_MODEL);
                                         min += 10;
                                     }
                                     h.vehicle_ = null;
@@ -985,10 +985,10 @@ namespace game
                                     {
                                         last.AddCommandExcursionResult();
                                     }
-                                    last.AddCommandState(0);
+                                    last.AddCommandState(STATE_NORMAL);
                                     last.AddCommandMove(pos[0], pos[1], 0);
                                     last.AddCommandRotate(3); //右を向く
-                                    last.SetTarget(map_, stairs.mapchip_.deck_, stairs.mapchip_.xi_, stairs.mapchip_.yi_, 0);
+                                    last.SetTarget(map_, stairs.mapchip_.deck_, stairs.mapchip_.xi_, stairs.mapchip_.yi_, TARGETTYPE_MODEL);
                                 }
 
                                 if (inviteInvest_ != -1)
@@ -1011,7 +1011,7 @@ namespace game
                         script_.RemoveElementAt(0);
                         continue;
 
-                    case 32:
+                    case SCR_EXCURSION_START:
                         stairs = map_.GetGangway(123, 0);
                         Vector v = new Vector();
                         for (int i = 0; i < map_.humans_[1].Size(); i++)
@@ -1019,7 +1019,7 @@ namespace game
                             Human h = (Human)(map_.humans_[1].ElementAt(i));
                             // Collects every guest in state 3 visiting this workshop as followers.
                             // If there are none, the leader gives up with a bubble.
-                            if (h.state_ == 3 && h.visit_ == workshop_)
+                            if (h.state_ == STATE_VISIT && h.visit_ == workshop_)
                             {
                                 v.AddElement(h);
                             }
@@ -1030,7 +1030,7 @@ namespace game
                             ClearQueue();
                             ClearScript();
                             SetFukidashi(20, 20);
-                            ChangeState(2);
+                            ChangeState(STATE_WORKSHOP);
                             return true;
                         }
                         else
@@ -1041,7 +1041,7 @@ namespace game
                                 Human h = (Human)followers_.ElementAt(i);
                                 h.follow_ = this;
                                 h.followIndex_ = i;
-                                h.flag_ |= 64;
+                                h.flag_ |= FLAG_TRACE;
                                 h.visit_ = null;
                                 h.ClearTarget();
                                 h.ClearQueue();
@@ -1062,7 +1062,7 @@ namespace game
                                     h.excursionParam_[1] = cm.GetCharge();
                                     h.excursionParam_[2] = Building.GetAffinityBonus(h.GetCharacter(), cm.id_);
                                 }
-                                h.ChangeState(0);
+                                h.ChangeState(STATE_NORMAL);
                             }
                         }
                         // Trace buffer holds 6 rows per follower plus 1, each 5 wide. For example,
@@ -1071,8 +1071,8 @@ namespace game
                         traceRecordIndex_ = 0;
                         traceRecordNum_ = 0;
                         RecordTrace();
-                        ChangeState(0);
-                        SetTarget(map_, stairs.mapchip_.deck_, stairs.mapchip_.xi_, stairs.mapchip_.yi_, 0);
+                        ChangeState(STATE_NORMAL);
+                        SetTarget(map_, stairs.mapchip_.deck_, stairs.mapchip_.xi_, stairs.mapchip_.yi_, TARGETTYPE_MODEL);
                         script_.RemoveElementAt(0);
                         continue;
 
@@ -1080,7 +1080,7 @@ namespace game
                     // equal to commands[3] and the satisfaction on the tick equal to commands[4],
                     // each exactly once. The command ends after commands[2] ticks. A payment tick
                     // above commands[2] never pays.
-                    case 34:
+                    case SCR_EAT:
                         commands[1] += 1;
                         if (commands[1] == commands[3])
                         {
@@ -1098,7 +1098,7 @@ namespace game
                         }
                         break;
 
-                    case 35:
+                    case SCR_DRINK:
                         commands[1] += 1;
                         if (commands[1] == commands[3])
                         {
@@ -1116,7 +1116,7 @@ namespace game
                         }
                         break;
 
-                    case 79:
+                    case SCR_SUNBATH_DRINK:
                         commands[1] += 1;
                         if (commands[1] == commands[3])
                         {
@@ -1134,7 +1134,7 @@ namespace game
                         }
                         break;
 
-                    case 36:
+                    case SCR_VENDOR:
                         order_ = commands[5];
                         commands[1] += 1;
                         if (commands[1] == commands[3])
@@ -1153,7 +1153,7 @@ namespace game
                         }
                         break;
 
-                    case 37:
+                    case SCR_READ:
                         order_ = commands[5];
                         commands[1] += 1;
                         if (commands[1] == commands[3])
@@ -1172,7 +1172,7 @@ namespace game
                         }
                         break;
 
-                    case 38:
+                    case SCR_SLOT:
                         // Work is done only on the first tick, at count 0. Existing tasks are
                         // replaced by one whose length is the duration minus 13.
                         if (commands[1] == 0 && visit_ != null)
@@ -1202,7 +1202,7 @@ namespace game
                         }
                         break;
 
-                    case 39:
+                    case SCR_GOLF:
                         if (commands[1] == 0 && visit_ != null)
                         {
                             visit_.nodeArgs_[queueBaseNode_] = new int[4];
@@ -1221,7 +1221,7 @@ namespace game
 
                         // On one fixed tick this guest's tasks for its node are replaced by a
                         // single task of length 100. Tasks for other nodes are kept.
-                        if (commands[1] == SCR_CLIMB_DOWN && visit_ != null)
+                        if (commands[1] == 70 && visit_ != null)
                         {
                             // Walks backwards so removing an element does not skip the one after
                             // it.
@@ -1243,7 +1243,7 @@ namespace game
                         }
                         break;
 
-                    case 74:
+                    case SCR_CHIMPAN_GOLF:
                         commands[1] += 1;
 
                         if (commands[1] == commands[3])
@@ -1262,7 +1262,7 @@ namespace game
                         }
                         break;
 
-                    case 75:
+                    case SCR_CHIMPAN_SIT_BANANA:
                         commands[1] += 1;
 
                         if (commands[1] == commands[3])
@@ -1281,7 +1281,7 @@ namespace game
                         }
                         break;
 
-                    case 76:
+                    case SCR_CHIMPAN_STAND_BANANA:
                         commands[1] += 1;
 
                         if (commands[1] == commands[3])
@@ -1300,7 +1300,7 @@ namespace game
                         }
                         break;
 
-                    case 78:
+                    case SCR_BRIRILIN_SIT_SLEEP:
                         commands[1] += 1;
 
                         if (commands[1] == commands[3])
@@ -1319,7 +1319,7 @@ namespace game
                         }
                         break;
 
-                    case 77:
+                    case SCR_BRIRILIN_STAND_SLEEP:
                         commands[1] += 1;
 
                         if (commands[1] == commands[3])
@@ -1339,7 +1339,7 @@ namespace game
                         break;
 
 
-                    case 40:
+                    case SCR_DANCE_SINGLE:
                         if (commands[1] == 0 && visit_ != null)
                         {
                             // On the first tick an existing task is stretched to end commands[2]
@@ -1385,7 +1385,7 @@ namespace game
                         }
                         break;
 
-                    case 41:
+                    case SCR_DANCE_PAIR:
                         if (commands[1] == 0 && visit_ != null)
                         {
                             if (visit_.GetTaskSize() > 0)
@@ -1481,14 +1481,14 @@ namespace game
                             // cycle. The x and y steps keep a 2-to-1 ratio, and the frame shows
                             // each half of the cycle.
                             int wait = commands[1] - 20;
-                            int tempo = wait % SCR_AURA;
-                            if (tempo == 0 || tempo == 1 || tempo == 2 || tempo == SCR_POKER || tempo == SCR_ROULETTE || tempo == SCR_VISIT)
+                            int tempo = wait % 60;
+                            if (tempo == 0 || tempo == 1 || tempo == 2 || tempo == 45 || tempo == 46 || tempo == 47)
                             {
                                 x_ += 2;
                                 y_ += 1;
                                 frame_ = 3;
                             }
-                            else if (tempo == 15 || tempo == 16 || tempo == 17 || tempo == SCR_DECK_CHANGE || tempo == SCR_MAP_CHANGE || tempo == 32)
+                            else if (tempo == 15 || tempo == 16 || tempo == 17 || tempo == 30 || tempo == 31 || tempo == 32)
                             {
                                 x_ -= 2;
                                 y_ -= 1;
@@ -1507,7 +1507,7 @@ namespace game
                         }
                         break;
 
-                    case 42:
+                    case SCR_TENNIS_SINGLE:
                         commands[1] += 1;
 
                         if (commands[1] == commands[3])
@@ -1526,7 +1526,7 @@ namespace game
                         // reset on one tick of each repeating cycle.
                         if (elapsed >= 0)
                         {
-                            elapsed %= SCR_DECK_CHANGE;
+                            elapsed %= 30;
 
                             if (elapsed == 5 && visit_ != null)
                             {
@@ -1540,7 +1540,7 @@ namespace game
                                         visit_.task_.RemoveElementAt(i);
                                     }
                                 }
-                                visit_.AddTask(new int[] { 0, SCR_AURA, queueBaseNode_ });
+                                visit_.AddTask(new int[] { 0, 60, queueBaseNode_ });
                             }
                         }
 
@@ -1551,7 +1551,7 @@ namespace game
                         }
                         break;
 
-                    case 43:
+                    case SCR_TENNIS_PAIR:
                         commands[1] += 1;
                         if (commands[1] == commands[3])
                         {
@@ -1572,7 +1572,7 @@ namespace game
 
                         if (elapsed >= 0)
                         {
-                            elapsed %= SCR_SATISFACTION;
+                            elapsed %= 24;
 
                             if (visit_ != null)
                             {
@@ -1608,7 +1608,7 @@ namespace game
                                         }
                                     }
 
-                                    visit_.AddTask(new int[] { 0, SCR_AURA, 0 });
+                                    visit_.AddTask(new int[] { 0, 60, 0 });
                                 }
 
                             }
@@ -1621,7 +1621,7 @@ namespace game
                         }
                         break;
 
-                    case 44:
+                    case SCR_SMOKE:
                         commands[1] += 1;
 
                         if (commands[1] == commands[3])
@@ -1640,7 +1640,7 @@ namespace game
                         }
                         break;
 
-                    case 45:
+                    case SCR_POKER:
                         commands[1] += 1;
 
                         if (commands[1] == commands[3])
@@ -1659,7 +1659,7 @@ namespace game
                             {
                                 visit_.nodeArgs_[queueBaseNode_][0] = -1;
                             }
-                            else if (commands[1] == SCR_DRINK)
+                            else if (commands[1] == 35)
                             {
                                 visit_.nodeArgs_[queueBaseNode_][0] = 0;
                                 visit_.nodeArgs_[queueBaseNode_][1] = 0;
@@ -1673,7 +1673,7 @@ namespace game
                         }
                         break;
 
-                    case 46:
+                    case SCR_ROULETTE:
                         // If the current task is already within its last stretch, the command
                         // waits at count 0. Otherwise the satisfaction tick is set to the smaller
                         // of a percentage of the remaining interval and the interval minus a fixed
@@ -1685,7 +1685,7 @@ namespace game
                             {
                                 t = (int[])visit_.task_.FirstElement();
                             }
-                            if (t != null && t[0] >= t[1] - SCR_AURA)
+                            if (t != null && t[0] >= t[1] - 60)
                             {
                                 break;
                             }
@@ -1695,7 +1695,7 @@ namespace game
                             {
                                 interval = t[1] - t[0];
                             }
-                            interval = AppData.ClampMax(interval * SCR_DANCE_SINGLE / 100, interval - SCR_SET_NODE_ARG);
+                            interval = AppData.ClampMax(interval * 40 / 100, interval - 50);
                             commands[4] = interval;
                         }
 
@@ -1724,7 +1724,7 @@ namespace game
                         // This command never removes itself in this method.
                         break;
 
-                    case 47:
+                    case SCR_VISIT:
                         if (Visit(commands))
                         {
                             script_.RemoveElementAt(0);
@@ -1732,19 +1732,19 @@ namespace game
                         }
                         break;
 
-                    case 48:
+                    case SCR_SET_VISIT_NODE:
                         SetVisitNode(commands[1]);
                         script_.RemoveElementAt(0);
                         continue;
 
-                    case 49:
+                    case SCR_ORDER:
                         if (visit_ != null)
                         {
                             data.ChipModel visitModel = visit_.model_;
                             data.ItemData item = apdat_.itemData_[commands[1]];
                             // The task added depends on the model and the item category. The order
-                            // is recorded for every model except SCR_SET_QUEUE.
-                            if (visitModel.id_ == SCR_BRIRILIN_STAND_SLEEP)
+                            // is recorded for every model except model 59.
+                            if (visitModel.id_ == 77)
                             {
                                 if (item.category_ == 4)
                                 {
@@ -1752,7 +1752,7 @@ namespace game
                                 }
                                 if (item.category_ == 5)
                                 {
-                                    visit_.AddTask(new int[] {0, SCR_SCRIPT_BIND, queueBaseNode_, item.id_});
+                                    visit_.AddTask(new int[] {0, 26, queueBaseNode_, item.id_});
                                 }
                             }
 
@@ -1760,25 +1760,25 @@ namespace game
                             {
                                 if (item.category_ == 4)
                                 {
-                                    visit_.AddTask(new int[] { 0, SCR_ESTIMATION, queueBaseNode_, item.id_ });
+                                    visit_.AddTask(new int[] { 0, 25, queueBaseNode_, item.id_ });
                                 }
                                 if (item.category_ == 5)
                                 {
-                                    visit_.AddTask(new int[] { 0, SCR_ESTIMATION, queueBaseNode_, item.id_ });
+                                    visit_.AddTask(new int[] { 0, 25, queueBaseNode_, item.id_ });
                                 }
                             }
 
-                            if (visitModel.id_ == SCR_PAY_VISIT_CHARGE && item.category_ == 7)
+                            if (visitModel.id_ == 56 && item.category_ == 7)
                             {
                                 visit_.AddTask(new int[] {0, 20, queueBaseNode_, item.id_});
                             }
 
-                            if (visitModel.id_ == SCR_SET_QUEUE)
+                            if (visitModel.id_ == 59)
                             {
                                 visit_.AddTask(new int[] {-5, 15, queueBaseNode_, 0});
                             }
 
-                            if (visitModel.id_ != SCR_SET_QUEUE)
+                            if (visitModel.id_ != 59)
                             {
                                 order_ = item.id_;
                             }
@@ -1786,7 +1786,7 @@ namespace game
                         script_.RemoveElementAt(0);
                         continue;
 
-                    case 50:
+                    case SCR_SET_NODE_ARG:
                         if (visit_ != null)
                         {
                             visit_.nodeArgs_[commands[1]][commands[2]] = commands[3];
@@ -1794,7 +1794,7 @@ namespace game
                         script_.RemoveElementAt(0);
                         continue;
 
-                    case 51:
+                    case SCR_GET_COMMODITY:
                         if (commands[1] == 1)
                         {
                             PayVisitSatisfaction(visit_); //その場で支払い
@@ -1810,7 +1810,7 @@ namespace game
                         }
                         break;
 
-                    case 52:
+                    case SCR_REGI:
                         // Waits at count 0 while the building still has a task, so uses do not
                         // overlap.
                         if (commands[1] == 0 && visit_ != null)
@@ -1819,12 +1819,12 @@ namespace game
                             {
                                 break;
                             }
-                            visit_.AddTask(new int[] { 0, SCR_NODE_QUEUE });
+                            visit_.AddTask(new int[] { 0, 54 });
                         }
 
                         commands[1] += 1;
 
-                        if (commands[1] == SCR_VENDOR)
+                        if (commands[1] == 36)
                         {
                             PayVisitCharge(visit_); //その場で支払い
                         }
@@ -1836,7 +1836,7 @@ namespace game
                         }
                         break;
 
-                    case 53:
+                    case SCR_START_NODE_QUEUE:
                         if (visit_ == null)
                         {
                             ReturnQueue(false);
@@ -1854,7 +1854,7 @@ namespace game
                         script_.RemoveElementAt(0);
                         continue;
 
-                    case 54:
+                    case SCR_NODE_QUEUE:
                         if (visit_ == null)
                         {
                             ReturnQueue(false);
@@ -1926,12 +1926,12 @@ namespace game
 
                         break;
 
-                    case 56:
+                    case SCR_PAY_VISIT_CHARGE:
 
                         Building chargedBuilding = visit_;
                         // In state 4 the bill goes to home_, otherwise to visit_. Nothing is paid
                         // if that is null.
-                        if (state_ == 4)
+                        if (state_ == STATE_HOME)
                         {
                             chargedBuilding = home_;
                         }
@@ -1953,7 +1953,7 @@ namespace game
                         continue;
 
 
-                    case 57:
+                    case SCR_PAY_VISIT_SATISFACTION:
 
                         Building satisfiedBuilding = null;
 
@@ -1968,7 +1968,7 @@ namespace game
                                 satisfiedBuilding = h.workshop_;
                             }
                         }
-                        else if (state_ == 4)
+                        else if (state_ == STATE_HOME)
                         {
                             satisfiedBuilding = home_;
                         }
@@ -1993,12 +1993,12 @@ namespace game
 
                         continue;
 
-                    case 58:
+                    case SCR_HEAD_DIR:
                         headDir_ = commands[1];
                         script_.RemoveElementAt(0);
                         continue;
 
-                    case 59:
+                    case SCR_SET_QUEUE:
                         if (commands[6] == -1)
                         {
                             SetQueue(commands[1], commands[2], commands[3], commands[4], commands[5]);
@@ -2010,13 +2010,13 @@ namespace game
                         script_.RemoveElementAt(0);
                         continue;
 
-                    case 60:
+                    case SCR_AURA:
                         auraLevel_ = commands[1];
                         auraTime_ = commands[2];
                         script_.RemoveElementAt(0);
                         continue;
 
-                    case 61:
+                    case SCR_EXCHANGE_CHECK:
 
                         if (visit_ != null)
                         {
@@ -2024,7 +2024,7 @@ namespace game
                             {
                                 Human h = (Human)(map_.humans_[1].ElementAt(i));
                                 if (h.queueXi_ == -1 || h.queueBaseNode_ == -1 || h.visit_ != visit_ ||
-                                    h.state_ != 3 || h == this)
+                                    h.state_ != STATE_VISIT || h == this)
                                 {
                                     continue;
                                 }
@@ -2047,7 +2047,7 @@ namespace game
 
                         continue;
                         
-                    case 62:
+                    case SCR_EXCHANGE_CALL:
                         // Staged exchange. At tick 5 the target is checked. At the next stage both
                         // guests are paired. Once the counter reaches the last stage both head
                         // directions are cleared and the target's receive command is removed.
@@ -2060,9 +2060,9 @@ namespace game
                         if (commands[3] == 5)
                         {
                             Human target = apdat_.GetNodeHuman(visit_, commands[1]);
-                            if (target != null && target.state_ == 3)
+                            if (target != null && target.state_ == STATE_VISIT)
                             {
-                                SetFukidashi(SCR_CHECK_OUT, 20);
+                                SetFukidashi(23, 20);
                             }
                             else
                             {
@@ -2072,13 +2072,13 @@ namespace game
                             }
                         }
                         
-                        if (commands[3] == SCR_DECK_CHANGE)
+                        if (commands[3] == 30)
                         {
                             Human target = apdat_.GetNodeHuman(visit_, commands[1]);
-                            if (target != null && target.state_ == 3)
+                            if (target != null && target.state_ == STATE_VISIT)
                             {
                                 target.headDir_ = (commands[2] + 2) % 4;
-                                target.SetFukidashi(SCR_ESTIMATION, 20);
+                                target.SetFukidashi(25, 20);
                                 auraLevel_ += 5;
                                 auraTime_ = -1;
                                 target.auraLevel_ += 5;
@@ -2113,7 +2113,7 @@ namespace game
                             }
                         }
                         
-                        if (commands[3] >= SCR_SET_NODE_ARG)
+                        if (commands[3] >= 50)
                         {
                             Human target = apdat_.GetNodeHuman(visit_, commands[1]);
                             if (target != null)
@@ -2134,27 +2134,27 @@ namespace game
 
                         break;
 
-                    case 63:
+                    case SCR_EXCHANGE_CALL_RECV:
                         break;
 
-                    case 64:
+                    case SCR_EXCURSION_GAUGE:
 
                         // A positive value in the shared save slot blocks any new start, and the
                         // command is removed without doing anything.
-                        if (apdat_.save_.ints[SCR_EXCHANGE_CALL] > 0)
+                        if (apdat_.save_.ints[62] > 0)
                         {
                             break;
                         }
                         
                         if (commands[3] != -1)
                         {
-                            apdat_.save_.ints[SCR_EXCHANGE_CALL] = commands[2] * 100;
-                            apdat_.save_.ints[SCR_EXCHANGE_CALL_RECV] = 0;
+                            apdat_.save_.ints[62] = commands[2] * 100;
+                            apdat_.save_.ints[63] = 0;
                             apdat_.save_.ints[64] = 0;
-                            apdat_.save_.ints[SCR_EXCHANGE_CHECK] = commands[3];
+                            apdat_.save_.ints[61] = commands[3];
                             apdat_.AddEffectExcursion(commands[2]);
                             
-                            data.CountryData excursionData = apdat_.countryData_[apdat_.save_.ints[SCR_TENNIS_SINGLE]];
+                            data.CountryData excursionData = apdat_.countryData_[apdat_.save_.ints[42]];
                             Human target = (Human)followers_.ElementAt(commands[3]);
                             target.excursionResult_ = new int[4];
                             target.excursionResult_[2] = excursionData.id_;
@@ -2174,7 +2174,7 @@ namespace game
                                         <= excursionData.excursionGauge_ + commands[2])
                                 {
                                     target.excursionResult_[1] = totalExcursionEventData.id_;
-                                    target.excursionResult_[3] = SCR_DANCE_SINGLE;
+                                    target.excursionResult_[3] = 40;
                                     
                                     AddCommandWait(16);
                                 }
@@ -2192,14 +2192,14 @@ namespace game
                         script_.RemoveElementAt(0);
                         continue;
 
-                    case 71:
+                    case SCR_EXCURSION_WAIT:
 
                         // Waits until no one in humans_[2] is in state 11.
                         bool ready = true;
                         for (int i = 0; i < map_.humans_[2].Size(); i ++)
                         {
                             Human h = (Human) (map_.humans_[2].ElementAt(i));
-                            if (h.state_ == 11)
+                            if (h.state_ == STATE_EXCURSION_EXEC)
                             {
                                 ready = false;
                             }
@@ -2212,16 +2212,16 @@ namespace game
                         script_.RemoveElementAt(0);
                         continue;
 
-                    case 66:
+                    case SCR_INVITE_FINISH:
                         InviteInvestFinish();
                         script_.RemoveElementAt(0);
                         continue;
 
-                    case 67:
+                    case SCR_ASCEND_DESCENT:
                         // Advances 2 per tick. At the threshold the deck steps one toward the
                         // target, and followers with FLAG_CLIMB_HELI move with it.
                         commands[2] += 2;
-                        if (commands[2] >= SCR_DECK_CHANGE)
+                        if (commands[2] >= 30)
                         {
                             int diff = commands[1] - deck_;
                             if (diff > 0)
@@ -2255,7 +2255,7 @@ namespace game
                         }
                         break;
 
-                    case 68:
+                    case SCR_ROPE:
                         // Moves rope_ toward the target in steps and clamps at the target, so the
                         // equality test below is reached exactly.
                         if (rope_ < commands[1])
@@ -2275,7 +2275,7 @@ namespace game
 
                         break;
 
-                    case 70:
+                    case SCR_CLIMB_DOWN:
                         // Climb-down orders are given to followers only on the first tick, when
                         // commands[3] is still 0.
                         if (commands[3] == 0 && followers_ != null && followers_.Size() > 0)
@@ -2283,12 +2283,12 @@ namespace game
                             for (int i = 0; i < followers_.Size(); i ++)
                             {
                                 Human h = (Human) (followers_.ElementAt(i));
-                                h.flag_ = BitUtil.Off(h.flag_, 64);
+                                h.flag_ = BitUtil.Off(h.flag_, FLAG_TRACE);
                                 h.AddCommandMoveRoute((int) x_, (int) y_, 0, 0);
-                                h.AddCommandState(16);
+                                h.AddCommandState(STATE_CLIMB);
                                 h.AddCommandClimbDown(commands[1]);
-                                h.AddCommandState(0);
-                                h.AddCommandFlagOn(64);
+                                h.AddCommandState(STATE_NORMAL);
+                                h.AddCommandFlagOn(FLAG_TRACE);
                             }
                         }
                         
@@ -2297,10 +2297,10 @@ namespace game
                         // hundredth of it is added to the progress. The remainder is carried into
                         // the next deck.
                         commands[2] += (commands[3] / 100);
-                        commands[3] += SCR_ESTIMATION;
-                        if (commands[2] > SCR_DECK_CHANGE)
+                        commands[3] += 25;
+                        if (commands[2] > 30)
                         {
-                            commands[2] = commands[2] % SCR_DECK_CHANGE;
+                            commands[2] = commands[2] % 30;
                             
                             if (deck_ < commands[1])
                             {
@@ -2319,18 +2319,18 @@ namespace game
                         }
                         break;
 
-                    case 69:
+                    case SCR_CLIMB_UP:
                         if (commands[3] == 0 && followers_ != null && followers_.Size() > 0)
                         {
                             for (int i = 0; i < followers_.Size(); i ++)
                             {
                                 Human h = (Human) (followers_.ElementAt(i));
-                                h.AddCommandFlagOff(64);
+                                h.AddCommandFlagOff(FLAG_TRACE);
                                 h.AddCommandMoveRoute((int) x_, (int) y_, 0, 0);
-                                h.AddCommandState(16);
+                                h.AddCommandState(STATE_CLIMB);
                                 h.AddCommandClimbUp(commands[1]);
-                                h.AddCommandState(0);
-                                h.AddCommandFlagOn(64);
+                                h.AddCommandState(STATE_NORMAL);
+                                h.AddCommandFlagOn(FLAG_TRACE);
                             }
                         }
                         
@@ -2344,9 +2344,9 @@ namespace game
                             commands[2] += 2;
                         }
                         
-                        if (commands[2] > SCR_DECK_CHANGE)
+                        if (commands[2] > 30)
                         {
-                            commands[2] = commands[2] % SCR_DECK_CHANGE;
+                            commands[2] = commands[2] % 30;
                             
                             if (deck_ < commands[1])
                             {
@@ -2365,8 +2365,8 @@ namespace game
                         }
                         break;
 
-                    case 72:
-                        apdat_.Push(new form.SubForm(SCR_SMOKE));
+                    case SCR_EXCURSION_RESULT:
+                        apdat_.Push(new form.SubForm(form.SubForm.TYPE_EXCURSION_RESULT));
                         script_.RemoveElementAt(0);
                         continue;
 					

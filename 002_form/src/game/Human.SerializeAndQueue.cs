@@ -352,7 +352,7 @@ namespace game {
 			ClearQueue();
 			Map.RouteNode[][] nodes = null;
 			Map.RouteNode last = null;
-			if (type == 5) {
+			if (type == QUEUETYPE_EMBARK) {
 				queueDirection_ = 1;
 			}
 			else {
@@ -402,14 +402,14 @@ namespace game {
 			if (startXi == xi && startYi == yi && apdat_.GetLastQueueIndex(map_, deck_, xi, yi, type_) < 0) {
 				ClearScript();
 				queueIndex_ = 0;
-				ChangeState(0);
+				ChangeState(STATE_NORMAL);
 				ArriveQueue();
 			}
 			else {
-				AddCommandState(0);
+				AddCommandState(STATE_NORMAL);
 				// Type 5 walks to the centre of the chip one cell to the right of the goal, so
 				// that chip must exist.
-				if (type == 5) AddCommandMoveRoute(mapChips[yi][xi + 1].GetCenter(), 0, 0);
+				if (type == QUEUETYPE_EMBARK) AddCommandMoveRoute(mapChips[yi][xi + 1].GetCenter(), 0, 0);
 				else if (last != null && last.fromX_ != -1) {
 					int[] location = mapChips[(int)last.y_][(int)last.x_].GetCenter();
 					this.MoveStart(location[0], location[1], 0, false, offset, nodes);
@@ -429,7 +429,7 @@ namespace game {
 						Human h = (Human)map_.humans_[1].ElementAt(i);
 						if (h == this || h.queueType_ == -1 || h.queueBaseNode_ != -1 || h.deck_ != this.deck_) continue;
 						int[] script = h.GetFirstScript();
-						if (script != null && script[0] == 12 && script.Length != 2) {
+						if (script != null && script[0] == SCR_QUEUE && script.Length != 2) {
 							// Humans whose queue cell has no chip are skipped rather than
 							// dereferenced.
 							if (mapchips[h.queueYi_][h.queueXi_] == null) continue;
@@ -459,14 +459,14 @@ namespace game {
 				ClearScript();
 				ClearTarget();
 				ClearQueue();
-				ChangeState(0);
+				ChangeState(STATE_NORMAL);
 				visit_ = null;
 				if (home_ == null) {
 					ReturnExit();
 				}
 				else {
 					visit_ = home_;
-					SetTarget(map_, visit_.mapchip_.deck_, visit_.mapchip_.xi_, visit_.mapchip_.yi_, 0);
+					SetTarget(map_, visit_.mapchip_.deck_, visit_.mapchip_.xi_, visit_.mapchip_.yi_, TARGETTYPE_MODEL);
 				}
 			}
 		}
@@ -491,7 +491,7 @@ namespace game {
 			// For type 1 humans at a multi-seat model, a random free seat is chosen from those not
 			// already held, by base node, by others at the same building or cell. When no seat is
 			// free, queueIndex_ is left unchanged.
-			if (type_ == 1 && cm.capacity_ > 1) {
+			if (type_ == TYPE_CUSTOMER && cm.capacity_ > 1) {
 				bool[] seats = new bool[cm.capacity_];
 				for (int i = 0; i < map_.humans_[1].Size(); i++) {
 					Human h = (Human)map_.humans_[1].ElementAt(i);
@@ -512,7 +512,7 @@ namespace game {
 					queueIndex_ = ((java.lang.JInteger)empties.ElementAt(emptyIndex)).IntValue();
 				}
 			}
-			if (queueType_ == 7 && cm.id_ == 143) {
+			if (queueType_ == QUEUETYPE_WORKSHOP && cm.id_ == 143) {
 				queueIndex_ = cm.nodeTable_[1][0][0];
 			}
 			// The chosen index becomes the base and current node, and queueIndex_ resets to 0.
@@ -522,12 +522,12 @@ namespace game {
 			int dstX = apdat_.GetIsometricX(mapChip.xi_, mapChip.yi_) + cm.nodes_[queueBaseNode_][2];
 			int dstY = apdat_.GetIsometricY(mapChip.xi_, mapChip.yi_) + cm.nodes_[queueBaseNode_][3];
 			int dstDir = cm.nodes_[queueBaseNode_][4];
-			if (queueType_ == 5) {
-				dstX = apdat_.GetIsometricX(mapChip.xi_, mapChip.yi_) + Human.SCR_CHECK_IN - 8;
+			if (queueType_ == QUEUETYPE_EMBARK) {
+				dstX = apdat_.GetIsometricX(mapChip.xi_, mapChip.yi_) + 22 - 8;
 				dstY = apdat_.GetIsometricY(mapChip.xi_, mapChip.yi_) + 11 + 4;
 				dstDir = 2;
 			}
-			if (queueType_ == 6) {
+			if (queueType_ == QUEUETYPE_EXCURSION) {
 				dstDir = 1;
 			}
 			// The x difference is halved, presumably for the isometric ratio, so the walk is
@@ -542,11 +542,11 @@ namespace game {
 			if (dstDir != -1) {
 				AddCommandRotate(dstDir);
 			}
-			if (queueType_ == 1) {
+			if (queueType_ == QUEUETYPE_PICK_PUT) {
 			}
-			else if (queueType_ == 4) {
+			else if (queueType_ == QUEUETYPE_VISIT) {
 				if (visit_ != null) cm = visit_.model_;
-				if (cm != null && cm.id_ == SCR_PAY_VISIT_SATISFACTION) {
+				if (cm != null && cm.id_ == 57) {
 					int[] center = apdat_.GetCellCenter(mapChip.xi_, mapChip.yi_);
 					// A separate flying human is created on map 0 at this cell's centre, and the
 					// visitor switches to state 17.
@@ -555,44 +555,44 @@ namespace game {
 					h.deck_ = 14;
 					h.inviteInvest_ = inviteInvest_;
 					h.SetPosition(center[0], center[1], 2);
-					h.ChangeState(15);
+					h.ChangeState(STATE_HOVERING);
 					h.AddCommandAscendDescent(mapChip.deck_ + 3);
 					h.AddCommandWait(20, false);
 					h.AddCommandRope(90, 9);
 					dir_ = 3;
-					AddCommandState(17);
+					AddCommandState(STATE_HELI_WAIT);
 				}
 				else {
 					AddCommandWait(3 * 0 + 2);
 					AddCommandSetVisitNode(queueBaseNode_);
-					AddCommandState(3);
+					AddCommandState(STATE_VISIT);
 				}
 			}
-			else if (queueType_ == 0) {
+			else if (queueType_ == QUEUETYPE_HOME) {
 				AddCommandWait(4);
-				AddCommandState(4);
+				AddCommandState(STATE_HOME);
 				AddCommandClearQueue();
 			}
-			else if (queueType_ == 5) {
+			else if (queueType_ == QUEUETYPE_EMBARK) {
 				AddCommandEmbark();
 			}
-			else if (queueType_ == 6) {
+			else if (queueType_ == QUEUETYPE_EXCURSION) {
 				for (int i = 0; i < followers_.Size(); i++) {
 					Human follower = (Human)followers_.ElementAt(i);
 					follower.dir_ = 1;
 					follower.frame_ = 0;
 				}
-				AddCommandState(8);
+				AddCommandState(STATE_EXCURSION_WAIT);
 			}
-			else if (queueType_ == 7) {
+			else if (queueType_ == QUEUETYPE_WORKSHOP) {
 				AddCommandSetVisitNode(queueBaseNode_);
-				AddCommandState(2);
+				AddCommandState(STATE_WORKSHOP);
 				ClearQueue();
 			}
 			// For queue types 4 and 0, followers are handed to the same queue with indices 0, 1, 2
 			// in list order. They are detached from this human, and its trace records are dropped.
 			if (followers_ != null) {
-				if (queueType_ == 4 || queueType_ == 0) {
+				if (queueType_ == QUEUETYPE_VISIT || queueType_ == QUEUETYPE_HOME) {
 					for (int i = 0; i < followers_.Size(); i++) {
 						Human h = (Human)followers_.ElementAt(i);
 						h.ClearQueue();
@@ -607,9 +607,9 @@ namespace game {
 						h.queueBaseNode_ = -1;
 						h.queueThisNode_ = -1;
 						h.visit_ = visit_;
-						h.ChangeState(0);
+						h.ChangeState(STATE_NORMAL);
 						h.AddCommandQueue(-1);
-						h.flag_ = bririlin.unity.util.BitUtil.Off(h.flag_, 64);
+						h.flag_ = bririlin.unity.util.BitUtil.Off(h.flag_, FLAG_TRACE);
 						h.follow_ = null;
 					}
 					followers_.RemoveAllElements();

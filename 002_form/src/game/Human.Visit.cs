@@ -25,7 +25,7 @@ namespace game
 			if(model.id_ == 3)
 			{
 			}
-			else if(model.id_ == SCR_BRIRILIN_STAND_SLEEP || model.id_ == 16 || model.id_ == SCR_PAY_VISIT_CHARGE)
+			else if(model.id_ == 77 || model.id_ == 16 || model.id_ == 56)
 			{
 				// Node args hold the ordered item index in slot 0 (-1 when none), a pending flag
 				// in slot 1 (0 when nothing is waiting) and the next scene in slot 2. Without a
@@ -37,7 +37,7 @@ namespace game
 				
 				int itemIndex = args[0];
 				ItemData itemData = apdat_.itemData_[itemIndex];
-				int nextScene = SCR_DANCE_SINGLE;
+				int nextScene = 40;
 				AddCommandWait(10);
 				// Each consumable clears the pending flag before its action is queued, so the next
 				// tick does not queue the same item again.
@@ -76,7 +76,7 @@ namespace game
 				AddCommandSetVisitNodeArg(queueBaseNode_, 2, nextScene);
 				return true;
 			}
-			else if(model.id_ == SCR_SET_QUEUE)
+			else if(model.id_ == 59)
 			{
 				int[] args = visit_.nodeArgs_[queueBaseNode_];
 				if(args.Length == 0 || args[1] == 0 || args[0] == -1)
@@ -87,7 +87,7 @@ namespace game
 				AddCommandSetVisitNodeArg(queueBaseNode_, 2, nextScene);
 				return true;
 			}
-			else if(model.id_ == SCR_AURA)
+			else if(model.id_ == 60)
 			{
 				AddCommandWait(5);
 				AddCommandRoulette();
@@ -98,7 +98,7 @@ namespace game
 				AddCommandRotate(0);
 				// Steps out to a fixed offset, pays satisfaction there, then returns to the
 				// starting cell before the charge is paid, so the visitor ends where it began.
-				AddCommandMove((int)x_ + SCR_DANCE_SINGLE, (int)y_ - 20, 0);
+				AddCommandMove((int)x_ + 40, (int)y_ - 20, 0);
 				AddCommandRotate(2);
 				AddCommandPayVisitSatisfaction();
 				AddCommandMove((int)x_, (int)y_, 0);
@@ -115,13 +115,13 @@ namespace game
 			{
 				// Once the remaining use time falls below the threshold, the first pending task is
 				// cleared by zeroing its second value.
-				if(visitTime_ > model.useTime_ - SCR_VENDOR && visit_.GetTaskSize() > 0)
+				if(visitTime_ > model.useTime_ - 36 && visit_.GetTaskSize() > 0)
 				{
 					int[] args = (int[])visit_.task_.FirstElement();
 					args[1] = 0;
 				}
 			}
-			else if(model.id_ == SCR_INVITE_FINISH)
+			else if(model.id_ == 66)
 			{
 				if(resumeTime != -1 && script[1] == resumeTime)
 				{
@@ -221,7 +221,7 @@ namespace game
 				// The default charge falls at 80% of the use time. For example, a use time of 100
 				// gives a resume tick of 80.
 				resumeTime = execTime * 80 / 100;
-				backTime = execTime * SCR_DECK_CHANGE / 100;
+				backTime = execTime * 30 / 100;
 				// Any order left by the previous visitor of this node is dropped, so Visit does
 				// not act on it.
 				if(queueBaseNode_ < visit_.nodeArgs_.Length && visit_.nodeArgs_[queueBaseNode_].Length > 0)
@@ -240,24 +240,24 @@ namespace game
 					// = 103, and the registered task ends at 100, 15 ticks before the end.
 					execTime = 115;
 					resumeTime = (int)(execTime * 0.9f);
-					backTime = (int)(execTime * SCR_DANCE_SINGLE / 100f);
+					backTime = (int)(execTime * 40 / 100f);
 
 					visit_.AddTask(new int[] { 0, execTime - 15, queueBaseNode_ });
 
 					AddCommandVisit(resumeTime, backTime, execTime);
 				}
-				else if(model.id_ == SCR_COME_INVITE)
+				else if(model.id_ == 65)
 				{
 					execTime = 87;
 					resumeTime = (int)(execTime * 0.9f);
-					backTime = (int)(execTime * SCR_DECK_CHANGE / 100f);
+					backTime = (int)(execTime * 30 / 100f);
 
 					visit_.AddTask(new int[] { 0, execTime - 15, queueBaseNode_ });
 					// The visit runs 5 ticks past execTime, so the charge and the task finish
 					// before the visit does.
 					AddCommandVisit(resumeTime, backTime, execTime + 5);
 				}
-				else if(model.id_ == SCR_BRIRILIN_STAND_SLEEP || model.id_ == 16)
+				else if(model.id_ == 77 || model.id_ == 16)
 				{
 					Vector keys = new Vector();
 					Vector adults = new Vector();
@@ -276,7 +276,7 @@ namespace game
 						}
 					}
 
-					if(model.id_ == SCR_BRIRILIN_STAND_SLEEP)
+					if(model.id_ == 77)
 					{
 						int itemIndex = ((JInteger)adults.ElementAt(AppData.Random(adults.Size()))).IntValue();
 
@@ -309,7 +309,7 @@ namespace game
 							apdat_.examLog_[0].item_ = new int[] { itemIndex1, itemIndex2 };
 					}
 				}
-				else if(model.id_ == SCR_PAY_VISIT_CHARGE)
+				else if(model.id_ == 56)
 				{
 					Vector adults = new Vector();
 					for(int i = 0; i < model.registEnableItems_.Length; i++)
@@ -321,7 +321,7 @@ namespace game
 					}
 					int chosenItem = ((JInteger)adults.ElementAt(AppData.Random(adults.Size()))).IntValue();
 					if(!Language.Japanese())
-						chosenItem = SCR_SCRIPT_BIND;
+						chosenItem = 26;
 
 					AddCommandWait(5);
 					AddCommandOrder(chosenItem);
@@ -330,7 +330,7 @@ namespace game
 					if(player.Check(FLAG_TRUNK))
 						apdat_.examLog_[0].item_ = new int[] { chosenItem };
 				}
-				else if(model.id_ == SCR_SET_QUEUE)
+				else if(model.id_ == 59)
 				{
 					// The poker flag is cleared first, so the first round runs without it and only
 					// the second round sets it.
@@ -345,7 +345,7 @@ namespace game
 					AddCommandVisit(int.MaxValue, int.MaxValue);
 					AddCommandFlagOff(FLAG_POKER);
 				}
-				else if(model.id_ == SCR_AURA)
+				else if(model.id_ == 60)
 				{
 					AddCommandWait(5);
 					AddCommandVisit(-1, -1);
@@ -355,13 +355,13 @@ namespace game
 					AddCommandWait(5);
 					AddCommandGetCommodity(0);
 					int[] arg = model.nodeTable_[1][0];//コマンド[値]
-					AddCommandState(0, false);
+					AddCommandState(STATE_NORMAL, false);
 					AddCommandStartNodeQueue(arg[0]);
-					AddCommandState(3, false);
+					AddCommandState(STATE_VISIT, false);
 					AddCommandRegi(0);
 					AddCommandClearQueue();
 				}
-				else if(model.id_ == SCR_CHIMPAN_STAND_BANANA)
+				else if(model.id_ == 76)
 				{
 					Vector keys = new Vector();
 					for(int i = 0; i < model.registEnableItems_.Length; i++)
@@ -376,7 +376,7 @@ namespace game
 					if(player.Check(FLAG_TRUNK))
 						apdat_.examLog_[0].item_ = new int[] { chosenItem };
 				}
-				else if(model.id_ == SCR_DECK_CHANGE)
+				else if(model.id_ == 30)
 				{
 					Vector adults = new Vector();
 					for(int i = 0; i < model.registEnableItems_.Length; i++)
@@ -391,8 +391,8 @@ namespace game
 					if(player.Check(FLAG_TRUNK))
 						apdat_.examLog_[0].item_ = new int[] { chosenItem };
 				}
-				else if(model.id_ == SCR_HEAD_DIR) AddCommandSlot();
-				else if(model.id_ == SCR_START_NODE_QUEUE)
+				else if(model.id_ == 58) AddCommandSlot();
+				else if(model.id_ == 53)
 				{
 					if(player.IsChimpan())
 						AddCommandChimpanGolf();
@@ -419,7 +419,7 @@ namespace game
 							apdat_.examLog_[0].partner_ = anotherNodeHuman.characterIndex_;
 					}
 				}
-				else if(model.id_ == SCR_MAP_CHANGE)
+				else if(model.id_ == 31)
 				{
 					if(player.IsChimpan())
 						AddCommandChimpanStandBanana();
@@ -441,7 +441,7 @@ namespace game
 						}
 					}
 				}
-				else if(model.id_ == SCR_INVITE_FINISH)
+				else if(model.id_ == 66)
 				{
 					// The invite reward is paid 10 ticks before the use time ends.
 					resumeTime = model.useTime_ - 10;
@@ -453,14 +453,14 @@ namespace game
 						apdat_.examLog_[0].item_ = new int[] { visit_.specialSetting_ };
 					AddCommandVisit(resumeTime, backTime);
 				}
-				else if(model.id_ == SCR_EMBARK && player.IsChimpan()) AddCommandChimpanSitBanana();
-				else if(model.id_ == SCR_EMBARK && player.IsBririlin()) AddCommandBririlinSitSleep();
+				else if(model.id_ == 55 && player.IsChimpan()) AddCommandChimpanSitBanana();
+				else if(model.id_ == 55 && player.IsBririlin()) AddCommandBririlinSitSleep();
 				else if(model.id_ == 134)
 				{
 					// The more stocked sunbath drinks there are, the higher the chance of one: 1
 					// in 4 with one drink, 1 in 2 with two or more.
-					if(model.itemUseNum_[SCR_VENDOR] == 1 && AppData.Random(4) == 0) AddCommandSunbathDrink(SCR_VENDOR);
-					else if(model.itemUseNum_[SCR_VENDOR] >= 2 && AppData.Random(2) == 0) AddCommandSunbathDrink(SCR_VENDOR);
+					if(model.itemUseNum_[36] == 1 && AppData.Random(4) == 0) AddCommandSunbathDrink(36);
+					else if(model.itemUseNum_[36] >= 2 && AppData.Random(2) == 0) AddCommandSunbathDrink(36);
 					else AddCommandVisit(resumeTime, backTime);
 				}
 				else AddCommandVisit(resumeTime, backTime);
@@ -492,7 +492,7 @@ namespace game
 		public bool Update(int index)
 		{
 			overwriteSeb_ = -1;
-			if(type_ == 1 && followers_ != null && followers_.Size() > 0)
+			if(type_ == TYPE_CUSTOMER && followers_ != null && followers_.Size() > 0)
 			{
 				// The loop runs backwards and re-checks the size, because followers that no longer
 				// follow this leader are removed during the loop.
@@ -561,22 +561,22 @@ namespace game
 				}
 			}
 
-			if(state_ == 13)
+			if(state_ == STATE_SHIP_WAIT)
 				frame_++;
 
 			bool script = Script();
 			if(!script)
 				return false;
 			
-			if(state_ == 3 && visit_ != null)
+			if(state_ == STATE_VISIT && visit_ != null)
 			{
 				int visitModelID = visit_.model_.id_;
-				flag_ = BitUtil.Off(flag_, 1);
+				flag_ = BitUtil.Off(flag_, FLAG_SWIMSUIT);
 				clothingWait_ = 0;
 
 				if(visitModelID == 134 || visitModelID == 132 || visitModelID == 131)
 				{
-					flag_ |= 1;
+					flag_ |= FLAG_SWIMSUIT;
 					clothingWait_ = 20;
 				}
 			}
@@ -585,11 +585,11 @@ namespace game
 			clothingWait_--;
 			if(clothingWait_ <= 0)
 			{
-				flag_ = BitUtil.Off(flag_, 1);
+				flag_ = BitUtil.Off(flag_, FLAG_SWIMSUIT);
 				clothingWait_ = 0;
 			}
 
-			if(type_ == 2)
+			if(type_ == TYPE_VEHICLE)
 			{
 				if(vx_ != 0 || vy_ != 0)
 				{
@@ -607,7 +607,7 @@ namespace game
 					for(int l = 0; l < map_.humans_[2].Size(); l++)
 					{
 						Human human = (Human)map_.humans_[2].ElementAt(l);
-						if(human == this || human.state_ == 11 || human.state_ == 1 || human.state_ == 18)
+						if(human == this || human.state_ == STATE_EXCURSION_EXEC || human.state_ == STATE_HIDE || human.state_ == STATE_BUS_RETURN_READY)
 							continue;
 						// Visitors on the open deck only block others on the same deck.
 						if((deck_ == openDeck || human.deck_ == openDeck) && (deck_ != human.deck_))
@@ -646,7 +646,7 @@ namespace game
 			}
 
 			int animSpeed = 1;
-			if(follow_ != null && Check(64) && follow_.traceRecords_ != null && follow_.traceRecords_.Length > 0 && (followIndex_ + 1) * 6 < follow_.traceRecordNum_)
+			if(follow_ != null && Check(FLAG_TRACE) && follow_.traceRecords_ != null && follow_.traceRecords_.Length > 0 && (followIndex_ + 1) * 6 < follow_.traceRecordNum_)
 			{
 				// The follower reads the leader's trace ring buffer 6 records back per place in
 				// line. For example, with index 20, follower 1 and a length of 64, it reads record
@@ -691,7 +691,7 @@ namespace game
 				}
 			}
 
-			if(state_ == 0)
+			if(state_ == STATE_NORMAL)
 			{
 				// Frame counters wrap below 2^30, so they never overflow.
 				if(characterIndex_ == 9)
@@ -699,25 +699,25 @@ namespace game
 				else if(vx_ != 0 || vy_ != 0)
 					frame_ = (frame_ + animSpeed) % 1073741823;
 			}
-			else if(state_ == 15)
+			else if(state_ == STATE_HOVERING)
 				frame_ = (frame_ + 1) % 1073741823;
-			else if(state_ == 2)
+			else if(state_ == STATE_WORKSHOP)
 				frame_ = 0;
-			else if(state_ == 12)
+			else if(state_ == STATE_EMBARK)
 			{
 				frame_++;
-				if(type_ == 1 && frame_ == SCR_DECK_CHANGE && home_ != null)
+				if(type_ == TYPE_CUSTOMER && frame_ == 30 && home_ != null)
 				{
 					home_.checkInFrame_ = 0;
 					home_.map_.UpdateBuildingList(home_);
 				}
 				// Save int 80 speeds up check-in: level 1 advances two frames per tick, and level
 				// 2 also skips 20 frames in the middle range. The building-list refresh is checked
-				// after each single step, so frame SCR_DECK_CHANGE is not skipped.
+				// after each single step, so frame 30 is not skipped.
 				if(apdat_.save_.ints[80] >= 1)
 				{
 					frame_++;
-					if(type_ == 1 && frame_ == SCR_DECK_CHANGE && home_ != null)
+					if(type_ == TYPE_CUSTOMER && frame_ == 30 && home_ != null)
 					{
 						home_.checkInFrame_ = 0;
 						home_.map_.UpdateBuildingList(home_);
@@ -725,22 +725,22 @@ namespace game
 				}
 				if(apdat_.save_.ints[80] >= 2)
 				{
-					if(20 <= frame_ && frame_ < SCR_DANCE_SINGLE)
+					if(20 <= frame_ && frame_ < 40)
 						frame_ += 20;
 				}
 			}
-			else if(state_ == 3 && visit_ != null)
+			else if(state_ == STATE_VISIT && visit_ != null)
 			{
 				frame_++;
 			}
-			else if(state_ == 13)
+			else if(state_ == STATE_SHIP_WAIT)
 			{
 			}
-			else if(state_ == 14)
+			else if(state_ == STATE_SHIP_SEND_OFF)
 				frame_++;
-			else if(state_ == 7)
+			else if(state_ == STATE_GANGWAYOFF_WAIT)
 				frame_++;
-			else if(state_ == 17)
+			else if(state_ == STATE_HELI_WAIT)
 				frame_++;
 			else
 				frame_ = 0;
@@ -797,7 +797,7 @@ namespace game
 			MapChip after = map_.GetMapChip(deck_, x_, y_);
 			// Exchange points are gained once, when the visitor steps onto a new chip of model
 			// type 1.
-			if(type_ == 1 && after != before && after != null && after.GetModelType() == 1)
+			if(type_ == TYPE_CUSTOMER && after != before && after != null && after.GetModelType() == 1)
 				AddExchangePoint(after.exchange_);
 
 			vx_ = 0;
@@ -807,7 +807,7 @@ namespace game
 			{
 				addSatisfactionFrame_++;
 				int maxSatisfaction = character.GetSatisfactionMax();
-				if(addSatisfactionFrame_ >= SCR_IDLE)
+				if(addSatisfactionFrame_ >= 21)
 				{
 					if(addSatisfactionValue_ != 0)
 					{
@@ -840,7 +840,7 @@ namespace game
 						}
 					}
 				}
-				if(addSatisfactionFrame_ >= SCR_DANCE_SINGLE)
+				if(addSatisfactionFrame_ >= 40)
 					addSatisfactionFrame_ = 0;
 			}
 
