@@ -59,8 +59,8 @@ namespace game {
                         // This assumes a model 145 building exists on this map. FirstElement is
                         // taken with no empty check.
                         MapChip mc = ((Building)this.map_.modelTable_[145].FirstElement()).mapchip_;
-                        int xi = (int)mc.xi_;
-                        int yi = (int)mc.yi_;
+                        int xi = mc.xi_;
+                        int yi = mc.yi_;
                         this.ChangeState(STATE_NORMAL);
                         this.AddCommandWait(20);
                         this.AddCommandMove(Human.apdat_.GetCellCenter(xi, yi), 0);
@@ -640,8 +640,8 @@ namespace game {
                         // Advance to the furthest empty chip toward the head, one row at a time,
                         // and stop at an occupied or null chip.
                         while (front != head) {
-                            if (Human.apdat_.GetQueueNum(this.map_, this.deck_, (int)front.xi_, front.yi_ + 1, 0) == 0) {
-                                MapChip next = this.map_.deck_[this.deck_].mapchips_[front.yi_ + 1][(int)front.xi_];
+                            if (Human.apdat_.GetQueueNum(this.map_, this.deck_, front.xi_, front.yi_ + 1, 0) == 0) {
+                                MapChip next = this.map_.deck_[this.deck_].mapchips_[front.yi_ + 1][front.xi_];
                                 if (next == null) {
                                     break;
                                 }
@@ -653,8 +653,8 @@ namespace game {
                         if (front != current) {
                             int steps = front.yi_ - current.yi_;
                             this.queueModelId_ = front.GetModelId();
-                            this.queueXi_ = (int)front.xi_;
-                            this.queueYi_ = (int)front.yi_;
+                            this.queueXi_ = front.xi_;
+                            this.queueYi_ = front.yi_;
                             this.ChangeState(STATE_NORMAL);
                             // Each row forward moves the sprite by 22 and 11 pixels.
                             // Followers move by the same offset to keep the formation.
@@ -702,9 +702,9 @@ namespace game {
             int[] costs = new int[chips.Length];
             int[] queues = new int[chips.Length];
             for (int k = 0; k < scores.Length; k++) {
-                Map.RouteNode node = Human.apdat_.GetNearNeighborNode(this.map_, nodeMap, chips[k].deck_, (int)chips[k].xi_, chips[k].yi_, 0);
+                Map.RouteNode node = Human.apdat_.GetNearNeighborNode(this.map_, nodeMap, chips[k].deck_, chips[k].xi_, chips[k].yi_, 0);
                 costs[k] = node.cost_ / 10;
-                queues[k] = this.GetQueueNum((int)chips[k].xi_, chips[k].yi_, this.type_);
+                queues[k] = this.GetQueueNum(chips[k].xi_, chips[k].yi_, this.type_);
                 int cost = costs[k];
                 if (range) {
                     // The range mode halves the distance weight, adds noise and also halves the
@@ -777,7 +777,7 @@ namespace game {
                         this.AddCommandRemove();
                         return true;
                     }
-                    this.AddCommandMoveRoute(Human.apdat_.GetCellCenter((int)mc.xi_ + 1, mc.yi_), 0, 0);
+                    this.AddCommandMoveRoute(Human.apdat_.GetCellCenter(mc.xi_ + 1, mc.yi_), 0, 0);
                     this.AddCommandRotate(0);
                     this.AddCommandState(STATE_EMBARK_WAIT);
                 }
@@ -795,10 +795,10 @@ namespace game {
                     // Walk back from the head chip toward lower rows until a free queue cell or
                     // the map edge is found.
                     while (true) {
-                        if (Human.apdat_.GetQueueNum(this.map_, (int)mc.deck_, (int)mc.xi_, mc.yi_, 0) == 0) {
+                        if (Human.apdat_.GetQueueNum(this.map_, mc.deck_, mc.xi_, mc.yi_, 0) == 0) {
                             break;
                         }
-                        MapChip next = this.map_.deck_[(int)mc.deck_].mapchips_[mc.yi_ - 1][(int)mc.xi_];
+                        MapChip next = this.map_.deck_[mc.deck_].mapchips_[mc.yi_ - 1][mc.xi_];
                         if (next == null) {
                             break;
                         }
@@ -806,11 +806,11 @@ namespace game {
                     }
                     int[] cell = this.map_.GetCellLocation((int)this.x_, (int)this.y_);
                     this.AddCommandMove(Human.apdat_.GetCellCenter(cell[0] + 2, cell[1]), 0);
-                    this.AddCommandMove(Human.apdat_.GetCellCenter(cell[0] + 2, (int)mc.yi_), 0);
-                    this.AddCommandSetQueue(QUEUETYPE_EXCURSION, (int)mc.xi_, (int)mc.yi_, 0, 0);
+                    this.AddCommandMove(Human.apdat_.GetCellCenter(cell[0] + 2, mc.yi_), 0);
+                    this.AddCommandSetQueue(QUEUETYPE_EXCURSION, mc.xi_, mc.yi_, 0, 0);
                     this.queueType_ = QUEUETYPE_EXCURSION;
-                    this.queueXi_ = (int)mc.xi_;
-                    this.queueYi_ = (int)mc.yi_;
+                    this.queueXi_ = mc.xi_;
+                    this.queueYi_ = mc.yi_;
                     this.queueModelId_ = mc.GetModelId();
                     this.queueDirection_ = 3;
                     this.queueIndex_ = -1;

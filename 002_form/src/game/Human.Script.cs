@@ -24,7 +24,7 @@ namespace game
 				{
 					// The head array stays in script_, so the counters that cases write into
 					// commands persist from tick to tick. There is no separate state object.
-					int[] commands = (int[]) GetFirstScript();
+					int[] commands = GetFirstScript();
 					int type = commands[0];
 					
 					switch (type)
@@ -833,7 +833,7 @@ namespace game
                         Building leaveBuilding = (Building) apdat_.maps_[1].modelTable_[145].FirstElement();
                         Building lineupBuilding = (Building) apdat_.maps_[1].modelTable_[147].FirstElement();
                         Building stairs = apdat_.maps_[1].GetGangway(137, 0);
-                        pos = apdat_.GetCellCenter((int) lineupBuilding.mapchip_.xi_, (int) lineupBuilding.mapchip_.yi_);
+                        pos = apdat_.GetCellCenter(lineupBuilding.mapchip_.xi_, lineupBuilding.mapchip_.yi_);
                         int min = 0;
                         bool unreserved = false;
                         // The three branches are exclusive. Members without a reservation come
@@ -873,7 +873,7 @@ namespace game
                             }
                             followers_.RemoveAllElements();
                             AddCommandWait(min + 20);
-                            AddCommandMove(apdat_.GetCellCenter((int) leaveBuilding.mapchip_.xi_, (int) leaveBuilding.mapchip_.yi_), 0);
+                            AddCommandMove(apdat_.GetCellCenter(leaveBuilding.mapchip_.xi_, leaveBuilding.mapchip_.yi_), 0);
                             AddCommandRemove();
                         }
                         else if (inviteInvest_ != -1)
@@ -1004,7 +1004,7 @@ namespace game
                             }
                             inviteInvest_ = -1;
                             followers_.RemoveAllElements();
-                            AddCommandMove(apdat_.GetCellCenter((int) leaveBuilding.mapchip_.xi_, (int) leaveBuilding.mapchip_.yi_), 0);
+                            AddCommandMove(apdat_.GetCellCenter(leaveBuilding.mapchip_.xi_, leaveBuilding.mapchip_.yi_), 0);
                             AddCommandRemove();
                         }
 

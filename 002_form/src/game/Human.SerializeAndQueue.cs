@@ -411,7 +411,7 @@ namespace game {
 				// that chip must exist.
 				if (type == QUEUETYPE_EMBARK) AddCommandMoveRoute(mapChips[yi][xi + 1].GetCenter(), 0, 0);
 				else if (last != null && last.fromX_ != -1) {
-					int[] location = mapChips[(int)last.y_][(int)last.x_].GetCenter();
+					int[] location = mapChips[last.y_][last.x_].GetCenter();
 					this.MoveStart(location[0], location[1], 0, false, offset, nodes);
 				}
 				AddCommandQueue(waitTime);
@@ -533,8 +533,8 @@ namespace game {
 			// The x difference is halved, presumably for the isometric ratio, so the walk is
 			// skipped when the squared distance is under 4. For example, dx 4 and dy 1 give 2*2 +
 			// 1*1 = 5, so the human moves.
-			int halfDx = ((int)dstX - (int)x_) / 2;
-			int dy = ((int)dstY - (int)y_);
+			int halfDx = (dstX - (int)x_) / 2;
+			int dy = (dstY - (int)y_);
 			if (halfDx * halfDx + dy * dy >= 2 * 2) {
 				AddCommandMoveRoute(dstX, dstY, 0, 0);
 			}
