@@ -331,7 +331,7 @@ namespace game {
                                         if (chip == null || (!chip.CheckIndoor() && this.deck_ != this.map_.deck_.Length - 1 || chip.IsEmptyChip())) {
                                             continue;
                                         }
-                                        if (chip.GetModelId() == 26) {
+                                        if (chip.GetModelId() == Map.FLOOR) {
                                             special.AddElement(chip);
                                         } else if (chip.GetModelType() == 1) {
                                             candidates.AddElement(chip);
@@ -371,7 +371,7 @@ namespace game {
                             // This uses the same ranking as the fallback order above, with lower
                             // numbers preferred. Neighbours of equal or better rank are the only
                             // ones picked. current is known to be non-null here.
-                            if (current.GetModelId() == 26) {
+                            if (current.GetModelId() == Map.FLOOR) {
                                 rank = 1;
                             } else if (current.GetModelType() == 1) {
                                 rank = 0;
@@ -391,7 +391,7 @@ namespace game {
                                     continue;
                                 }
                                 int nextRank = 0;
-                                if (next.GetModelId() == 26) {
+                                if (next.GetModelId() == Map.FLOOR) {
                                     nextRank = 1;
                                 } else if (next.GetModelType() == 1) {
                                     nextRank = 0;
