@@ -612,8 +612,8 @@ namespace main
 				int baseTime = 0;
 				while (candidates.Size() > 0)
 				{
-					int index2 = Random(candidates.Size());
-					Character waiting = (Character)candidates.ElementAt(index2);
+					int waitingIndex = Random(candidates.Size());
+					Character waiting = (Character)candidates.ElementAt(waitingIndex);
 					int time = baseTime;
 					time += order * 10;
 					int[] element = new int[5]
@@ -628,7 +628,7 @@ namespace main
 					waiting.reserve_--;
 					if (waiting.reserve_ <= 0)
 					{
-						candidates.RemoveElementAt(index2);
+						candidates.RemoveElementAt(waitingIndex);
 					}
 					order++;
 				}
@@ -660,13 +660,13 @@ namespace main
 				}
 				else
 				{
-					int[] isometric2 = GetIsometric(12, 1);
+					int[] isometric = GetIsometric(12, 1);
 					crew.deck_ = ship.GetOpenDeck();
 					crew.flag_ |= 8192;
-					crew.SetPosition(isometric2[0] + 22, isometric2[1] + 11, 1);
+					crew.SetPosition(isometric[0] + 22, isometric[1] + 11, 1);
 					crew.ChangeState(0);
-					isometric2 = GetIsometric(13, 1);
-					crew.AddCommandMove(isometric2[0] + 22, isometric2[1] + 11);
+					isometric = GetIsometric(13, 1);
+					crew.AddCommandMove(isometric[0] + 22, isometric[1] + 11);
 					crew.AddCommandFlagOff(8192);
 				}
 			}

@@ -139,15 +139,15 @@ namespace main
 					}
 				case 6: {
 						// 道具ゲット
-						int num = 1;
+						int count = 1;
 						if (2 < scr.Length) {
-							num = scr[2];
+							count = scr[2];
 						}
 						// Category 2 items grant the chip named by the first command of their own
 						// purchase script instead of adding item stock.
 						if (itemData_[scr[1]].category_ == 2) {
-							int[][] script2 = itemData_[scr[1]].purchaseScript_;
-							haveChipModels_[script2[0][1]] = haveChipModels_[script2[0][1]] + num;
+							int[][] purchaseScript = itemData_[scr[1]].purchaseScript_;
+							haveChipModels_[purchaseScript[0][1]] = haveChipModels_[purchaseScript[0][1]] + count;
 						} else {
 							// A theater item is only unlocked. It gets no stock, and the break
 							// also skips the message below.
@@ -158,16 +158,16 @@ namespace main
 								}
 								break;
 							}
-							itemData_[scr[1]].stock_ = itemData_[scr[1]].stock_ + num;
+							itemData_[scr[1]].stock_ = itemData_[scr[1]].stock_ + count;
 							if (itemData_[scr[1]].state_ == 0) {
 								itemData_[scr[1]].ChangeState(1);
 							}
 						}
 						// メッセージ表示
 						if (3 < scr.Length && scr[3] == 1) {
-							ExecEvent(EVENT_ITEM, itemData_[scr[1]].name_ + "\t" + JString.ValueOf(num), null);
+							ExecEvent(EVENT_ITEM, itemData_[scr[1]].name_ + "\t" + JString.ValueOf(count), null);
 						} else if (popup) {
-							AddPopupMessage(2, MyFormBase.LT("『<co=000080><0></co>』获得了<1>个", itemData_[scr[1]].name_ + "\t" + num));
+							AddPopupMessage(2, MyFormBase.LT("『<co=000080><0></co>』获得了<1>个", itemData_[scr[1]].name_ + "\t" + count));
 						}
 						break;
 					}
@@ -1114,14 +1114,14 @@ namespace main
 								// Example: 5000 gives commaNum 1, so its 3 trailing digits plus
 								// the separator are replaced by unit frame 1 of seb 60.
 								if (bigNum > 0) {
-									int num = 100;
+									int divisor = 100;
 									for (int j = 0; j < 7; j++) {
-										if (bigNum % num == 0) {
+										if (bigNum % divisor == 0) {
 											commaNum = j;
 										} else {
 											break;
 										}
-										num *= 10;
+										divisor *= 10;
 									}
 								}
 								int commaSize = 0;

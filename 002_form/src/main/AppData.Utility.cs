@@ -113,15 +113,15 @@ namespace main
 
         public Vector DeserializeHumans(InputStream stream)
         {
-            int num = StreamUtil.ReadInt(stream);
-            if (num == -1)
+            int count = StreamUtil.ReadInt(stream);
+            if (count == -1)
             {
                 return null;
             }
 
             // Every Human is created before any of them reads its data.
             Vector vector = new Vector();
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < count; i++)
             {
                 Human @object = new Human(null);
                 vector.AddElement(@object);
@@ -157,8 +157,8 @@ namespace main
         public Vector DeserializeScripts(InputStream stream)
         {
             Vector vector = new Vector();
-            int num = StreamUtil.ReadInt(stream);
-            for (int i = 0; i < num; i++)
+            int count = StreamUtil.ReadInt(stream);
+            for (int i = 0; i < count; i++)
             {
                 int[] array = new int[StreamUtil.ReadInt(stream)];
                 for (int j = 0; j < array.Length; j++)
@@ -186,16 +186,16 @@ namespace main
                 return;
             }
 
-            int num = 0;
+            int count = 0;
             for (int i = 0; i < stock.Length; i++)
             {
                 if (stock[i] > 0)
                 {
-                    num++;
+                    count++;
                 }
             }
 
-            StreamUtil.WriteInt(os, num);
+            StreamUtil.WriteInt(os, count);
             for (int j = 0; j < stock.Length; j++)
             {
                 if (stock[j] > 0)
@@ -208,8 +208,8 @@ namespace main
 
         public int[] DeserializeStock(InputStream stream)
         {
-            int num = StreamUtil.ReadInt(stream);
-            if (num == -1)
+            int count = StreamUtil.ReadInt(stream);
+            if (count == -1)
             {
                 return null;
             }
@@ -217,10 +217,10 @@ namespace main
             // The array is sized to itemData_.Length, not to the written count. Entries that were
             // not written come back as 0.
             int[] array = new int[itemData_.Length];
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < count; i++)
             {
-                int num2 = StreamUtil.ReadByte(stream);
-                array[num2] = StreamUtil.ReadShort(stream);
+                int itemIndex = StreamUtil.ReadByte(stream);
+                array[itemIndex] = StreamUtil.ReadShort(stream);
             }
 
             return array;
@@ -455,19 +455,19 @@ namespace main
         /// </summary>
         public int[] GetCrossPoint(int x1, int y1, int x2, int y2, bool side)
         {
-            int num = TransformTopViewX(x1, y1);
-            int num2 = TransformTopViewY(x1, y1);
-            int num3 = TransformTopViewX(x2, y2);
-            int num4 = TransformTopViewY(x2, y2);
+            int topX1 = TransformTopViewX(x1, y1);
+            int topY1 = TransformTopViewY(x1, y1);
+            int topX2 = TransformTopViewX(x2, y2);
+            int topY2 = TransformTopViewY(x2, y2);
             if (side)
             {
-                crossPointTmp_[0] = TransformIsometricViewX(num3, num2);
-                crossPointTmp_[1] = TransformIsometricViewY(num3, num2);
+                crossPointTmp_[0] = TransformIsometricViewX(topX2, topY1);
+                crossPointTmp_[1] = TransformIsometricViewY(topX2, topY1);
             }
             else
             {
-                crossPointTmp_[0] = TransformIsometricViewX(num, num4);
-                crossPointTmp_[1] = TransformIsometricViewY(num, num4);
+                crossPointTmp_[0] = TransformIsometricViewX(topX1, topY2);
+                crossPointTmp_[1] = TransformIsometricViewY(topX1, topY2);
             }
 
             return crossPointTmp_;
@@ -475,14 +475,14 @@ namespace main
 
         public int[][] GetCrossPoint(int x1, int y1, int x2, int y2)
         {
-            int num = TransformTopViewX(x1, y1);
-            int num2 = TransformTopViewY(x1, y1);
-            int num3 = TransformTopViewX(x2, y2);
-            int num4 = TransformTopViewY(x2, y2);
-            crossPoint2Tmp_[0][0] = TransformIsometricViewX(num3, num2);
-            crossPoint2Tmp_[0][1] = TransformIsometricViewY(num3, num2);
-            crossPoint2Tmp_[1][0] = TransformIsometricViewX(num, num4);
-            crossPoint2Tmp_[1][1] = TransformIsometricViewY(num, num4);
+            int topX1 = TransformTopViewX(x1, y1);
+            int topY1 = TransformTopViewY(x1, y1);
+            int topX2 = TransformTopViewX(x2, y2);
+            int topY2 = TransformTopViewY(x2, y2);
+            crossPoint2Tmp_[0][0] = TransformIsometricViewX(topX2, topY1);
+            crossPoint2Tmp_[0][1] = TransformIsometricViewY(topX2, topY1);
+            crossPoint2Tmp_[1][0] = TransformIsometricViewX(topX1, topY2);
+            crossPoint2Tmp_[1][1] = TransformIsometricViewY(topX1, topY2);
             return crossPoint2Tmp_;
         }
 
@@ -591,45 +591,45 @@ namespace main
         /// </summary>
         public Map.RouteNode GetNearNeighborNode(Map map, Map.RouteNode[][] nodeMap, int deck, int x, int y, int routeType)
         {
-            int num = 1;
+            int tableCount = 1;
             getNearNeighborNode_list[0] = routeType;
             if (routeType == -1)
             {
-                num = 2;
+                tableCount = 2;
                 getNearNeighborNode_list[0] = 0;
                 getNearNeighborNode_list[1] = 1;
             }
 
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < tableCount; i++)
             {
-                int num2 = int.MaxValue;
+                int bestCost = int.MaxValue;
                 Map.RouteNode routeNode = null;
-                int num3 = getNearNeighborNode_list[i];
+                int routeTable = getNearNeighborNode_list[i];
                 MapChip mapChip = map.deck_[deck].mapchips_[y][x];
                 if (mapChip == null)
                 {
                     continue;
                 }
 
-                for (int j = 0; j < mapChip.neighborRouteCost_[num3].Length; j++)
+                for (int j = 0; j < mapChip.neighborRouteCost_[routeTable].Length; j++)
                 {
                     // A negative neighbour cost means there is no link in that direction. Only
                     // nodes with bit 1 of flag_ set are candidates.
-                    if (mapChip.neighborRouteCost_[num3][j] >= 0)
+                    if (mapChip.neighborRouteCost_[routeTable][j] >= 0)
                     {
-                        int num4 = x + DIRECT1[j][0];
-                        int num5 = y + DIRECT1[j][1];
-                        Map.RouteNode routeNode2 = nodeMap[num5][num4];
-                        if ((routeNode2.flag_ & 1) != 0)
+                        int neighborX = x + DIRECT1[j][0];
+                        int neighborY = y + DIRECT1[j][1];
+                        Map.RouteNode neighborNode = nodeMap[neighborY][neighborX];
+                        if ((neighborNode.flag_ & 1) != 0)
                         {
                             // The sum is done in long and capped at int.MaxValue. Because the
                             // comparison is strict against an int.MaxValue start, a capped sum is
                             // never picked.
-                            int num6 = (int)ClampMax(mapChip.neighborRouteCost_[num3][j] + (long)routeNode2.cost_, int.MaxValue);
-                            if (num6 < num2)
+                            int cost = (int)ClampMax(mapChip.neighborRouteCost_[routeTable][j] + (long)neighborNode.cost_, int.MaxValue);
+                            if (cost < bestCost)
                             {
-                                num2 = num6;
-                                routeNode = routeNode2;
+                                bestCost = cost;
+                                routeNode = neighborNode;
                             }
                         }
                     }
@@ -659,60 +659,60 @@ namespace main
             mapChip = mapChip.GetParent();
             xi = mapChip.xi_;
             yi = mapChip.yi_;
-            int num = 1;
-            int num2 = 1;
+            int width = 1;
+            int height = 1;
             if (mapChip != null)
             {
                 ChipModel model = mapChip.GetModel();
-                num = model.sizeWidth_;
-                num2 = model.sizeHeight_;
+                width = model.sizeWidth_;
+                height = model.sizeHeight_;
             }
 
             // The parent's cell is the far corner of the footprint. A 2x3 model anchored at (5, 7)
             // covers x 4..5 and y 5..7.
-            int num3 = xi - (num - 1);
-            int num4 = yi - (num2 - 1);
-            int[] array = new int[2] { 0, 1 };
-            foreach (int num5 in array)
+            int left = xi - (width - 1);
+            int top = yi - (height - 1);
+            int[] routeTables = new int[2] { 0, 1 };
+            foreach (int routeTable in routeTables)
             {
-                int num6 = int.MaxValue;
-                MapChip mapChip2 = null;
-                for (int j = 0; j < num2; j++)
+                int bestCost = int.MaxValue;
+                MapChip bestChip = null;
+                for (int j = 0; j < height; j++)
                 {
-                    for (int k = 0; k < num; k++)
+                    for (int k = 0; k < width; k++)
                     {
-                        mapChip = map.deck_[deck].mapchips_[num4 + j][num3 + k];
+                        mapChip = map.deck_[deck].mapchips_[top + j][left + k];
                         if (mapChip == null)
                         {
                             continue;
                         }
 
-                        for (int l = 0; l < mapChip.neighborRouteCost_[num5].Length; l++)
+                        for (int l = 0; l < mapChip.neighborRouteCost_[routeTable].Length; l++)
                         {
-                            if (mapChip.neighborRouteCost_[num5][l] < 0)
+                            if (mapChip.neighborRouteCost_[routeTable][l] < 0)
                             {
                                 continue;
                             }
 
-                            int num7 = mapChip.xi_ + DIRECT1[l][0];
-                            int num8 = mapChip.yi_ + DIRECT1[l][1];
-                            Map.RouteNode routeNode = nodeMap[num8][num7];
+                            int neighborX = mapChip.xi_ + DIRECT1[l][0];
+                            int neighborY = mapChip.yi_ + DIRECT1[l][1];
+                            Map.RouteNode routeNode = nodeMap[neighborY][neighborX];
                             if ((routeNode.flag_ & 1) != 0)
                             {
-                                int num9 = (int)ClampMax(mapChip.neighborRouteCost_[num5][l] + (long)routeNode.cost_, int.MaxValue);
-                                if (num9 < num6)
+                                int cost = (int)ClampMax(mapChip.neighborRouteCost_[routeTable][l] + (long)routeNode.cost_, int.MaxValue);
+                                if (cost < bestCost)
                                 {
-                                    num6 = num9;
-                                    mapChip2 = mapChip;
+                                    bestCost = cost;
+                                    bestChip = mapChip;
                                 }
                             }
                         }
                     }
                 }
 
-                if (mapChip2 != null)
+                if (bestChip != null)
                 {
-                    return mapChip2;
+                    return bestChip;
                 }
             }
 
@@ -725,38 +725,38 @@ namespace main
         /// </summary>
         public static int[] GetIntArray(string src)
         {
-            string[] array = StringUtil.Split(src, ",");
-            int[] array2 = new int[array.Length];
-            for (int i = 0; i < array2.Length; i++)
+            string[] parts = StringUtil.Split(src, ",");
+            int[] values = new int[parts.Length];
+            for (int i = 0; i < values.Length; i++)
             {
-                array2[i] = JInteger.ParseInt(array[i]);
+                values[i] = JInteger.ParseInt(parts[i]);
             }
 
-            return array2;
+            return values;
         }
 
         public static int[][] GetInt2Array(string src)
         {
-            string[] array = StringUtil.Split(src, "&");
-            int[][] array2 = new int[array.Length][];
-            for (int i = 0; i < array2.Length; i++)
+            string[] parts = StringUtil.Split(src, "&");
+            int[][] values = new int[parts.Length][];
+            for (int i = 0; i < values.Length; i++)
             {
-                array2[i] = GetIntArray(array[i]);
+                values[i] = GetIntArray(parts[i]);
             }
 
-            return array2;
+            return values;
         }
 
         public static int[][][] GetInt3Array(string src)
         {
-            string[] array = StringUtil.Split(src, "@");
-            int[][][] array2 = new int[array.Length][][];
-            for (int i = 0; i < array2.Length; i++)
+            string[] parts = StringUtil.Split(src, "@");
+            int[][][] values = new int[parts.Length][][];
+            for (int i = 0; i < values.Length; i++)
             {
-                array2[i] = GetInt2Array(array[i]);
+                values[i] = GetInt2Array(parts[i]);
             }
 
-            return array2;
+            return values;
         }
 
         public int GetQueueNum(Map map, int deck, int xi, int yi, int type)
@@ -784,7 +784,7 @@ namespace main
                 vector = map.humans_[type];
             }
 
-            int num = 0;
+            int count = 0;
             if (vector != null)
             {
                 for (int i = 0; i < vector.Size(); i++)
@@ -795,26 +795,26 @@ namespace main
                         continue;
                     }
 
-                    int num2 = 1;
+                    int groupSize = 1;
                     if (human.followers_ != null)
                     {
-                        num2 += human.followers_.Size();
+                        groupSize += human.followers_.Size();
                     }
 
-                    Building building2 = null;
+                    Building queueBuilding = null;
                     if (deckMapChips[human.queueYi_][human.queueXi_] != null)
                     {
-                        building2 = deckMapChips[human.queueYi_][human.queueXi_].GetBuilding();
+                        queueBuilding = deckMapChips[human.queueYi_][human.queueXi_].GetBuilding();
                     }
 
-                    if ((building != null && building == building2) || (xi == human.queueXi_ && yi == human.queueYi_))
+                    if ((building != null && building == queueBuilding) || (xi == human.queueXi_ && yi == human.queueYi_))
                     {
-                        num += num2;
+                        count += groupSize;
                     }
                 }
             }
 
-            return num;
+            return count;
         }
 
         public int GetTargetNum(Map map, int deck, int xi, int yi, int type)
@@ -830,7 +830,7 @@ namespace main
         {
             MapChip[][] deckMapChips = map.GetDeckMapChips(deck);
             Building building = deckMapChips[yi][xi].GetBuilding();
-            int num = 0;
+            int count = 0;
             Vector vector = map.allHumans_;
             if (type != -1)
             {
@@ -845,10 +845,10 @@ namespace main
                     continue;
                 }
 
-                int num2 = 1;
+                int groupSize = 1;
                 if (human.followers_ != null)
                 {
-                    num2 += human.followers_.Size();
+                    groupSize += human.followers_.Size();
                 }
 
                 if (human.targetType_ != -1)
@@ -858,30 +858,30 @@ namespace main
                         continue;
                     }
 
-                    Building building2 = deckMapChips[human.targetY_][human.targetX_].GetBuilding();
+                    Building targetBuilding = deckMapChips[human.targetY_][human.targetX_].GetBuilding();
                     if (human.targetType_ == 0)
                     {
-                        if (building != null && building == building2 || (xi == human.targetX_ && yi == human.targetY_))
+                        if (building != null && building == targetBuilding || (xi == human.targetX_ && yi == human.targetY_))
                         {
-                            num += num2;
+                            count += groupSize;
                         }
                     }
                     else if (human.targetType_ == 1 && (xi == human.targetX_ && yi == human.targetY_))
                     {
-                        num += num2;
+                        count += groupSize;
                     }
                 }
                 else if (human.queueType_ != -1 && human.deck_ == deck)
                 {
-                    Building building3 = deckMapChips[human.queueYi_][human.queueXi_].GetBuilding();
-                    if ((building != null && building == building3) || (xi == human.queueXi_ && yi == human.queueYi_))
+                    Building queueBuilding = deckMapChips[human.queueYi_][human.queueXi_].GetBuilding();
+                    if ((building != null && building == queueBuilding) || (xi == human.queueXi_ && yi == human.queueYi_))
                     {
-                        num += num2;
+                        count += groupSize;
                     }
                 }
             }
 
-            return num;
+            return count;
         }
 
         /// <summary>
@@ -914,8 +914,8 @@ namespace main
                     continue;
                 }
 
-                Building building2 = deckMapChips[human.queueYi_][human.queueXi_].GetBuilding();
-                if ((building != null && building == building2) || (xi == human.queueXi_ && yi == human.queueYi_))
+                Building queueBuilding = deckMapChips[human.queueYi_][human.queueXi_].GetBuilding();
+                if ((building != null && building == queueBuilding) || (xi == human.queueXi_ && yi == human.queueYi_))
                 {
                     if (result < human.queueIndex_)
                     {
@@ -943,15 +943,15 @@ namespace main
                     continue;
                 }
 
-                int num = human.queueIndex_;
+                int lastIndex = human.queueIndex_;
                 if (human.followers_ != null)
                 {
-                    num += human.followers_.Size();
+                    lastIndex += human.followers_.Size();
                 }
 
-                if (result < num)
+                if (result < lastIndex)
                 {
-                    result = num;
+                    result = lastIndex;
                 }
             }
 
@@ -980,8 +980,8 @@ namespace main
                     continue;
                 }
 
-                Building building2 = deckMapChips[human.queueYi_][human.queueXi_].GetBuilding();
-                if ((building != null && building == building2) || (xi == human.queueXi_ && yi == human.queueYi_))
+                Building queueBuilding = deckMapChips[human.queueYi_][human.queueXi_].GetBuilding();
+                if ((building != null && building == queueBuilding) || (xi == human.queueXi_ && yi == human.queueYi_))
                 {
                     if (human.queueIndex_ == index)
                     {
@@ -1031,23 +1031,23 @@ namespace main
             if (human.queueType_ == 5)
             {
                 index++;
-                int[] array = deckMapChips[yi][xi].GetCenter();
-                int num = index / 4;
-                int num2 = index % 4;
-                if (num % 2 == 1)
+                int[] center = deckMapChips[yi][xi].GetCenter();
+                int row = index / 4;
+                int column = index % 4;
+                if (row % 2 == 1)
                 {
-                    num2 = 3 - index % 4;
+                    column = 3 - index % 4;
                 }
 
-                getOrderPosition_tmp[0] = array[0] - 6 + num2 * 7 * 2 + num * 7 * 2;
-                getOrderPosition_tmp[1] = array[1] + 3 + num2 * 7 - num * 7;
+                getOrderPosition_tmp[0] = center[0] - 6 + column * 7 * 2 + row * 7 * 2;
+                getOrderPosition_tmp[1] = center[1] + 3 + column * 7 - row * 7;
                 getOrderPosition_tmp[2] = -1;
                 if (index > 0)
                 {
-                    if (num % 2 == 0)
+                    if (row % 2 == 0)
                     {
                         getOrderPosition_tmp[2] = 3;
-                        if (num2 == 0)
+                        if (column == 0)
                         {
                             getOrderPosition_tmp[2] = 2;
                         }
@@ -1055,7 +1055,7 @@ namespace main
                     else
                     {
                         getOrderPosition_tmp[2] = 1;
-                        if (num2 == 3)
+                        if (column == 3)
                         {
                             getOrderPosition_tmp[2] = 2;
                         }
@@ -1070,95 +1070,95 @@ namespace main
             // with followers included. The result is at least 1.
             if (index > 0)
             {
-                int num3 = int.MaxValue;
-                int num4 = 0;
-                int num5 = 0;
+                int lowestIndex = int.MaxValue;
+                int lowestDirection = 0;
+                int aheadCount = 0;
                 for (int j = 0; j < map.humans_[1].Size(); j++)
                 {
-                    Human human2 = (Human)map.humans_[1].ElementAt(j);
-                    if (human2 == human)
+                    Human other = (Human)map.humans_[1].ElementAt(j);
+                    if (other == human)
                     {
                         continue;
                     }
 
-                    if (human2.queueXi_ != -1 && human2.queueXi_ == xi && human2.queueYi_ == yi && human2.queueIndex_ != -1 && human2.queueBaseNode_ == -1 && human2.deck_ == deck)
+                    if (other.queueXi_ != -1 && other.queueXi_ == xi && other.queueYi_ == yi && other.queueIndex_ != -1 && other.queueBaseNode_ == -1 && other.deck_ == deck)
                     {
-                        if (human2.queueIndex_ < num3)
+                        if (other.queueIndex_ < lowestIndex)
                         {
-                            num3 = human2.queueIndex_;
-                            num4 = human2.queueDirection_;
+                            lowestIndex = other.queueIndex_;
+                            lowestDirection = other.queueDirection_;
                         }
 
-                        int num6 = 1;
-                        if (human2.followers_ != null)
+                        int groupSize = 1;
+                        if (other.followers_ != null)
                         {
-                            num6 += human2.followers_.Size();
+                            groupSize += other.followers_.Size();
                         }
 
-                        if ((human2.queueDirection_ == dir && human2.queueIndex_ < index) || human2.queueIndex_ == 0)
+                        if ((other.queueDirection_ == dir && other.queueIndex_ < index) || other.queueIndex_ == 0)
                         {
-                            num5 += num6;
+                            aheadCount += groupSize;
                         }
                     }
                 }
 
-                if (num5 == 0 && num3 <= 1 && num4 != dir)
+                if (aheadCount == 0 && lowestIndex <= 1 && lowestDirection != dir)
                 {
-                    num5 = 1;
+                    aheadCount = 1;
                 }
 
-                if (num5 == 0 && index != 0)
+                if (aheadCount == 0 && index != 0)
                 {
-                    num5 = 1;
+                    aheadCount = 1;
                 }
 
-                index = num5;
+                index = aheadCount;
             }
 
             index++;
             ChipModel model = mapChip.GetModel();
-            int num7 = 0;
+            int queueType = 0;
             if (model != null)
             {
-                num7 = model.queueType_;
+                queueType = model.queueType_;
             }
 
             // The offset table is chosen by the model's queueType_, or by entry 0 when there is no
             // model. Indices past the end reuse the last entry, so a long queue stacks up there.
-            int[][] array2 = QUEUE_OFFSET[num7];
+            int[][] offsets = QUEUE_OFFSET[queueType];
             // Positions are measured from the neighbouring cell in direction dir, not from the
             // chip itself. That neighbour must exist on the grid.
-            int[] array3 = deckMapChips[yi + DIRECT1[dir][1]][xi + DIRECT1[dir][0]].GetCenter();
-            int[] array4 = array2[ClampMax(index, array2.Length - 1)];
-            int num8;
-            int num9;
+            int[] frontCenter = deckMapChips[yi + DIRECT1[dir][1]][xi + DIRECT1[dir][0]].GetCenter();
+            int[] offset = offsets[ClampMax(index, offsets.Length - 1)];
+            int offsetX;
+            int offsetY;
             if (dir == 0)
             {
-                num8 = array4[0];
-                num9 = array4[1];
+                offsetX = offset[0];
+                offsetY = offset[1];
             }
             else if (dir == 1)
             {
-                num8 = -array4[1];
-                num9 = array4[0];
+                offsetX = -offset[1];
+                offsetY = offset[0];
             }
             else if (dir == 2)
             {
-                num8 = -array4[0];
-                num9 = -array4[1];
+                offsetX = -offset[0];
+                offsetY = -offset[1];
             }
             else
             {
-                num8 = array4[1];
-                num9 = -array4[0];
+                offsetX = offset[1];
+                offsetY = -offset[0];
             }
 
             // Converts the rotated offset to screen units on the same 2:1 slope. For example,
             // offset (1, 0) with dir 0 moves the point by (+4, +2).
-            int num10 = array3[0] + num8 * 2 * 2 - num9 * 2 * 2;
-            int num11 = array3[1] + num8 * 2 + num9 * 2;
-            getOrderPosition_tmp[0] = num10;
-            getOrderPosition_tmp[1] = num11;
+            int x = frontCenter[0] + offsetX * 2 * 2 - offsetY * 2 * 2;
+            int y = frontCenter[1] + offsetX * 2 + offsetY * 2;
+            getOrderPosition_tmp[0] = x;
+            getOrderPosition_tmp[1] = y;
             getOrderPosition_tmp[2] = -1;
             return getOrderPosition_tmp;
         }
@@ -1172,73 +1172,73 @@ namespace main
             Vector vector = building.map_.humans_[1];
             if (index > 0)
             {
-                int num = int.MaxValue;
-                int num2 = 0;
+                int lowestIndex = int.MaxValue;
+                int aheadCount = 0;
                 for (int i = 0; i < vector.Size(); i++)
                 {
-                    Human human2 = (Human)vector.ElementAt(i);
-                    if (human2 == human || human2.visit_ != building || human2.queueThisNode_ != node || human2.queueIndex_ == -1 || human2.deck_ != building.mapchip_.deck_)
+                    Human other = (Human)vector.ElementAt(i);
+                    if (other == human || other.visit_ != building || other.queueThisNode_ != node || other.queueIndex_ == -1 || other.deck_ != building.mapchip_.deck_)
                     {
                         continue;
                     }
 
-                    if (human2.queueIndex_ < num)
+                    if (other.queueIndex_ < lowestIndex)
                     {
-                        num = human2.queueIndex_;
+                        lowestIndex = other.queueIndex_;
                     }
 
-                    int num3 = 1;
-                    if (human2.followers_ != null)
+                    int groupSize = 1;
+                    if (other.followers_ != null)
                     {
-                        num3 += human2.followers_.Size();
+                        groupSize += other.followers_.Size();
                     }
 
-                    if (human2.queueIndex_ < index || human2.queueIndex_ == 0)
+                    if (other.queueIndex_ < index || other.queueIndex_ == 0)
                     {
-                        num2 += num3;
+                        aheadCount += groupSize;
                     }
                 }
 
-                if (num2 == 0 && index != 0)
+                if (aheadCount == 0 && index != 0)
                 {
-                    num2 = 1;
+                    aheadCount = 1;
                 }
 
-                index = num2;
+                index = aheadCount;
             }
 
             ChipModel model = building.model_;
             int[] nodePosition = building.GetNodePosition(node);
-            int num4 = model.nodes_[node][9];
-            int num6;
-            int num7;
-            if (num4 == 0)
+            int nodeDirection = model.nodes_[node][9];
+            int stepX;
+            int stepY;
+            if (nodeDirection == 0)
             {
-                num6 = 0;
-                num7 = -1;
+                stepX = 0;
+                stepY = -1;
             }
-            else if (num4 == 1)
+            else if (nodeDirection == 1)
             {
-                num6 = 1;
-                num7 = 0;
+                stepX = 1;
+                stepY = 0;
             }
-            else if (num4 == 2)
+            else if (nodeDirection == 2)
             {
-                num6 = 0;
-                num7 = 1;
+                stepX = 0;
+                stepY = 1;
             }
             else
             {
-                num6 = -1;
-                num7 = 0;
+                stepX = -1;
+                stepY = 0;
             }
 
-            // With index 2 and node direction 1, num8 is 10, so the point moves by (+20, +10).
-            int num8 = 5 * index;
-            int num9 = nodePosition[0] + num6 * num8 * 2 - num7 * num8 * 2;
-            int num10 = nodePosition[1] + num6 * num8 + num7 * num8;
-            getOrderNodePosition[0] = num9;
-            getOrderNodePosition[1] = num10;
+            // With index 2 and node direction 1, distance is 10, so the point moves by (+20, +10).
+            int distance = 5 * index;
+            int x = nodePosition[0] + stepX * distance * 2 - stepY * distance * 2;
+            int y = nodePosition[1] + stepX * distance + stepY * distance;
+            getOrderNodePosition[0] = x;
+            getOrderNodePosition[1] = y;
             getOrderNodePosition[2] = 0;
             return getOrderNodePosition;
         }
@@ -1273,14 +1273,14 @@ namespace main
         public bool[] SbyteArrayToBoolean(byte[] src, int size)
         {
             ByteArrayInputStream byteArrayInputStream = new ByteArrayInputStream(src);
-            int num = StreamUtil.ReadInt(byteArrayInputStream);
+            int count = StreamUtil.ReadInt(byteArrayInputStream);
             if (size == -1)
             {
-                size = num;
+                size = count;
             }
 
             bool[] array = new bool[size];
-            for (int i = 0; i < num && i < array.Length; i++)
+            for (int i = 0; i < count && i < array.Length; i++)
             {
                 array[i] = StreamUtil.ReadByte(byteArrayInputStream) == 1;
             }
@@ -1314,14 +1314,14 @@ namespace main
         public int[] SbyteArrayToInt(byte[] src, int size)
         {
             ByteArrayInputStream byteArrayInputStream = new ByteArrayInputStream(src);
-            int num = StreamUtil.ReadInt(byteArrayInputStream);
+            int count = StreamUtil.ReadInt(byteArrayInputStream);
             if (size == -1)
             {
-                size = num;
+                size = count;
             }
 
             int[] array = new int[size];
-            for (int i = 0; i < num && i < array.Length; i++)
+            for (int i = 0; i < count && i < array.Length; i++)
             {
                 array[i] = StreamUtil.ReadInt(byteArrayInputStream);
             }
