@@ -709,7 +709,7 @@ namespace main
 				return;
 			}
 			for (int i = 0; i < map.humans_[2].Size(); i++) {
-				if (((Human)map.humans_[2].ElementAt(i)).state_ == 9) {
+				if (((Human)map.humans_[2].ElementAt(i)).state_ == Human.STATE_VEHICLE_READY) {
 					return;
 				}
 			}
@@ -718,7 +718,7 @@ namespace main
 			Human bus = CreateHuman(map, 2, CHARA_BUS);
 			bus.deck_ = head.deck_;
 			bus.SetPosition(spot[0], spot[1], 1);
-			bus.ChangeState(9);
+			bus.ChangeState(Human.STATE_VEHICLE_READY);
 		}
 
 		/// <summary>The excursion is over: empty buses on the port leave.</summary>

@@ -626,27 +626,27 @@ namespace main
                 }
             }
             bririlin.unity.ui.Font font = (g.GetFont((bririlin.unity.ui.Font)null));
-            int screenWidth = (EVENT_CRUISE_BONUS);
-            int screenHeight = (EVENT_CRUISE_BONUS);
-            // The window is centred on a square area whose side is EVENT_CRUISE_BONUS, then
+            int screenWidth = 240;
+            int screenHeight = 240;
+            // The window is centred on a square area whose side is 240, then
             // shifted down by GTop.
             int left = (screenWidth / 2 - (GWidth / 2));
             int top = ((screenHeight / 2 - (GHeight / 2)) + GTop);
-            g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(0, 12, RESGAME_SEB_TENNIS_BALL));
+            g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(0, 12, 64));
             g.DrawRect(((left - 1)), ((top - 2)), ((GWidth + 1)), ((GHeight + 2)));
-            g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(184, EVENT_FIRST_GOLF, 254));
+            g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(184, 222, 254));
             g.FillRect((left), ((top - 1)), (GWidth), (GHeight));
-            g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(153, EVENT_SECTION_ROOM_EXP, 255));
+            g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(153, 200, 255));
             // The title bar is 18 pixels tall. The body outline and the right shade start 18 below
             // the top and cover the remaining height.
             g.DrawRect((left), ((top - 1)), ((GWidth - 1)), (17));
             this.DrawSeb(g, (left + 1), top, this.resCom_.seb[10], this.resCom_.img, 0, 1000, 1000, (GWidth - 2), -1);
-            g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(EVENT_SECTION_ROOM_EXP, EVENT_FINANCE_INVEST, 253));
+            g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(200, 226, 253));
             g.DrawRect((left), (((top - 1) + 18)), ((GWidth - 1)), ((GHeight - 18)));
-            g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(151, 213, EVENT_BERRY_HINT));
+            g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(151, 213, 240));
             g.FillRect((left), (((top - 1) + GHeight)), (GWidth), (1));
             g.FillRect((((left + GWidth) - 1)), (((top - 1) + 18)), (1), ((GHeight - 18)));
-            g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(245, 255, EVENT_CARPET_DOWN));
+            g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(245, 255, 250));
             // The title is centred on the center argument, not on the window, so a window that is
             // not centred needs a matching center.
             g.DrawString(T_S, (center - (font.StringWidthF(T_S) / 2f)),
@@ -673,7 +673,7 @@ namespace main
             g.FillRect(((int)BoxX1), ((int)BoxY1), ((int)boxWidth), ((int)boxHeight));
             g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(0x9a, 220, 0xfc));
             g.DrawRect(((int)BoxX1), ((int)BoxY1), ((int)(boxWidth - 1)), ((int)(boxHeight - 1)));
-            g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(133, EVENT_SECTION_TOUR_EXP, EVENT_CARPET_UP));
+            g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(133, 190, 240));
             g.DrawRect(((int)(BoxX1 + 1)), ((int)(BoxY1 + 1)), ((int)((boxWidth - 2) - 1)), ((int)((boxHeight - 2) - 1)));
             // Corner sprites use frames head through head+3 in the order top-left, top-right,
             // bottom-right, bottom-left, so head must leave room for 4 frames.

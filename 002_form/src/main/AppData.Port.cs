@@ -423,10 +423,10 @@ namespace main
 			customerTask_ = new Vector();
 			if (!dock)
 			{
-				int customerType = 0;
+				int customerType = Human.CUSTOMERTYPE_CLUISE;
 				if (GetStartPort() != id)
 				{
-					customerType = 1;
+					customerType = Human.CUSTOMERTYPE_TRAVELER;
 				}
 				Vector candidates = new Vector();
 				// Runs before candidates are gathered, since it sets reserve_ on every character.
@@ -577,13 +577,13 @@ namespace main
 								human.flag_ |= 256;
 								if (save_.ints[58] == 0 || prevPort == id)
 								{
-									human.ChangeState(0);
-									human.SetQueue(5, gangwayTop.xi_ + 1, gangwayTop.yi_ - 1, 0);
+									human.ChangeState(Human.STATE_NORMAL);
+									human.SetQueue(Human.QUEUETYPE_EMBARK, gangwayTop.xi_ + 1, gangwayTop.yi_ - 1, 0);
 								}
 								else
 								{
-									human.dir_ = 3;
-									human.ChangeState(13);
+									human.dir_ = Human.DIR_LEFT;
+									human.ChangeState(Human.STATE_SHIP_WAIT);
 									if (prevPort != id)
 									{
 										// Moves the next spawn one row down the pier, wrapping to
@@ -648,7 +648,7 @@ namespace main
 					}
 				}
 				Human crew = CreateHuman(maps_[0], 0, 1);
-				crew.workType_ = 0;
+				crew.workType_ = Human.WORKTYPE_EMBARK;
 				Map ship = maps_[0];
 				if (prevPort == id)
 				{
@@ -656,7 +656,7 @@ namespace main
 					int[] isometric = GetIsometric(link[1] - 1, link[2]);
 					crew.SetPosition(isometric[0] + 22, isometric[1] + 11, 1);
 					crew.deck_ = ship.GetOpenDeck();
-					crew.ChangeState(0);
+					crew.ChangeState(Human.STATE_NORMAL);
 				}
 				else
 				{
@@ -664,7 +664,7 @@ namespace main
 					crew.deck_ = ship.GetOpenDeck();
 					crew.flag_ |= 8192;
 					crew.SetPosition(isometric[0] + 22, isometric[1] + 11, 1);
-					crew.ChangeState(0);
+					crew.ChangeState(Human.STATE_NORMAL);
 					isometric = GetIsometric(13, 1);
 					crew.AddCommandMove(isometric[0] + 22, isometric[1] + 11);
 					crew.AddCommandFlagOff(8192);
@@ -706,7 +706,7 @@ namespace main
 					}
 					localHuman.SetPosition(center[0], center[1], 2);
 					localHuman.deck_ = seatChip.deck_;
-					localHuman.ChangeState(0);
+					localHuman.ChangeState(Human.STATE_NORMAL);
 				}
 				if (GetStartPort() == id)
 				{
@@ -751,7 +751,7 @@ namespace main
 				}
 				else
 				{
-					if (customer.customerType_ != 0)
+					if (customer.customerType_ != Human.CUSTOMERTYPE_CLUISE)
 					{
 						continue;
 					}

@@ -183,7 +183,7 @@ namespace main
 						}
 						if (2 < scr.Length && scr[2] == 2) {
 							ChipModel m = chipModels_[scr[1]];
-							sf = new SubForm(17);
+							sf = new SubForm(SubForm.TYPE_NEW_BUILD);
 							sf.chipModel_ = m;
 							sf.arg1_ = 1;
 							sf.arg2_ = scr[3];
@@ -194,7 +194,7 @@ namespace main
 							if (scr.Length <= 2 || scr[2] == 1) {
 								if (chipModels_[scr[1]].state_ == 0) {
 									ChipModel m = chipModels_[scr[1]];
-									sf = new SubForm(17);
+									sf = new SubForm(SubForm.TYPE_NEW_BUILD);
 									sf.chipModel_ = m;
 									Push(sf);
 								}
@@ -242,7 +242,7 @@ namespace main
 							characters_[j].ChangeState(1);
 						}
 						if (ids.Size() > 0 && !already) {
-							sf = new SubForm(29);
+							sf = new SubForm(SubForm.TYPE_NEW_CUSTOMER);
 							sf.list1_ = new int[ids.Size()];
 							for (int i = 0; i < sf.list1_.Length; i++) {
 								sf.list1_[i] = ((JInteger)ids.ElementAt(i)).IntValue();
@@ -438,7 +438,7 @@ namespace main
 					}
 				case 36: {
 						InvestData ivd = investData_[scr[1]];
-						sf = new SubForm(43);
+						sf = new SubForm(SubForm.TYPE_INDUSTRY_RESULT);
 						sf.invest_ = ivd;
 						Push(sf);
 						break;
@@ -531,7 +531,7 @@ namespace main
 								}
 							}
 						} else if (scr[1] == 1) {
-							sf = new SubForm(41);
+							sf = new SubForm(SubForm.TYPE_DIPLOMATIC_RELATIONS);
 							// The last country in countryData_ is opened directly and shown in
 							// form 41.
 							countryData_[countryData_.Length - 1].ChangeState(2);
@@ -1042,7 +1042,7 @@ namespace main
 								continue;
 							}
 							MapChip mc = human.map_.GetMapChip(human.deck_, human.x_, human.y_);
-							if ((mc.viewFlag_ & FLAG_EXPL_CUSTOMER_FOLLOW) == 0) {
+							if ((mc.viewFlag_ & 6) == 0) {
 								continue;
 							}
 							int x = human.drawX_ - camX;
@@ -1057,7 +1057,7 @@ namespace main
 								continue;
 							}
 							MapChip mc = human.map_.GetMapChip(human.deck_, human.x_, human.y_);
-							if ((mc.viewFlag_ & FLAG_EXPL_CUSTOMER_FOLLOW) == 0) {
+							if ((mc.viewFlag_ & 6) == 0) {
 								continue;
 							}
 							int x = human.drawX_ - camX - 5;
@@ -1072,7 +1072,7 @@ namespace main
 								continue;
 							}
 							MapChip mc = human.map_.GetMapChip(human.deck_, human.x_, human.y_);
-							if ((mc.viewFlag_ & FLAG_EXPL_CUSTOMER_FOLLOW) == 0) {
+							if ((mc.viewFlag_ & 6) == 0) {
 								continue;
 							}
 							int x = human.drawX_ - camX + 2;
@@ -1099,7 +1099,7 @@ namespace main
 							if (mc.CheckChild()) {
 								mc = mc.GetBuilding().mapchip_;
 							}
-							if ((mc.viewFlag_ & FLAG_EXPL_CUSTOMER_FOLLOW) == 0) {
+							if ((mc.viewFlag_ & 6) == 0) {
 								continue;
 							}
 							if (ary[0] == 0) {

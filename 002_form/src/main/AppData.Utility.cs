@@ -859,14 +859,14 @@ namespace main
                     }
 
                     Building targetBuilding = deckMapChips[human.targetY_][human.targetX_].GetBuilding();
-                    if (human.targetType_ == 0)
+                    if (human.targetType_ == Human.TARGETTYPE_MODEL)
                     {
                         if (building != null && building == targetBuilding || (xi == human.targetX_ && yi == human.targetY_))
                         {
                             count += groupSize;
                         }
                     }
-                    else if (human.targetType_ == 1 && (xi == human.targetX_ && yi == human.targetY_))
+                    else if (human.targetType_ == Human.TARGETTYPE_POINT && (xi == human.targetX_ && yi == human.targetY_))
                     {
                         count += groupSize;
                     }
@@ -1028,7 +1028,7 @@ namespace main
             // Queue type 5 snakes in rows of 4 and reverses direction on every odd row. Input
             // index 3 becomes 4, which gives row 1 and column 3-0=3. That lands at center +(50,
             // 17) facing 2. Input index 0 lands at +(8, 10) facing 3.
-            if (human.queueType_ == 5)
+            if (human.queueType_ == Human.QUEUETYPE_EMBARK)
             {
                 index++;
                 int[] center = deckMapChips[yi][xi].GetCenter();

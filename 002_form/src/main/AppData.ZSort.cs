@@ -392,12 +392,12 @@ namespace main {
 							cruisingX += 4;
 						}
 						// クルージング時ははみ出したら見えなくする
-						bool isClipping = (cruisingX < EVENT_CRUISE_BONUS);
+						bool isClipping = (cruisingX < 240);
 						// The character is drawn only when the cruising edge is left of
-						// EVENT_CRUISE_BONUS, clipped to the strip between them. Otherwise nothing
+						// 240, clipped to the strip between them. Otherwise nothing
 						// is drawn for that character.
-						if (isClipping && EVENT_CRUISE_BONUS - cruisingX > 0) {
-							g.ClipRect(cruisingX, 0, EVENT_CRUISE_BONUS - cruisingX, 240, true);
+						if (isClipping && 240 - cruisingX > 0) {
+							g.ClipRect(cruisingX, 0, 240 - cruisingX, 240, true);
 							this.DrawHuman(g, object_[5], object_[6], object_[3], object_[4], human);
 							g.PopClip();
 						}
@@ -965,13 +965,13 @@ namespace main {
 				}
 				resGame_.DrawSeb(g, x, y, 55 + model.data_[0], 0);
 			}
-			if (model.id_ == 143)	/** 遠足 */
+			if (model.id_ == CHIP_EXCURSION)	/** 遠足 */
 			{
 				int[] node = model.nodes_[model.nodeTable_[1][0][0]];
 				DrawHuman(g, x + node[2], y + node[3], 3, 0, 0, characters_[2]);
 				resGame_.DrawSeb(g, x, y, 64, 0);
 			}
-			if (model.id_ == 138)	/** 劇場 */
+			if (model.id_ == CHIP_THEATER)	/** 劇場 */
 			{
 				resGame_.DrawSeb(g, x, y, 74, 0);
 				if (theaterAll)
@@ -1048,7 +1048,7 @@ namespace main {
 				// 透過度設定の時間積算
 				int[][] alpha = {
 					new int[]{0, 128, 220},
-					new int[]{20, CHIP_BEACH_SEA, 200},
+					new int[]{20, 160, 200},
 					new int[]{40, 128, 220},
 				};
 				

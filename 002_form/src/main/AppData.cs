@@ -277,7 +277,7 @@ namespace main {
 			for (int i = 0 ; i < maps_[1].humans_[1].Size() ; i ++) {
 				Human work = (Human)maps_[1].humans_[1].ElementAt(i);
 				int[] script = work.GetFirstScript();
-				if (script != null && script[0] == 7) {
+				if (script != null && script[0] == Human.SCR_WAIT) {
 					work.script_.RemoveElementAt(0);
 				}
 			}
@@ -365,7 +365,7 @@ namespace main {
 			human.flag_ = human.flag_ & ~8192;
 			human.ClearScript();
 			human.SetPosition(swCol[0], swCol[1], 0);
-			human.ChangeState(6);
+			human.ChangeState(Human.STATE_EMBARK_WAIT);
 
 			popupMessages_.RemoveAllElements();
 
