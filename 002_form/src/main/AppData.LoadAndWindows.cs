@@ -22,7 +22,7 @@ namespace main
                 // example, slot 0 reads record 1 when loaded manually and record 3 as an autosave,
                 // and slot 1 reads record 2 or 4. The record layout relies on these offsets, so
                 // manual and autosave records for the same slot must never overlap.
-                byte[] saveData = RecordStore.ReadRecord(0, ((auto ? 3 : 1) + this.currentSaveSlot_));
+                byte[] saveData = RecordStore.ReadRecord(0, (auto ? 3 : 1) + this.currentSaveSlot_);
                 // The property is rebuilt from the defaults first, so keys missing from an older
                 // save keep their default values instead of being undefined.
                 this.save_ = new bririlin.unity.util.Property(defSaveP_, defSaveI_, defSaveL_, defSaveS_,
@@ -103,7 +103,7 @@ namespace main
                 // The character array is adjusted before deserializing, so the number of records
                 // read from bin 4 is the adjusted length, not the source length. The two must
                 // agree with how the save was written.
-                this.characters_ = ((data.Character[])this.AdjustDataList(this.characters_, 1));
+                this.characters_ = this.AdjustDataList(this.characters_, 1);
                 input = new java.io.ByteArrayInputStream(this.save_.bins[4]);
                 charaIndex = 0;
                 while (charaIndex < this.characters_.Length) {
@@ -387,7 +387,7 @@ namespace main
                             if ((chip.CheckOutdoor() && chip.IsEmptyChip())) {
                                 // Only outdoor empty chips on the open deck receive model 26 here.
                                 // Indoor cells are handled by the next pass.
-                                map.Build(26, (int)chip.deck_, (int)chip.xi_, (int)chip.yi_, true);
+                                map.Build(26, chip.deck_, chip.xi_, chip.yi_, true);
                             }
                         }
                         col++;
@@ -440,7 +440,7 @@ namespace main
                                         }
                                     }
                                     if (canBuild) {
-                                        map.Build(26, (int)chip.deck_, (int)chip.xi_, (int)chip.yi_, true);
+                                        map.Build(26, chip.deck_, chip.xi_, chip.yi_, true);
                                     }
                                 }
                             }
@@ -476,8 +476,8 @@ namespace main
                                 // column.
                                 if (chip.GetModelId() == 108) {
                                     if (chip.GetFrame() == 36) {
-                                        if ((mapchips[row][(col + 1)].GetModelId() != 142 ||
-                                             mapchips[row][(col + 1)].GetFrame() != 0)) {
+                                        if ((mapchips[row][col + 1].GetModelId() != 142 ||
+                                             mapchips[row][col + 1].GetFrame() != 0)) {
                                             if (chip.GetUnderStackSize() == 0) {
                                                 chip.SetFrame(7);
                                             } else {
@@ -492,8 +492,8 @@ namespace main
                                     while (stackIndex < chip.GetUnderStackSize()) {
                                         short[] underStack = chip.GetUnderStack(stackIndex);
                                         if ((underStack[0] == 108) && (underStack[1] == 36)) {
-                                            if ((mapchips[row][(col + 1)].GetModelId() != 142 ||
-                                                 mapchips[row][(col + 1)].GetFrame() != 0)) {
+                                            if ((mapchips[row][col + 1].GetModelId() != 142 ||
+                                                 mapchips[row][col + 1].GetFrame() != 0)) {
                                                 underStack[1] = 7;
                                             }
                                         }
@@ -516,10 +516,10 @@ namespace main
                     mapchips = map.deck_[deckIndex].mapchips_;
                     row = deck.indoorTop_;
                     while (row <= deck.indoorBottom_) {
-                        game.MapChip wall = mapchips[row][(deck.indoorLeft_ - 1)];
+                        game.MapChip wall = mapchips[row][deck.indoorLeft_ - 1];
                         if (wall != null) {
                             if (wall.GetModelId() != 108) {
-                                map.Build(108, (int)wall.deck_, (int)wall.xi_, (int)wall.yi_, true, 7);
+                                map.Build(108, wall.deck_, wall.xi_, wall.yi_, true, 7);
                             }
                             // Only the bottom row of the open deck gets model 11 under its side
                             // walls, and only when the under-stack is empty, so repeated loads add
@@ -529,10 +529,10 @@ namespace main
                                 wall.AddUnderStack(11, 0);
                             }
                         }
-                        wall = mapchips[row][(deck.indoorRight_ + 1)];
+                        wall = mapchips[row][deck.indoorRight_ + 1];
                         if (wall != null) {
                             if (wall.GetModelId() != 108) {
-                                map.Build(108, (int)wall.deck_, (int)wall.xi_, (int)wall.yi_, true, 2);
+                                map.Build(108, wall.deck_, wall.xi_, wall.yi_, true, 2);
                             }
                             if ((((deckIndex == openDeck) && (row == deck.indoorBottom_)) &&
                                  (wall.GetUnderStackSize() == 0))) {
@@ -633,24 +633,24 @@ namespace main
             int left = (screenWidth / 2 - (GWidth / 2));
             int top = ((screenHeight / 2 - (GHeight / 2)) + GTop);
             g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(0, 12, 64));
-            g.DrawRect(((left - 1)), ((top - 2)), ((GWidth + 1)), ((GHeight + 2)));
+            g.DrawRect(left - 1, top - 2, GWidth + 1, GHeight + 2);
             g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(184, 222, 254));
-            g.FillRect((left), ((top - 1)), (GWidth), (GHeight));
+            g.FillRect(left, top - 1, GWidth, GHeight);
             g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(153, 200, 255));
             // The title bar is 18 pixels tall. The body outline and the right shade start 18 below
             // the top and cover the remaining height.
-            g.DrawRect((left), ((top - 1)), ((GWidth - 1)), (17));
-            this.DrawSeb(g, (left + 1), top, this.resCom_.seb[10], this.resCom_.img, 0, 1000, 1000, (GWidth - 2), -1);
+            g.DrawRect(left, top - 1, GWidth - 1, 17);
+            this.DrawSeb(g, left + 1, top, this.resCom_.seb[10], this.resCom_.img, 0, 1000, 1000, GWidth - 2, -1);
             g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(200, 226, 253));
-            g.DrawRect((left), (((top - 1) + 18)), ((GWidth - 1)), ((GHeight - 18)));
+            g.DrawRect(left, (top - 1) + 18, GWidth - 1, GHeight - 18);
             g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(151, 213, 240));
-            g.FillRect((left), (((top - 1) + GHeight)), (GWidth), (1));
-            g.FillRect((((left + GWidth) - 1)), (((top - 1) + 18)), (1), ((GHeight - 18)));
+            g.FillRect(left, (top - 1) + GHeight, GWidth, 1);
+            g.FillRect((left + GWidth) - 1, (top - 1) + 18, 1, GHeight - 18);
             g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(245, 255, 250));
             // The title is centred on the center argument, not on the window, so a window that is
             // not centred needs a matching center.
-            g.DrawString(T_S, (center - (font.StringWidthF(T_S) / 2f)),
-                         ((top - 1) + 3));
+            g.DrawString(T_S, center - (font.StringWidthF(T_S) / 2f),
+                         (top - 1) + 3);
         }
 
         /**
@@ -670,17 +670,17 @@ namespace main
             int boxWidth = (BoxX2 - BoxX1);
             int boxHeight = (BoxY2 - BoxY1);
             g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(0xff, 0xff, 0xff));
-            g.FillRect(((int)BoxX1), ((int)BoxY1), ((int)boxWidth), ((int)boxHeight));
+            g.FillRect(BoxX1, BoxY1, boxWidth, boxHeight);
             g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(0x9a, 220, 0xfc));
-            g.DrawRect(((int)BoxX1), ((int)BoxY1), ((int)(boxWidth - 1)), ((int)(boxHeight - 1)));
+            g.DrawRect(BoxX1, BoxY1, boxWidth - 1, boxHeight - 1);
             g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(133, 190, 240));
-            g.DrawRect(((int)(BoxX1 + 1)), ((int)(BoxY1 + 1)), ((int)((boxWidth - 2) - 1)), ((int)((boxHeight - 2) - 1)));
+            g.DrawRect(BoxX1 + 1, BoxY1 + 1, (boxWidth - 2) - 1, (boxHeight - 2) - 1);
             // Corner sprites use frames head through head+3 in the order top-left, top-right,
             // bottom-right, bottom-left, so head must leave room for 4 frames.
-            this.resCom_.seb[3].DrawFrame(g, ((float)BoxX1), ((float)BoxY1), this.resCom_.img, head, -1);
-            this.resCom_.seb[3].DrawFrame(g, ((float)BoxX2), ((float)BoxY1), this.resCom_.img, (head + 1), -1);
-            this.resCom_.seb[3].DrawFrame(g, ((float)BoxX2), ((float)BoxY2), this.resCom_.img, (head + 2), -1);
-            this.resCom_.seb[3].DrawFrame(g, ((float)BoxX1), ((float)BoxY2), this.resCom_.img, (head + 3), -1);
+            this.resCom_.seb[3].DrawFrame(g, (float)BoxX1, (float)BoxY1, this.resCom_.img, head, -1);
+            this.resCom_.seb[3].DrawFrame(g, (float)BoxX2, (float)BoxY1, this.resCom_.img, head + 1, -1);
+            this.resCom_.seb[3].DrawFrame(g, (float)BoxX2, (float)BoxY2, this.resCom_.img, head + 2, -1);
+            this.resCom_.seb[3].DrawFrame(g, (float)BoxX1, (float)BoxY2, this.resCom_.img, head + 3, -1);
         }
 
         /**
@@ -693,9 +693,9 @@ namespace main
             // inset by 1 pixel, leaving a 1-pixel border. The same radius is used for both, so a
             // small w or h can make the inner radius exceed its size.
             g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(r1, g1, b1));
-            g.FillRoundRect(((float)x), ((float)y), ((float)w), ((float)h), ((float)r));
+            g.FillRoundRect((float)x, (float)y, (float)w, (float)h, (float)r);
             g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(r0, g0, b0));
-            g.FillRoundRect(((float)(x + 1)), ((float)(y + 1)), ((float)(w - 2)), ((float)(h - 2)), ((float)r));
+            g.FillRoundRect((float)(x + 1), (float)(y + 1), (float)(w - 2), (float)(h - 2), (float)r);
         }
 
         /**
@@ -704,9 +704,9 @@ namespace main
         public void DrawFillArcRect(bririlin.unity.ui.Graphics g, int x, int y, int w, int h, int r, int color1, int color2)
         {
             g.SetColor(color2);
-            g.FillRoundRect(((float)x), ((float)y), ((float)w), ((float)h), ((float)r));
+            g.FillRoundRect((float)x, (float)y, (float)w, (float)h, (float)r);
             g.SetColor(color1);
-            g.FillRoundRect(((float)(x + 1)), ((float)(y + 1)), ((float)(w - 2)), ((float)(h - 2)), ((float)r));
+            g.FillRoundRect((float)(x + 1), (float)(y + 1), (float)(w - 2), (float)(h - 2), (float)r);
         }
 
         /**
@@ -719,25 +719,25 @@ namespace main
             // and right shade, and colors[1] the fill inset by 2 pixels. Each entry is an RGB
             // triple.
             g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(colors[0][0], colors[0][1], colors[0][2]));
-            g.DrawRect(((int)offset_x), ((int)offset_y), ((int)(width - 1)), ((int)(height - 1)));
+            g.DrawRect(offset_x, offset_y, width - 1, height - 1);
             int innerX = (offset_x + 1);
             int innerY = (offset_y + 1);
             int innerWidth = (width - 2);
             int innerHeight = (height - 2);
             g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(colors[2][0], colors[2][1], colors[2][2]));
-            g.DrawLine(((float)innerX), ((float)innerY), ((float)((innerX + innerWidth) - 1)), ((float)innerY), ((float)1));
-            g.DrawLine(((float)innerX), ((float)(innerY + 1)), ((float)innerX), ((float)((innerY + innerHeight) - 2)), ((float)1));
+            g.DrawLine((float)innerX, (float)innerY, (float)((innerX + innerWidth) - 1), (float)innerY, (float)1);
+            g.DrawLine((float)innerX, (float)(innerY + 1), (float)innerX, (float)((innerY + innerHeight) - 2), (float)1);
             g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(colors[3][0], colors[3][1], colors[3][2]));
-            g.DrawLine(((float)innerX), ((float)((innerY + innerHeight) - 1)), ((float)((innerX + innerWidth) - 1)),
-                       ((float)((innerY + innerHeight) - 1)), ((float)1));
-            g.DrawLine(((float)((innerX + innerWidth) - 1)), ((float)(innerY + 1)), ((float)((innerX + innerWidth) - 1)),
-                       ((float)((innerY + innerHeight) - 2)), ((float)1));
+            g.DrawLine((float)innerX, (float)((innerY + innerHeight) - 1), (float)((innerX + innerWidth) - 1),
+                       (float)((innerY + innerHeight) - 1), (float)1);
+            g.DrawLine((float)((innerX + innerWidth) - 1), (float)(innerY + 1), (float)((innerX + innerWidth) - 1),
+                       (float)((innerY + innerHeight) - 2), (float)1);
             int fillX = (offset_x + 2);
             int fillY = (offset_y + 2);
             int fillWidth = (width - 4);
             int fillHeight = (height - 4);
             g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(colors[1][0], colors[1][1], colors[1][2]));
-            g.FillRect(((int)fillX), ((int)fillY), ((int)fillWidth), ((int)fillHeight));
+            g.FillRect(fillX, fillY, fillWidth, fillHeight);
         }
 
         /**
@@ -788,8 +788,8 @@ namespace main
                     spriteHeight = sprite[5];
                 }
                 bririlin.unity.ui.Image image = (imgs[sprite[1]]);
-                g.DrawImage(image, (float)(x + sprite[6]), (float)(y + sprite[7]), sprite[2], sprite[3], (spriteWidth * w1000 / 1000),
-                            (spriteHeight * h1000 / 1000));
+                g.DrawImage(image, (float)(x + sprite[6]), (float)(y + sprite[7]), sprite[2], sprite[3], spriteWidth * w1000 / 1000,
+                            spriteHeight * h1000 / 1000);
                 // The return value is the rightmost scaled edge over all layers, which callers can
                 // use to place the next element.
                 int spriteRight = ((x + sprite[6]) + (spriteWidth * w1000 / 1000));
@@ -815,10 +815,10 @@ namespace main
                 // width 16, ucnt 2 reads from x 32 and needs 48 < image width. Otherwise the base
                 // cell is drawn instead of going past the image.
                 if ((sprite[2] + (ucnt * sprite[4]) + sprite[4]) < image.GetWidth()) {
-                    g.DrawImage(image, ((float)(x + sprite[6])), ((float)(y + sprite[7])), (sprite[2] + (ucnt * sprite[4])),
+                    g.DrawImage(image, (float)(x + sprite[6]), (float)(y + sprite[7]), sprite[2] + (ucnt * sprite[4]),
                                 sprite[3], sprite[4], sprite[5]);
                 } else {
-                    g.DrawImage(image, ((float)(x + sprite[6])), ((float)(y + sprite[7])), sprite[2], sprite[3], sprite[4],
+                    g.DrawImage(image, (float)(x + sprite[6]), (float)(y + sprite[7]), sprite[2], sprite[3], sprite[4],
                                 sprite[5]);
                 }
                 i++;
@@ -834,10 +834,10 @@ namespace main
             int[] sprite = (seb.GetSprite(frame, layer));
             bririlin.unity.ui.Image image = (imgs[sprite[1]]);
             if ((sprite[2] + (ucnt * sprite[4]) + sprite[4]) < image.GetWidth()) {
-                g.DrawImage(image, ((float)(x + sprite[6])), ((float)(y + sprite[7])), (sprite[2] + (ucnt * sprite[4])), sprite[3], sprite[4],
+                g.DrawImage(image, (float)(x + sprite[6]), (float)(y + sprite[7]), sprite[2] + (ucnt * sprite[4]), sprite[3], sprite[4],
                             sprite[5]);
             } else {
-                g.DrawImage(image, ((float)(x + sprite[6])), ((float)(y + sprite[7])), sprite[2], sprite[3], sprite[4], sprite[5]);
+                g.DrawImage(image, (float)(x + sprite[6]), (float)(y + sprite[7]), sprite[2], sprite[3], sprite[4], sprite[5]);
             }
         }
 
@@ -854,10 +854,10 @@ namespace main
                 // This is the vertical version of the same rule: vcnt steps source y by sprite
                 // heights, falling back to the base cell past the image height.
                 if ((sprite[3] + (vcnt * sprite[5]) + sprite[5]) < image.GetHeight()) {
-                    g.DrawImage(image, ((float)(x + sprite[6])), ((float)(y + sprite[7])), sprite[2],
-                                (sprite[3] + (vcnt * sprite[5])), sprite[4], sprite[5]);
+                    g.DrawImage(image, (float)(x + sprite[6]), (float)(y + sprite[7]), sprite[2],
+                                sprite[3] + (vcnt * sprite[5]), sprite[4], sprite[5]);
                 } else {
-                    g.DrawImage(image, ((float)(x + sprite[6])), ((float)(y + sprite[7])), sprite[2], sprite[3], sprite[4],
+                    g.DrawImage(image, (float)(x + sprite[6]), (float)(y + sprite[7]), sprite[2], sprite[3], sprite[4],
                                 sprite[5]);
                 }
                 i++;
@@ -876,7 +876,7 @@ namespace main
                 // Layers with a negative image index are skipped, and every layer draws from the
                 // single given image.
                 if (sprite[1] >= 0) {
-                    g.DrawImage(img, ((float)(x + sprite[6])), ((float)(y + sprite[7])), sprite[2], sprite[3], sprite[4], sprite[5]);
+                    g.DrawImage(img, (float)(x + sprite[6]), (float)(y + sprite[7]), sprite[2], sprite[3], sprite[4], sprite[5]);
                 }
                 i++;
             }
@@ -894,7 +894,7 @@ namespace main
                 if (sprite[1] >= 0) {
                     // Mirroring places each layer at x − offset − width. Only the position is
                     // flipped, not the image pixels.
-                    g.DrawImage(imgs[sprite[1]], ((float)((x - sprite[6]) - sprite[4])), ((float)(y + sprite[7])), sprite[2],
+                    g.DrawImage(imgs[sprite[1]], (float)((x - sprite[6]) - sprite[4]), (float)(y + sprite[7]), sprite[2],
                                 sprite[3], sprite[4], sprite[5]);
                 }
                 i++;
@@ -911,7 +911,7 @@ namespace main
             if (bririlin.unity.util.BitUtil.Check(human.flag_, 1)) {
                 flag = (flag | 4);
             }
-            this.DrawHuman(g, x, y, sebId, frame, human.type_, human.GetCharacter(), flag, ((int[])null), human.order_,
+            this.DrawHuman(g, x, y, sebId, frame, human.type_, human.GetCharacter(), flag, (int[])null, human.order_,
                            human.headDir_, human.auraLevel_);
         }
 
@@ -921,7 +921,7 @@ namespace main
         public void DrawHuman(bririlin.unity.ui.Graphics g, int x, int y, int sebId, int frame, int type, data.Character chara)
         {
             // The shorter overloads default to no group, gadget -1, head direction -1 and aura 0.
-            this.DrawHuman(g, x, y, sebId, frame, type, chara, 0, ((int[])null), -1, -1, 0);
+            this.DrawHuman(g, x, y, sebId, frame, type, chara, 0, (int[])null, -1, -1, 0);
         }
 
         /**
@@ -930,7 +930,7 @@ namespace main
         public void DrawHuman(bririlin.unity.ui.Graphics g, int x, int y, int sebId, int frame, int type, data.Character chara,
                               int flag)
         {
-            this.DrawHuman(g, x, y, sebId, frame, type, chara, flag, ((int[])null), -1, -1, 0);
+            this.DrawHuman(g, x, y, sebId, frame, type, chara, flag, (int[])null, -1, -1, 0);
         }
 
         /**

@@ -216,7 +216,7 @@ namespace main
 			}
 			// Depth comes from the chip's isometric y plus the sprite's offset in slot 7, so
 			// sprites on the same chip can sort apart.
-			int baseY = (int)GetIsometricY(mc.xi_, mc.yi_) + seb.GetSprite(frame, layer)[7];
+			int baseY = GetIsometricY(mc.xi_, mc.yi_) + seb.GetSprite(frame, layer)[7];
 			return mc.GetDepth(baseY);
 		}
 

@@ -123,8 +123,7 @@ namespace main
             Vector vector = new Vector();
             for (int i = 0; i < count; i++)
             {
-                Human @object = new Human(null);
-                vector.AddElement(@object);
+                vector.AddElement(new Human(null));
             }
 
             for (int j = 0; j < vector.Size(); j++)
@@ -1368,8 +1367,7 @@ namespace main
                         continue;
                     }
 
-                    bool flag = CheckTermScript(itemData_[i].termsScript_);
-                    if (flag)
+                    if (CheckTermScript(itemData_[i].termsScript_))
                     {
                         SetFindItem(i, popup);
                         result = true;

@@ -311,7 +311,7 @@ namespace main {
 					gangway[ou ++] = 0;
 					chip = map.deck_[gangway[ou]].mapchips_[gangway[ou + 2]][gangway[ou + 1]];
 					if (chip == null) {
-						chip = map.Build(gangway[4], (int)gangway[1], (int)gangway[2], (int)gangway[3], true, (int)gangway[5]);
+						chip = map.Build(gangway[4], gangway[1], gangway[2], gangway[3], true, gangway[5]);
 					} else {
 						int modelId = chip.GetModelId();
 						int frame = chip.GetFrame();
@@ -323,7 +323,7 @@ namespace main {
 							chip.SetFrame(gangway[5]);
 						} else {
 							map.Destruct(chip);
-							chip = map.Build(gangway[4], (int)chip.deck_, (int)chip.xi_, (int)chip.yi_, true, (int)gangway[5]);
+							chip = map.Build(gangway[4], chip.deck_, chip.xi_, chip.yi_, true, gangway[5]);
 							chip.InsertUnderStack(modelId, frame, 0);
 						}
 					}
