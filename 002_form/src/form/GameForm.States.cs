@@ -411,7 +411,7 @@ namespace form {
 								Map map = apdat_.maps_ [0];
 								Map portMap = apdat_.maps_ [1];
 
-								Vector shoudWakeup = new Vector ();
+								Vector removedAtMidnight = new Vector ();
 
 								for (int i = 0; i < portMap.humans_[1].Size (); i++) {
 										Human human = (Human)portMap.humans_[1].ElementAt (i);
@@ -420,27 +420,27 @@ namespace form {
 												if (human.inviteInvest_ != -1) {
 														apdat_.investData_[human.inviteInvest_].ChangeState(2);
 												}
-												shoudWakeup.AddElement (human);
+												removedAtMidnight.AddElement (human);
 										}
 								}
 
 								for (int i = 0; i < map.humans_[1].Size (); i++) {
 										Human human = (Human)map.humans_[1].ElementAt (i);
 										if (human.Check(128) || human.CheckOnGangway()) {
-												shoudWakeup.AddElement (human);
+												removedAtMidnight.AddElement (human);
 										}
 								}
 
 								for (int i = 0; i < portMap.humans_[0].Size (); i++) {
 										Human human = (Human)portMap.humans_[0].ElementAt (i);
-										shoudWakeup.AddElement (human);
+										removedAtMidnight.AddElement (human);
 								}
 
 
 								for (int i = 0; i < map.humans_[0].Size (); i++) {
 										Human human = (Human)map.humans_[0].ElementAt (i);
 										if (human.CheckOnGangway()) {
-												shoudWakeup.AddElement (human);
+												removedAtMidnight.AddElement (human);
 										}
 								}
 
@@ -448,14 +448,14 @@ namespace form {
 								for (int i = 0; i < portMap.humans_[2].Size (); i++) {
 										Human human = (Human)portMap.humans_[2].ElementAt (i);
 										
-										shoudWakeup.AddElement (human);
+										removedAtMidnight.AddElement (human);
 								}
 
 								// Each removal is guarded separately, and a human can be listed
 								// twice, so one failed removal does not skip the rest.
-								for(int i = 0; i < shoudWakeup.Size(); i++) {
+								for(int i = 0; i < removedAtMidnight.Size(); i++) {
 										try {
-												apdat_.RemoveHuman((Human)shoudWakeup.ElementAt(i));
+												apdat_.RemoveHuman((Human)removedAtMidnight.ElementAt(i));
 										} catch (Exception e) {}
 								}
 								

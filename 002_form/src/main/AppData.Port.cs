@@ -423,7 +423,7 @@ namespace main
 			customerTask_ = new Vector();
 			if (!dock)
 			{
-				int customerType = Human.CUSTOMERTYPE_CLUISE;
+				int customerType = Human.CUSTOMERTYPE_CRUISE;
 				if (GetStartPort() != id)
 				{
 					customerType = Human.CUSTOMERTYPE_TRAVELER;
@@ -751,7 +751,7 @@ namespace main
 				}
 				else
 				{
-					if (customer.customerType_ != Human.CUSTOMERTYPE_CLUISE)
+					if (customer.customerType_ != Human.CUSTOMERTYPE_CRUISE)
 					{
 						continue;
 					}

@@ -182,8 +182,8 @@ namespace main {
 			// This assumes the start port has at least one character in state 1 passing Check(64);
 			// with none, Random(0) and ElementAt run on an empty vector.
 			int driverId = ((lang.JInteger)inPortDrivers.ElementAt(Random(inPortDrivers.Size()))).IntValue();
-			Character dirver = characters_[driverId];
-			dirver.estimation_ = dirver.GetEstimationMax() / 2;
+			Character chosenDriver = characters_[driverId];
+			chosenDriver.estimation_ = chosenDriver.GetEstimationMax() / 2;
 			
 			//課題回答
 			greatestExamScore_ = new int[4];
