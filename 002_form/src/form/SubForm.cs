@@ -627,7 +627,6 @@ namespace form
 		public static SubForm MakeDialog(string text, string buttons)
 		{
 			SubForm dialog = new SubForm();
-			// 1 is TYPE_DIALOG.
 			dialog.type_ = TYPE_DIALOG;
 			dialog.InitDialog(text, buttons);
 			return dialog;
