@@ -105,6 +105,17 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void RemovingARoadRectangleChargesEachRoadCellsRemoval()
+		{
+			// A 3x3 deck road, (9,2) to (11,4), then removed from (11,4) up to (9,2): 40 a cell.
+			string[] screens = Screens(Build(0, 4), S("tap 462 260", "key Return", "frames 2", "tap 240 512", "key Return", "frames 2",
+				"screen", "tap 396 768", "frames 2"), Build(0, 1), S("key Return", "frames 2"), Keys("UpArrow", 22),
+				S("key Return", "frames 2", "screen"));
+			Assert.Contains("998,200元", screens[0]);
+			Assert.Contains("997,840元", screens[1]);
+		}
+
+		[Fact]
 		public void AFacilityMovesWithItsNameForAFlatCharge()
 		{
 			string[] screens = Screens(Build(1, 0), S("key Return", "frames 2", "tap 400 780", "frames 2"),

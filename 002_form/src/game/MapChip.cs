@@ -114,7 +114,7 @@ namespace game {
 		}
 
 		public int GetDestructCost() {
-			return building_ == null ? 0 : building_.GetDestructCost();
+			return building_ == null ? GetModel().removal_ : building_.GetDestructCost();
 		}
 
 		public int[] GetCenter() {
