@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using data;
+using form;
 using main;
 using UnityEngine;
 using Xunit;
@@ -94,6 +96,26 @@ namespace Game.Tests
 			// the guest, who boards and leaves from the heliport.
 			Assert.Equal(new[] { "2层 樱花国", "2层 椰子国" }, came);
 			Assert.Equal(1, invite.state_);
+		}
+
+		[Fact]
+		public void AnImprovedExamRankGrantsOnlyTheBonusItemsOfTheRanksNewlyReached()
+		{
+			// The best rank so far is 2, whose 1 item 8 was granted then; a total of 450 reaches rank 4 (1 item 9).
+			DebugTests.StartApp();
+			foreach (string line in PlayerRun.NewGame)
+				Player.Run(line);
+			AppData apdat = AppData.GetInstance();
+			apdat.examSection_ = 0;
+			apdat.greatestExamRank_[0] = 2;
+			apdat.examScore_ = new[] { 450, 0, 0, 0 };
+			apdat.examMaxScore_ = new[] { 500, 0, 0, 0 };
+			apdat.Push(new SubForm(SubForm.TYPE_GUIDEBOOK));
+			for (int i = 0; i < 50 && apdat.greatestExamRank_[0] == 2; i++)
+				Player.Run("key Return");
+			Assert.Equal(4, apdat.greatestExamRank_[0]);
+			int[][] bonuses = Enumerable.Range(0, apdat.popupScriptBuffer_.Size()).Select(i => (int[])((object[])apdat.popupScriptBuffer_.ElementAt(i))[0]).ToArray();
+			Assert.Equal(new[] { new[] { 6, 9, 1 } }, bonuses);
 		}
 	}
 }

@@ -1157,6 +1157,8 @@ namespace form
 						this.list1_[slot] = -1;
 						this.list2_[slot] = -10;
 					}
+					// Page 2 has one rank page: list3_[0] is the page shown, list3_[1] the page count.
+					this.list3_ = new int[] { 0, 1 };
 					int section = this.apdat_.examSection_;
 					if (this.apdat_.examScore_[section] > 0)
 					{

@@ -1816,9 +1816,9 @@ namespace form
                             prevStars = AppData.EXAM_RANK_PARAM[prevRank][0];
                             newStars = AppData.EXAM_RANK_PARAM[newRank][0];
                             hasBonus = false;
-                            // Bonuses are checked from prevRank to newRank inclusive, so the old
-                            // rank's bonus is granted again if it has one.
-                            for (rankIndex = prevRank; rankIndex <= newRank; rankIndex++)
+                            // Bonuses are checked from the rank after prevRank to newRank inclusive;
+                            // prevRank's own bonus was granted when it was reached.
+                            for (rankIndex = prevRank + 1; rankIndex <= newRank; rankIndex++)
                             {
                                 if (apdat_.rankData_[apdat_.examSection_].bonus_[rankIndex].Length > 0)
                                 {
@@ -1867,7 +1867,7 @@ namespace form
                             }
                             // ints[72] is reset whenever the rank improves.
                             apdat_.save_.ints[72] = -1;
-                            for (bonusRank = prevRank; bonusRank <= newRank; bonusRank++)
+                            for (bonusRank = prevRank + 1; bonusRank <= newRank; bonusRank++)
                             {
                                 for (bonusItemIndex = 0; bonusItemIndex < apdat_.rankData_[apdat_.examSection_].bonus_[bonusRank].Length; bonusItemIndex++)
                                 {

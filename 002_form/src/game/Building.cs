@@ -328,8 +328,9 @@ namespace game {
 					int[][] danceParam = null ;
 					int itemId = specialSetting_ ;
 					// When the play nears its end and an item is set, the timer is set back by the
-					// item's dance length, measured in cycles of animation 73. The ENDTIME counter
-					// limits this to one rewind.
+					// item's dance length, measured in cycles of animation 73. ENDTIME counts the
+					// ticks since a visitor in its last 36 ticks set it to 0 (Human.Visit), so the
+					// rewind fires only while such a visitor is watching.
 					if( ( first[ TASK_TIME ] >= ( model_.useTime_ - FUKIDASHI_HEIGHT ) )
 					&&  itemId != -1
 					&&  first[ TASK_ENDTIME ] < 2 ) {
